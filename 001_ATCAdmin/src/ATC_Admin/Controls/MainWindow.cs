@@ -1,0 +1,18 @@
+using System.Windows;
+using System.ServiceModel;
+using System.Windows.Resources;
+using System.Windows.Shell;
+using System.Windows.Controls;
+
+using AtcAdminDatabase;
+using AtcDataContracts;
+using Common;
+using ATC_Admin.AtcAdminService;
+using EdgeUI.Controls;
+
+namespace ATC_Admin.Controls
+{
+    public partial class MainWindow : Window
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ATC_Admin
+{
+    public partial class MainWindow
+    {
+    }
+}

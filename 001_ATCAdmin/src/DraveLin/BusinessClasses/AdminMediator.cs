@@ -1,0 +1,8 @@
+using System.ComponentModel;
+
+namespace DraveLin.BusinessClasses
+{
+    public partial class AdminMediator : INotifyPropertyChanged
+    {
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using AlriTra.Common;
+
+namespace DranoRio
+{
+    /// <summary>
+    /// Handler for a reply to a message; the type of the response object is left to whoever raises
+    /// it.
+    /// </summary>
+    public delegate void MsgResponseDelegate(object response);
+
+    /// <summary>
+    /// Values are implicit, starting at 0 for Powerdown, so inserting or reordering a member
+    /// changes the number of every member after it.
+    /// </summary>
+    public enum ShutdownOptions
+    {
+        Powerdown,
+        Restart,
+        Cancel,
+        SoftwareUpdate,
+        LowBattery,
+        EmergencyPowerShutdown,
+        ServiceOpenShutdown
+    }
+
+    /// <summary>
+    /// Numbering starts at 1, so default(TagColors), which is 0, names no colour and can serve as
+    /// "no tag" when checked.
+    /// </summary>
+    public enum TagColors
+    {
+        Red = 1,
+        Yellow,
+        Green,
+        Cyan,
+        Blue,
+        Magenta
+    }
+
+    /// <summary>
+    /// A bit set: each new option needs its own unused power of two, next 0x00000002, so options
+    /// can be combined with |.
+    /// </summary>
+    [Flags]
+    public enum OperationalOptions
+    {
+        EnableColorTags = 0x00000001
+    }
+
+    /// <summary>
+    /// Implicit values from 0; adding a report type anywhere but the end renumbers the ones after
+    /// it.
+    /// </summary>
+    public enum ReportTypes
+    {
+        ToolInventory,
+        ToolUsage,
+        ToolsIssued,
+        AccessSummary,
+        ToolStatus,
+        BoxInspection,
+        CalibrationStatus,
+        InspectionStatus,
+        EventHistory,
+        DeviceAccess
+    }
+
+    public enum MaintenanceTypes
+    {
+        Calibration,
+        Inspection
+    }
+
+    namespace DisplayClasses
+    {
+        /// <summary>
+        /// Implicit values from 0, so the first member, Snapshot, is what a default field holds.
+        /// </summary>
+        public enum ReportIntervalOptions
+        {
+            Snapshot,
+            ForwardLooking,
+            BackwardLooking
+        }
+    }
+
+}

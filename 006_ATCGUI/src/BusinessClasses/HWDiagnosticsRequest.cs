@@ -1,0 +1,17 @@
+using Microsoft.Practices.Composite.Presentation.Events;
+using Common.Drawers;
+using AlriTra.Common;
+
+namespace ATCGUI.BusinessClasses
+{
+  /// <summary>
+  /// Prism event whose payload is a plain integer passed with a diagnostics request.
+  /// </summary>
+  public class HWDiagnosticsRequest : CompositePresentationEvent<int>
+  {
+    public HWDiagnosticsRequest() : base()
+    {
+    }
+  }
+  
+}

@@ -1,0 +1,16 @@
+using Microsoft.Practices.Composite.Presentation.Events;
+using System;
+using Common.Drawers;
+
+namespace ATCGUI.BusinessClasses
+{
+    /// <summary>
+    /// Prism event whose payload is a single flag for camera debug options.
+    /// </summary>
+    public class SetCameraDebugOptionsRequest : CompositePresentationEvent<Boolean>
+    {
+      public SetCameraDebugOptionsRequest() : base()
+      {
+      }
+    }
+}

@@ -1,0 +1,4 @@
+namespace AtcSystemService
+{
+    public delegate void StringDelegate(string message);
+}
