@@ -10,16 +10,12 @@ namespace GrapeCity.ActiveReports.SectionReportModel
     public enum SummaryType
     {
         None,
-        GrandTotal,
-        SubTotal,
-        PageTotal,
         PageCount
     }
 
     public enum SummaryRunning
     {
         None,
-        Group,
         All
     }
 
@@ -37,8 +33,6 @@ namespace GrapeCity.ActiveReports.SectionReportModel
         public float Width { get; set; }
 
         public float Height { get; set; }
-
-        public bool Visible { get; set; } = true;
 
         public PointF Location
         {
@@ -126,14 +120,11 @@ namespace GrapeCity.ActiveReports.SectionReportModel
 
         public SummaryRunning SummaryRunning { get; set; }
 
-        public object Value { get; set; }
-
         internal void Bind(FieldCollection fields)
         {
             if (fields.Contains(DataField))
             {
-                Value = fields[DataField].Value;
-                Text = Format(Value, OutputFormat);
+                Text = Format(fields[DataField].Value, OutputFormat);
             }
         }
 
@@ -170,11 +161,10 @@ namespace GrapeCity.ActiveReports.SectionReportModel
     }
 
     /// <summary>
-    /// Shows report information such as the page number; FormatString holds "{PageNumber}" and the like.
+    /// Shows report information such as the page number.
     /// </summary>
     public class ReportInfo : ARTextControl
     {
-        public string FormatString { get; set; }
     }
 
     internal static class StyleParser

@@ -24,7 +24,7 @@ namespace GrapeCity.ActiveReports.Export
     {
         public void Export(SectionDocument document, string filePath)
         {
-            File.WriteAllText(filePath, Render(document.AllLines().Select(l => l.Text).ToList()), Encoding.UTF8);
+            File.WriteAllText(filePath, Render(document.AllLines().Select(l => l.Text).ToList()), new UTF8Encoding(false));
         }
 
         internal virtual string Render(IList<string> lines)

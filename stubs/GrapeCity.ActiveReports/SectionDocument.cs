@@ -10,7 +10,7 @@ namespace GrapeCity.ActiveReports.Document
     /// <summary>
     /// One printed line and the hyperlink of the control that carries one, if any.
     /// </summary>
-    public class PageLine
+    internal class PageLine
     {
         public PageLine(string text, string hyperLink)
         {
@@ -30,7 +30,7 @@ namespace GrapeCity.ActiveReports.Document
 
     public class Page
     {
-        public IList<PageLine> Lines { get; } = new List<PageLine>();
+        internal IList<PageLine> Lines { get; } = new List<PageLine>();
     }
 
     public class PagesCollection : Collection<Page>
@@ -59,7 +59,7 @@ namespace GrapeCity.ActiveReports.Document
         /// <summary>
         /// Every line of every page, pages separated by a form feed line.
         /// </summary>
-        public IEnumerable<PageLine> AllLines()
+        internal IEnumerable<PageLine> AllLines()
         {
             for (int i = 0; i < Pages.Count; i++)
             {

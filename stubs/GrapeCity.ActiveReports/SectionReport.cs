@@ -35,6 +35,7 @@ namespace GrapeCity.ActiveReports
 
         private Page mPage;
         private float mPageUsed;
+        private float mPageHeadersEnd;
         private int mPageNumber;
 
         public SectionReport()
@@ -90,11 +91,7 @@ namespace GrapeCity.ActiveReports
 
             IEnumerator<Action> records = OpenDataSource();
 
-            StartPage();
-            foreach (Section section in SectionsOf(SectionType.ReportHeader))
-            {
-                PrintSection(section);
-            }
+            StartPage(true);
 
             while (true)
             {
@@ -188,16 +185,27 @@ namespace GrapeCity.ActiveReports
             return null;
         }
 
-        private void StartPage()
+        /// <summary>
+        /// Opens a page: the report header first on the first page, then the page headers.
+        /// </summary>
+        private void StartPage(bool first)
         {
             mPage = new Page();
             Document.Pages.Add(mPage);
             mPageNumber++;
             mPageUsed = 0;
+            if (first)
+            {
+                foreach (Section section in SectionsOf(SectionType.ReportHeader))
+                {
+                    Print(section);
+                }
+            }
             foreach (Section section in SectionsOf(SectionType.PageHeader))
             {
                 Print(section);
             }
+            mPageHeadersEnd = mPageUsed;
         }
 
         private void EndPage()
@@ -219,11 +227,10 @@ namespace GrapeCity.ActiveReports
         {
             float footers = SectionsOf(SectionType.PageFooter).Sum(s => s.PrintedHeight);
             float height = section.PrintedHeight;
-            float headers = SectionsOf(SectionType.PageHeader).Sum(s => s.PrintedHeight);
-            if (mPageUsed > headers && mPageUsed + height + footers > PageSettings.PrintableHeight)
+            if (mPageUsed > mPageHeadersEnd && mPageUsed + height + footers > PageSettings.PrintableHeight)
             {
                 EndPage();
-                StartPage();
+                StartPage(false);
             }
             Print(section);
         }
@@ -237,14 +244,10 @@ namespace GrapeCity.ActiveReports
             }
             section.OnFormat();
             mPageUsed += section.PrintedHeight;
-            if (!section.Visible)
-            {
-                return;
-            }
 
             // Controls whose tops lie within a tenth of an inch of each other form one line,
             // written left to right.
-            List<ARControl> shown = section.Controls.Where(c => c.Visible && c.DisplayText != null).OrderBy(c => c.Top).ToList();
+            List<ARControl> shown = section.Controls.Where(c => c.DisplayText != null).OrderBy(c => c.Top).ToList();
             while (shown.Count > 0)
             {
                 float top = shown[0].Top;
@@ -293,7 +296,6 @@ namespace GrapeCity.ActiveReports
                 Section section = CreateSection((string)sectionElement.Attribute("Type"));
                 section.Name = (string)sectionElement.Attribute("Name");
                 section.Height = ReadFloat(sectionElement, "Height", 0f);
-                section.CanGrow = (bool?)sectionElement.Attribute("CanGrow") ?? true;
                 section.CanShrink = (bool?)sectionElement.Attribute("CanShrink") ?? false;
                 foreach (XElement controlElement in sectionElement.Elements("Control"))
                 {
@@ -324,7 +326,6 @@ namespace GrapeCity.ActiveReports
                     new XAttribute("Type", s.Type),
                     new XAttribute("Name", s.Name ?? ""),
                     new XAttribute("Height", s.Height),
-                    new XAttribute("CanGrow", s.CanGrow),
                     new XAttribute("CanShrink", s.CanShrink),
                     s.Controls.Select(WriteControl))));
             new XDocument(root).Save(writer);

@@ -31,11 +31,7 @@ namespace GrapeCity.ActiveReports.SectionReportModel
 
         public float Height { get; set; }
 
-        public bool CanGrow { get; set; } = true;
-
         public bool CanShrink { get; set; }
-
-        public bool Visible { get; set; } = true;
 
         public abstract SectionType Type { get; }
 

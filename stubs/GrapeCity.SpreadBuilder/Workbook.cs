@@ -28,7 +28,7 @@ namespace GrapeCity.SpreadBuilder
     /// </summary>
     public class Cell
     {
-        public object Value { get; private set; }
+        internal object Value { get; private set; }
 
         public bool FontBold { get; set; }
 
@@ -55,7 +55,7 @@ namespace GrapeCity.SpreadBuilder
             Name = name;
         }
 
-        public string Name { get; set; }
+        internal string Name { get; }
 
         public Cell Cell(int row, int column)
         {
@@ -90,7 +90,7 @@ namespace GrapeCity.SpreadBuilder
     {
         private readonly List<Sheet> mSheets = new List<Sheet>();
 
-        public int Count => mSheets.Count;
+        internal int Count => mSheets.Count;
 
         public Sheet this[int index] => mSheets[index];
 
@@ -180,7 +180,7 @@ namespace GrapeCity.SpreadBuilder
         private static X.Stylesheet BuildStylesheet(List<Tuple<bool, double, string>> fonts)
         {
             var xFonts = new X.Fonts(new X.Font(new X.FontSize { Val = 10d }, new X.FontName { Val = "Arial" }));
-            var formats = new X.CellFormats(new X.CellFormat { FontId = 0, FillId = 0, BorderId = 0 });
+            var formats = new X.CellFormats(new X.CellFormat { FontId = 0, FillId = 0, BorderId = 0, FormatId = 0 });
             for (int i = 0; i < fonts.Count; i++)
             {
                 var font = new X.Font();
@@ -191,7 +191,7 @@ namespace GrapeCity.SpreadBuilder
                 font.Append(new X.FontSize { Val = fonts[i].Item2 });
                 font.Append(new X.FontName { Val = fonts[i].Item3 });
                 xFonts.Append(font);
-                formats.Append(new X.CellFormat { FontId = (uint)(i + 1), FillId = 0, BorderId = 0, ApplyFont = true });
+                formats.Append(new X.CellFormat { FontId = (uint)(i + 1), FillId = 0, BorderId = 0, FormatId = 0, ApplyFont = true });
             }
             xFonts.Count = (uint)xFonts.ChildElements.Count;
             formats.Count = (uint)formats.ChildElements.Count;
@@ -201,7 +201,9 @@ namespace GrapeCity.SpreadBuilder
                     new X.Fill(new X.PatternFill { PatternType = X.PatternValues.None }),
                     new X.Fill(new X.PatternFill { PatternType = X.PatternValues.Gray125 })) { Count = 2 },
                 new X.Borders(new X.Border(new X.LeftBorder(), new X.RightBorder(), new X.TopBorder(), new X.BottomBorder(), new X.DiagonalBorder())) { Count = 1 },
-                formats);
+                new X.CellStyleFormats(new X.CellFormat { FontId = 0, FillId = 0, BorderId = 0 }) { Count = 1 },
+                formats,
+                new X.CellStyles(new X.CellStyle { Name = "Normal", FormatId = 0, BuiltinId = 0 }) { Count = 1 });
         }
 
         private static X.Cell ToXml(Cell cell, string reference, uint style)

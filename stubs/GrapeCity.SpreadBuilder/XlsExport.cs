@@ -8,7 +8,6 @@ namespace GrapeCity.ActiveReports.Export.Excel.Section
 
     public enum FileFormat
     {
-        Xls97,
         Xlsx
     }
 
