@@ -926,7 +926,7 @@ namespace ATCGUI
             {
                 // The indicator's binding path is resolved against the mediator, which is the
                 // inherited DataContext.
-                if (mMediator.HardwareType == DeviceHardwareTypes.ToolBox)
+                if (mMediator.HardwareType == DeviceHardwareTypes.Toolbox)
                 {
                     ToolBoxIndicator toolBoxIndicator = new ToolBoxIndicator();
                     Binding toolBoxDisplayBinding = new Binding("Box.DrawerDisplayCollection");

@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using System.Security.Principal;
+using AlriTra.Common;
 
 namespace Updater
 {

@@ -11,7 +11,7 @@ namespace AlriTra.Common
 		public static bool HasDrawers( DeviceHardwareTypes type )
 		{
 			return type == DeviceHardwareTypes.Toolbox ||
-				type == DeviceHardwareTypes.RfidToolbox;
+				type == DeviceHardwareTypes.RFID_Toolbox;
 		}
 
 		public static bool CanManuallyAddInventoryItem( DeviceHardwareTypes type )

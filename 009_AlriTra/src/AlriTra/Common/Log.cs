@@ -7,13 +7,15 @@ using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Lifetime;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.IO;
 using System.Net.Sockets;
 
-namespace Updater
+namespace AlriTra.Common
 {
 	[Serializable]
 	public class LogDemographics
@@ -132,7 +134,13 @@ namespace Updater
 		{
 			Information,
 			Error,
-			Warning
+			Warning,
+			// Every spelling callers across the system use is its own member, so each message
+			// keeps the level name its caller wrote.
+			Alert, CONSOLE_ONLY, Crash, Critical, DEBUG, DataError, DbError, Debug, Diagnostic,
+			ENTRY, ERR, ERROR, ERROR_LOG, EXP, Exception, ExceptionToLog, FATAL, FILE, FINE,
+			FULL_DEBUG, FULL_LOG, Full, HEALTH, INFO, INFORMATION, Info, Inform, Initialize,
+			MESSAGE, RELEASE, SYSTEM, Verbose, WARN, WARNING, WARNING_LOG, warn, warning
 		}
 
 		private class File
@@ -142,9 +150,9 @@ namespace Updater
 
 			public File(string fileName)
 			{
-				// With no backslash, index is -1, so Path becomes empty and Name holds the whole
+				// With no separator, index is -1, so Path becomes empty and Name holds the whole
 				// string.
-				int index      = fileName.LastIndexOf('\\');
+				int index      = fileName.LastIndexOfAny(new char[] { '\\', '/' });
 				this.Path = fileName.Substring(0, index + 1);
 				this.Name = fileName.Substring(index + 1);
 			}
@@ -320,6 +328,8 @@ namespace Updater
 
 		long MaxSize;
 		int RolloverCount;
+		int MinLogFiles;
+		int DaysToKeepLogFiles;
 
 		public Log ()
 		{
@@ -361,6 +371,70 @@ namespace Updater
 			return log != null;
 		}
 
+		/// <summary>
+		/// As SelfHost, with the file size, the number of numbered backups and the age after which
+		/// backups beyond MinLogFiles are deleted taken from parms.
+		/// </summary>
+		public static bool SelfHost( LogParms parms )
+		{
+			if ( !SelfHost() )
+				return false;
+
+			log.MaxSize            = parms.MaxLogFileSize;
+			log.RolloverCount      = parms.MaxLogFiles;
+			log.MinLogFiles        = parms.MinLogFiles;
+			log.DaysToKeepLogFiles = parms.DaysToKeepLogFiles;
+			return true;
+		}
+
+		/// <summary>
+		/// The live log file of this process, or null when the log is not self-hosted or nothing
+		/// has been written yet.
+		/// </summary>
+		public static FileInfo GetCurrentLog()
+		{
+			if ( log == null )
+				return null;
+
+			FileInfo info = new FileInfo( log.Location + "\\" + FullyQualifiedCurrentProcessName + ".log" );
+			return info.Exists ? info : null;
+		}
+
+		/// <summary>
+		/// The log files of this process (live file and numbered backups) holding entries written
+		/// between start and end. A file holds the entries written after the next older file's
+		/// last write (the oldest file: after its creation) up to its own last write.
+		/// </summary>
+		public static List<FileInfo> GetRangeOfLogs( DateTime start, DateTime end )
+		{
+			List<FileInfo> result = new List<FileInfo>();
+			if ( log == null )
+				return result;
+
+			DirectoryInfo folder = new DirectoryInfo( log.Location );
+			if ( !folder.Exists )
+				return result;
+
+			// Entries carry UTC times, so the bounds are compared in UTC.
+			DateTime startUtc = start.Kind == DateTimeKind.Local ? start.ToUniversalTime() : start;
+			DateTime endUtc   = end.Kind == DateTimeKind.Local ? end.ToUniversalTime() : end;
+
+			DateTime? previousLastWrite = null;
+			foreach ( FileInfo file in folder.GetFiles( FullyQualifiedCurrentProcessName + "*.log" ).OrderBy( f => f.LastWriteTimeUtc ) )
+			{
+				DateTime firstEntry = previousLastWrite ?? file.CreationTimeUtc;
+				if ( file.LastWriteTimeUtc >= startUtc && firstEntry <= endUtc )
+					result.Add( file );
+				previousLastWrite = file.LastWriteTimeUtc;
+			}
+			return result;
+		}
+
+		public static void Write( object arg )
+		{
+			Write( Type.Information, arg );
+		}
+
 		public static void Write( Type logType, object arg )
 		{
 			Write( logType, arg.ToString() );
@@ -386,8 +460,10 @@ namespace Updater
 		/// <summary>
 		/// These static fields are initialised once per process, so every message carries the same
 		/// process id and name.
+		/// The program's own file names the log; under a runtime host (Mono) the main module is the
+		/// host, so the entry assembly is taken where there is one.
 		/// </summary>
-		private static File currentProcessFile = new File(Process.GetCurrentProcess().MainModule.FileName);
+		private static File currentProcessFile = new File(Assembly.GetEntryAssembly() != null ? Assembly.GetEntryAssembly().Location : Process.GetCurrentProcess().MainModule.FileName);
 		private static int currentProcessId = Process.GetCurrentProcess().Id;
 		private static string mFullyQualifiedCurrentProcessName = null;
 		private static string FullyQualifiedCurrentProcessName
@@ -413,7 +489,7 @@ namespace Updater
                 demographics = new LogDemographics();
 
             // Create a message and add it to the queue
-			Message message = new Updater.Log.Message(DateTime.UtcNow,
+			Message message = new Log.Message(DateTime.UtcNow,
                 logType, currentProcessId, @"\Bin\",
                 FullyQualifiedCurrentProcessName, @"\Bin\", demographics, text);
 
@@ -428,7 +504,7 @@ namespace Updater
 			LogDemographics demographics = new LogDemographics();
 
             // Create a message and add it to the queue
-			Message message = new Updater.Log.Message(DateTime.UtcNow,
+			Message message = new Log.Message(DateTime.UtcNow,
                 logType, currentProcessId, @"\Bin\",
                 FullyQualifiedCurrentProcessName, @"\Bin\", demographics, text);
 
@@ -575,7 +651,7 @@ namespace Updater
 					((LogFile)LogTable[key]).Write( message );
 				else
 				{
-					LogFile logFile = new LogFile( Location + "\\" + message.ProcessName, MaxSize, RolloverCount );
+					LogFile logFile = new LogFile( Location + "\\" + message.ProcessName, MaxSize, RolloverCount, MinLogFiles, DaysToKeepLogFiles );
 					logFile.Write( message );
 					LogTable.Add( key, logFile );
 				}
@@ -587,6 +663,8 @@ namespace Updater
 			public readonly string Name;
 			private readonly long MaxSize;
 			private readonly int RolloverCount;
+			private readonly int MinLogFiles;
+			private readonly int DaysToKeepLogFiles;
 
 			private StreamWriter stream;
 			private string Current
@@ -599,11 +677,14 @@ namespace Updater
 
 			private const string Extension = "log";
 
-			public LogFile(string name, long maxSize, int rolloverCount)
+			public LogFile(string name, long maxSize, int rolloverCount, int minLogFiles, int daysToKeepLogFiles)
 			{
 				Name          = name;
 				MaxSize       = maxSize;
 				RolloverCount = rolloverCount;
+				MinLogFiles   = minLogFiles;
+				DaysToKeepLogFiles = daysToKeepLogFiles;
+				DeleteExpired();
 
 				FileInfo info;
 
@@ -688,10 +769,29 @@ namespace Updater
 				}
 			}
 
+			/// <summary>
+			/// With DaysToKeepLogFiles set, numbered backups from MinLogFiles on (the live file
+			/// counts as one) are deleted once older than that many days.
+			/// </summary>
+			private void DeleteExpired()
+			{
+				if ( DaysToKeepLogFiles <= 0 )
+					return;
+
+				DateTime limit = DateTime.Now.AddDays( -DaysToKeepLogFiles );
+				for ( int index = Math.Max( MinLogFiles, 1 ); index <= RolloverCount; index++ )
+				{
+					FileInfo oldFile = new FileInfo( GetName(index) );
+					if ( oldFile.Exists && oldFile.LastWriteTime < limit )
+						oldFile.Delete();
+				}
+			}
+
 			private void DoRollover()
 			{
 				stream.Close();
 				Rollover();
+				DeleteExpired();
 				// The new stream opens at Current in the working directory, even when the
 				// constructor used the parent directory for XmlEdit names.
 				stream = new FileInfo(Current).CreateText();
