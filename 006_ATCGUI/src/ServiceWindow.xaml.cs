@@ -76,7 +76,7 @@ namespace ATCGUI
             {
                 // The argument string is the numeric op code, a space, then the current user's
                 // SID, for example "<op> <sid>".
-                LaunchDeviceConfigProcess(string.Format("{0} {1}", ((int)DeviceConfigArgumentType.HookTimeout).ToString(), OperatingSystemConfig.CurrentUserSID));
+                LaunchDeviceConfigProcess(string.Format("{0} {1}", ((int)DeviceOSConfigModes.HookTimeoutConfig).ToString(), OperatingSystemConfig.CurrentUserSID));
             }
             catch (Exception ex)
             {
@@ -163,7 +163,7 @@ namespace ATCGUI
             {
                 // Only the numeric op code is sent for the disk cache change. No further arguments
                 // follow.
-                LaunchDeviceConfigProcess(((int)DeviceConfigArgumentType.DiskCacheConfig).ToString());
+                LaunchDeviceConfigProcess(((int)DeviceOSConfigModes.DiskWriteCacheSetup).ToString());
             }
             catch (Exception ex)
             {
@@ -216,7 +216,7 @@ namespace ATCGUI
                     // Arguments are the op code, the hive switch -1, the quoted key path, the
                     // quoted value name and a value type of 0. Quoting keeps the spaces in
                     // "Keyboard Layout" and "Scancode Map" inside single arguments.
-                    LaunchDeviceConfigProcess(string.Format("{0} {1} {2} {3} {4}", (int)DeviceConfigArgumentType.DisableKeyboardRemap, -1, string.Format("\"{0}\"", registryhive), string.Format("\"{0}\"", subvalue), 0));
+                    LaunchDeviceConfigProcess(string.Format("{0} {1} {2} {3} {4}", (int)DeviceOSConfigModes.RegistryChange, -1, string.Format("\"{0}\"", registryhive), string.Format("\"{0}\"", subvalue), 0));
                     // The label changes only when LaunchDeviceConfigProcess returns normally. If
                     // it throws, the label keeps its old text.
                     KeyboardRemapButton.Content = Common.Resources.GUIStrings.EnableKeyboardRemapping;
@@ -229,7 +229,7 @@ namespace ATCGUI
                     // becomes "0 5 ", and the trailing space ends up in the argument string.
                     foreach (var _value in mScancodeMap)
                         _keyboardDataValue.Append(string.Format("{0} ", (int)_value));
-                    LaunchDeviceConfigProcess(string.Format("{0} {1} {2} {3} {4}", (int)DeviceConfigArgumentType.DisableKeyboardRemap, (int)DeviceConfigArgumentType.EnableKeyboardRemap, string.Format("\"{0}\"", registryhive), string.Format("\"{0}\"", subvalue), _keyboardDataValue.ToString()));
+                    LaunchDeviceConfigProcess(string.Format("{0} {1} {2} {3} {4}", (int)DeviceOSConfigModes.RegistryChange, (int)RegistryValueKind.Binary, string.Format("\"{0}\"", registryhive), string.Format("\"{0}\"", subvalue), _keyboardDataValue.ToString()));
                     // As in the other branch, the label only flips after the helper process has
                     // exited without an exception.
                     KeyboardRemapButton.Content = Common.Resources.GUIStrings.DisableKeyboardRemapping;
