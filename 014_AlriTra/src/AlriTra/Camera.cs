@@ -58,9 +58,10 @@ namespace AlriTra
 
             mConfig = new CameraNode();
             mConfig.Name = "defaultCamera";
-            mConfig.SocketConfig.IPAddress = "172.17.2.2";
-            mConfig.SocketConfig.SubnetMask = "255.255.255.0";
-            mConfig.SocketConfig.Port = 50127;
+            // the default camera's address is a setting of the configuration
+            mConfig.SocketConfig.IPAddress = mEdiator.Configuration.DefaultCamera.SocketConfig.IPAddress;
+            mConfig.SocketConfig.SubnetMask = mEdiator.Configuration.DefaultCamera.SocketConfig.SubnetMask;
+            mConfig.SocketConfig.Port = mEdiator.Configuration.DefaultCamera.SocketConfig.Port;
 
             mEdiator.MediatorTellCamsToBoot += new MediatorCameraBootDelegate(OnMediatorBootExecuteRequest);
         }

@@ -449,7 +449,7 @@ namespace AlriTra
 		/// <summary>
 		/// Same parameter order as MediatorCameraIDDelegate. All three are ints.
 		/// </summary>
-		void SetCameraID(int targetInstance, int cameraID, int serialNumber);
+		void SetCameraID(int targetInstance, int cameraID, int serialNumber = 0);
 
 		void SendDewarpData(int camera, byte[] data);
 

@@ -1532,7 +1532,7 @@ using IATCDAL = AlriTra.Common.IATCDAL;
             // This is the ordinary case: the tool area straddles the cut line and its image is
             // split at that column. For a tool starting at 760, width 100, and cut line 800, the
             // pieces are 40 and 60 wide.
-            ImageFileSupport.SplitSilImage(roi.toolData, camData[CameraOrder(camCount)].cutLine, ref firstRoi.roiImage, ref secondFoamData.toolData.roiImage);
+            ImageFileSupport.SplitSilImage(roi.toolData, camData[CameraOrder(camCount)].cutLine, out firstRoi.roiImage, out secondFoamData.toolData.roiImage);
             roi.toolData = firstRoi;
           }
           firstDilation.upperLeft.pointX = roi.dilationData.upperLeft.pointX;
@@ -1546,7 +1546,7 @@ using IATCDAL = AlriTra.Common.IATCDAL;
           secondFoamData.dilationData.upperLeft.pointY = roi.dilationData.upperLeft.pointY;
           secondFoamData.dilationData.height = roi.dilationData.height;
           secondFoamData.dilationData.width = (short)(roi.dilationData.width - firstDilation.width);
-          ImageFileSupport.SplitSilImage(roi.dilationData, camData[CameraOrder(camCount)].cutLine, ref firstDilation.roiImage, ref secondFoamData.dilationData.roiImage);
+          ImageFileSupport.SplitSilImage(roi.dilationData, camData[CameraOrder(camCount)].cutLine, out firstDilation.roiImage, out secondFoamData.dilationData.roiImage);
           roi.dilationData = firstDilation;
           // The second piece is appended to the list being walked by index in ProcessingRois, so
           // it gets its own ProcessRoi later in the same pass. Because it is marked splitROI, no
@@ -1590,7 +1590,7 @@ using IATCDAL = AlriTra.Common.IATCDAL;
       secondFoamData.toolData.upperLeft.pointY = (short)(roi.dilationData.upperLeft.pointY + assignedHeight);
       secondFoamData.toolData.width = roi.toolData.width;
       secondFoamData.toolData.height = (short)(roi.toolData.height - firstRoi.height);
-      ImageFileSupport.SplitSilImageVertically(roi.toolData, firstRoi.height, ref firstRoi.roiImage, ref secondFoamData.toolData.roiImage);
+      ImageFileSupport.SplitSilImageVertically(roi.toolData, firstRoi.height, out firstRoi.roiImage, out secondFoamData.toolData.roiImage);
       roi.toolData = firstRoi;
 
       // dilation set-up
@@ -1604,7 +1604,7 @@ using IATCDAL = AlriTra.Common.IATCDAL;
       secondFoamData.dilationData.upperLeft.pointY = secondFoamData.toolData.upperLeft.pointY;
       secondFoamData.dilationData.width = roi.dilationData.width;
       secondFoamData.dilationData.height = (short)(roi.dilationData.height - assignedHeight);
-      ImageFileSupport.SplitSilImageVertically(roi.dilationData, assignedHeight, ref firstDilation.roiImage, ref secondFoamData.dilationData.roiImage);
+      ImageFileSupport.SplitSilImageVertically(roi.dilationData, assignedHeight, out firstDilation.roiImage, out secondFoamData.dilationData.roiImage);
       roi.dilationData = firstDilation;
 
       // admin stuff

@@ -1,5 +1,4 @@
 using AlriTra;
-using Utility;
 using System.Threading;
 
 namespace AlriTraInit

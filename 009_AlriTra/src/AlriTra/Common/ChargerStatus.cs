@@ -16,7 +16,7 @@ namespace AlriTra.Common
     /// <summary>
     /// The charger's report: the UPS battery and the batteries in the charger's slots.
     /// </summary>
-    public class ChargerStatus
+    public partial class ChargerStatus
     {
         public BatteryStatus UPS_Status { get; set; }
         public List<BatteryStatus> BatteryStatuses { get; set; }
