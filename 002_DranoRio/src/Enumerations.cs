@@ -73,6 +73,57 @@ namespace DranoRio
         Inspection
     }
 
+    /// <summary>
+    /// WcfLocation.Type values: 0 for a parent location, 1 for a child. UNUSED marks a placeholder
+    /// entry that is no location (the "All" choice of a filter).
+    /// </summary>
+    public enum LocationTypes
+    {
+        UNUSED = -1,
+        Parent = 0,
+        Child = 1
+    }
+
+    /// <summary>
+    /// Device alarm volume, stored as an int in BoxConfigurationData.AudioAlertLevel.
+    /// </summary>
+    public enum AudioAlertLevel
+    {
+        Off = 0
+    }
+
+    /// <summary>
+    /// What a device does when a drawer stays open: nothing (drawer-open timeout 0), lock after
+    /// the legacy warning (DrawerOpenLegacy), or close the session when the timer runs out.
+    /// </summary>
+    public enum DrawerOpenTimeoutBehavior
+    {
+        AlwaysOpen,
+        AutoLock,
+        TimedClose
+    }
+
+    /// <summary>
+    /// BoxConfigurationData.LogOutWarningOptions: 0 gives no warning before an automatic logout.
+    /// </summary>
+    public enum LogOutWarningOptions
+    {
+        None = 0,
+        AllLogout = 1
+    }
+
+    /// <summary>
+    /// How users sign in to the admin (the UserAuthenticationMode parameter, and the index in the
+    /// admin's mode list): local ATC user names and passwords, domain accounts checked against the
+    /// configured domains, or the current Windows user.
+    /// </summary>
+    public enum AuthenticationMode
+    {
+        ATC = 0,
+        DOMAIN = 1,
+        WINDOWS = 2
+    }
+
     namespace DisplayClasses
     {
         /// <summary>

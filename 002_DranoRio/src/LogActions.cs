@@ -44,6 +44,9 @@ namespace DranoRio
         LicenseFileImportFromAdminFail = 21,
         LicenseFileImportFromDeviceFail = 22,
         L5ConnectMigrationReadinessInfo = 23,
+        EmailFailed = 24,
+        InvalidFileRequest = 25,
+        LoginFailed = 26,
         #region device events
         /// <summary>
         /// Groups start on multiples of 0x800 (2048), so each group holds up to 2048 codes. Device
@@ -117,6 +120,25 @@ namespace DranoRio
         AccessDeniedBiometrics = 0x00000837, //2103
         AccessDeniedBiometricsError = 0x00000838,
         AccessDeniedBiometricsNoFile = 0x00000839,
+        BoxInitializeFailure = 0x0000083A,
+        DefineSystemCompleteDeleteDrawer = 0x0000083B,
+        DefineSystemWindowProcessError = 0x0000083C,
+        UpdateStatusNotifications = 0x0000083D,
+        LOG_ISSUED_TOOL = 0x0000083E,
+        AuditCancelled = 0x0000083F,
+        BadAuthenticationPacketClosingSocket = 0x00000840,
+        BadCompletionSessionUnauthenticated = 0x00000841,
+        DropConnectionAfterBadCompletionSessionResultCode = 0x00000842,
+        DropConnectionAfterBadPacketAuthenticationResultCode = 0x00000843,
+        SocketClosedManually = 0x00000844,
+        UserReportedCsi = 0x00000845,
+        UserLoggedOutWithIds = 0x00000846,
+        AssetScan = 0x00000847,
+        DataImportBoxProfile = 0x00000848,
+        DataImportBoxShadow = 0x00000849,
+        DataImportBoxShadowDrawers = 0x0000084A,
+        CONFIRM_LOAD_ERROR_MAG = 0x0000084B,
+        CONFIRM_LOAD_ERROR_TOOL = 0x0000084C,
         #endregion
         #region box events
         /// <summary>
@@ -165,6 +187,8 @@ namespace DranoRio
         InactivityTimeoutEnabled = 0x00001022,
         InactivityTimeoutDisabled = 0x00001023,
         InactivityTimeoutChanged = 0x00001024,
+        BoxConfigUpdated = 0x00001025,
+        BoxActinvatedChange = 0x00001026,
         #endregion
         #region tool events
         /// <summary>
@@ -191,6 +215,9 @@ namespace DranoRio
         IncorrectTag = 0x00001812,
         MissingTag = 0x00001813,
         DuplicateTag = 0x00001814,
+        ToolTakenOut = 0x00001815,
+        ItemRemoved = 0x00001816,
+        ToolReassigned = 0x00001817,
         #endregion
         #region Tool CRUD
         /// <summary>
@@ -222,6 +249,7 @@ namespace DranoRio
         AddedColorTag = 0x00002017,
         DeletedColorTag = 0x00002018,
         FailedToAddDuplicateColorTag = 0x00002019,
+        DeviceStorageChange = 0x0000201A,
         #endregion
         #region Employee CRUD
         /// <summary>
@@ -346,6 +374,7 @@ namespace DranoRio
         BatteryInserted = 0x00004801,
         LowBatteryShutdown = 0x00004802,
         LowBatteryEmergencyShutdown = 0x00004803,
+        Battery = 0x00004804,
         #endregion
         #region local file server actions
         /// <summary>

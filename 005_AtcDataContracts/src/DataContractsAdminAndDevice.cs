@@ -35,7 +35,32 @@ namespace AtcDataContracts
         FieldIsProtected,   // generic errors for field modification / removal
         InvalidEmployeeId,
         UnhandledException,
-        FileTypeInvalid
+        FileTypeInvalid,
+        MessageOnly,
+        AddDeviceFailed,
+        AdvancedAuthenticationInUse,
+        ArgumentNullException,
+        CredentialsNeedUpdate,
+        DeviceDalDatabaseFailure,
+        DrawerUpdate,
+        ElementExceedsMaxLength,
+        EmployeeBadgeMissing,
+        EmployeeDeactivated,
+        EmployeeNotRecognizedOrActive,
+        FileInvalidExtension,
+        IncorrectDeviceState,
+        InvalidInput,
+        InvalidParameterValue,
+        Invalidated_ScheduledReport,
+        NotUnique,
+        ProtectedStatusTypeUpdateException,
+        RequestProcessingFailed,
+        StatusTypeNotUniqueException,
+        StatusTypeNotValidException,
+        ToolUpdate,
+        ATC_FAULT_ACCESS_DENIED,
+        ATC_FAULT_INVALID_ATTRIBUTE_CHANGE,
+        ATC_FAULT_INVALID_TOOL_IDENTIFIER
     }
 
     /// <summary>
@@ -58,7 +83,9 @@ namespace AtcDataContracts
     public enum SystemIssues
     {
         None = 0,
-        FileServerUnavailable
+        FileServerUnavailable,
+        NetworkAccessError,
+        InventoryImageArchiveError
     }
 
     /// <summary>

@@ -215,12 +215,12 @@ namespace AtcDataContracts
             {
                 switch ((TimeSpanType)TimeRangeType)
                 {
-                    case TimeSpanType.List:
+                    case TimeSpanType.FixedTime:
                         if (TimeRangeMinutes == null) throw new NullReferenceException("CalculateDurationDate received a report with an undefined TimeRangeMinutes!");
                         // Fixed-length window in minutes, e.g. 1440 minutes back from 08:00 on the
                         // 10th gives 08:00 on the 9th.
                         return (forward ? scheduledTime.AddMinutes((double)TimeRangeMinutes) : scheduledTime.AddMinutes(0 - (double)TimeRangeMinutes));
-                    case TimeSpanType.Calendar:
+                    case TimeSpanType.TimeSinceLastReport:
                         // When DayCode is a date, the window is always one calendar month
                         // whichever DayCode holds; both branches below give the same result.
                         if (CodeIsDate)

@@ -138,15 +138,15 @@ namespace AtcDataContracts
         {
             switch (language)
             {
-                case Languages.FR: return FR;
-                case Languages.DE: return DE;
-                case Languages.IT: return IT;
-                case Languages.PT: return PT;
-                case Languages.ES: return ES;
-                case Languages.EN: return EN;
-                case Languages.KO: return KO;
-                case Languages.JA: return JA;
-                case Languages.ZH: return ZH;
+                case Languages.French: return FR;
+                case Languages.German: return DE;
+                case Languages.Italian: return IT;
+                case Languages.Portuguese: return PT;
+                case Languages.Spanish: return ES;
+                case Languages.English: return EN;
+                case Languages.Korean: return KO;
+                case Languages.Japanese: return JA;
+                case Languages.Chinese: return ZH;
                 default: return EN;
             }
         }

@@ -311,7 +311,7 @@ namespace DranoRio.DisplayClasses
         /// Builds the display from the service's data form. A zero inactivity timeout means the
         /// timeout is disabled. A zero drawer-open timeout means AlwaysOpen. Otherwise
         /// DrawerOpenLegacy chooses AutoLock over TimedClose. A null or empty Language falls back
-        /// to en_us. Enum.Parse throws if AuditImages or Language holds a name the enum does not
+        /// to English. Enum.Parse throws if AuditImages or Language holds a name the enum does not
         /// define. Any LogOutWarningOptions value other than None turns the warning on.
         /// </summary>
         public DeviceConfigDisplay(BoxConfigurationData config, LocalFileServerDisplay lfs) :
@@ -327,7 +327,7 @@ namespace DranoRio.DisplayClasses
             config.CompleteOpens,
             config.DualAudit,
             config.ImageQuality,
-            (!string.IsNullOrEmpty(config.Language)) ? (Languages)Enum.Parse(typeof(Languages), config.Language) : Languages.en_us,
+            (!string.IsNullOrEmpty(config.Language)) ? (Languages)Enum.Parse(typeof(Languages), config.Language) : Languages.English,
             lfs,
             config.NotYourToolPrompt,
             config.SecondLookKitVerify,

@@ -225,21 +225,21 @@ namespace DranoRio.DisplayClasses
                 if (mEmployeeCurrentCombinedProfile != value)
                 {
                     mEmployeeCurrentCombinedProfile = value;
-                    CanUserChangeNotifications = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.NotificationAlert);
-                    CanUserChangeInfo = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ChangeInfo);
+                    CanUserChangeNotifications = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.NotificationsEdit);
+                    CanUserChangeInfo = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ChangeBoxGroupInfo);
                     CanUserChangeToolInfo = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ChangeToolInfo);
-                    CanUserChangeOptions = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ChangeOptions);
-                    CanUserPerformMaintenance = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Maintenance);
-                    CanUserTransferCustody = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.CustodyTransfer);
+                    CanUserChangeOptions = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ChangeBoxGroupOptions);
+                    CanUserPerformMaintenance = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.PerformBoxMaintenance);
+                    CanUserTransferCustody = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.TransferCustody);
                     // This writes the field directly, so no change notice is raised for
                     // HistoryViewable.
-                    mHistoryViewable = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.History);
-                    CanUserChangePermissions = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ChangePermissions);
+                    mHistoryViewable = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ViewInfo);
+                    CanUserChangePermissions = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ChangeBoxGroupPermissions);
                 }
 
                 // Runs even when the profile is unchanged, so the visibility is recomputed against
                 // the current Deactivated value. A deactivated device is never viewable here.
-                ViewableToCurrentEmployee = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.History) && !Deactivated;
+                ViewableToCurrentEmployee = EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ViewInfo) && !Deactivated;
 
             }
         }
@@ -263,12 +263,12 @@ namespace DranoRio.DisplayClasses
             EmployeeDisplay employee = employeeCurrent.EmployeeCurrent;
 
             //check for global/zone admin
-            if (employee.AdminProfile.GetPermission(AdminProfileTasks.FullAdministratorAccess) ||
+            if (employee.AdminProfile.GetPermission(AdminProfileTasks.FullBoxAccess) ||
                 employeeCurrent.IsAdminForZone(Zone))
             {
                 return DefaultProfile.AdministratorProfile;
             }
-            else if (employee.AdminProfile.GetPermission(AdminProfileTasks.ZoneEquipmentAccess))
+            else if (employee.AdminProfile.GetPermission(AdminProfileTasks.ZoneAdmin))
             {
                 if (employee.Zone != null && GroupMemberships.Any(g => (g.Zone == employee.Zone)))
                     return DefaultProfile.AdministratorProfile;
@@ -289,9 +289,9 @@ namespace DranoRio.DisplayClasses
 
 
             //make sure the report admin has viewable
-            if (employee.AdminProfile.GetPermission(AdminProfileTasks.ReportAdminPermissions))
+            if (employee.AdminProfile.GetPermission(AdminProfileTasks.FullBoxViewer))
             {
-                combinedProfile.PermissionSet(BoxProfileTasks.History);
+                combinedProfile.PermissionSet(BoxProfileTasks.ViewInfo);
             }
 
 
@@ -878,13 +878,13 @@ namespace DranoRio.DisplayClasses
                 //check for an admin
                 if (SelectedEmployee != null && SelectedEmployee.AdminProfile != null)
                 {
-                    if (SelectedEmployee.AdminProfile.GetPermission(AdminProfileTasks.FullAdministratorAccess))
+                    if (SelectedEmployee.AdminProfile.GetPermission(AdminProfileTasks.FullBoxAccess))
                     {
                         //global admin
                         employeeProfileString.Append(string.Format("{0} ({1})", ProfileConsts.Administrator, SelectedEmployee.AdminProfile.Name));
                     }
                     else if (SelectedEmployee.Zone != null && Zone != null && SelectedEmployee.Zone.Id == Zone.Id &&
-                        SelectedEmployee.AdminProfile.GetPermission(AdminProfileTasks.ZoneEquipmentAccess))
+                        SelectedEmployee.AdminProfile.GetPermission(AdminProfileTasks.ZoneAdmin))
                     {
                         //zone admin for the equipment zone
                         employeeProfileString.Append(string.Format("{0} ({1})", ProfileConsts.Administrator, SelectedEmployee.AdminProfile.Name));

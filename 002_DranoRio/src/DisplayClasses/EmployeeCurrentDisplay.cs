@@ -31,10 +31,12 @@ namespace DranoRio.DisplayClasses
             }
         }
 
-        private System.Windows.Media.ImageSource mImageSource;
+        // Held as object so the class also loads where WPF is absent (Mono runs the tests); only
+        // the property uses the WPF type.
+        private object mImageSource;
         public System.Windows.Media.ImageSource ImageSource
         {
-            get { return mImageSource; }
+            get { return (System.Windows.Media.ImageSource)mImageSource; }
             // This raises PropertyChanged on every set, even when the value is unchanged.
             set
             {
@@ -448,23 +450,23 @@ namespace DranoRio.DisplayClasses
         /// </summary>
         private void AdminPermissionsUpdate()
         {
-            AdminEventsView = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.AdminEventUpdate);
-            DeviceAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.DevicesAddRemove);
-            EmployeeAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.EmployeeAddDeactivate);
+            AdminEventsView = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.AdminEventsViewer);
+            DeviceAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.AddRemoveBox);
+            EmployeeAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.AddRemoveEmployee);
             // EmployeeInfoChange and IsSelectedEmployee depend on who is signed in as well as who
             // is selected, so they are refreshed here too.
             EmployeePermissionsUpdate();
-            GroupAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.GroupAddRemove);
-            LocationAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.LocationAddRemove);
-            LocationUpdate = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.LocationUpdate);
-            PreferencesTabAccess = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.PreferencesTabAccess);
-            ProfilesCreate = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.ProfilesCreate);
-            ReportsTabAccess = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.ReportsTabAccess);
+            GroupAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.AddRemoveGroup);
+            LocationAddRemove = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.AddRemoveLocation);
+            LocationUpdate = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.UpdateLocations);
+            PreferencesTabAccess = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.PreferencesTab);
+            ProfilesCreate = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.CreateProfiles);
+            ReportsTabAccess = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.ReportsTab);
             DisplayEmployeeList = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.DisplayEmployeeList);
             FullBoxViewer = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.FullBoxViewer);
             FullBoxAccess = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.FullBoxAccess);
-            AliasChange = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.AdminAliasChange);
-            ZoneChange = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.ZoneChange);
+            AliasChange = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.CreateToolAlias);
+            ZoneChange = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.EditZones);
             mIsZoneAdmin = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.ZoneAdmin);
             EditScheduledReports = EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.EditScheduledReports);
         }
@@ -474,7 +476,7 @@ namespace DranoRio.DisplayClasses
             // A null or deactivated selection turns both flags off whatever the permissions are.
             // Because && short-circuits, EmployeeCurrent is then not read.
             var employeeNotDeactivated = SelectedEmployee != null && !SelectedEmployee.Deactivated;
-            EmployeeInfoChange = employeeNotDeactivated && EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.EmployeeUpdate);
+            EmployeeInfoChange = employeeNotDeactivated && EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.UpdateEmployeeInfo);
             // True only when the active selection is the signed-in employee by ==.
             IsSelectedEmployee = employeeNotDeactivated && EmployeeCurrent == SelectedEmployee;
         }
@@ -494,11 +496,11 @@ namespace DranoRio.DisplayClasses
 
             // All five flags come from the one profile, so they switch together when the selection
             // changes. A null combined profile throws here.
-            InventoryOtherUsersStatusChange = profile.GetPermission(BoxProfileTasks.AdminInventoryStatusOtherUsersTask);
-            InventoryInfoChange = profile.GetPermission(BoxProfileTasks.BoxInfoChange);
-            InventoryCustodyChange = profile.GetPermission(BoxProfileTasks.BoxCustodyChange);
-            InventoryCalibrationChange = profile.GetPermission(BoxProfileTasks.BoxCalibrationChange);
-            InventoryInspectionChange = profile.GetPermission(BoxProfileTasks.BoxInspectionChange);
+            InventoryOtherUsersStatusChange = profile.GetPermission(BoxProfileTasks.ChangeStatusForOtherUserIssuedTool);
+            InventoryInfoChange = profile.GetPermission(BoxProfileTasks.ChangeToolInfo);
+            InventoryCustodyChange = profile.GetPermission(BoxProfileTasks.TransferCustody);
+            InventoryCalibrationChange = profile.GetPermission(BoxProfileTasks.ChangeCalibrationDate);
+            InventoryInspectionChange = profile.GetPermission(BoxProfileTasks.ChangeInspectionDate);
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using DradetoDataContracts;
+using AtcDataContracts;
 
 namespace DranoRio.DisplayClasses
 {
@@ -710,7 +710,7 @@ namespace DranoRio.DisplayClasses
             bool historyViewable = false;
             if (mEmployeeCurrent != null)
             {
-                historyViewable = mEmployeeCurrent.EmployeeCurrent.AdminProfile.GetPermission(AlriTra.Common.AdminProfileTasks.ViewEmployeeHistory)
+                historyViewable = mEmployeeCurrent.EmployeeCurrent.AdminProfile.GetPermission(AlriTra.Common.AdminProfileTasks.DisplayEmployeeList)
                                  || mEmployeeCurrent.IsAdminForZone(Zone) || (Zone == null && mEmployeeCurrent.EmployeeCurrent.Zone == null);
             }
             mHistoryViewable = historyViewable;
@@ -810,9 +810,9 @@ namespace DranoRio.DisplayClasses
             StringBuilder profileGen = new StringBuilder();
             if (AdminProfile != null)
             {
-                // AdminSetup permission always produces the administrator line, whatever device is
+                // FullBoxAccess permission always produces the administrator line, whatever device is
                 // selected.
-                if (AdminProfile.GetPermission(AlriTra.Common.AdminProfileTasks.AdminSetup))
+                if (AdminProfile.GetPermission(AlriTra.Common.AdminProfileTasks.FullBoxAccess))
                 {
                     profileGen.Append(string.Format("{0} ({1})", AlriTra.Common.ProfileConsts.Administrator, AdminProfile.Name));
                 }
@@ -820,7 +820,7 @@ namespace DranoRio.DisplayClasses
                          ((SelectedDevice.Zone != null && SelectedDevice.Zone.Id == Zone.Id)
                           || (SelectedDevice.GroupMemberships.Any(g => g.Zone != null && g.Zone.Id == Zone.Id))))
                 {//This is main garden and this employee is admin for zone
-                    if (AdminProfile.GetPermission(AlriTra.Common.AdminProfileTasks.ViewDataLogs))
+                    if (AdminProfile.GetPermission(AlriTra.Common.AdminProfileTasks.ZoneAdmin))
                     {
                         profileGen.Append(string.Format("{0} ({1})", AlriTra.Common.ProfileConsts.Administrator, AdminProfile.Name));
                     }

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using DradetoDataContracts;
+using AtcDataContracts;
 
 namespace DranoRio.DisplayClasses
 {

@@ -1,8 +1,6 @@
 using AtcDataContracts;
 using Common.Resources;
 using AlriTra.Common;
-using AlriTra.EmployeeDataContracts;
-using AlriTra.PartDataContracts;
 using System;
 using System.ComponentModel;
 using System.Text;

@@ -126,7 +126,7 @@ namespace DranoRio.DisplayClasses
                 return DefaultProfile.NoAccessProfile;
             }
 
-            if (employee.AdminProfile.GetPermission(AdminProfileTasks.AccessGroups) ||
+            if (employee.AdminProfile.GetPermission(AdminProfileTasks.FullBoxAccess) ||
                 employeeCurrent.IsAdminForZone(Zone))
             {
                 return DefaultProfile.AdministratorProfile;
@@ -156,13 +156,13 @@ namespace DranoRio.DisplayClasses
         {
             ProfileDisplay profile = GroupProfileGet(mEmployeeCurrent);
 
-            CanUserChangeNotifications = profile.GetPermission(BoxProfileTasks.EditNotifications);
-            CanUserChangeInfo = profile.GetPermission(BoxProfileTasks.EditInformation);
-            CanUserChangeOptions = profile.GetPermission(BoxProfileTasks.EditOptions);
-            CanUserChangePermissions = profile.GetPermission(BoxProfileTasks.EditPermissions);
+            CanUserChangeNotifications = profile.GetPermission(BoxProfileTasks.NotificationsEdit);
+            CanUserChangeInfo = profile.GetPermission(BoxProfileTasks.ChangeBoxGroupInfo);
+            CanUserChangeOptions = profile.GetPermission(BoxProfileTasks.ChangeBoxGroupOptions);
+            CanUserChangePermissions = profile.GetPermission(BoxProfileTasks.ChangeBoxGroupPermissions);
             // History is also visible to anyone holding the toolbox management admin right, even
             // without a group permission.
-            mHistoryViewable = profile.GetPermission(BoxProfileTasks.ViewHistory) || mEmployeeCurrent.EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.ManageToolbox);
+            mHistoryViewable = profile.GetPermission(BoxProfileTasks.ViewInfo) || mEmployeeCurrent.EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.FullBoxViewer);
             // A deactivated group is hidden from the current user even when history is viewable.
             ViewableToCurrentEmployee = mHistoryViewable && !Deactivated;
         }

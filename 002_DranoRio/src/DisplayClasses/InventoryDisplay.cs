@@ -596,28 +596,28 @@ namespace DranoRio.DisplayClasses
             switch (statusId)
             {
                 case 1: // smart sharps
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearSharp);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear1);
                     break;
                 case 2: // calibrate
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearCalibrate);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear2);
                     break;
                 case 3: // PRESERVE
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearPreserve);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear3);
                     break;
                 case 4: // inspect
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearInspect);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear4);
                     break;
                 case 5: // missing
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearMissing);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear5);
                     break;
                 case 6: // service
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearService);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear6);
                     break;
                 case 7: // aog
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearAog);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear7);
                     break;
                 case 8: // repair
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearRepair);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear8);
                     break;
                 case 9: // hard coded in DB as 9
                 // No permission covers these ids, so they can never be cleared here.
@@ -626,19 +626,19 @@ namespace DranoRio.DisplayClasses
                     canClear = false; // no direct method exists to clear this status
                     break;
                 case 12: // hard coded in DB as 12
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearCleanup);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear12);
                     break;
                 case 13: // hardcoded in DB as 13
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearWaste);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear13);
                     break;
                 case 14: // sterilize
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearSterilize);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear14);
                     break;
                 case 15: // salvage
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearSalvage);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear15);
                     break;
                 case 16: // md
-                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.ClearMd);
+                    canClear = Device.EmployeeCurrentCombinedProfile.GetPermission(BoxProfileTasks.Clear16);
                     break;
                 default:
                     break;

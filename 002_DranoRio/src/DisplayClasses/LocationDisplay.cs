@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.ServiceModel;
 using System.Text;
-using DranoRio.Common.Resources;
+using Common.Resources;
 
 namespace DranoRio.DisplayClasses
 {
@@ -226,7 +226,7 @@ namespace DranoRio.DisplayClasses
                 if (value != mIsAssignedToSelectedGroup)
                 {
                     mIsAssignedToSelectedGroup = value;
-                    OnPropertyChanged("IsAssignedToSelectedGroup", isCopy: true);
+                    OnPropertyChanged("IsAssignedToSelectedGroup", suppressIsChanged: true);
                 }
             }
         }
@@ -239,7 +239,7 @@ namespace DranoRio.DisplayClasses
                 if (value != mGroupIsAssignedFreeze)
                 {
                     mGroupIsAssignedFreeze = value;
-                    OnPropertyChanged("GroupIsAssignedFreeze", isCopy: true);
+                    OnPropertyChanged("GroupIsAssignedFreeze", suppressIsChanged: true);
                 }
             }
         }
@@ -252,7 +252,7 @@ namespace DranoRio.DisplayClasses
                 if (value != mIsAssignedToSelectedLocation)
                 {
                     mIsAssignedToSelectedLocation = value;
-                    OnPropertyChanged("IsAssignedToSelectedLocation", isCopy: true);
+                    OnPropertyChanged("IsAssignedToSelectedLocation", suppressIsChanged: true);
                 }
             }
         }
@@ -265,7 +265,7 @@ namespace DranoRio.DisplayClasses
                 if (value != mLocationIsAssignedFreeze)
                 {
                     mLocationIsAssignedFreeze = value;
-                    OnPropertyChanged("LocationIsAssignedFreeze", isCopy: true);
+                    OnPropertyChanged("LocationIsAssignedFreeze", suppressIsChanged: true);
                 }
             }
         }
@@ -278,7 +278,7 @@ namespace DranoRio.DisplayClasses
                 if (value != mIsAssignedToSelectedDevice)
                 {
                     mIsAssignedToSelectedDevice = value;
-                    OnPropertyChanged("IsAssignedToSelectedDevice", isCopy: true);
+                    OnPropertyChanged("IsAssignedToSelectedDevice", suppressIsChanged: true);
                 }
             }
         }
@@ -290,7 +290,7 @@ namespace DranoRio.DisplayClasses
                 if (value != mDeviceIsAssignedFreeze)
                 {
                     mDeviceIsAssignedFreeze = value;
-                    OnPropertyChanged("DeviceIsAssignedFreeze", isCopy: true);
+                    OnPropertyChanged("DeviceIsAssignedFreeze", suppressIsChanged: true);
                 }
             }
         }
@@ -300,7 +300,7 @@ namespace DranoRio.DisplayClasses
             set
             {
                 mAppliedGroupSelections = value;
-                OnPropertyChanged("AppliedGroupSelections", isCopy: true);
+                OnPropertyChanged("AppliedGroupSelections", suppressIsChanged: true);
             }
         }
 
@@ -396,7 +396,7 @@ namespace DranoRio.DisplayClasses
             {
                 // Visible if the employee has the location-read permission, is an admin for this
                 // zone, or when neither the location nor the employee has a zone.
-                isVisible = mEmployeeCurrent.EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.LocationRead) ||
+                isVisible = mEmployeeCurrent.EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.LocationsViewAll) ||
                             mEmployeeCurrent.IsAdminForZone(Zone) ||
                             (Zone == null && mEmployeeCurrent.EmployeeCurrent.Zone == null);
             }
@@ -418,7 +418,7 @@ namespace DranoRio.DisplayClasses
                 if (value != mViewableToCurrentEmployee)
                 {
                     mViewableToCurrentEmployee = value;
-                    OnPropertyChanged("ViewableToCurrentEmployee", isCopy: true);
+                    OnPropertyChanged("ViewableToCurrentEmployee", suppressIsChanged: true);
                 }
             }
         }
@@ -582,9 +582,9 @@ namespace DranoRio.DisplayClasses
             {
                 var editableCopy = (LocationDisplay)EditCopy;
                 editableCopy.mZone = null;
-                editableCopy.OnPropertyChanged("Zone", isCopy: true);
+                editableCopy.OnPropertyChanged("Zone", suppressIsChanged: true);
             }
-            OnPropertyChanged("Zone", isCopy: true);
+            OnPropertyChanged("Zone", suppressIsChanged: true);
         }
 
         #region IDataErrorInfo members

@@ -133,6 +133,10 @@ namespace AlriTra.Common
     public class CameraChipData
     {
         public ImageStorageOptions auditOptions;
+        /// <summary>
+        /// The image brightness the camera aims for (recorded at calibration, -1 when unknown).
+        /// </summary>
+        public int targetIntensity = -1;
     }
 
     /// <summary>
