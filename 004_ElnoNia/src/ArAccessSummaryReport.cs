@@ -1,6 +1,7 @@
 using GrapeCity.ActiveReports;
 using GrapeCity.ActiveReports.SectionReportModel;
 using System;
+using Common.Constants;
 using System.Collections.Generic;
 using System.Linq;
 using DranoRio.Reports;

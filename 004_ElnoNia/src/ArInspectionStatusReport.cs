@@ -1,7 +1,7 @@
 namespace ElnoNia
 {
     #region Using Directives
-    using DRADETO.Common.Wpf.CustomControls;
+    using Common.Constants;
     using DranoRio.Reports;
     using Common.Resources;
     using GrapeCity.ActiveReports;

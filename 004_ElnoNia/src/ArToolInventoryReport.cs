@@ -1,6 +1,7 @@
 using Common.Resources;
 using DranoRio.Reports;
 using System;
+using Common.Constants;
 using GrapeCity.ActiveReports;
 using GrapeCity.ActiveReports.SectionReportModel;
 using System.Drawing;

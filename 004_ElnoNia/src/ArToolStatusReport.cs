@@ -1,5 +1,6 @@
 using DranoRio.Reports;
 using Common.Resources;
+using Common.Constants;
 
 namespace ElnoNia
 {

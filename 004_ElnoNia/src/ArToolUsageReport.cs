@@ -1,6 +1,7 @@
 namespace ElnoNia
 {
 	using Common;
+	using Common.Constants;
 	using GrapeCity.ActiveReports;
 	using GrapeCity.ActiveReports.SectionReportModel;
 	using System;

@@ -1,4 +1,5 @@
 using System;
+using Common.Constants;
 using GrapeCity.ActiveReports;
 using GrapeCity.ActiveReports.Document.Section;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using System;
+using Common.Constants;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;

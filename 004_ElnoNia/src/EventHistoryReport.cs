@@ -1,4 +1,5 @@
 using System;
+using Common.Constants;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;

@@ -294,7 +294,7 @@ namespace ElnoNia
                 mDevicesInSystemDisplay.First(d => d.Name == ReportBoxNameFilter).SerialNumber;
 
             var eventsRedux = mEventsInSystemDisplay
-                .Where(e => e.Action == EventActions.LogIn && 
+                .Where(e => e.Action == LogActions.BoxUnlocked && 
                     e.Device != null && 
                     (boxFilter == null || e.Device.SerialNumber.Equals(boxFilter, StringComparison.OrdinalIgnoreCase)) && 
                     e.Employee != null && 
@@ -508,7 +508,7 @@ namespace ElnoNia
                 .Where(e => (e.EventTime >= ReportStartDate && e.EventTime <= ReportEndDate) && 
                     (ReportEmployeeIdFilter == -1 ||  (e.Employee != null && e.Employee.Id == ReportEmployeeIdFilter)) && 
                     (ReportAffectedEmployeeIdFilter == -1 || (e.AffectedEmployee != null && e.AffectedEmployee.Id == ReportAffectedEmployeeIdFilter)) && 
-                    (ReportLogActionFilter == -1 || e.Action == (EventActions)ReportLogActionFilter) && 
+                    (ReportLogActionFilter == -1 || e.Action == (LogActions)ReportLogActionFilter) && 
                     (ReportPartNumberFilter == null || (e.Inventory != null && e.Inventory.PartNumber == ReportPartNumberFilter)) &&
                     (ReportDrawerFilter == -1 || e.Drawer == ReportDrawerFilter) &&
                     (ReportWorkOrderFilter == null || (e.WorkOrder != null && e.WorkOrder == ReportWorkOrderFilter)) &&
@@ -565,14 +565,14 @@ namespace ElnoNia
             // Full-box-access employees form the head of the report in employee order; the zone,
             // box and group rows are sorted by device and source and appended after them. These
             // head rows are not limited by ViewableToCurrentEmployee.
-            var boxAccess = allEmployees.Where(e => e.AdminProfile.GetPermission(AdminProfileTasks.FullAllBoxAccess)).Select( emp => new DeviceAccessData
+            var boxAccess = allEmployees.Where(e => e.AdminProfile.GetPermission(AdminProfileTasks.FullBoxAccess)).Select( emp => new DeviceAccessData
             {
                 Employee = emp.Name,
                 Device = GUIStrings.AdminProfileTasks_FullBoxAccess,
                 Source = emp.AdminProfile.Name
             }).ToList();
 
-            var allEmployeesInZone = allEmployees.Where( e => e.AdminProfile.GetPermission(AdminProfileTasks.ZoneAdminAccess) && e.Zone != null).ToList();
+            var allEmployeesInZone = allEmployees.Where( e => e.AdminProfile.GetPermission(AdminProfileTasks.ZoneAdmin) && e.Zone != null).ToList();
 
             var finalList = new List<DeviceAccessData>();
 
@@ -592,7 +592,7 @@ namespace ElnoNia
             {
                 // Box rows are not limited by Deactivated, unlike the employee list.
                 finalList.AddRange(box.EmployeeAccess
-                    .Where(emp => emp.Profile.GetPermission(BoxProfileTasks.SecuredAccess) &&
+                    .Where(emp => emp.Profile.GetPermission(BoxProfileTasks.Open) &&
                                   !string.IsNullOrEmpty(emp.Employee.Badge) && (ReportEmployeeIdFilter == -1 || emp.Employee.Id == ReportEmployeeIdFilter) && box.ViewableToCurrentEmployee)
                     .Select( emp => new DeviceAccessData
                     {
@@ -606,7 +606,7 @@ namespace ElnoNia
           // profile and a group is listed once for each source.
           foreach (var group in mGroupsInSystemDisplay.Where(g => g.Id == ReportGroupFilter || ReportGroupFilter == -1))
           {
-                foreach (var emp in group.EmployeeAccess.Where(e => e.Profile.GetPermission(BoxProfileTasks.SecuredAccess) && !string.IsNullOrEmpty(e.Employee.Badge) && (ReportEmployeeIdFilter == -1 || ReportEmployeeIdFilter == e.Employee.Id)))
+                foreach (var emp in group.EmployeeAccess.Where(e => e.Profile.GetPermission(BoxProfileTasks.Open) && !string.IsNullOrEmpty(e.Employee.Badge) && (ReportEmployeeIdFilter == -1 || ReportEmployeeIdFilter == e.Employee.Id)))
                 {
                     finalList.AddRange(group.DevicesAssigned.Where( d => (d.SerialNumber == boxFilter || boxFilter == null) && d.ViewableToCurrentEmployee)
                         .Select( box => new DeviceAccessData
@@ -695,14 +695,14 @@ namespace ElnoNia
                 // this never collides.
                 toolDictionary.Add(tool.Key, toolUsage);
             }
-            // The box filter reads e.Device.SerialNumber without a null check, so a ToolRemoved
+            // The box filter reads e.Device.SerialNumber without a null check, so a ToolIssued
             // event with Inventory but no Device throws when a box is selected and again in the
             // lookups below.
             foreach (
                 var eventLog in
                     mEventsInSystemDisplay.Where(
                         e =>
-                            e.Inventory != null && e.Action == EventActions.ToolRemoved &&
+                            e.Inventory != null && e.Action == LogActions.ToolIssued &&
                             (boxFilter == null || e.Device.SerialNumber.Equals(boxFilter, StringComparison.OrdinalIgnoreCase)) &&
                             (ReportDrawerFilter == -1 || e.Drawer == ReportDrawerFilter) &&
                             (ReportParentIdFilter == -1 || (e.ParentLocation != null && e.ParentLocation.Id == ReportParentIdFilter))

@@ -190,7 +190,7 @@ namespace ElnoNia
                 // default branch and throws.
                 switch ((DranoRio.ReportTypes)report.ReportId)
                 {
-                    case DranoRio.ReportTypes.ArTools:
+                    case DranoRio.ReportTypes.ToolInventory:
                     {
                         ArToolInventoryReport inventory = new ArToolInventoryReport(data.ToolInventoryData, filterString, reportTimeZone, generateExcelSheet);
                         inventory.Run();
@@ -198,7 +198,7 @@ namespace ElnoNia
 
                         return inventory;
                     }
-                    case DranoRio.ReportTypes.ArToolUsage:
+                    case DranoRio.ReportTypes.ToolUsage:
                     {
                         // Tool usage, access summary and event history cover the window from
                         // StartTime to ScheduledTime. Tool usage is also sorted ascending on
@@ -214,14 +214,14 @@ namespace ElnoNia
                         excelBook = toolUsageReport.SpreadBuilderExcelWorkBook;
                         return toolUsageReport;
                     }
-                    case DranoRio.ReportTypes.ArToolsIssued:
+                    case DranoRio.ReportTypes.ToolsIssued:
                     {
                         ArToolsIssuedReport toolsIssuedReport = new ArToolsIssuedReport(data.ToolsIssuedData, filterString, reportTimeZone, generateExcelSheet);
                         toolsIssuedReport.Run();
                         excelBook = toolsIssuedReport.SpreadBuilderExcelWorkBook;
                         return toolsIssuedReport;
                     }
-                    case DranoRio.ReportTypes.ArAccessSummary:
+                    case DranoRio.ReportTypes.AccessSummary:
                     {
                         ArAccessSummaryReport AccessSummaryReport = new ArAccessSummaryReport(data.AccessSummaryData, filterString, reportTimeZone, generateExcelSheet)
                         {
@@ -232,7 +232,7 @@ namespace ElnoNia
                         excelBook = AccessSummaryReport.SpreadBuilderExcelWorkBook;
                         return AccessSummaryReport;
                     }
-                    case DranoRio.ReportTypes.ArToolStatus:
+                    case DranoRio.ReportTypes.ToolStatus:
                     {
                         ArToolStatusReport toolStatusReport = new ArToolStatusReport(data.ToolStatusData, filterString, reportTimeZone, generateExcelSheet);
                         toolStatusReport.Run();
@@ -250,7 +250,7 @@ namespace ElnoNia
                         excelBook = inspectionReport.SpreadBuilderExcelWorkBook;
                         return inspectionReport;
                     }
-                    case DranoRio.ReportTypes.ArCalibrationStatus:
+                    case DranoRio.ReportTypes.CalibrationStatus:
                     {
                         // Calibration and inspection status have no start date. They are bounded
                         // only by EndTime, not ScheduledTime.
@@ -263,7 +263,7 @@ namespace ElnoNia
                         excelBook = calibrationStatusReport.SpreadBuilderExcelWorkBook;
                         return calibrationStatusReport;
                     }
-                    case DranoRio.ReportTypes.ArInspectionStatus:
+                    case DranoRio.ReportTypes.InspectionStatus:
                     {
                         ArInspectionStatusReport inspectionStatusReport = new ArInspectionStatusReport(data.InspectionStatusData, filterString, reportTimeZone, generateExcelSheet)
                         {

@@ -34,7 +34,7 @@ namespace LockerHW
                 {
                     try
                     {
-                        mReader = Reader.Create("tmr://172.17.2.30");
+                        mReader = Reader.Create(Environment.GetEnvironmentVariable("ATC_RFID_READER_URI") ?? "tmr://172.17.2.30");
                         mReader.Connect();
                         Log.Write("Connected to Tag Reader after waiting {0} seconds", elapsedWaitTime / 1000);
                         break;

@@ -9,7 +9,6 @@ using Neurotec.Biometrics.Gui;
 using Neurotec.Collections.ObjectModel;
 using Neurotec.Devices;
 using Neurotec.Licensing;
-using Neurotec.Media;
 
 
 namespace L5_Biometrics

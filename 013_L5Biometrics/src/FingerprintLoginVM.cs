@@ -6,7 +6,6 @@ using Neurotec.Biometrics;
 using Neurotec.Devices;
 using Neurotec.Images;
 using Neurotec.Licensing;
-using Neurotec.Media;
 using System.Collections.Concurrent;
 using Neurotec.Biometrics.Client;
 using System.Drawing;

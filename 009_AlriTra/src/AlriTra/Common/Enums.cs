@@ -61,7 +61,8 @@ namespace AlriTra.Common
         TroubleshootService,
         LeaveService,
         OperatingSystemAccess,
-        NotificationsEdit
+        NotificationsEdit,
+        Open,
     }
 
     /// <summary>
@@ -90,7 +91,8 @@ namespace AlriTra.Common
         ZoneAdmin,
         EditZones,
         LocationsViewAll,
-        EditScheduledReports
+        EditScheduledReports,
+        MultipleBoxIssuedToolCheck,
     }
 
     /// <summary>
