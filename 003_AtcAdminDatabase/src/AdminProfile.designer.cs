@@ -549,7 +549,7 @@ namespace AtcAdminDatabase
 
             var wcfProfile = new WcfProfileData()
             {
-                Type = (int)AccountTypes.Employee,
+                Type = (int)ProfileTypes.Admin,
                 Id = ProfileId,
                 Name = Name,
                 Permissions = wcfPermissions.ToArray()

@@ -306,7 +306,7 @@ namespace AtcAdminDatabase
 
             actions.Add(new WcfEventLog()
             {
-                ActionId = (int)Iso.LogActions.ReportRemove,
+                ActionId = (int)DranoRio.LogActions.CustomReportDeleted,
                 EventTime = DateTime.UtcNow,
                 EmployeeId = respEmpId,
                 Data = rowToDelete.Name
@@ -318,7 +318,7 @@ namespace AtcAdminDatabase
                 Log.Write(Log.Type.INFO, "Deleting scheduled report as part of deleting custom report");
                 actions.Add(new WcfEventLog()
                 {
-                    ActionId = (int)Iso.LogActions.ReportSchedRemove,
+                    ActionId = (int)DranoRio.LogActions.ScheduledReportDeleted,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = respEmpId,
                     Data = sr.Description

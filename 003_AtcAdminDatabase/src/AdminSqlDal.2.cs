@@ -225,7 +225,7 @@ namespace AtcAdminDatabase
                         logInsertReader.Parameters.Add(new SqlParameter("@serialNumber", serialNumber));
                         logInsertReader.Parameters.Add(new SqlParameter("@time", now));
                         logInsertReader.Parameters.Add(new SqlParameter("@employeeId", responsibleEmployeeId));
-                        logInsertReader.Parameters.Add(new SqlParameter("@actionId", LogActions.UpdatedEmployeeBoxPermissions));
+                        logInsertReader.Parameters.Add(new SqlParameter("@actionId", LogActions.EmployeeBoxChange));
                         logInsertReader.Parameters.Add(new SqlParameter("@changeSymbol", " -> "));
                         using (var reader = logInsertReader.ExecuteReader())
                         {
@@ -237,7 +237,7 @@ namespace AtcAdminDatabase
                                 // inserted, all sharing one UTC timestamp.
                                 eventLogRecords.Add(new WcfEventLog
                                 {
-                                    ActionId = (int)LogActions.UpdatedEmployeeBoxPermissions,
+                                    ActionId = (int)LogActions.EmployeeBoxChange,
                                     SerialNumber = serialNumber,
                                     EventTime = now,
                                     EmployeeId = responsibleEmployeeId,

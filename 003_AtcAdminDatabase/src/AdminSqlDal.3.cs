@@ -392,7 +392,7 @@ namespace AtcAdminDatabase
         {
             // The authentication mode is written before the transaction scope opens, so it stays
             // changed even if replacing the domains fails.
-            this.UpdateIntParameter(AdminDbParameterNames.Authentication, data.AuthenticationMode);
+            this.UpdateIntParameter(AdminDbParameterNames.UserAuthenticationMode, data.AuthenticationMode);
 
             //convert array to a list to make it easier to access
             List<string> userDomains = data.UserDomains.ToList();

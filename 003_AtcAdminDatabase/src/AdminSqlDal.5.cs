@@ -10,7 +10,6 @@ using DranoRio;
 using AtcDataContracts;
 
 using AlriTra.Common;
-using AlriTra.DatabaseUtilities.ImageData;
 
 namespace AtcAdminDatabase
 {
@@ -316,7 +315,7 @@ namespace AtcAdminDatabase
                         status.Status.DateEffective = status.Status.DateEffective.AddTicks(-(status.Status.DateEffective.Ticks % TimeSpan.TicksPerSecond));
                         var newToolStatus = new ToolStatus();
                         newToolStatus.LoadFromWcfToolStatusChange(status);
-                        newToolStatus.State = (int) EntityState.Added;
+                        newToolStatus.State = (int) ToolStatusState.Added;
                         existingTool.ToolStatuses.Add(newToolStatus);
                     }
                     else if (existingToolStatus != null)
@@ -329,7 +328,7 @@ namespace AtcAdminDatabase
                         }
                         else
                         {
-                            existingToolStatus.State = (int) EntityState.Deleted;
+                            existingToolStatus.State = (int) ToolStatusState.Deleted;
                         }
                     }
                 }

@@ -90,8 +90,8 @@ namespace AtcAdminDatabase
             // give "A1->B2".
             mAtcAdminContext.ExecuteStoreCommand(sql, new SqlParameter("@currentTime", currentTime),
                                                       new SqlParameter("@actionEmployeeId", responsibleEmployeeId),
-                                                      new SqlParameter("@actionCode1", (int)AlriTra.Common.LogActionCode.ActivateToolBoxAndPartName),
-                                                      new SqlParameter("@actionCode2", (int)AlriTra.Common.LogActionCode.ActivateToolToolBox),
+                                                      new SqlParameter("@actionCode1", (int)DranoRio.LogActions.PartNumberChange),
+                                                      new SqlParameter("@actionCode2", (int)DranoRio.LogActions.ToolNameChange),
                                                       new SqlParameter("@changeSymbol", changeSymbol),
                                                       new SqlParameter("@serialNumber", serialNumber));
         }
@@ -550,7 +550,7 @@ namespace AtcAdminDatabase
             ",  new SqlParameter("@currentTime", currentTime),
                     new SqlParameter("@actionEmployeeId", responsibleEmployeeId),
                     new SqlParameter("@newOwnerId", newEmployeeId),
-                    new SqlParameter("@actionCode", (int)AlriTra.Common.LogActionCode.IssuedToolsToBeTransferred),
+                    new SqlParameter("@actionCode", (int)DranoRio.LogActions.ToolCustodyChange),
                     new SqlParameter("@oldOwnerId", oldEmployeeId),
                     new SqlParameter("@logMessage", logStatement),
                     new SqlParameter("@serialNumber", serialNumber));

@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.Linq;
 using AtcDataContracts;
 using AlriTra.Common;
-using AlriTra.AtcProtocol;
 
 namespace AtcAdminDatabase
 {
@@ -31,7 +30,7 @@ namespace AtcAdminDatabase
             var toolsList = mAtcAdminContext.Tools.Include("CombinedMaintenances")
                             .Include("IssuedTool")
                             .Include("ToolStatuses")
-                            .Where(t => t.Box.HardwareConfig == (int)(type) && t.ToolStatuses.Any(ts => ts.StatusId == statusId && ts.State != ((int)eStatusState.ClearPending))).ToList()
+                            .Where(t => t.Box.HardwareConfig == (int)(type) && t.ToolStatuses.Any(ts => ts.StatusId == statusId && ts.State != ((int)ToolStatusState.ClearPending))).ToList()
                             .Select(t => t.CopyToWcfTool()).ToList();
             // Only clear statuses with matching IDs
             foreach (var tool in toolsList)
@@ -80,11 +79,11 @@ namespace AtcAdminDatabase
                             AND Boxes.HardwareConfig = @hardwareType
             ",
             new SqlParameter("@statusId", statusId),
-            new SqlParameter("@clearPendingState", (int)eStatusState.ClearPending),
+            new SqlParameter("@clearPendingState", (int)ToolStatusState.ClearPending),
             new SqlParameter("@hardwareType", (int)type),
             new SqlParameter("@currentTime", currentTime),
             new SqlParameter("@actionEmployeeId", responsibleEmployeeId),
-            new SqlParameter("@actionCode", (int)eEventAction.STATUS_CHANGE),
+            new SqlParameter("@actionCode", (int)DranoRio.LogActions.StatusChange),
             new SqlParameter("@logMessage", statusName));
             // The list can be empty when no tool in this hardware type carries the status; the
             // store command then affects no rows.
@@ -94,9 +93,9 @@ namespace AtcAdminDatabase
         public bool DoesAnyBoxProfileNotAllowMultipleBoxIssuedTools()
         {
             // True when at least one box profile, other than the NoAccess profile, has the
-            // MultipleBoxesIssue column set to 0. The column name comes from the enum member name,
+            // AllowMultipleBoxIssuedTools column set to 0. The column name comes from the enum member name,
             // and the profile name comes from ProfileConsts.
-            return (mAtcAdminContext.ExecuteStoreQuery<int>(string.Format("SELECT 1 FROM BoxProfiles Where {0} = 0 AND Name != '{1}'", BoxProfileTasks.MultipleBoxesIssue, ProfileConsts.NoAccess)).Count()) > 0;
+            return (mAtcAdminContext.ExecuteStoreQuery<int>(string.Format("SELECT 1 FROM BoxProfiles Where {0} = 0 AND Name != '{1}'", BoxProfileTasks.AllowMultipleBoxIssuedTools, ProfileConsts.NoAccess)).Count()) > 0;
         }
 
         public bool VerifyBoxProfileExists(string profileName)

@@ -11,6 +11,11 @@ namespace AtcAdminDatabase
     public class AtcAdminDatabaseEntities : ObjectContext
     {
         #region Constructors
+
+        static AtcAdminDatabaseEntities()
+        {
+            MonoEntityFrameworkResources.Register();
+        }
         
         /// <summary>
         /// Initializes a new AtcAdminDatabaseEntities object using the connection string found in the 'AtcAdminDatabaseEntities' section of the application configuration file.

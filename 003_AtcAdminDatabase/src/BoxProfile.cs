@@ -1159,7 +1159,7 @@ namespace AtcAdminDatabase
 
             WcfProfileData profileData = new WcfProfileData
                 {
-                    Type = (int) ProfileData.ProfileType.BoxProfile, 
+                    Type = (int) ProfileTypes.Device, 
                     Id = ProfileId,
                     Name = Name, 
                     Permissions = permissions.ToArray()

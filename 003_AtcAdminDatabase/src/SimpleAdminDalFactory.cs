@@ -1,9 +1,3 @@
-using AdminDomainContracts.DataTransferObjects.Domain;
-using AdminDomainContracts.DataTransferObjects.Metric;
-using Core.Common.Contracts;
-using DataContracts.Dal;
-using DataContracts.DataTransferObjects.Schedule;
-
 namespace AtcAdminDatabase
 {
     /// <summary>

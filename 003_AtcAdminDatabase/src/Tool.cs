@@ -483,10 +483,10 @@ namespace AtcAdminDatabase {
             // their defaults.
             foreach (var item in CombinedMaintenances) {
                 switch (item.Type) {
-                    case (int)MaintenanceType.Calibration:
+                    case (int)DranoRio.MaintenanceTypes.Calibration:
                         result.CalibrationDate = item.DueDate;
                         break;
-                    case (int)MaintenanceType.Inspection:
+                    case (int)DranoRio.MaintenanceTypes.Inspection:
                         result.InspectionDate = item.DueDate;
                         break;
                     default:

@@ -9,13 +9,11 @@ using Microsoft.Practices.Composite.Presentation.Events;
 using AlriTra.Common;
 using Common.Resources;
 using ATCGUI.BusinessClasses;
-using ATCGUI.BusinessClasses.Discrepancies;
 using ATCGUI.BusinessClasses.Tools;
 using ATCGUI.BusinessClasses.Audit;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using DranoRio;
-using ATCGUI.BusinessClasses.Barcode;
 using System.Windows.Data;
 
 namespace ATCGUI
@@ -86,7 +84,7 @@ namespace ATCGUI
     private bool mFinalUserId = false;
     private bool mAuditCancelled = false;
     private bool mFirstBadgeReceived = false;
-    private Employee mNumberTwo = null;
+    private BusinessClasses.Employee mNumberTwo = null;
     private string mInstructions = null;
 
     private ICollectionView mIssuedToolView;
@@ -376,7 +374,7 @@ namespace ATCGUI
     /// in and B as second, the finish needs A and then B, and a badge from C is refused. A null or
     /// refused badge only changes the instructions and never the state.
     /// </summary>
-    private void OnValidBadgeReported(Employee badgedEmployee)
+    private void OnValidBadgeReported(BusinessClasses.Employee badgedEmployee)
     {
       bool validBadge = false;
       if (null != badgedEmployee)
@@ -514,10 +512,10 @@ namespace ATCGUI
       // does not log a second start. The second auditor's id exists only in dual audits.
       if (i2 == AuditStates.StartUserId)
       {
-        mMediator.CreateLogEvent(LogActions.AuditStart, null);
+        mMediator.CreateLogEvent(LogActions.BoxAuditStart, null);
         if (mNumberTwo != null)
         {
-          mMediator.CreateLogEvent(LogActions.AuditorEmployeeId, DateTime.UtcNow, mNumberTwo.EmployeeId, null);
+          mMediator.CreateLogEvent(LogActions.BoxAuditUserTwo, DateTime.UtcNow, mNumberTwo.EmployeeId, null);
         }
       }
       StartDeviceSpecificAudit();
@@ -544,7 +542,7 @@ namespace ATCGUI
     private void OnEnterCompletedState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
         AuditStates i2, AuditStates i3)
     {
-      mMediator.CreateLogEvent(LogActions.AuditEnd, null);
+      mMediator.CreateLogEvent(LogActions.BoxAuditcomplete, null);
       AuditCompleted = true;
       Instructions = GUIStrings.AuditCompleteMessage;
     }
@@ -576,16 +574,16 @@ namespace ATCGUI
       {
         switch (mMediator.HardwareType)
         {
-          case DeviceHardwareTypes.LockerBasic:
+          case DeviceHardwareTypes.Locker:
             mAuditor = new AuditLocker(mMediator);
             break;
 
-          case DeviceHardwareTypes.LockerEmulator:
+          case DeviceHardwareTypes.Tool_Crib:
             mAuditor = new AuditEmulator(mMediator);
             break;
 
           default:
-            // Only LockerBasic and LockerEmulator hardware can be audited; any other type throws
+            // Only Locker and Tool_Crib (emulated) hardware can be audited; any other type throws
             // on entering DeviceAudit.
             throw (new Exception("Not implemented for device yet"));
         }

@@ -58,7 +58,7 @@ namespace ATCGUI
         private ATCGUI.BusinessClasses.MediatorGUI mMediator;
         private AlriTra.Common.StateMachine<AuditStates, AuditEvents, BoxAuditWindow> mStateMachine;
         private AuditType mAuditType;
-        private Employee mSecondEmployee;
+        private BusinessClasses.Employee mSecondEmployee;
         private bool mFirstBadgeScanned;
         private List<BusinessClasses.BoxToolDisplay> mToolsToConfirm = new List<BoxToolDisplay>();
         private int mToolsToConfirmIndex = 0;
@@ -879,9 +879,9 @@ namespace ATCGUI
             // The second auditor is logged before the audit begin event.
             if (this.mAuditType == AuditType.Dual)
             {
-                this.mMediator.CreateLogEvent(LogActions.DualBadgeScan, DateTime.UtcNow, this.mSecondEmployee.EmployeeId, null);
+                this.mMediator.CreateLogEvent(LogActions.BoxAuditUserTwo, DateTime.UtcNow, this.mSecondEmployee.EmployeeId, null);
             }
-            this.mMediator.CreateLogEvent(LogActions.BeginBoxAudit, null);
+            this.mMediator.CreateLogEvent(LogActions.BoxAuditStart, null);
             this.mMediator.BoxEventAggregator.GetEvent<ATCGUI.BusinessClasses.ValidBadgeScanned>().Unsubscribe(OnAuditBadgeScanned);
             // Drawer handlers are subscribed before marking is requested, so replies to the
             // request are not missed.
@@ -972,7 +972,7 @@ namespace ATCGUI
             // back to monitoring drawers.
             if (!mMediator.Box.AllDrawersClosed)
             {
-                this.mMediator.BoxEventAggregator.GetEvent<ATCGUI.BusinessClasses.MediatorReportBoxError>().Publish(new MsgResponse { Value = AlriTra.Common.ReturnValue.DrawersOpen, Description = Common.Resources.GUIStrings.DrawerOpenWarning, Buttons = ButtonOptions.Ok });
+                this.mMediator.BoxEventAggregator.GetEvent<ATCGUI.BusinessClasses.MediatorReportBoxError>().Publish(new MsgResponse { Value = AlriTra.Common.ReturnValue.DrawersOpen, Description = Common.Resources.GUIStrings.DrawerOpenWarning, Buttons = AlriTra.Common.ButtonOptions.Ok });
                 this.StateMachine.Process(AuditEvents.ReenterMonitorDrawers);
             }
             else
@@ -1000,11 +1000,11 @@ namespace ATCGUI
                 {
                     if (tool.Confirmed)
                     {
-                        mMediator.CreateLogEvent(LogActions.AuditID, tool, tool.EmployeeId);
+                        mMediator.CreateLogEvent(LogActions.BoxAuditToolConfirmed, tool, tool.EmployeeId);
                     }
                     else
                     {
-                        mMediator.CreateLogEvent(LogActions.AuditIDException, tool, tool.EmployeeId);
+                        mMediator.CreateLogEvent(LogActions.BoxAuditToolNotConfirmed, tool, tool.EmployeeId);
                     }
                 }
             }
@@ -1017,16 +1017,16 @@ namespace ATCGUI
                 {
                     if (mConfirmedDrawers[i])
                     {
-                        mMediator.CreateLogEvent(LogActions.AuditConfirmation, i + 1, null);
+                        mMediator.CreateLogEvent(LogActions.BoxAuditDrawerConfirmed, i + 1, null);
                     }
                     else
                     {
-                        mMediator.CreateLogEvent(LogActions.AuditConfirmationException, i + 1, null);
+                        mMediator.CreateLogEvent(LogActions.BoxAuditDrawerNotConfirmed, i + 1, null);
                     }
                 }
             }
 
-            mMediator.CreateLogEvent(LogActions.EndBoxAudit, null);
+            mMediator.CreateLogEvent(LogActions.BoxAuditcomplete, null);
             this.UserPromptText.Text = Common.Resources.GUIStrings.AuditComplete;
             this.StateMachine.Process(AuditEvents.AuditSent);
         }
@@ -1035,7 +1035,7 @@ namespace ATCGUI
         {
             // The error log records whatever prompt text is showing. Callers that set a message do
             // so before raising Error.
-            this.mMediator.CreateLogEvent(LogActions.BoxAuditError, this.UserPromptText.Text);
+            this.mMediator.CreateLogEvent(LogActions.BoxAuditFailed, this.UserPromptText.Text);
             this.StateMachine.Process(AuditEvents.Done);
         }
 

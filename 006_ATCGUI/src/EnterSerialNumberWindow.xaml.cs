@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using Common = AlriTra.Common;
 using ResourceHelper = Common.Resources;
 using System;
 
@@ -19,8 +18,8 @@ namespace ATCGUI
         /// Holds the typed characters. It is exposed through Validator so the XAML can bind to
         /// Validator.SerialNumber.
         /// </summary>
-        private Common.SerialNumberValidator mValidator = new Common.SerialNumberValidator();
-        public Common.SerialNumberValidator Validator
+        private AlriTra.Common.SerialNumberValidator mValidator = new AlriTra.Common.SerialNumberValidator();
+        public AlriTra.Common.SerialNumberValidator Validator
         {
             get { return mValidator; }
         }
@@ -90,7 +89,7 @@ namespace ATCGUI
         {
             // The format is checked before the hardware revision. A failed check only changes the
             // prompt and keeps the typed text.
-            if (Common.SerialNumberValidator.IsValidSerialNumber(mValidator.SerialNumber))
+            if (AlriTra.Common.SerialNumberValidator.IsValidSerialNumber(mValidator.SerialNumber))
             {
                 if (!mValidator.ValidateHardwareRevision(mMediator.HardwareRevision))
                 {

@@ -2,16 +2,9 @@ using System.Collections.Generic;
 
 namespace ATCGUI
 {
-  public delegate void AreYouSureDelegate(bool response);
-  public delegate void AreYouSureImageDelegate(bool response);
-  public delegate void EnterSerialNumberDelegate(string serialNumber);
   public delegate void QuestionDelegate(object sender, bool response);
   public delegate void ShutdownDelegate(DranoRio.ShutdownOptions response);
   public delegate void StringDelegate(object sender, string text);
-  /// <summary>
-  /// userCanceled tells a cancelled entry apart from one that was submitted.
-  /// </summary>
-  public delegate void TextEntryDelegate(object sender, List<string> textList, bool userCanceled);
   /// <summary>
   /// The returned string is the validation message for the named property.
   /// </summary>

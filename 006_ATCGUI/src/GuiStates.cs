@@ -5,6 +5,7 @@ namespace ATCGUI
   /// </summary>
   public enum DefineSystemStates
   {
+    Idle = 0,
     SelectBoxSize = 1,
     SelectDrawerConfiguration = 2,
     WaitForProcess = 3,

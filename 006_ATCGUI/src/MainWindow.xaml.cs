@@ -181,7 +181,7 @@ namespace ATCGUI
 
                 try
                 {
-                    mMediator.CreateLogEvent(LogActions.BoxApplicationStart, null);
+                    mMediator.CreateLogEvent(LogActions.Startup, null);
                 }
                 catch (Exception ex)
                 {
@@ -595,7 +595,7 @@ namespace ATCGUI
             if (mMediator.SystemInitialized)
             {
                 // Employees allowed to skip the fingerprint go straight to the banner check.
-                if (!mMediator.PendingEmployee.TaskPermissions[BoxProfileTasks.skipFingerprint])
+                if (!mMediator.PendingEmployee.TaskPermissions[BoxProfileTasks.BypassBiometricScan])
                 {
                     try
                     {
@@ -662,7 +662,7 @@ namespace ATCGUI
             }
             else
             {
-                mMediator.CreateLogEvent(LogActions.UserLoginBiometricsFailed, DateTime.UtcNow, mMediator.PendingEmployee.EmployeeId);
+                mMediator.CreateLogEvent(LogActions.AccessDeniedBiometrics, DateTime.UtcNow, mMediator.PendingEmployee.EmployeeId);
                 string denyReason = response.ToString();
                 new LoginErrorWindow(mMediator, denyReason).Show();
 
@@ -827,7 +827,7 @@ namespace ATCGUI
             mWindowsIsShuttingDown = true;
             Log.Write("GUI: Someone told the Windows OS to shutdown!");
             Log.Flush();
-            mMediator.CreateLogEvent(LogActions.BoxApplicationEnd);
+            mMediator.CreateLogEvent(LogActions.Shutdown);
             SystemEvents.SessionEnding -= new SessionEndingEventHandler(OnWindowsSessionEnding);
             // Cancelling the session end keeps Windows up long enough for the box to run its own
             // shutdown, which is requested here as a restart. The flag stops OnCompleteShutdown
@@ -873,7 +873,7 @@ namespace ATCGUI
 
                 // A service-screen shutdown stops only the application, even when ShutdownWindows
                 // is set.
-                bool justStop = mMediator.mShutdownType == ShutdownOptions.ServiceScreenshutdown;
+                bool justStop = mMediator.mShutdownType == ShutdownOptions.ServiceOpenShutdown;
 
                 // Closing the mediator comes after its shutdown setting and type have been read,
                 // and before the final flush.
@@ -922,7 +922,7 @@ namespace ATCGUI
 
         private void OnInitializationComplete(MsgResponse result)
         {
-            if (result.Value == ReturnValue.OK)
+            if (MediatorGUI.IsSuccess(result.Value))
             {
                 // The indicator's binding path is resolved against the mediator, which is the
                 // inherited DataContext.
@@ -1045,7 +1045,7 @@ namespace ATCGUI
             Log.Write("User Input");
 
             // Logging out from the main screen is disabled for this hardware type.
-            if (mMediator.HardwareType == DeviceHardwareTypes.SmartcabLWS)
+            if (mMediator.HardwareType == DeviceHardwareTypes.RFID_Toolbox)
             {
                 return;
             }

@@ -72,7 +72,7 @@ namespace ATCGUI
                 });
             // Formatting with an empty second argument appends nothing, so the log entry is just
             // the label.
-            mMediator.CreateLogEvent(LogActions.GeometricCalibration, String.Format("{0}{1}", GUIStrings.FullCalibration, ""));
+            mMediator.CreateLogEvent(LogActions.SystemCalibrationStarted, String.Format("{0}{1}", GUIStrings.FullCalibration, ""));
         }
 
         private void OnCustomClick(object sender, RoutedEventArgs e)
@@ -95,7 +95,7 @@ namespace ATCGUI
                     Type = AlriTra.Common.CalMessageType.StartHorzCalibration,
                     Message = String.Format("Skip to horizontal alignment!")
                 });
-            mMediator.CreateLogEvent(LogActions.GeometricCalibration, String.Format("{0}{1}", GUIStrings.HorizontalAlignment, ""));
+            mMediator.CreateLogEvent(LogActions.SystemCalibrationStarted, String.Format("{0}{1}", GUIStrings.HorizontalAlignment, ""));
         }
 
         private void  OnSkipToDewarpClick(object sender, RoutedEventArgs e)
@@ -107,7 +107,7 @@ namespace ATCGUI
                     Type = AlriTra.Common.CalMessageType.StartDewarpCalibration,
                     Message = String.Format("Skip to dewarp!")
                 });
-            mMediator.CreateLogEvent(LogActions.GeometricCalibration, String.Format("{0}{1}", GUIStrings.DewarpCameras, ""));
+            mMediator.CreateLogEvent(LogActions.SystemCalibrationStarted, String.Format("{0}{1}", GUIStrings.DewarpCameras, ""));
         }
 
         private void OnDebugDataClick(object sender, RoutedEventArgs e)
@@ -221,7 +221,7 @@ namespace ATCGUI
                         Message = drawers
                     });
                 // The log entry uses a space before the list, for example "<Custom> 1,3,4".
-                mMediator.CreateLogEvent(LogActions.GeometricCalibration, String.Format("{0} {1}", GUIStrings.Custom, drawers));
+                mMediator.CreateLogEvent(LogActions.SystemCalibrationStarted, String.Format("{0} {1}", GUIStrings.Custom, drawers));
             }
         }
 

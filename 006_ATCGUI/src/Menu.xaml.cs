@@ -7,7 +7,6 @@ using ATCGUI.BusinessClasses;
 using DranoRio;
 using Common.Resources;
 using AlriTra.Common;
-using AlriTra.Mediator;
 using Microsoft.Practices.Composite.Presentation.Events;
 
 namespace ATCGUI
@@ -109,11 +108,11 @@ namespace ATCGUI
 
         private void OnShutdownResponse(ShutdownOptions response)
         {
-            // The shutdown window is hidden for every response. Only PowerOff and Reboot go on to
+            // The shutdown window is hidden for every response. Only Powerdown and Restart go on to
             // publish a shutdown request; any other choice just returns to the menu.
             mShutdownWindow.Visibility = Visibility.Collapsed;
 
-            if (response == ShutdownOptions.PowerOff || response == ShutdownOptions.Reboot)
+            if (response == ShutdownOptions.Powerdown || response == ShutdownOptions.Restart)
             {
                 ShutdownArgs args = new ShutdownArgs()
                                         {
@@ -265,9 +264,9 @@ namespace ATCGUI
         /// </summary>
         private void OnBoxAuditClick(object sender, RoutedEventArgs e)
         {
-            // Atc2000 boxes reuse one BoxAuditWindow. Other hardware gets a new AuditWindow per
+            // Toolbox boxes reuse one BoxAuditWindow. Other hardware gets a new AuditWindow per
             // click, which logout closes rather than hides.
-            if (mMediator.HardwareType == DeviceHardwareTypes.Atc2000)
+            if (mMediator.HardwareType == DeviceHardwareTypes.Toolbox)
             {
                 if (mBoxAuditWindow == null)
                 {

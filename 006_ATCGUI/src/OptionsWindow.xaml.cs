@@ -28,8 +28,8 @@ namespace ATCGUI
         {
             mMediator = mediator;
             // Set before DataContext and never changed afterwards, because this property raises no
-            // change notification. The RFID time row appears only on LockersRFID hardware.
-            ShowLockerTimeSetting = mMediator.HardwareType == DeviceHardwareTypes.LockersRFID;
+            // change notification. The RFID time row appears only on Locker hardware.
+            ShowLockerTimeSetting = mMediator.HardwareType == DeviceHardwareTypes.Locker;
 
             InitializeComponent();
             DataContext = this;

@@ -259,7 +259,7 @@ namespace ATCGUI
             mMediator.BoxEventAggregator.GetEvent<ShutdownSystemRequest>().Publish(
                 new ShutdownArgs
                 {
-                    ShutdownType = ShutdownOptions.ExitApplication
+                    ShutdownType = ShutdownOptions.ServiceOpenShutdown
                 });
         }
 

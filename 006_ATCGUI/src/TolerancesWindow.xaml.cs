@@ -7,7 +7,6 @@ using ATCGUI.BusinessClasses;
 using DranoRio;
 using Common.Resources;
 using AlriTra.Common;
-using AlriTra.Mediator;
 
 namespace ATCGUI
 {
@@ -52,7 +51,7 @@ namespace ATCGUI
             // and back to 30.
             if (ToolToleranceValue != mStartingTolerance)
             {
-                mMediator.CreateLogEvent(LogActions.DefaultToolTolerance, String.Format("{0} => {1}",
+                mMediator.CreateLogEvent(LogActions.DefaultToleranceChanged, String.Format("{0} => {1}",
                     mStartingTolerance, ToolToleranceValue));
             }
         }
@@ -177,7 +176,7 @@ namespace ATCGUI
                                 // use PocketId to lookup Box display object
                                 var updatedTool = mMediator.ToolDisplayList.First(t => t.PocketId == nonDefaultTool.PocketId);
 
-                                mMediator.CreateLogEvent(LogActions.SetToolToleranceToDefault,
+                                mMediator.CreateLogEvent(LogActions.ToolToleranceChanged,
                                     updatedTool,
                                     String.Format("{0} => {1}", oldTolerance, GUIStrings.Default));
                             }

@@ -9,8 +9,8 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using AlriTra.Common;
 using DranoRio;
+using Common.Resources;
 using ATCGUI.BusinessClasses;
-using AlriTra.Common.Resources;
 using Microsoft.Practices.Composite.Presentation.Events;
 
 
@@ -295,7 +295,7 @@ namespace ATCGUI
         /// </summary>
         /// <param name="rois"></param>
         /// <param name="colorBrush"></param>
-        public void AddRectangles(List<RoiCoordinateDisplay> rois, SolidColorBrush colorBrush, string caption, double offset)
+        public void AddRectangles(List<RoiCoordinateDisplay> rois, SolidColorBrush colorBrush, string caption, double offset = 0.0)
         {
             // Set color and name of each tool type
             var captionControl = new TextBlock

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using ATCGUI.BusinessClasses;
 using DranoRio;
 using AlriTra.Common;
-using DataServicesWrapper;
 using Common.Resources;
 
 namespace ATCGUI

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AtcDataContracts;
 using AlriTra.Common;
-using AlriTra.Common.Exceptions;
 using Common.Resources;
 using System.Transactions;
 using System.ServiceModel;

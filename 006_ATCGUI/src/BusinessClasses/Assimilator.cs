@@ -1,6 +1,7 @@
 using DranoRio;
 using AtcDataContracts;
 using Common;
+using Resources = Common.Resources;
 using AlriTra.Common;
 using Ionic.Zip;
 using System;
@@ -63,8 +64,7 @@ namespace ATCGUI.BusinessClasses
                 try
                 {
                     loginCallback = new AssimilateServiceCallback( this );
-                    var channelFactory = new ServiceChannelFactory<IDeviceService, IDeviceServiceCallback>( args.ServiceConnection, loginCallback );
-                    serviceChannel = channelFactory.GetDeviceServiceChannel();
+                    serviceChannel = CreateServiceChannel( args.ServiceConnection, loginCallback );
                     AssimilateToServiceStart( serviceChannel, args );
                 }
                 //catch exceptions to provide meaningful messages to the user
@@ -134,7 +134,7 @@ namespace ATCGUI.BusinessClasses
                             msg = Resources.GUIStrings.NoPermissionToJoinService;
                             Log.Write( Log.Type.Warning, "Insufficient permission to join service" );
                             break;
-                        case ExceptionTypes.DatabaseFailure:
+                        case ExceptionTypes.DatabaseError:
                             msg = Resources.GUIStrings.DatabaseFailure;
                             Log.Write( Log.Type.Warning, "Service failed to access database" );
                             break;
@@ -357,10 +357,19 @@ namespace ATCGUI.BusinessClasses
             }
         }
 
+        /// <summary>
+        /// The duplex channel to the service's device endpoint; the service's replies arrive at callback.
+        /// </summary>
+        protected virtual IDeviceService CreateServiceChannel( ServiceConnectionConfig connection, AssimilateServiceCallback callback )
+        {
+            var channelFactory = new ServiceChannelFactory<IDeviceService, IDeviceServiceCallback>( connection, callback );
+            return channelFactory.GetDeviceServiceChannel();
+        }
+
         private void AssimilateToServiceStart( IDeviceService serviceChannel, AssimilatorArguments args )
         {
             Log.Write( "Trying to join service " + args.ServiceConnection.LogInfo() );
-            ConnectToServiceAsync( serviceChannel );
+            ConnectToServiceAsync( (IChannel)serviceChannel );
 
             var toolSoftware = args.SoftwareVersion;
             var serialNumber = args.SerialNumber;

@@ -1,6 +1,7 @@
 using DranoRio;
 using AtcDataContracts;
 using Common;
+using Resources = Common.Resources;
 using AlriTra.Common;
 using System;
 using System.IO;

@@ -157,7 +157,7 @@ namespace ATCGUI.BusinessClasses {
                                 t.ColorTag = (int)toolData[t.ToolID];
                                 Log.Write("Added {0:X} color tag to {1}", t.ColorTag, t.ToolID);
                                 var temp = mediator.ToolDisplayList.Where(x => x.ToolId == t.ToolID).First();
-                                mediator.CreateLogEvent(LogActions.ColorTagAdded, temp, mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
+                                mediator.CreateLogEvent(LogActions.AddedColorTag, temp, mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
                             }
                         } else {
                             // A scanned tool with no reading loses its tag, and the removal is
@@ -165,7 +165,7 @@ namespace ATCGUI.BusinessClasses {
                             if (t.ColorTag != null) {
                                 Log.Write("Removing {0:X} color tag from {1}", t.ColorTag, t.ToolID);
                                 var temp = mediator.ToolDisplayList.Where(x => x.ToolId == t.ToolID).First();
-                                mediator.CreateLogEvent(LogActions.ColorTagRemoved, temp, mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
+                                mediator.CreateLogEvent(LogActions.DeletedColorTag, temp, mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
                                 t.ColorTag = null;
                             }
                         }

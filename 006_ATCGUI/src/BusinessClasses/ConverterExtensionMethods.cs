@@ -13,9 +13,9 @@ namespace ATCGUI.BusinessClasses
         /// Profile IDs that are not in the given list are logged and skipped instead of failing the
         /// conversion.
         /// </summary>
-        public static Employee ToDbEmployee(this WcfDeviceEmployee wcfEmployee, System.Collections.Generic.List<Profile> profiles)
+        public static ATCGUI.Employee ToDbEmployee(this WcfDeviceEmployee wcfEmployee, System.Collections.Generic.List<Profile> profiles)
         {
-            Employee emp = new Employee();
+            ATCGUI.Employee emp = new ATCGUI.Employee();
             emp.EmployeeId = wcfEmployee.Id;
             // The employee number is always left empty here.
             emp.EmployeeNumber = "";

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using AlriTra.Barcode;
 
 namespace ATCGUI.BusinessClasses
 {

@@ -1,5 +1,4 @@
 using Microsoft.Practices.Composite.Presentation.Events;
-using Common.Drawers;
 using AlriTra.Common;
 
 namespace ATCGUI.BusinessClasses

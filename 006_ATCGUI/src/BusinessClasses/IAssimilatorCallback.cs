@@ -1,5 +1,3 @@
-using ATCGUI.Tools;
-using ATCGUI.ViewModels.DiagnosticTools;
 using AtcDataContracts;
 using System.Collections.Concurrent;
 

@@ -1,6 +1,3 @@
-using ATCGUI.CommandService;
-using ATCGUI.ContractWrappers;
-using ATCGUI.Tools;
 using AtcDataContracts;
 using System;
 using System.Collections.Generic;

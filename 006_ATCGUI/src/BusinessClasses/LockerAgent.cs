@@ -3,7 +3,6 @@ using DranoRio;
 using AlriTra.Common;
 using LockerHW;
 using Mediator;
-using MediatorMessages;
 using System.Collections.Generic;
 using Microsoft.Practices.Composite.Presentation.Events;
 

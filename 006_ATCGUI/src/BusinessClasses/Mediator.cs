@@ -1,6 +1,4 @@
 using AlriTra.Common;
-using AlriTra.Barcode;
-using AlriTra.BusinessClasses.Tools;
 using DranoRio;
 using DranoRio.DisplayClasses;
 

@@ -5,7 +5,6 @@ using AlriTraInit;
 using DranoRio;
 using AlriTra.Common;
 
-using ATCGUI.Views;
 
 using Microsoft.Practices.Composite.Events; // this is used to add the Composite Event Aggregator into our exising Prism Library
 
@@ -310,7 +309,7 @@ namespace ATCGUI.BusinessClasses
           EventLog eventt = new EventLog()
           {
             EventTime = time,
-            ActionId = (short)LogActions.LOG_SAVED_AUDIT_IMAGE,
+            ActionId = (short)LogActions.ArchiveImage,
             Drawer = drawer,
             EmployeeId = mMediator.CurrentEmployee.EmployeeId,
             Data = imagetype.ToString(),
@@ -581,7 +580,7 @@ namespace ATCGUI.BusinessClasses
 
       // The unexpected lock is recorded in the log before the GUI error is shown. During a lock
       // test it is neither logged nor shown as an error.
-      mMediator.CreateLogEvent(LogActions.LOG_UNEXPECTED_LOCK_COMPLETE); // make sure we record this!
+      mMediator.CreateLogEvent(LogActions.SpontaneousLock); // make sure we record this!
       mMediator.BoxEventAggregator.GetEvent<MediatorReportBoxError>().Publish(new MsgResponse() { Value = ReturnValue.LOCKED_WHEN_UNLOCKED_EXPECTED, Description = Common.Resources.GUIStrings.UnexpectedlyLocked, Buttons = ButtonOptions.OK });
     }
 
@@ -596,7 +595,7 @@ namespace ATCGUI.BusinessClasses
 
       // As with the unexpected lock, the event is logged first, and lock tests skip both the log
       // entry and the error.
-      mMediator.CreateLogEvent(LogActions.LOG_UNEXPECTED_UNLOCK_COMPLETE); // make sure we record this!
+      mMediator.CreateLogEvent(LogActions.SpontaneousUnlock); // make sure we record this!
       mMediator.BoxEventAggregator.GetEvent<MediatorReportBoxError>().Publish(new MsgResponse() { Value = ReturnValue.UNLOCKED_WHEN_LOCKED_EXPECTED, Description = Common.Resources.GUIStrings.UnexpectedlyUnlocked, Buttons = ButtonOptions.OK });
     }
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using DranoRio;
 using AlriTra.Common;
-using AlriTra.Barcode;
-using AlriTra.BusinessClasses.Tools;
 
 using Microsoft.Practices.Composite.Presentation.Events;
 

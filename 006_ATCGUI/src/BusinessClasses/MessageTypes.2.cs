@@ -1,5 +1,4 @@
 using System;
-using DataModel;
 using AlriTra.Common;
 using Microsoft.Practices.Composite.Presentation.Events;
 

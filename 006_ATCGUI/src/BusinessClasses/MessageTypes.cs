@@ -1,4 +1,3 @@
-using AlriTra.Barcode;
 using AlriTra.Common;
 
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Microsoft.Practices.Composite.Presentation.Events;
 using System;
-using Common.Drawers;
 
 namespace ATCGUI.BusinessClasses
 {

@@ -1,7 +1,5 @@
 using DranoRio;
 using ATCGUI.BusinessClasses;
-using ATCGUI.DisplayClasses;
-using ATCGUI.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -604,7 +602,7 @@ namespace ATCGUI.BusinessClasses
                             // dialog, not the logged-in user.
                             SessionValues sessionInfo = new SessionValues(prompt.VerifyingEmployee, mMediator.CurrentParentLocation, mMediator.CurrentChildLocation, mMediator.CurrentWorkOrder);
                             DateTime timeStamp = DateTime.UtcNow;
-                            mMediator.BoxEventAggregator.GetEvent<ReportLogEventList>().Publish(unverifiedTools.Select(t=>t.ToolInPocket.LogEvent(LogActions.ReturnedToolVerified, sessionInfo, null, timeStamp)).ToList());
+                            mMediator.BoxEventAggregator.GetEvent<ReportLogEventList>().Publish(unverifiedTools.Select(t=>t.ToolInPocket.LogEvent(LogActions.ToolReturnVerified, sessionInfo, null, timeStamp)).ToList());
                         }
                     }
                 }
@@ -700,8 +698,8 @@ namespace ATCGUI.BusinessClasses
                             otherTool.PocketId = pocket.ToolInPocket.PocketId;
                             pocket.ToolInPocket.PocketId = tempPocketId;
 
-                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ToolMoved, sessionInfo, otherTool.ToolId.ToString(), timeStamp));
-                            logs.Add(otherTool.LogEvent(LogActions.ToolSwap, sessionInfo, pocket.ToolInPocket.ToolId.ToString(), timeStamp));
+                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ToolPocketSwap, sessionInfo, otherTool.ToolId.ToString(), timeStamp));
+                            logs.Add(otherTool.LogEvent(LogActions.ToolPocketSwapPair, sessionInfo, pocket.ToolInPocket.ToolId.ToString(), timeStamp));
                         }
 
                         // Manage issuing and return of tools
@@ -713,7 +711,7 @@ namespace ATCGUI.BusinessClasses
                             if (pocket.ToolInPocket.EmployeeId == BoxTool.AnonymousEmployee)
                             {
                                 issuedToolCount++;
-                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.HasIssuedTool, sessionInfo, null, timeStamp));
+                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ToolIssued, sessionInfo, null, timeStamp));
                                 atcBoxContext.IssuedTools.AddObject(pocket.ToolInPocket.IssueToolToEmployee(sessionInfo, timeStamp));
 
                                 // Tools with an issue-warning status are collected for the summary
@@ -742,11 +740,11 @@ namespace ATCGUI.BusinessClasses
                             {
                                 if (pocket.ToolInPocket.EmployeeId != sessionInfo.EmployeeId)
                                 {
-                                    logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ReturnedOtherUserToolConfirm, sessionInfo, pocket.ToolInPocket.EmployeeId.ToString(), timeStamp));
+                                    logs.Add(pocket.ToolInPocket.LogEvent(LogActions.OtherUserToolReturnAccepted, sessionInfo, pocket.ToolInPocket.EmployeeId.ToString(), timeStamp));
                                 }
                             }
 
-                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.HasReturnedTool, sessionInfo, null, timeStamp));
+                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ToolReturned, sessionInfo, null, timeStamp));
                             pocket.ToolInPocket.ReturnTool();
 
                             // return bad detect flags?
@@ -788,7 +786,7 @@ namespace ATCGUI.BusinessClasses
                             if (!pocket.ToolInPocket.Statuses.Any(st => st.Status.Id == (int)AlriTra.Common.ToolState.WrongPocket))
                             {
                                 AddBadDetectStatusToToolDb(pocket.ToolInPocket, AlriTra.Common.ToolState.WrongPocket, atcBoxContext, timeStamp, sessionInfo);
-                                LogActions logAction = pocket.DetectionData.State == AlriTra.Common.DetectedState.Present ? LogActions.WrongToolDetect : (pocket.DetectionData.ColorTag != null ? LogActions.WrongTagDetected : LogActions.NoTagDetected);
+                                LogActions logAction = pocket.DetectionData.State == AlriTra.Common.DetectedState.Present ? LogActions.WrongTool : (pocket.DetectionData.ColorTag != null ? LogActions.IncorrectTag : LogActions.MissingTag);
                                 logs.Add(pocket.ToolInPocket.LogEvent(logAction, sessionInfo, null, timeStamp));
                                 AddBadDetectStatusAlert(pocket.ToolInPocket, AlriTra.Common.ToolState.WrongPocket, timeStamp, sessionInfo);
                                 pocket.ToolInPocket.UpdateToolStatusDisplay(atcBoxContext.Tools.First(t => t.ToolID == pocket.ToolInPocket.ToolId).ToolStatuses, mMediator.StatusTypeArray);
@@ -797,7 +795,7 @@ namespace ATCGUI.BusinessClasses
                         else if (pocket.ToolInPocket.Statuses.Any(st => st.Status.Id == (int)AlriTra.Common.ToolState.WrongPocket))
                         {
                             ClearBadDetectStatusFromToolDb(pocket.ToolInPocket, AlriTra.Common.ToolState.WrongPocket, atcBoxContext, timeStamp, sessionInfo);
-                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.WrongToolOrTagReturned, sessionInfo, null, timeStamp));
+                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.WrongToolCleared, sessionInfo, null, timeStamp));
                             ClearBadDetectStatusAlert(pocket.ToolInPocket, AlriTra.Common.ToolState.WrongPocket);
                             pocket.ToolInPocket.UpdateToolStatusDisplay(atcBoxContext.Tools.First(t => t.ToolID == pocket.ToolInPocket.ToolId).ToolStatuses, mMediator.StatusTypeArray);
                         }
@@ -1319,28 +1317,28 @@ namespace ATCGUI.BusinessClasses
                                 atcBoxContext.IssuedTools.DeleteObject(issued);
                             }
 
-                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.HasReturnedTool, sessionInfo, null, timeStamp));
+                            logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ToolReturned, sessionInfo, null, timeStamp));
                             if (pocket.NotConfirmedForOtherUser)
                             {
-                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ReturnedOtherUserToolConfirmReject, sessionInfo, null, timeStamp));
+                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.OtherUserToolReturnDeclined, sessionInfo, null, timeStamp));
                             }
                             if (pocket.NotVerified)
                             {
-                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ReturnedToolVerifyReject, sessionInfo, null, timeStamp));
+                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ToolReturnNotVerified, sessionInfo, null, timeStamp));
                             }
 
                             // An unresolved pocket is logged with the same reject action as a
                             // failed verification.
                             if (!pocket.Confirmed)
                             {
-                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ReturnedToolVerifyReject, sessionInfo, null, timeStamp));
+                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.ToolReturnNotVerified, sessionInfo, null, timeStamp));
                             }
 
                             pocket.ToolInPocket.ReturnTool();
                             if (!pocket.ToolInPocket.Statuses.Any(st => st.Status.Id == (int)AlriTra.Common.ToolState.IncorrectPocketVerification))
                             {
                                 AddBadDetectStatusToToolDb(pocket.ToolInPocket, AlriTra.Common.ToolState.IncorrectPocketVerification, atcBoxContext, timeStamp, sessionInfo);
-                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.WrongDetectOverride, sessionInfo, AlriTra.Common.ToolState.IncorrectPocketVerification.ToString(), timeStamp));
+                                logs.Add(pocket.ToolInPocket.LogEvent(LogActions.WrongTool, sessionInfo, AlriTra.Common.ToolState.IncorrectPocketVerification.ToString(), timeStamp));
                                 AddBadDetectStatusAlert(pocket.ToolInPocket, AlriTra.Common.ToolState.IncorrectPocketVerification, timeStamp, sessionInfo);
                                 pocket.ToolInPocket.UpdateToolStatusDisplay(atcBoxContext.Tools.First(t => t.ToolID == pocket.ToolInPocket.ToolId).ToolStatuses, mMediator.StatusTypeArray);
                             }

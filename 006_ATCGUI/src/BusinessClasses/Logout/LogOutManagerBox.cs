@@ -152,7 +152,7 @@ namespace ATCGUI.BusinessClasses.Logout
                 if ( mMediator.Box.AllDrawersClosed )
                 {
                     Log.Write( "All drawers closed, logging user out" );
-                    mMediator.CreateLogEvent( LogActions.AutoLogOut, (string)null );
+                    mMediator.CreateLogEvent( LogActions.AutoLogout, (string)null );
                     mMediator.PlaySound( SoundFiles.LogOut );
                     mMediator.LogOutUser( false, false ); // no keep alive at autologout, not clean
                     return;
@@ -162,7 +162,7 @@ namespace ATCGUI.BusinessClasses.Logout
                 if ( mMediator.LogoutAfterDrawerOpenTimeout )
                 {
                     Log.Write( "LogoutAfterDrawerOpenTimeout, logging user out" );
-                    mMediator.CreateLogEvent( LogActions.AutoLogOut, (string)null );
+                    mMediator.CreateLogEvent( LogActions.AutoLogout, (string)null );
                     mMediator.PlaySound( SoundFiles.LogOut );
                     mMediator.LogOutUser( false, false ); // no keep alive at autologout, not clean
                     return;
@@ -263,7 +263,7 @@ namespace ATCGUI.BusinessClasses.Logout
 
         private void OnLockBoxCmdResponse( MsgResponse response )
         {
-            if ( response.Value == ReturnValue.NoError )
+            if ( MediatorGUI.IsSuccess( response.Value ) )
             {
                 mMediator.BoxEventAggregator.GetEvent<BoxSecuredResult>()
                     .Publish( true );
@@ -275,7 +275,7 @@ namespace ATCGUI.BusinessClasses.Logout
                     // Swaps in the locked employee's permissions once the box is secured during
                     // logout.
                     mMediator.CurrentEmployee.TaskPermissions = mMediator.LockedEmployee.TaskPermissions;
-                    mMediator.CreateLogEvent( LogActions.UserLoggedOut );
+                    mMediator.CreateLogEvent( LogActions.BoxLocked );
                 }
             }
 

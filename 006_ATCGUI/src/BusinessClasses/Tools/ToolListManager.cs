@@ -189,7 +189,7 @@ namespace ATCGUI.BusinessClasses.Tools
 
         private void RefreshDateSensitiveToolStatus()
         {
-            HandleMaintenanceRefresh(MaintenanceTypes.Cal);
+            HandleMaintenanceRefresh(MaintenanceTypes.Calibration);
             HandleMaintenanceRefresh(MaintenanceTypes.Inspection);
         }
 
@@ -201,14 +201,14 @@ namespace ATCGUI.BusinessClasses.Tools
 
             switch (targetType)
             {
-                case MaintenanceTypes.Cal:
+                case MaintenanceTypes.Calibration:
                     alertType = ReturnValue.CalibrationOverdue;
-                    targetStatusId = (int)ToolStatusCodes.CalibrationOverdue; // 9
+                    targetStatusId = (int)ToolState.CALIBRATION_OVERDUE;
                     toolProperty = GUIStrings.ToolState_CalibrationOverdue;
                     break;
                 case MaintenanceTypes.Inspection:
                     alertType = ReturnValue.InspectionOverdue;
-                    targetStatusId = (int)ToolStatusCodes.InspectionOverdue; // 10
+                    targetStatusId = (int)ToolState.INSPECTION_OVERDUE;
                     toolProperty = GUIStrings.ToolState_InspectionOverdue;
                     break;
                 default:
@@ -268,7 +268,7 @@ namespace ATCGUI.BusinessClasses.Tools
                         display.Statuses.Add(new InventoryStatusDisplay(statusTypeDisplay, null, dueDateInUtc));
                         display.RefreshStatusString();
                     }
-                    if (targetType == MaintenanceTypes.Cal)
+                    if (targetType == MaintenanceTypes.Calibration)
                     {
                         display.OutOfCal = true;
                     }
@@ -288,7 +288,7 @@ namespace ATCGUI.BusinessClasses.Tools
                     var display = mToolDisplayList.FirstOrDefault(t => t.ToolId == nonStaleAlert.ToolID);
                     if (display != null)
                     {
-                        if (targetType == MaintenanceTypes.Cal)
+                        if (targetType == MaintenanceTypes.Calibration)
                         {
                             display.OutOfCal = false;
                         }
@@ -518,7 +518,7 @@ namespace ATCGUI.BusinessClasses.Tools
 
                             // A null due date only removes the existing record, so the tool is
                             // left with no maintenance entries.
-                            UpdateMaintenance(dbTool, MaintenanceTypes.Cal, null);
+                            UpdateMaintenance(dbTool, MaintenanceTypes.Calibration, null);
                             UpdateMaintenance(dbTool, MaintenanceTypes.Inspection, null);
 
                             context.SaveChanges();
@@ -560,7 +560,7 @@ namespace ATCGUI.BusinessClasses.Tools
                             // Returns true whenever any status change was processed, which decides
                             // below whether a status log event is reported.
                             statusUpdated = UpdateToolStatuses(wcfTool.StatusUpdates, dbTool, context);
-                            UpdateMaintenance(dbTool, MaintenanceTypes.Cal, wcfTool.CalibrationDate);
+                            UpdateMaintenance(dbTool, MaintenanceTypes.Calibration, wcfTool.CalibrationDate);
                             UpdateMaintenance(dbTool, MaintenanceTypes.Inspection, wcfTool.InspectionDate);
                         }
 
@@ -578,7 +578,7 @@ namespace ATCGUI.BusinessClasses.Tools
                     mMediator.BoxEventAggregator.GetEvent<ReportLogEvent>().Publish(
                         new EventLog()
                         {
-                            ActionId = (int)EventLogTypes.StatusUpdate,
+                            ActionId = (int)LogActions.StatusSyncSignal,
                             EventTime = DateTime.UtcNow
                         });
                 }
@@ -744,7 +744,7 @@ namespace ATCGUI.BusinessClasses.Tools
                 foreach (WcfToolStatusChange update in statusChanges)
                 {
                     // these have special treatment
-                    if ((update.Status.Status != (int)ToolStatusCodes.CalibrationOverdue) && (update.Status.Status != (int)ToolStatusCodes.InspectionOverdue) || !update.Effect)
+                    if ((update.Status.Status != (int)ToolState.CALIBRATION_OVERDUE) && (update.Status.Status != (int)ToolState.INSPECTION_OVERDUE) || !update.Effect)
                     {
                         statusUpdated = true;
 
@@ -754,7 +754,7 @@ namespace ATCGUI.BusinessClasses.Tools
                             // The employee id is stored only when that employee exists in the
                             // local Employees table. Otherwise it is null and the alert shows an
                             // empty name.
-                            Employee statusEmployee = context.Employees.Where(d => d.EmployeeId == update.Status.EmployeeId).FirstOrDefault();
+                            ATCGUI.Employee statusEmployee = context.Employees.Where(d => d.EmployeeId == update.Status.EmployeeId).FirstOrDefault();
                             int? statusEmployeeId = statusEmployee == null ? (int?)null : update.Status.EmployeeId;
 
                             dbTool.ToolStatuses.Add(
@@ -764,8 +764,8 @@ namespace ATCGUI.BusinessClasses.Tools
                                     StatusId = update.Status.Status,
                                     ToolId = update.ToolId,
                                     DateApplied = update.Status.DateEffective,
-                                    Notify = (int)NotifyState.UiConfirmed,
-                                    State = update.Effect ? (int)ToolStatusState.Active : (int)ToolStatusState.NotActive
+                                    Notify = (int)ToolStatusNotificationStates.NotifyAcknowledged,
+                                    State = update.Effect ? (int)ToolStatusStates.Present : (int)ToolStatusStates.Returned
                                 });
 
                             // A new status raises an alert only if its status type has
@@ -782,24 +782,24 @@ namespace ATCGUI.BusinessClasses.Tools
                             // Effect false acts only on Unknown entries.
                             if (update.Effect)
                             {
-                                if (existingEntry.State == (int)ToolStatusState.NotActive)
+                                if (existingEntry.State == (int)ToolStatusStates.Returned)
                                 {
-                                    existingEntry.Notify = (int)NotifyState.UiConfirmed;
+                                    existingEntry.Notify = (int)ToolStatusNotificationStates.NotifyAcknowledged;
                                     existingEntry.DateApplied = update.Status.DateEffective;
-                                    Employee statusEmployee = context.Employees.Where(d => d.EmployeeId == update.Status.EmployeeId).FirstOrDefault();
+                                    ATCGUI.Employee statusEmployee = context.Employees.Where(d => d.EmployeeId == update.Status.EmployeeId).FirstOrDefault();
                                     AddAlertDispatcher(new AlertItem(mMediator.GetStatusType(update.Status.Status), dbTool.Drawer, existingEntry.EmployeeId, existingEntry.EmployeeId == null || statusEmployee == null ? "" : statusEmployee.EmployeeName, dbTool.PartNumber, dbTool.ToolID, update.Status.DateEffective));
                                 }
-                                else if (existingEntry.State == (int)ToolStatusState.Unknown)
+                                else if (existingEntry.State == (int)ToolStatusStates.Unknown)
                                 {
-                                    existingEntry.Notify = (int)NotifyState.UiConfirmed;
-                                    existingEntry.State = (int)ToolStatusState.Active;
+                                    existingEntry.Notify = (int)ToolStatusNotificationStates.NotifyAcknowledged;
+                                    existingEntry.State = (int)ToolStatusStates.Present;
                                 }
                             }
-                            else if (existingEntry.State == (int)ToolStatusState.Unknown)
+                            else if (existingEntry.State == (int)ToolStatusStates.Unknown)
                             {
                                 // Was active - clear, inactivity notify service
-                                existingEntry.State = (int)ToolStatusState.NotActive;
-                                existingEntry.Notify = (int)NotifyState.UiConfirmed;
+                                existingEntry.State = (int)ToolStatusStates.Returned;
+                                existingEntry.Notify = (int)ToolStatusNotificationStates.NotifyAcknowledged;
 
                                 // Clear any alerts
                                 var alertsToRemove = mMediator.SystemAlerts.Where(a => a.AlertType == ReturnValue.WrongToolRemoved && a.ToolID == update.ToolId).ToList();
@@ -820,7 +820,7 @@ namespace ATCGUI.BusinessClasses.Tools
 
                                 // This one is special
                                 // Assume some intelligence that Tool would be removed promptly.
-                                if (existingEntry.StatusId == (int)ToolStatusCodes.NoReturnAlertTriggered && mMediator.Box != null)
+                                if (existingEntry.StatusId == (int)ToolState.NOT_RETURNED && mMediator.Box != null)
                                 {
                                     // Tool.Drawer is one-based while the box counter takes a
                                     // zero-based index, so drawer 3 decrements index 2.
@@ -979,7 +979,7 @@ namespace ATCGUI.BusinessClasses.Tools
                 // Deactivated tools not handled here
                 using (AtcBoxEntities context = new AtcBoxEntities(mMediator.DbConnection))
                 {
-                    List<ToolStatus> toolStatuses = context.ToolStatuses.Include("Tool").Include("Employee").Where(s => s.StatusType.GenerateAlert && s.State != (int)ToolStatusState.NotActive).ToList();
+                    List<ToolStatus> toolStatuses = context.ToolStatuses.Include("Tool").Include("Employee").Where(s => s.StatusType.GenerateAlert && s.State != (int)ToolStatusStates.Returned).ToList();
 
                     foreach (ToolStatus toolStatus in toolStatuses)
                     {

@@ -5,7 +5,6 @@ using System.Text;
 using DranoRio;
 using Common.Resources;
 using AlriTra.Common;
-using AlriTra.Common.EF.ConfigFile;
 using Microsoft.Practices.Composite.Presentation.Events;
 using BoxComposite = Microsoft.Practices.Composite.Presentation.Events;
 

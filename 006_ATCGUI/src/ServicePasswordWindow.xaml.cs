@@ -7,7 +7,6 @@ using System.Windows.Input;
 using AlriTra.Common;
 using System.Timers;
 using Common;
-using ATCGUI.Properties;
 using Microsoft.Practices.Composite.Presentation.Events;
 
 
@@ -65,7 +64,7 @@ namespace ATCGUI
         {
             if (Encryption.DesEncrypt(passwordBox1.Password) == mMediator.ServiceMenuAccess)
             {
-                mMediator.CreateLogEvent(DranoRio.LogActions.ValidServicePasswordEntered, null);
+                mMediator.CreateLogEvent(DranoRio.LogActions.ServicePassword, null);
                 WindowTitle = Common.Resources.GUIStrings.EnterServiceScreenPassword;
                 mMediator.BoxEventAggregator.GetEvent<MediatorServicePasswordValid>().Publish(new object());
                 this.Visibility = System.Windows.Visibility.Collapsed;
@@ -106,7 +105,7 @@ namespace ATCGUI
       
         private void HandleFailedAttempt()
         {
-            mMediator.CreateLogEvent(DranoRio.LogActions.InvalidServicePasswordEntered, null);
+            mMediator.CreateLogEvent(DranoRio.LogActions.ServicePasswordFailed, null);
                         
             WindowTitle = Common.Resources.GUIStrings.InvalidServicePassword;
 

@@ -9,7 +9,6 @@ using ATCGUI.BusinessClasses;
 using DranoRio;
 using Microsoft.Practices.Composite.Presentation.Events;
 
-using Common = AlriTra.Common;
 using ResourceHelper = Common.Resources;
  
 
@@ -415,7 +414,7 @@ namespace ATCGUI
                     // fill 14.
                     if (ToolBoxSlotHeight != 14 && CustomIsChecked)
                     {
-                        Common.Log.Write(Common.Log.Type.warn,
+                        AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.warn,
                             "User is proceeding with non-standard drawer slot configuration of {0} slots", ToolBoxSlotHeight);
                     }
                     // Closes the slot-height popup, whose IsOpen is bound to this toggle.
@@ -510,22 +509,22 @@ namespace ATCGUI
             switch (theButtonName)
             {
                 case "Custom2Inch":
-                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)Common.DrawerHeightPositions.TwoInchDrawerPosition));
+                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)AlriTra.Common.DrawerHeightPositions.TwoInchDrawerPosition));
                     break;
                 case "Custom4Inch":
-                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)Common.DrawerHeightPositions.FourInchDrawerPosition));
+                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)AlriTra.Common.DrawerHeightPositions.FourInchDrawerPosition));
                     break;
                 case "Custom6Inch":
-                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)Common.DrawerHeightPositions.SixInchDrawerPosition));
+                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)AlriTra.Common.DrawerHeightPositions.SixInchDrawerPosition));
                     break;
                 case "Custom8Inch":
-                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)Common.DrawerHeightPositions.EightInchDrawerPosition));
+                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)AlriTra.Common.DrawerHeightPositions.EightInchDrawerPosition));
                     break;
                 case "Custom10Inch":
-                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)Common.DrawerHeightPositions.TenInchDrawerPosition));
+                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)AlriTra.Common.DrawerHeightPositions.TenInchDrawerPosition));
                     break;
                 case "Custom12Inch":
-                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)Common.DrawerHeightPositions.TwelfeInchDrawerPosition));
+                    DrawerConfig.Add(new DrawerRectangle(DrawerConfig.Count, (int)AlriTra.Common.DrawerHeightPositions.TwelfeInchDrawerPosition));
                     break;
                 case "CustomRemove":
                     // Remove takes only the last drawer and does nothing on an empty stack.
@@ -570,34 +569,34 @@ namespace ATCGUI
             // 4, so only sizes whose position value is at most 4 stay enabled.
             var availableHeight = ToolBoxSlotHeight - constructedHeight;
 
-            Custom12Inch.IsEnabled = availableHeight >= (int)Common.DrawerHeightPositions.TwelfeInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
-            Custom10Inch.IsEnabled = availableHeight >= (int)Common.DrawerHeightPositions.TenInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
-            Custom8Inch.IsEnabled = availableHeight >= (int)Common.DrawerHeightPositions.EightInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
-            Custom6Inch.IsEnabled = availableHeight >= (int)Common.DrawerHeightPositions.SixInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
-            Custom4Inch.IsEnabled = availableHeight >= (int)Common.DrawerHeightPositions.FourInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
-            Custom2Inch.IsEnabled = availableHeight >= (int)Common.DrawerHeightPositions.TwoInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
+            Custom12Inch.IsEnabled = availableHeight >= (int)AlriTra.Common.DrawerHeightPositions.TwelfeInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
+            Custom10Inch.IsEnabled = availableHeight >= (int)AlriTra.Common.DrawerHeightPositions.TenInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
+            Custom8Inch.IsEnabled = availableHeight >= (int)AlriTra.Common.DrawerHeightPositions.EightInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
+            Custom6Inch.IsEnabled = availableHeight >= (int)AlriTra.Common.DrawerHeightPositions.SixInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
+            Custom4Inch.IsEnabled = availableHeight >= (int)AlriTra.Common.DrawerHeightPositions.FourInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
+            Custom2Inch.IsEnabled = availableHeight >= (int)AlriTra.Common.DrawerHeightPositions.TwoInchDrawerPosition && constructedStacks <= MAX_DRAWER_POSITION_SIZE;
         }
 
         /// This is the innvoke method for the aggregator event.
         /// post actions for state determination in middleware
-        private void OnCalStatusUpdate(Common.CalMessage message)
+        private void OnCalStatusUpdate(AlriTra.Common.CalMessage message)
         {
             // Runs on the UI thread (ThreadOption.UIThread). Messages that arrive in any other
             // state are dropped and not listed.
             if (ProcessState == DefineSystemStates.WaitForProcess)
             {
-                if (message.Type == Common.CalMessageType.ErrorMessage)
+                if (message.Type == AlriTra.Common.CalMessageType.ErrorMessage)
                 {
                     // In WaitForProcess, Next closes the window, so this lets the user leave; Back
                     // stays disabled.
                     EnableNext = true;
                     UserInstructions = ResourceHelper.GUIStrings.ProcessError;
-                    Common.Log.Write("Define system process got error message from middleware {0}", message.Message);
+                    AlriTra.Common.Log.Write("Define system process got error message from middleware {0}", message.Message);
                     mMediator.CreateLogEvent(LogActions.DefineSystemWindowProcessError);
-                    mMediator.BoxEventAggregator.GetEvent<MediatorReportSystemInitializationStatus>().Publish(new MsgResponse { Description = ResourceHelper.GUIStrings.ConfigurationRequired, Value = Common.ReturnValue.SYSINIT_NO });
+                    mMediator.BoxEventAggregator.GetEvent<MediatorReportSystemInitializationStatus>().Publish(new MsgResponse { Description = ResourceHelper.GUIStrings.ConfigurationRequired, Value = AlriTra.Common.ReturnValue.SYSINIT_NO });
                 }
 
-                if (message.Type == Common.CalMessageType.SuccessMessage)
+                if (message.Type == AlriTra.Common.CalMessageType.SuccessMessage)
                 {
                     // log the drawers that are no longer part of the new definition
                     for (int delRoll = mNewSystemDefinition.nDrawers + 1; delRoll <= mOldMaxDrawerNumber; delRoll++)
@@ -611,8 +610,8 @@ namespace ATCGUI
                     ShowUserCancelOptions = false;
                     EnableNext = true;
                     UserInstructions = ResourceHelper.GUIStrings.ConfigComplete;
-                    mMediator.CreateLogEvent(LogActions.DefineSystemWindowProcessComplete);
-                    Common.Log.Write("Define system process got finished message from middleware {0}", message.Message);
+                    mMediator.CreateLogEvent(LogActions.SystemConfigurationCompleted);
+                    AlriTra.Common.Log.Write("Define system process got finished message from middleware {0}", message.Message);
                 }
 
 
@@ -766,7 +765,7 @@ namespace ATCGUI
             EnableBack = false;
 
             // post the configuration 
-            var config = new Common.CameraSystemConfig();
+            var config = new AlriTra.Common.CameraSystemConfig();
             config.cameraCount = mNewSystemDefinition.nCameras;
             config.drawerCount = mNewSystemDefinition.nDrawers;
             config.drawerPositions = new Byte[config.drawerCount];
@@ -779,7 +778,7 @@ namespace ATCGUI
 
            
             mMediator.BoxEventAggregator.GetEvent<MediatorStartConfiguration>().Publish(config);
-            mMediator.CreateLogEvent(LogActions.DefineSystemWindowSendConfigStarted);
+            mMediator.CreateLogEvent(LogActions.SystemConfigurationStarted);
 
         }
 

@@ -1,0 +1,5 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("ATCGUI")]
+[assembly: AssemblyVersion("8.12.0.0")]
+[assembly: AssemblyFileVersion("8.12.0.0")]
