@@ -203,12 +203,12 @@ namespace ATCGUI.BusinessClasses.Tools
             {
                 case MaintenanceTypes.Calibration:
                     alertType = ReturnValue.CalibrationOverdue;
-                    targetStatusId = (int)ToolState.CALIBRATION_OVERDUE;
+                    targetStatusId = (int)ToolState.CALIBRATION_OVERDUE; // 9
                     toolProperty = GUIStrings.ToolState_CalibrationOverdue;
                     break;
                 case MaintenanceTypes.Inspection:
                     alertType = ReturnValue.InspectionOverdue;
-                    targetStatusId = (int)ToolState.INSPECTION_OVERDUE;
+                    targetStatusId = (int)ToolState.INSPECTION_OVERDUE; // 10
                     toolProperty = GUIStrings.ToolState_InspectionOverdue;
                     break;
                 default:
