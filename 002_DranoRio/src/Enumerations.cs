@@ -100,7 +100,11 @@ namespace DranoRio
     {
         AlwaysOpen,
         AutoLock,
-        TimedClose
+        TimedClose,
+        // The service's (007) names for the same three behaviours.
+        Off = AlwaysOpen,
+        LegacyWarning = AutoLock,
+        SkipQuestions = TimedClose,
     }
 
     /// <summary>
@@ -121,7 +125,13 @@ namespace DranoRio
     {
         ATC = 0,
         DOMAIN = 1,
-        WINDOWS = 2
+        WINDOWS = 2,
+        // The service's (007) names: AtcAuth and the domain (AD/NT) and Windows modes, and NoAuth (no password).
+        AtcAuth = ATC,
+        Ad = DOMAIN,
+        NtAuth = DOMAIN,
+        WindowsAuthentication = WINDOWS,
+        NoAuth = 3,
     }
 
     namespace DisplayClasses

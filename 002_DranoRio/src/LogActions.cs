@@ -463,5 +463,15 @@ namespace DranoRio
         ScheduledReportTimeChanged = 0x00007807,
         ScheduledReportFilterChanged = 0x00007808,
         #endregion reports
+        // Members the service (007) logs that had no code yet, each given an unused value in its group.
+        LicenseFileUploadedSuccessfully = 27,
+        LicenseFileModifiedSuccessfully = 28,
+        LicenseFileUploadFailure = 29,
+        LicenseFileModifiedFailure = 30,
+        BoxLogOutWarningChanged = 0x00001027,
+        ToolTagConflict = 0x00001818,
+        ToolColorTagRemove = 0x0000201B,
+        EditEmployeeGeneral = 0x00002829,
+        UserGroupLogOutWarningChanged = 0x0000301A,
     }
 }

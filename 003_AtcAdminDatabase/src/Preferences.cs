@@ -42,6 +42,15 @@ namespace AtcAdminDatabase
         /// </summary>
         public bool IsSystemFipsCompliant { get; set; }
 
+        // What an admin console knows of its service: the version comes with the preferences at connect.
+        [XmlIgnore]
+        public string ServiceVersion { get; set; }
+        [XmlIgnore]
+        public bool IsServiceConnectedToDb { get; set; }
+        public int ServiceId { get; set; }
+        public int InspectionLeadTime { get; set; }
+        public int CalibrationLeadTime { get; set; }
+
         public static Preferences LoadFromXml(string fileName)
         {
             var serializer = new XmlSerializer(typeof(Preferences));
@@ -64,7 +73,33 @@ namespace AtcAdminDatabase
                 DatabaseUser = AdminDatabaseUser,
                 DatabasePassword = AdminDatabasePassword,
                 AtcServiceStreamingPort = AtcServiceStreamingPort,
+                // the release this service runs, as it reports it to devices (heartbeat, GetSoftwareVersion)
+                ServiceVersion = "8.10.2.0",
+                ServiceName = ServiceName,
+                AtcServicePort = AtcServicePort,
+                FileServerPath = FileServerPath,
+                UseServiceForDbCalls = UseServiceForDbCalls,
+                UseServiceAsTimeServer = UseServiceAsTimeServer,
             };
+        }
+
+        /// <summary>
+        /// An admin console's copy of its service's preferences (ToWcf on the service's side); a
+        /// database user and password given here replace the ones the service sent.
+        /// </summary>
+        public void LoadFromWcfPreferences(WcfPreferences data, string databaseUser, string databasePassword)
+        {
+            DatabaseServer = data.DatabaseServer;
+            DatabaseName = data.DatabaseName;
+            DatabaseUser = databaseUser ?? data.DatabaseUser;
+            DatabasePassword = databasePassword ?? data.DatabasePassword;
+            AtcServiceStreamingPort = data.AtcServiceStreamingPort;
+            ServiceVersion = data.ServiceVersion;
+            ServiceName = data.ServiceName;
+            AtcServicePort = data.AtcServicePort;
+            FileServerPath = data.FileServerPath;
+            UseServiceForDbCalls = data.UseServiceForDbCalls;
+            UseServiceAsTimeServer = data.UseServiceAsTimeServer;
         }
 
         /// <summary>

@@ -60,7 +60,11 @@ namespace AtcDataContracts
         ToolUpdate,
         ATC_FAULT_ACCESS_DENIED,
         ATC_FAULT_INVALID_ATTRIBUTE_CHANGE,
-        ATC_FAULT_INVALID_TOOL_IDENTIFIER
+        ATC_FAULT_INVALID_TOOL_IDENTIFIER,
+        Unhandled = UnhandledException,
+        InvalidCredential,
+        InsufficientPrivileges,
+        DatabaseFailure,
     }
 
     /// <summary>
@@ -77,7 +81,21 @@ namespace AtcDataContracts
         ExceptionThrown,
         InvalidPassword,
         NoDomains,
-        NoAdminAccess
+        NoAdminAccess,
+        // The service's (007) names for the same results, and two of its own.
+        Success = Authenticated,
+        AcceptedUser = Authenticated,
+        AuthenticationSuccessful = Authenticated,
+        BadPass = BadNameOrPassword,
+        BadUser = AuthenticatedButNotInSystem,
+        Deactivated = EmployeeIsDeactivated,
+        PasswordChangeRequired = ForcePasswordChange,
+        UserPasswordChangeRequired = ForcePasswordChange,
+        Unknown = ExceptionThrown,
+        CommunicationError = NoDomains,
+        ToolOuttOnlyUser = NoAdminAccess,
+        ChangePasswordDenied = 9,
+        ChangeCurrentPassword = 10,
     }
 
     public enum SystemIssues

@@ -164,8 +164,8 @@ namespace AtcDataContracts
     }
 
     /// <summary>
-    /// The service's preferences an admin console needs: the database it may read directly and
-    /// the service's streaming port.
+    /// The service's preferences an admin console needs: the database it may read directly, the
+    /// service's ports, name and version, and whether reads go through the service.
     /// </summary>
     [Serializable]
     [DataContract]
@@ -181,5 +181,17 @@ namespace AtcDataContracts
         public string DatabasePassword { get; set; }
         [DataMember]
         public int AtcServiceStreamingPort { get; set; }
+        [DataMember]
+        public string ServiceVersion { get; set; }
+        [DataMember]
+        public string ServiceName { get; set; }
+        [DataMember]
+        public int AtcServicePort { get; set; }
+        [DataMember]
+        public string FileServerPath { get; set; }
+        [DataMember]
+        public bool UseServiceForDbCalls { get; set; }
+        [DataMember]
+        public bool UseServiceAsTimeServer { get; set; }
     }
 }

@@ -7,7 +7,6 @@ using System.Text;
 using System.Transactions;
 using System.Timers;
 using AtcDataContracts;
-using AtcSystemService.Properties;
 using AtcAdminDatabase;
 using Common;
 using AlriTra.Common;
@@ -18,7 +17,6 @@ using DranoRio;
 using System.Xml.Serialization;
 using Ionic.Zip;
 using System.DirectoryServices.AccountManagement;
-using AlriTra.Common.Messages;
 using System.Diagnostics.Contracts;
 
 
@@ -36,8 +34,8 @@ namespace AtcSystemService
             // Status Type languages
             foreach (Languages lang in Enum.GetValues(typeof(Languages)).Cast<Languages>())
             {
-                eventLogs = StatusTypeNameAddUpdateEventLogs(LogActions.StatusTypeCommonNameUpdated, original.NameCommon, update.NameCommon, lang, dt, respEmpId, eventLogs);
-                eventLogs = StatusTypeNameAddUpdateEventLogs(LogActions.StatusTypeAbbreviationUpdated, original.NameAbbreviation, update.NameAbbreviation, lang, dt, respEmpId, eventLogs);
+                eventLogs = StatusTypeNameAddUpdateEventLogs(LogActions.StatusTypeNameCommonChanged, original.NameCommon, update.NameCommon, lang, dt, respEmpId, eventLogs);
+                eventLogs = StatusTypeNameAddUpdateEventLogs(LogActions.StatusTypeNameAbbreviationChanged, original.NameAbbreviation, update.NameAbbreviation, lang, dt, respEmpId, eventLogs);
             }
 
             // Misc Status Type updates
@@ -45,7 +43,7 @@ namespace AtcSystemService
             {
                 eventLogs.Add(new WcfEventLog
                 {
-                    ActionId = (int)LogActions.StatusTypeBackgroundColorUpdated,
+                    ActionId = (int)LogActions.StatusTypeBackgroundColorChanged,
                     EventTime = dt,
                     EmployeeId = respEmpId,
                     Data = $"{update.NameCommon.EN}: {original.BackgroundColor}{CHANGE_SYMBOL}{update.BackgroundColor}"
@@ -56,7 +54,7 @@ namespace AtcSystemService
             {
                 eventLogs.Add(new WcfEventLog
                 {
-                    ActionId = (int)(update.BlockSetWhenPresent ? LogActions.StatusTypeBlockSetEnabled : LogActions.StatusTypeBlockSetDisabled),
+                    ActionId = (int)(update.BlockSetWhenPresent ? LogActions.StatusTypeBlockSetWhenPresentEnabled : LogActions.StatusTypeBlockSetWhenPresentDisabled),
                     EventTime = dt,
                     EmployeeId = respEmpId,
                     Data = $"{update.NameCommon.EN}"
@@ -67,7 +65,7 @@ namespace AtcSystemService
             {
                 eventLogs.Add(new WcfEventLog
                 {
-                    ActionId = (int)(update.GenerateAlert ? LogActions.StatusTypeAlertEnabled : LogActions.StatusTypeAlertDisabled),
+                    ActionId = (int)(update.GenerateAlert ? LogActions.StatusTypeGenerateAlertEnabled : LogActions.StatusTypeGenerateAlertDisabled),
                     EventTime = dt,
                     EmployeeId = respEmpId,
                     Data = $"{update.NameCommon.EN}"
@@ -78,7 +76,7 @@ namespace AtcSystemService
             {
                 eventLogs.Add(new WcfEventLog
                 {
-                    ActionId = (int)(update.HideIssuedToolState ? LogActions.StatusTypeHideIssuedStatusEnabled : LogActions.StatusTypeHideIssuedStatusDisabled),
+                    ActionId = (int)(update.HideIssuedToolState ? LogActions.StatusTypeHideIssuedToolStateEnabled : LogActions.StatusTypeHideIssuedToolStateDisabled),
                     EventTime = dt,
                     EmployeeId = respEmpId,
                     Data = $"{update.NameCommon.EN}"
@@ -111,7 +109,7 @@ namespace AtcSystemService
             {
                 eventLogs.Add(new WcfEventLog
                 {
-                    ActionId = (int)(update.ReturnClearPrompt ? LogActions.StatusTypeClearOnReturnPromptEnabled : LogActions.StatusTypeClearOnReturnPromptDisabled),
+                    ActionId = (int)(update.ReturnClearPrompt ? LogActions.StatusTypeReturnClearPromptEnabled : LogActions.StatusTypeReturnClearPromptDisabled),
                     EventTime = dt,
                     EmployeeId = respEmpId,
                     Data = $"{update.NameCommon.EN}"
@@ -155,7 +153,7 @@ namespace AtcSystemService
             {
                 eventLogs.Add(new WcfEventLog
                 {
-                    ActionId = (int)(update.ToolCribEnabled ? LogActions.StatusTypeCribEnabled : LogActions.StatusTypeCribDisabled),
+                    ActionId = (int)(update.ToolCribEnabled ? LogActions.StatusTypeToolCribEnabled : LogActions.StatusTypeToolCribDisabled),
                     EventTime = dt,
                     EmployeeId = respEmpId,
                     Data = $"{update.NameCommon.EN}"
@@ -234,7 +232,7 @@ namespace AtcSystemService
             // Create event logs for cleared statuses
             List<WcfEventLog> clearLogs = updatedTools.Select(t => new WcfEventLog
                 {
-                    ActionId = (int)LogActions.ToolStatusCleared,
+                    ActionId = (int)LogActions.StatusUpdateAdminClear,
                     Data = update.NameCommon.EN,
                     Drawer = t.Drawer,
                     EmployeeId = responsibleEmployeeId,
@@ -366,7 +364,7 @@ namespace AtcSystemService
             {
                 eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                 {
-                    ActionId = (int)LogActions.ZoneCreated,
+                    ActionId = (int)LogActions.ZoneAdded,
                     EventTime = dt,
                     EmployeeId = respEmpId,
                     Data = update.Name
@@ -378,7 +376,7 @@ namespace AtcSystemService
                 {
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                     {
-                        ActionId = (int)LogActions.ZoneNameUpdated,
+                        ActionId = (int)LogActions.ZoneNameChanged,
                         EventTime = dt,
                         EmployeeId = respEmpId,
                         Data = $"{original.Name}{CHANGE_SYMBOL}{update.Name}"
@@ -393,7 +391,7 @@ namespace AtcSystemService
                 {
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                     {
-                        ActionId = (int)LogActions.ZoneDescriptionUpdated,
+                        ActionId = (int)LogActions.ZoneDescriptionChanged,
                         EventTime = dt,
                         EmployeeId = respEmpId,
                         Data = $"{update.Name}: {original.Description}{CHANGE_SYMBOL}{update.Description}"

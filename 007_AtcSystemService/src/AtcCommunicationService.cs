@@ -314,12 +314,12 @@ namespace AtcSystemService
 
                 foreach (CombinedMaintenance mainItem in tool.CombinedMaintenances)
                 {
-                    switch ((MaintenanceType)mainItem.Type)
+                    switch ((MaintenanceTypes)mainItem.Type)
                     {
-                        case MaintenanceType.Calibration:
+                        case MaintenanceTypes.Calibration:
                             toReturn.CalibrationDueDate = mainItem.DueDate;
                             break;
-                        case MaintenanceType.Inspection:
+                        case MaintenanceTypes.Inspection:
                             toReturn.InspectionDueDate = mainItem.DueDate;
                             break;
                         default:

@@ -114,10 +114,10 @@ namespace AtcSystemService
 
             // These actions are dropped before any database write, but they still pass through
             // ConvertLogDataToError and notification processing below.
-            if (logData.ActionId == (int) LogActions.BadAuthenticationPacketClosingSocket ||
-                logData.ActionId == (int) LogActions.BadCompletionSessionUnauthenticated ||
-                logData.ActionId == (int) LogActions.DropConnectionAfterBadCompletionSessionResultCode ||
-                logData.ActionId == (int) LogActions.DropConnectionAfterBadPacketAuthenticationResultCode)
+            if (logData.ActionId == (int) DranoRio.LogActions.BadAuthenticationPacketClosingSocket ||
+                logData.ActionId == (int) DranoRio.LogActions.BadCompletionSessionUnauthenticated ||
+                logData.ActionId == (int) DranoRio.LogActions.DropConnectionAfterBadCompletionSessionResultCode ||
+                logData.ActionId == (int) DranoRio.LogActions.DropConnectionAfterBadPacketAuthenticationResultCode)
             {
                 ignoreEvent = true;
             }
@@ -175,7 +175,7 @@ namespace AtcSystemService
                     
                              switch ((LogActions) logData.ActionId)
                             {
-                                case LogActions.IssuedTool:
+                                case DranoRio.LogActions.ToolIssued:
 
 
                                     if (logData.ToolId == null || logData.EmployeeId == null)
@@ -251,7 +251,7 @@ namespace AtcSystemService
                                         newIssuedTool.ToolID, newIssuedTool.SerialNumber);
                                     break;
 
-                                case LogActions.ReturnedTool:
+                                case DranoRio.LogActions.ToolReturned:
 
 
                                     if (logData.ToolId == null)
@@ -290,7 +290,7 @@ namespace AtcSystemService
 
                                     break;
 
-                                case LogActions.SwappedPocket:
+                                case DranoRio.LogActions.ToolPocketSwap:
 
                                     if (logData.ToolId != null)
                                     {
@@ -312,19 +312,19 @@ namespace AtcSystemService
 
                                     break;
 
-                                case LogActions.BadAuthenticationPacketClosingSocket:
-                                case LogActions.BadCompletionSessionUnauthenticated:
+                                case DranoRio.LogActions.BadAuthenticationPacketClosingSocket:
+                                case DranoRio.LogActions.BadCompletionSessionUnauthenticated:
                                     Log.Write(Log.Type.Error, "Device sent unused action id: {0}", logData.LogInfo());
                                     break;
 
                                     // Log these LogActions in the DB but we don't need to do any processing
-                                case LogActions.UserReportedCsi:
-                                case LogActions.UserLoggedOutWithIds:
-                                case LogActions.AssetScan:
-                                case LogActions.Battery:
-                                case LogActions.SocketClosedManually:
-                                case LogActions.DropConnectionAfterBadCompletionSessionResultCode:
-                                case LogActions.DropConnectionAfterBadPacketAuthenticationResultCode:
+                                case DranoRio.LogActions.UserReportedCsi:
+                                case DranoRio.LogActions.UserLoggedOutWithIds:
+                                case DranoRio.LogActions.AssetScan:
+                                case DranoRio.LogActions.Battery:
+                                case DranoRio.LogActions.SocketClosedManually:
+                                case DranoRio.LogActions.DropConnectionAfterBadCompletionSessionResultCode:
+                                case DranoRio.LogActions.DropConnectionAfterBadPacketAuthenticationResultCode:
                                     break;
 
                             }
@@ -607,7 +607,7 @@ namespace AtcSystemService
             {
                 var el = new WcfEventLog
                 {
-                    ActionId = (int)LogActions.LocalFileServerRemove,
+                    ActionId = (int)DranoRio.LogActions.LocalFileServerDeleted,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     AlternateInt = lfs.Id,
@@ -646,7 +646,7 @@ namespace AtcSystemService
             {
                 var el = new WcfEventLog
                 {
-                    ActionId = (int)LogActions.LocalFileServerAdd,
+                    ActionId = (int)DranoRio.LogActions.LocalFileServerAdded,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     AlternateInt = newId,
@@ -674,7 +674,7 @@ namespace AtcSystemService
                 {
                     var el = new WcfEventLog
                     {
-                        ActionId = (int)LogActions.LocalFileServerModifyServerPath,
+                        ActionId = (int)DranoRio.LogActions.LocalFileServerPathChanged,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = responsibleEmployeeId,
                         AlternateInt = lfs.Id,
@@ -698,7 +698,7 @@ namespace AtcSystemService
                 {
                     var el = new WcfEventLog
                     {
-                        ActionId = (int)LogActions.LocalFileServerModifyNotes,
+                        ActionId = (int)DranoRio.LogActions.LocalFileServerNotesChanged,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = responsibleEmployeeId,
                         AlternateInt = lfs.Id,

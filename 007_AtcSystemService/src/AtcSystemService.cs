@@ -10,8 +10,6 @@ using System.ServiceModel.Channels;
 using System.Threading;
 using AtcDataContracts;
 using AtcAdminDatabase;
-using AtcSystemService.Common;
-using AtcSystemService.Service.EntryFactory;
 using DranoRio;
 using AlriTra.Common;
 using System.ComponentModel;
@@ -63,29 +61,29 @@ namespace AtcSystemService
                 var formatter = new BinaryFormatter();
                 switch (data.DataType)
                 {
-                    case DbStreamDataType.Tool:
+                    case DbStreamDataType.Tools:
                         formatter.Serialize(stream, db.GetTools());
                         break;
-                    case DbStreamDataType.DrawerData:
+                    case DbStreamDataType.ToolsForSerialNumber:
                         // The tool data triggers all the drawer data to get read in also
                         formatter.Serialize(stream, db.GetTools(data.SerialNumber));
                         break;
-                    case DbStreamDataType.Employee:
+                    case DbStreamDataType.Employees:
                         formatter.Serialize(stream, db.GetEmployees());
                         break;
 
-                    case DbStreamDataType.Device:
+                    case DbStreamDataType.Devices:
                         formatter.Serialize(stream, db.GetDevices());
                         break;
 
-                    case DbStreamDataType.Group:
+                    case DbStreamDataType.Groups:
                         formatter.Serialize(stream, db.GetGroups());
                         break;
 
-                    case DbStreamDataType.Parent:
+                    case DbStreamDataType.ParentLocations:
                         formatter.Serialize(stream, db.GetParentLocations());
                         break;
-                    case DbStreamDataType.Child:
+                    case DbStreamDataType.ChildLocations:
                         formatter.Serialize(stream, db.GetChildLocations());
                         break;
                     case DbStreamDataType.DeviceProfiles:
@@ -97,7 +95,7 @@ namespace AtcSystemService
                     case DbStreamDataType.ToolAliases:
                         formatter.Serialize(stream, db.GetToolAliases());
                         break;
-                    case DbStreamDataType.EventLogs:
+                    case DbStreamDataType.Events:
                         formatter.Serialize(stream, db.GetEventLogs(data.StartTime, data.EndTime));
                         break;
                     case DbStreamDataType.Notifications:
@@ -112,11 +110,11 @@ namespace AtcSystemService
                                 eventTime = data.EndTime.Value
                             }));
                         break;
-                    case DbStreamDataType.RoiFromEventId:
+                    case DbStreamDataType.RoiForEventId:
                         formatter.Serialize(stream,
                             db.GetRoiFromEventId(data.IdNumber));
                         break;
-                    case DbStreamDataType.RoiFromToolId:
+                    case DbStreamDataType.RoiForToolIdentifier:
                         formatter.Serialize(stream,
                         db.GetRoiFromToolIdentifier(new ToolIdentifier
                         {
@@ -124,31 +122,31 @@ namespace AtcSystemService
                             ToolId = data.IdNumber
                         }));
                         break;
-                    case DbStreamDataType.DomainsInSystem:
+                    case DbStreamDataType.Domains:
                         formatter.Serialize(stream, db.GetDomainsInSystem());
                         break;
                     case DbStreamDataType.LocalFileServers:
                         formatter.Serialize(stream, db.GetLocalFileServers());
                         break;
-                    case DbStreamDataType.WcfOriginalPartNumbers:
+                    case DbStreamDataType.OriginalPartNumbers:
                         formatter.Serialize(stream, db.GetWcfOriginalPartNumbers());
                         break;
-                    case DbStreamDataType.EmployeesBoxesInSystem:
+                    case DbStreamDataType.Employees_Boxes:
                         formatter.Serialize(stream, db.GetEmployeesBoxesInSystem());
                         break;
-                    case DbStreamDataType.EmployeesGroupsInSystem:
+                    case DbStreamDataType.Employees_Groups:
                         formatter.Serialize(stream, db.GetEmployeesGroupsInSystem());
                         break;
-                    case DbStreamDataType.LocationDeviceAssociations:
+                    case DbStreamDataType.Locations_Devices:
                         formatter.Serialize(stream, db.GetLocationDeviceAssociations());
                         break;
-                    case DbStreamDataType.LocationGroupAssociations:
+                    case DbStreamDataType.Locations_Groups:
                         formatter.Serialize(stream, db.GetLocationGroupAssociations());
                         break;
-                    case DbStreamDataType.LocationLocationAssociations:
+                    case DbStreamDataType.Locations_Locations:
                         formatter.Serialize(stream, db.GetLocationLocationAssociations());
                         break;
-                    case DbStreamDataType.GroupDeviceAssociations:
+                    case DbStreamDataType.Groups_Devices:
                         formatter.Serialize(stream, db.GetGroupDeviceAssociations());
                         break;
                     case DbStreamDataType.AdminParameters:
@@ -1565,7 +1563,7 @@ namespace AtcSystemService
 
                     mMediator.EventLogCreate(new WcfEventLog
                     {
-                        ActionId = (int)EventTypes.DeviceAddedByAdmin,
+                        ActionId = (int)LogActions.BoxAddedChange,
                         EventTime = DateTime.UtcNow,
                         SerialNumber = safeSerialNumber,
                         EmployeeId = employee.EmployeeId,
@@ -1671,7 +1669,7 @@ namespace AtcSystemService
                 Log.Write(Log.Type.Error, "Attempt to instantiate a non-initialized service");
 
                 //Specific error code is in index 0 of the message array
-                throw new Exception(((int)ErrorCodes.SystemError).ToString());
+                throw new Exception(((int)AtcErrorCodes.SystemError).ToString());
             }
         }
 
@@ -2441,7 +2439,7 @@ namespace AtcSystemService
                     Log.Write(Log.Type.Error, "Attempt to send tool update to device for a deactivated camera system tool.  SN: {0}; ID: {1}", mMySerialNumber, toolId);
                     mMediator.EventLogCreate(new WcfEventLog()
                     {
-                        ActionId = (int)EventTypes.DeviceStorageChange,
+                        ActionId = (int)LogActions.DeviceStorageChange,
                         SerialNumber = mMySerialNumber,
                         ToolId = toolId,
                         Drawer = dbTool.Drawer,

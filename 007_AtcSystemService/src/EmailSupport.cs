@@ -95,7 +95,8 @@ namespace AtcSystemService
                         mSmtp.Host = smtpParameters.SmtpHost;
                         mSmtp.Port = smtpParameters.SmtpPort.Value;
                         mSmtp.EnableSsl = smtpParameters.SmtpSsl.Value;
-                        mSmtp.ServicePoint.MaxIdleTime = 2; // Try to be more compatible with Exchange
+                        // Mono's SmtpClient has no ServicePoint (NotImplementedException); it keeps no idle connection to tune.
+                        try { mSmtp.ServicePoint.MaxIdleTime = 2; } catch (NotImplementedException) { } // Try to be more compatible with Exchange
                         mSmtp.Timeout = 300000; // 5 minutes
                         // Credentials are attached only when SSL is on. Without SSL the client
                         // sends unauthenticated because UseDefaultCredentials is false.
@@ -198,7 +199,7 @@ namespace AtcSystemService
                     Log.Write(AlriTra.Common.Log.Type.ERROR, "{0} emails were dropped due to the email queue size during a SMTP failure.", dropped);
                     mMediator.EventLogCreate(new WcfEventLog()
                                              {
-                                                 ActionId = (Int32)Common.Constants.Database.ActionType.ErrorDetected,
+                                                 ActionId = (Int32)DranoRio.LogActions.SystemError,
                                                  EventTime = DateTime.UtcNow,
                                                  Data = String.Format("{0}: {1}", GUIStrings.EmailFailed, GUIStrings.QueueOverflow)
                                              });
@@ -258,7 +259,7 @@ namespace AtcSystemService
                     }
                     mMediator.EventLogCreate(new WcfEventLog()
                                              {
-                                                 ActionId = (Int32)Common.Constants.Database.ActionType.ErrorDetected,
+                                                 ActionId = (Int32)DranoRio.LogActions.SystemError,
                                                  EventTime = DateTime.UtcNow,
                                                  Data = String.Format("{0}: {1}", GUIStrings.EmailFailed, exception.FailedRecipient)
                                              });
@@ -272,7 +273,7 @@ namespace AtcSystemService
                     }
                     mMediator.EventLogCreate(new WcfEventLog()
                                              {
-                                                 ActionId = (Int32)Common.Constants.Database.ActionType.ErrorDetected,
+                                                 ActionId = (Int32)DranoRio.LogActions.SystemError,
                                                  EventTime = DateTime.UtcNow,
                                                  Data = String.Format("{0}: {1}", GUIStrings.EmailFailed, exception.FailedRecipient)
                                              });
@@ -319,7 +320,7 @@ namespace AtcSystemService
                                 Log.Write(AlriTra.Common.Log.Type.ERROR, "Out of memory exception");
                                 mMediator.EventLogCreate(new WcfEventLog()
                                                          {
-                                                             ActionId = (Int32)Common.Constants.Database.ActionType.ErrorDetected,
+                                                             ActionId = (Int32)DranoRio.LogActions.SystemError,
                                                              EventTime = DateTime.UtcNow,
                                                              Data = String.Format("{0}: {1}: {2}", GUIStrings.EmailFailed, GUIStrings.OutOfMemory, ep.Subject)
                                                          });
@@ -362,7 +363,7 @@ namespace AtcSystemService
                                 Log.Write("Smtp exception status code {0} : {1}", exception.StatusCode.ToString(), exception);
                                 mMediator.EventLogCreate(new WcfEventLog()
                                                          {
-                                                             ActionId = (Int32)Common.Constants.Database.ActionType.ErrorDetected,
+                                                             ActionId = (Int32)DranoRio.LogActions.SystemError,
                                                              EventTime = DateTime.UtcNow,
                                                              Data = String.Format("{0}: {1}: {2}", GUIStrings.EmailFailed, GUIStrings.ExceedsSize, ep.Subject)
                                                          });
@@ -372,7 +373,7 @@ namespace AtcSystemService
                                 Log.Write("Smtp exception status code {0} : {1}", exception.StatusCode.ToString(), exception);
                                 mMediator.EventLogCreate(new WcfEventLog()
                                                          {
-                                                             ActionId = (Int32)Common.Constants.Database.ActionType.ErrorDetected,
+                                                             ActionId = (Int32)DranoRio.LogActions.SystemError,
                                                              EventTime = DateTime.UtcNow,
                                                              Data = String.Format("{0}: {1}", GUIStrings.EmailFailed, ep.Subject)
                                                          });
@@ -389,7 +390,7 @@ namespace AtcSystemService
                     Log.Write(exception);
                     mMediator.EventLogCreate(new WcfEventLog()
                                              {
-                                                 ActionId = (Int32)Common.Constants.Database.ActionType.ErrorDetected,
+                                                 ActionId = (Int32)DranoRio.LogActions.SystemError,
                                                  EventTime = DateTime.UtcNow,
                                                  Data = String.Format("{0}: {1}", GUIStrings.EmailFailed, ep.Subject)
                                              });

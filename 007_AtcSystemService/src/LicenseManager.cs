@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Common;
-using AtcSystemService.Properties;
 using System.IO;
 using AlriTra.Common;
 

@@ -72,7 +72,7 @@ namespace AtcSystemService
                         {
                             evtLogs.Add(new WcfEventLog
                             {
-                                ActionId = (int) LogActions.ToolPartNumberChanged,
+                                ActionId = (int) LogActions.PartNumberChange,
                                 EventTime = updateTime,
                                 SerialNumber = dbTool.SerialNumber,
                                 ToolId = dbTool.ToolId,
@@ -86,7 +86,7 @@ namespace AtcSystemService
                         {
                             evtLogs.Add(new WcfEventLog
                             {
-                                ActionId = (int) LogActions.ToolNameChanged,
+                                ActionId = (int) LogActions.ToolNameChange,
                                 EventTime = updateTime,
                                 SerialNumber = dbTool.SerialNumber,
                                 ToolId = dbTool.ToolId,
@@ -410,7 +410,7 @@ namespace AtcSystemService
             {
                 evtLogs.Add(HandleEventLogEvent(new WcfEventLog
                 {
-                    ActionId = (int) LogActions.ToolAliasModified,
+                    ActionId = (int) LogActions.ToolAliasChanged,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     Data = string.Format("{0}: {1}", GUIStrings.PartNumAbbrev, EventLogDataChangeFieldCreate(oldAlias.PartNumber, newAlias.PartNumber))
@@ -420,7 +420,7 @@ namespace AtcSystemService
             {
                 evtLogs.Add(HandleEventLogEvent(new WcfEventLog
                 {
-                    ActionId = (int) LogActions.ToolAliasModified,
+                    ActionId = (int) LogActions.ToolAliasChanged,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     Data = string.Format("{0} {1}: {2}", newAlias.PartNumber, GUIStrings.ToolName, EventLogDataChangeFieldCreate(oldAlias.ToolName, newAlias.ToolName))
@@ -430,7 +430,7 @@ namespace AtcSystemService
             {
                 evtLogs.Add(HandleEventLogEvent(new WcfEventLog
                 {
-                    ActionId = (int) LogActions.ToolAliasModified,
+                    ActionId = (int) LogActions.ToolAliasChanged,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     Data = string.Format("{0} {1}: {2}", newAlias.PartNumber, GUIStrings.VerificationRequired, EventLogDataChangeFieldCreate(oldAlias.VerificationRequired, newAlias.VerificationRequired))
@@ -440,7 +440,7 @@ namespace AtcSystemService
             {
                 evtLogs.Add(HandleEventLogEvent(new WcfEventLog
                 {
-                    ActionId = (int) LogActions.ToolAliasImageChanged,
+                    ActionId = (int) LogActions.AliasPhotoChange,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     Data = newAlias.PartNumber
@@ -458,7 +458,7 @@ namespace AtcSystemService
             {
                 evtLogs.Add(HandleEventLogEvent(new WcfEventLog
                 {
-                    ActionId = (int) LogActions.ToolAliasAssociationRemoved,
+                    ActionId = (int) LogActions.ToolAliasDefaultRemoved,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     Data = string.Format("{0}{1} {2}", "Alias / Default - ", toolAlias.PartNumber, removed)
@@ -468,7 +468,7 @@ namespace AtcSystemService
             {
                 evtLogs.Add(HandleEventLogEvent(new WcfEventLog
                 {
-                    ActionId = (int) LogActions.ToolAliasAssociationAdded,
+                    ActionId = (int) LogActions.ToolAliasDefaultAdded,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     Data = string.Format("{0}{1}/{2}", "Alias / Default - ", toolAlias.PartNumber, added)
@@ -496,7 +496,7 @@ namespace AtcSystemService
             {
                 evtLog = HandleEventLogEvent(new WcfEventLog
                 {
-                    ActionId = (int) LogActions.ToolAliasAdded,
+                    ActionId = (int) LogActions.ToolAliasCreated,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = responsibleEmployeeId,
                     Data = part.PartNumber

@@ -11,9 +11,7 @@ using Ionic.Zip;
 using AtcAdminDatabase;
 using ElnoNia;
 using AtcDataContracts;
-using AtcSystemService.Properties;
 using AlriTra.Common;
-using DranoRio.Extensions;
 using Action = System.Action;
 
 namespace AtcSystemService

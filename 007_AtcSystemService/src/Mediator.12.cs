@@ -1,10 +1,7 @@
 using AtcAdminDatabase;
 
-using AtcSystemServiceConnection;
 
 using AtcDataContracts;
-using AtcEventProcessor;
-using DatabaseManagement;
 using AlriTra.Common;
 using System;
 using System.Collections.Generic;
@@ -39,7 +36,7 @@ namespace AtcSystemService
                 var eventLog =
                     new WcfEventLog
                     {
-                        ActionId = (int)AtcAdminActionType.UploadSystemFileUpdates,
+                        ActionId = (int)DranoRio.LogActions.SystemFilesUpdated,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = employeeId
                     };
@@ -147,7 +144,7 @@ namespace AtcSystemService
                 var eventLog =
                     new WcfEventLog
                     {
-                        ActionId = (int)AtcAdminActionType.SoftwareVersionUpdated,
+                        ActionId = (int)DranoRio.LogActions.SystemSoftwareUpdated,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = employeeId,
                         Data = EventLogDataChangeFieldCreate("8.10.2.0", release)

@@ -17,8 +17,8 @@ using AtcAdminDatabase;
 #if Installer
 using ElnoNia;
 #endif
-using AtcDataContracts.ReportHelpers;
 using Ionic.Zip;
+using ZipFile = Ionic.Zip.ZipFile;
 using Log = AlriTra.Common.Log;
 #if !Installer
 using AtcAdminDatabase;
@@ -222,7 +222,7 @@ namespace AtcSystemService
                 {
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                     {
-                        ActionId = (int)LogAction.ReportScheduleDeactivated,
+                        ActionId = (int)LogActions.ScheduledReportDeleted,
                         EventTime = time,
                         EmployeeId = respEmpId,
                         Data = original.Description
@@ -235,7 +235,7 @@ namespace AtcSystemService
                 {
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                     {
-                        ActionId = (int)LogAction.ReportScheduleCreated,
+                        ActionId = (int)LogActions.ScheduledReportAdded,
                         EventTime = time,
                         EmployeeId = respEmpId,
                         Data = update.Description
@@ -250,7 +250,7 @@ namespace AtcSystemService
                     {
                         eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                         {
-                            ActionId = (int)LogAction.ReportScheduleReportChanged,
+                            ActionId = (int)LogActions.ScheduledReportReportChanged,
                             EventTime = time,
                             EmployeeId = respEmpId,
                             Data = update.Description
@@ -261,7 +261,7 @@ namespace AtcSystemService
                     {
                         eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                         {
-                            ActionId = (int)LogAction.ReportScheduleDescriptionChanged,
+                            ActionId = (int)LogActions.ScheduledReportDescriptionChanged,
                             EventTime = time,
                             EmployeeId = respEmpId,
                             Data = String.Format("{0}{1}{2}", original.Description, CHANGE_SYMBOL, update.Description)
@@ -272,7 +272,7 @@ namespace AtcSystemService
                     {
                         eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                         {
-                            ActionId = (int)LogAction.ReportScheduleSendToChanged,
+                            ActionId = (int)LogActions.ScheduledReportRecipientChanged,
                             EventTime = time,
                             EmployeeId = respEmpId,
                             Data = update.Description
@@ -284,7 +284,7 @@ namespace AtcSystemService
                     {
                         eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                         {
-                            ActionId = (int)LogAction.ReportScheduleSchedulingChanged,
+                            ActionId = (int)LogActions.ScheduledReportTimeChanged,
                             EventTime = time,
                             EmployeeId = respEmpId,
                             Data = update.Description
@@ -306,7 +306,7 @@ namespace AtcSystemService
                     {
                         eventLogs.Add(HandleEventLogEvent(new WcfEventLog()
                         {
-                            ActionId = (int)LogAction.ReportScheduleFilteringChanged,
+                            ActionId = (int)LogActions.ScheduledReportFilterChanged,
                             EventTime = time,
                             EmployeeId = respEmpId,
                             Data = update.Description

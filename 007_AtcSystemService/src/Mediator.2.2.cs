@@ -71,7 +71,7 @@ namespace AtcSystemService
 
                     var ev = new WcfEventLog
                     {
-                        ActionId = (int)EventLogActions.DeviceServiceAccessUpdated,
+                        ActionId = (int)LogActions.DeviceServiceAccessChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = employeeIdRequest,
                         Data = sb.ToString()
@@ -152,7 +152,7 @@ namespace AtcSystemService
 
             var ev = new WcfEventLog
             {
-                ActionId = (int)EventLogActions.DeviceServiceAccessUnlocked,
+                ActionId = (int)LogActions.ServiceAccessUnlocked,
                 EventTime = DateTime.UtcNow,
                 EmployeeId = currentEmployeeId,
                 SerialNumber = serialNumber
@@ -354,7 +354,7 @@ namespace AtcSystemService
                 {
                     var dataChangedEvent = new WcfEventLog
                     {
-                        ActionId = (int)EventLogActions.AuthenticationModeChanged,
+                        ActionId = (int)LogActions.AuthenticationModeChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = employeeId,
                     };
@@ -369,7 +369,7 @@ namespace AtcSystemService
             {
                 var dataChangedEvent = new WcfEventLog
                 {
-                    ActionId = (int)EventLogActions.AddedNTDomain,
+                    ActionId = (int)LogActions.AuthenticationDomainAdded,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = employeeId,
                     Data = addedDomains.Aggregate((a, b) => a + "," + b)
@@ -382,7 +382,7 @@ namespace AtcSystemService
             {
                 var dataChangedEvent = new WcfEventLog
                 {
-                    ActionId = (int)EventLogActions.RemovedNTDomain,
+                    ActionId = (int)LogActions.AuthenticationDomainDeleted,
                     EventTime = DateTime.UtcNow,
                     EmployeeId = employeeId,
                     Data = removedDomains.Aggregate((a, b) => a + "," + b)
@@ -426,7 +426,7 @@ namespace AtcSystemService
 
                                 var dataChangedEvent = new WcfEventLog
                                 {
-                                    ActionId = (int)EventLogActions.UserDefinedFieldsChanged,
+                                    ActionId = (int)LogActions.UserDefinedFieldTitleChange,
                                     EventTime = timestamp,
                                     EmployeeId = employeeIdRequested,
                                     Data = string.Format("{0}{2}:{1}", GUIStrings.Tool, userDefinedTitles.Tool[counter], counter + 1),

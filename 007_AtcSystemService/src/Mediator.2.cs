@@ -12,7 +12,6 @@ using Log = AlriTra.Common.Log;
 using System.Security.Principal;
 using ElnoNia;
 using System.Transactions;
-using UserGroup = AtcAdminDatabase.UserGroup;
 using Ionic.Zip;
 
 
@@ -103,9 +102,9 @@ namespace AtcSystemService
             if (newValue != oldValue)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupOutgoingPath;
+                    actionId = (int)LogActions.GroupFileServerChange;
                 else
-                    actionId = (int)ActionCode.BoxOutgoingPath;
+                    actionId = (int)LogActions.DeviceLocalFileServerChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -122,9 +121,9 @@ namespace AtcSystemService
             if (newData.Language != oldData.Language)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupProgramLanguage;
+                    actionId = (int)LogActions.GroupLanguageChange;
                 else
-                    actionId = (int)ActionCode.BoxProgramLanguage;
+                    actionId = (int)LogActions.BoxLanguageChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -141,9 +140,9 @@ namespace AtcSystemService
             if (newData.AuditImages != oldData.AuditImages)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupAuditImages;
+                    actionId = (int)LogActions.GroupAuditImageChange;
                 else
-                    actionId = (int)ActionCode.BoxAuditImages;
+                    actionId = (int)LogActions.AuditImageChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -160,9 +159,9 @@ namespace AtcSystemService
             if (newData.DualAudit != oldData.DualAudit)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupDualAudit;
+                    actionId = (int)LogActions.GroupDualAuditChange;
                 else
-                    actionId = (int)ActionCode.BoxDualAudit;
+                    actionId = (int)LogActions.DualAuditChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -179,9 +178,9 @@ namespace AtcSystemService
             if (newData.BoxAuditDrawerConfirm != oldData.BoxAuditDrawerConfirm)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupDrawerDetection;
+                    actionId = (int)LogActions.GroupBoxAuditDrawerConfirmChange;
                 else
-                    actionId = (int)ActionCode.BoxDrawerDetection;
+                    actionId = (int)LogActions.BoxAuditDrawerConfirmChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -198,9 +197,9 @@ namespace AtcSystemService
             if (newData.BoxAuditIssuedToolConfirm != oldData.BoxAuditIssuedToolConfirm)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupIoTransDetection;
+                    actionId = (int)LogActions.GroupBoxAuditIssuedToolConfirmChange;
                 else
-                    actionId = (int)ActionCode.BoxIoTransDetection;
+                    actionId = (int)LogActions.BoxAuditIssuedToolConfirmChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -217,9 +216,9 @@ namespace AtcSystemService
             if (newData.NotYourToolPrompt != oldData.NotYourToolPrompt)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupNYTPrompt;
+                    actionId = (int)LogActions.GroupPromptOnCheckInChange;
                 else
-                    actionId = (int)ActionCode.BoxNYTPrompt;
+                    actionId = (int)LogActions.PromptOnCheckInChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -242,16 +241,16 @@ namespace AtcSystemService
                 // value "X". Any other change logs both numbers.
                 if (oldData.InactivityTimeoutSeconds == 0)
                 {
-                    actionId = (int)ActionCode.BoxInactivityEnabled;
+                    actionId = (int)LogActions.InactivityTimeoutEnabled;
                     oldStringValue = "X";
                 }
                 else if (newData.InactivityTimeoutSeconds == 0)
                 {
-                    actionId = (int)ActionCode.BoxInactivityDisabled;
+                    actionId = (int)LogActions.InactivityTimeoutDisabled;
                     newStringValue = "X";
                 }
                 else
-                    actionId = (int)ActionCode.BoxInactivityTimeoutChanged;
+                    actionId = (int)LogActions.InactivityTimeoutChanged;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -286,7 +285,7 @@ namespace AtcSystemService
                         case DrawerOpenTimeoutBehavior.SkipQuestions:
                             events.Add(HandleEventLogEvent(new WcfEventLog
                             {
-                                ActionId = (int)ActionCode.BoxSkipQuestionsEnabled,
+                                ActionId = (int)LogActions.DrawerOpenTimeoutLockBoxDisabled,
                                 EventTime = curTime,
                                 EmployeeId = currentEmployeeId,
                                 SerialNumber = serialNumber,
@@ -296,7 +295,7 @@ namespace AtcSystemService
                         case DrawerOpenTimeoutBehavior.LegacyWarning:
                             events.Add(HandleEventLogEvent(new WcfEventLog
                             {
-                                ActionId = (int)ActionCode.BoxLegacyWarningEnabled,
+                                ActionId = (int)LogActions.DrawerOpenTimeoutAudioWarningDisabled,
                                 EventTime = curTime,
                                 EmployeeId = currentEmployeeId,
                                 SerialNumber = serialNumber,
@@ -309,7 +308,7 @@ namespace AtcSystemService
                         case DrawerOpenTimeoutBehavior.SkipQuestions:
                             events.Add(HandleEventLogEvent(new WcfEventLog
                             {
-                                ActionId = (int)ActionCode.BoxSkipQuestionsEnabling,
+                                ActionId = (int)LogActions.DrawerOpenTimeoutLockBoxEnabled,
                                 EventTime = curTime,
                                 EmployeeId = currentEmployeeId,
                                 SerialNumber = serialNumber,
@@ -320,7 +319,7 @@ namespace AtcSystemService
                         case DrawerOpenTimeoutBehavior.LegacyWarning:
                             events.Add(HandleEventLogEvent(new WcfEventLog
                             {
-                                ActionId = (int)ActionCode.BoxLegacyWarningEnabling,
+                                ActionId = (int)LogActions.DrawerOpenTimeoutAudioWarningEnabled,
                                 EventTime = curTime,
                                 EmployeeId = currentEmployeeId,
                                 SerialNumber = serialNumber,
@@ -337,7 +336,7 @@ namespace AtcSystemService
                         case DrawerOpenTimeoutBehavior.SkipQuestions:
                             events.Add(HandleEventLogEvent(new WcfEventLog
                             {
-                                ActionId = (int)ActionCode.BoxSkipQuestionsTimeoutChanged,
+                                ActionId = (int)LogActions.DrawerOpenTimeoutLockBoxChanged,
                                 EventTime = curTime,
                                 EmployeeId = currentEmployeeId,
                                 SerialNumber = serialNumber,
@@ -348,7 +347,7 @@ namespace AtcSystemService
                         case DrawerOpenTimeoutBehavior.LegacyWarning:
                             events.Add(HandleEventLogEvent(new WcfEventLog
                             {
-                                ActionId = (int)ActionCode.BoxLegacyWarningTimeoutChanged,
+                                ActionId = (int)LogActions.DrawerOpenTimeoutAudioWarningChanged,
                                 EventTime = curTime,
                                 EmployeeId = currentEmployeeId,
                                 SerialNumber = serialNumber,
@@ -363,9 +362,9 @@ namespace AtcSystemService
             if (newData.CompleteOpens != oldData.CompleteOpens)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupCompleteOpens;
+                    actionId = (int)LogActions.GroupCompleteOpenChange;
                 else
-                    actionId = (int)ActionCode.BoxCompleteOpens;
+                    actionId = (int)LogActions.CompleteOpenChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -382,9 +381,9 @@ namespace AtcSystemService
             if (newData.WorkOrderEntryEnabled != oldData.WorkOrderEntryEnabled)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupWorkOrderEntryEnabled;
+                    actionId = (int)LogActions.GroupWorkOrderChange;
                 else
-                    actionId = (int)ActionCode.BoxWorkOrderEntryEnabled;
+                    actionId = (int)LogActions.WorkOrderChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -401,9 +400,9 @@ namespace AtcSystemService
             if (newData.AudioAlertLevel != oldData.AudioAlertLevel)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupAudioAlerts;
+                    actionId = (int)LogActions.GroupAudioAlertLevelChange;
                 else
-                    actionId = (int)ActionCode.BoxAudioAlerts;
+                    actionId = (int)LogActions.BoxAudioAlertLevelChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -420,9 +419,9 @@ namespace AtcSystemService
             if (newData.ImageQuality != oldData.ImageQuality)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupImageQuality;
+                    actionId = (int)LogActions.GroupImageQualityChange;
                 else
-                    actionId = (int)ActionCode.BoxImageQuality;
+                    actionId = (int)LogActions.BoxImageQualityChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -439,9 +438,9 @@ namespace AtcSystemService
             if (newData.SecondLookKitVerify != oldData.SecondLookKitVerify)
             {
                 if (trueIfGroup)
-                    actionId = (int)ActionCode.UserGroupVerifyKitItems;
+                    actionId = (int)LogActions.GroupSecondLookKitVerifyChange;
                 else
-                    actionId = (int)ActionCode.BoxVerifyKitItems;
+                    actionId = (int)LogActions.BoxSecondLookKitVerifyChange;
 
                 WcfEventLog eventLog = new WcfEventLog
                 {
@@ -460,12 +459,12 @@ namespace AtcSystemService
                 if(trueIfGroup)
                 {
                     actionId = newData.LogOutWarningOptions == 0 ? 
-                        (int)ActionCode.UserGroupLogOutWarningEnabled : (int)ActionCode.UserGroupLogOutWarningChanged;
+                        (int)LogActions.GroupLogOutWarningEnabled : (int)LogActions.UserGroupLogOutWarningChanged;
                 }
                 else
                 {
                     actionId = newData.LogOutWarningOptions == 0 ? 
-                        (int)ActionCode.BoxLogOutWarningEnabled : (int)ActionCode.BoxLogOutWarningChanged;
+                        (int)LogActions.LogOutWarningEnabled : (int)LogActions.BoxLogOutWarningChanged;
                 }
 
                 WcfEventLog eventLog = new WcfEventLog
@@ -613,7 +612,7 @@ namespace AtcSystemService
                 {
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                     {
-                        ActionId = (int)ActionCode.AddChildLocation,
+                        ActionId = (int)LogActions.ChildAddedChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = creator,
                         Data = newLocation.Name,
@@ -624,7 +623,7 @@ namespace AtcSystemService
                         string log = string.Format("Added parent location {0}", parent.Name);
                         eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                         {
-                            ActionId = (int)ActionCode.AddChildLocationParent,
+                            ActionId = (int)LogActions.ParentChildChange,
                             EventTime = DateTime.UtcNow,
                             EmployeeId = creator,
                             Data = log,
@@ -641,7 +640,7 @@ namespace AtcSystemService
                 {
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                     {
-                        ActionId = (int)ActionCode.ChangeChildLocationName,
+                        ActionId = (int)LogActions.ChildNameChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = creator,
                         Data = EventLogDataChangeFieldCreate(oldLocation.Location, newLocation.Name),
@@ -653,9 +652,9 @@ namespace AtcSystemService
                 {
                     int actionCode;
                     if (newLocation.Deactivated)
-                        actionCode = (int)ActionCode.DeactivateChildLocation;
+                        actionCode = (int)LogActions.ChildDeactivated;
                     else
-                        actionCode = (int)ActionCode.ReactivateChildLocation;
+                        actionCode = (int)LogActions.ChildReactivated;
 
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                     {
@@ -670,9 +669,9 @@ namespace AtcSystemService
                 {
                     int actionCode;
                     if (newLocation.WorkOrderEntryEnabled)
-                        actionCode = (int)ActionCode.LocationWorkOrderEntryEnabled;
+                        actionCode = (int)LogActions.ChildWorkOrderEnabled;
                     else
-                        actionCode = (int)ActionCode.LocationWorkOrderEntryDisabled;
+                        actionCode = (int)LogActions.ChildWorkOrderDisabled;
 
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                     {
@@ -691,7 +690,7 @@ namespace AtcSystemService
 
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                     {
-                        ActionId = (int)ActionCode.ChangeLocationZone,
+                        ActionId = (int)LogActions.ChildLocationZoneChanged,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = creator,
                         ChildId = oldLocation.ChildId,
@@ -705,7 +704,7 @@ namespace AtcSystemService
                     string log = string.Format("Removed parent location {0}", location.Location);
                     eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                     {
-                        ActionId = (int)ActionCode.AddChildLocationParent,
+                        ActionId = (int)LogActions.ParentChildChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = creator,
                         Data = log,
@@ -724,7 +723,7 @@ namespace AtcSystemService
                             string log = string.Format("Added parent location {0}", parent.Name);
                             eventLogs.Add(HandleEventLogEvent(new WcfEventLog
                             {
-                                ActionId = (int)ActionCode.AddChildLocationParent,
+                                ActionId = (int)LogActions.ParentChildChange,
                                 EventTime = DateTime.UtcNow,
                                 EmployeeId = creator,
                                 Data = log,

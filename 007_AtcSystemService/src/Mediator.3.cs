@@ -61,7 +61,7 @@ namespace AtcSystemService
                         var prevStatus = toolStatuses.Where(ts => ts.SerialNumber == overdueTool.SerialNumber &&
                                                                  ts.ToolId == overdueTool.ToolId);
 
-                        ToolState toolStatusType = cm.Type == CombinedMaintenance.CheckType.Calibration ? ToolState.CalibrationOverdue : ToolState.InspectionOverdue;
+                        ToolState toolStatusType = cm.Type == (int)DranoRio.MaintenanceTypes.Calibration ? ToolState.CALIBRATION_OVERDUE : ToolState.INSPECTION_OVERDUE;
 
                         // Only tools with no existing status of this overdue type get a new one,
                         // so repeated refreshes do not stack duplicate statuses.
@@ -96,10 +96,10 @@ namespace AtcSystemService
             DateTime? dueDate;
             switch (overdueType)
             {
-                case ToolState.CalibrationOverdue:
+                case ToolState.CALIBRATION_OVERDUE:
                     dueDate = newTool.CalibrationDate;
                     break;
-                case ToolState.InspectionOverdue:
+                case ToolState.INSPECTION_OVERDUE:
                     dueDate = newTool.InspectionDate;
                     break;
                 default:
@@ -110,7 +110,7 @@ namespace AtcSystemService
             // A new tool has no earlier statuses, so there is nothing to clear, and a past due
             // date always produces a fresh overdue status.
             if (oldTool == null) prevStatus = new List<ToolStatus>();
-            else prevStatus = oldTool.ToolStatuses.Where(ts => ts.StatusId == (int)overdueType && ts.State != ToolState.Cleared);
+            else prevStatus = oldTool.ToolStatuses.Where(ts => ts.StatusId == (int)overdueType && ts.State != (int)ToolState.Cleared);
 
             // A tool with no due date, or one due today or later, is not overdue. Any still-active
             // overdue status from the old tool is sent back as a change with its flags set false,
@@ -177,7 +177,7 @@ namespace AtcSystemService
             var adminProfiles = dal.GetDeviceProfiles();
             var profileIds = (from p in adminProfiles
                 where (from perm in p.Permissions
-                       where perm.Task == (int)Tasks.Open
+                       where perm.Task == (int)BoxProfileTasks.Open
                        select perm).Any()
                 select p.Id).ToList();
 

@@ -2,22 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElnoNia;
-using ElnoNia.ATCSummaries;
-using ElnoNia.EventLogReport;
-using ElnoNia.RecordAccessReport;
-using ElnoNia.EmployeeReport;
-using ElnoNia.EmployeesWithoutBadges;
-using ElnoNia.LocalDBBoxSynchronization;
-using ElnoNia.SchedulerManager;
-using ElnoNia.ReprocessRecord;
-using ElnoNia.SilentAlarm;
 using AtcDataContracts;
 using AtcAdminDatabase;
 using AlriTra.Common;
-using DranoRio.ViewModel;
 using System.Transactions;
-using DranoRio.Utilities;
-using DranoRio.View;
 
 namespace AtcSystemService
 {
@@ -45,7 +33,7 @@ namespace AtcSystemService
 
                     var log = new AtcDataContracts.WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.AddEmployee,
+                        ActionId = (int)DranoRio.LogActions.EmployeeAddedChange,
                         EventTime = DateTime.UtcNow,
                         AffectedEmployeeId = employee.EmployeeId,
                         EmployeeId = currentEmployeeId,
@@ -65,7 +53,7 @@ namespace AtcSystemService
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.EditEmployeeGeneral,
+                        ActionId = (int)DranoRio.LogActions.EditEmployeeGeneral,
                         Data = EventLogDataChangeFieldCreate(oldEmployeeString, newEmployeeString)
                     });
                 }
@@ -78,7 +66,7 @@ namespace AtcSystemService
                     var newAdminProfile = dal.GetAdminProfileByProfileId(employee.AdminProfileId);
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeAdminProfile,
+                        ActionId = (int)DranoRio.LogActions.EmployeeAdminProfileChange,
                         Data = EventLogDataChangeFieldCreate(oldEmp.AdminProfile.Name, newAdminProfile.Name)
                     });
                 }
@@ -86,7 +74,7 @@ namespace AtcSystemService
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeEmployeeNumber,
+                        ActionId = (int)DranoRio.LogActions.EmployeeNumberChange,
                         Data = EventLogDataChangeFieldCreate(oldEmp.EmployeeNumber, employee.EmployeeNumber)
                     });
                 }
@@ -94,7 +82,7 @@ namespace AtcSystemService
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeUserName,
+                        ActionId = (int)DranoRio.LogActions.EmployeeUserNameChange,
                         Data = EventLogDataChangeFieldCreate(oldEmp.UserName, employee.UserName)
                     });
                 }
@@ -104,14 +92,14 @@ namespace AtcSystemService
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeePassword
+                        ActionId = (int)DranoRio.LogActions.EmployeePasswordChange
                     });
                 }
                 if (employee.BadgeNumber != oldEmp.BadgeNumber)
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeBadgeNumber,
+                        ActionId = (int)DranoRio.LogActions.EmployeeBadgeChange,
                         Data = EventLogDataChangeFieldCreate(oldEmp.BadgeNumber, employee.BadgeNumber)
                     });
                 }
@@ -119,7 +107,7 @@ namespace AtcSystemService
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeImage
+                        ActionId = (int)DranoRio.LogActions.EmployeePhotoChange
                     });
                 }
                 // A null new timestamp means the fingerprint was removed. Any other change means
@@ -130,14 +118,14 @@ namespace AtcSystemService
                     {
                         logsList.Add(new WcfEventLog
                         {
-                            ActionId = (int)EventLog.Actions.Management.AddEmployeeFinger
+                            ActionId = (int)DranoRio.LogActions.EmployeeBiometricsUpdated
                         });
                     }
                     else
                     {
                         logsList.Add(new WcfEventLog
                         {
-                            ActionId = (int)EventLog.Actions.Management.RemoveEmployeeFinger
+                            ActionId = (int)DranoRio.LogActions.EmployeeBiometricsRemoved
                         });
                     }
                 }
@@ -147,14 +135,14 @@ namespace AtcSystemService
                     {
                         logsList.Add(new WcfEventLog
                         {
-                            ActionId = (int)EventLog.Actions.Management.AddEmployeeFace
+                            ActionId = (int)DranoRio.LogActions.EmployeeBiometricsFaceUpdated
                         });
                     }
                     else
                     {
                         logsList.Add(new WcfEventLog
                         {
-                            ActionId = (int)EventLog.Actions.Management.RemoveEmployeeFace
+                            ActionId = (int)DranoRio.LogActions.EmployeeBiometricsFaceRemoved
                         });
                     }
                 }
@@ -162,29 +150,29 @@ namespace AtcSystemService
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeEmail
+                        ActionId = (int)DranoRio.LogActions.EmployeeEmailChange
                     });
                 }
                 if (employee.CellPhone != oldEmp.CellPhone)
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeCellphone
+                        ActionId = (int)DranoRio.LogActions.EmployeeCellPhoneChange
                     });
                 }
                 if (employee.Carrier != oldEmp.Carrier)
                 {
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeCarrier
+                        ActionId = (int)DranoRio.LogActions.EmployeeCarrierChange
                     });
                 }
                 // The entry records which way the flag went, not just that it changed.
                 if (employee.Deactivated != oldEmp.Deactivated)
                 {
                     var actionId = employee.Deactivated
-                        ? (int)EventLog.Actions.Management.DeactivateEmployee
-                        : (int)EventLog.Actions.Management.ActivateEmployee;
+                        ? (int)DranoRio.LogActions.EmployeeDeactivated
+                        : (int)DranoRio.LogActions.EmployeeReactivated;
                     logsList.Add(new WcfEventLog
                     {
                         ActionId = actionId
@@ -196,7 +184,7 @@ namespace AtcSystemService
                     var oldZone = dal.GetZoneById(employee.ZoneId);
                     logsList.Add(new WcfEventLog
                     {
-                        ActionId = (int)EventLog.Actions.Management.ChangeEmployeeZone,
+                        ActionId = (int)DranoRio.LogActions.EmployeeZoneChange,
                         Data = EventLogDataChangeFieldCreate((newZone == null) ? "" : newZone.Name, (oldZone == null) ? "" : oldZone.Name)
                     });
                 }
@@ -255,7 +243,7 @@ namespace AtcSystemService
                 logsList = removedBoxes.Union(changedBox.Union(createdBoxes)).ToList();
                 logsList.ForEach(ld =>
                 {
-                    ld.ActionId = (int)EventLog.Actions.Management.ChangeBoxGeneral;
+                    ld.ActionId = (int)DranoRio.LogActions.EmployeeBoxChange;
                     ld.EventTime = DateTime.UtcNow;
                     ld.EmployeeId = currentEmployeeId;
                     ld.AffectedEmployeeId = employee.EmployeeId;
@@ -298,7 +286,7 @@ namespace AtcSystemService
                 logsList = removedGroups.Union(changedGroup.Union(addedGroups)).ToList();
                 logsList.ForEach(ld =>
                 {
-                    ld.ActionId = (int)EventLog.Actions.Management.ChangeGroupsAssignedGeneral;
+                    ld.ActionId = (int)DranoRio.LogActions.EmployeeGroupChange;
                     ld.EventTime = DateTime.UtcNow;
                     ld.EmployeeId = currentEmployeeId;
                     ld.AffectedEmployeeId = employee.EmployeeId;

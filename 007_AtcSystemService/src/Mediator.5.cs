@@ -108,7 +108,7 @@ namespace AtcSystemService
 
                             WcfEventLog log = new WcfEventLog()
                             {
-                                ActionId = (int)AlriTra.Common.Actions.AddGroup,
+                                ActionId = (int)DranoRio.LogActions.GroupAddedChange,
                                 EventTime = DateTime.UtcNow,
                                 EmployeeId = data.CurrentEmployeeId,
                                 GroupId = data.Group.Id
@@ -128,7 +128,7 @@ namespace AtcSystemService
                             Log.Write("Applied options to {0} member devices", effectedBoxes.Count);
                             eventLogs.Add(new WcfEventLog()
                             {
-                                ActionId = (int)AlriTra.Common.Actions.GroupApplyOptionsToMembers,
+                                ActionId = (int)DranoRio.LogActions.GroupUpdateDevicesToInheritOptions,
                                 EventTime = eventTime,
                                 EmployeeId = data.CurrentEmployeeId,
                                 GroupId = data.Group.Id
@@ -154,7 +154,7 @@ namespace AtcSystemService
 
                                     eventLogs.Add(new WcfEventLog()
                                     {
-                                        ActionId = (int)AlriTra.Common.Actions.BoxGroup,
+                                        ActionId = (int)DranoRio.LogActions.BoxGroupChange,
                                         EventTime = eventTime,
                                         EmployeeId = data.CurrentEmployeeId,
                                         SerialNumber = sn,
@@ -238,11 +238,11 @@ namespace AtcSystemService
                     int actionId;
                     if (newGroup.Group.Deactivated)
                     {
-                        actionId = (int)Actions.GroupDeactivate;
+                        actionId = (int)DranoRio.LogActions.GroupDeactivated;
                     }
                     else
                     {
-                        actionId = (int)Actions.GroupReactivate;
+                        actionId = (int)DranoRio.LogActions.GroupReactivated;
                     }
                     WcfEventLog log = new WcfEventLog()
                     {
@@ -258,7 +258,7 @@ namespace AtcSystemService
                 {
                     WcfEventLog log = new WcfEventLog()
                     {
-                        ActionId = (int)AlriTra.Common.Actions.GroupNameChange,
+                        ActionId = (int)DranoRio.LogActions.GroupNameChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = currentEmployeeId,
                         GroupId = newGroup.Group.Id,
@@ -270,7 +270,7 @@ namespace AtcSystemService
                 {
                     WcfEventLog log = new WcfEventLog()
                     {
-                        ActionId = (int)(newGroup.Group.ConfigEnabled ? AlriTra.Common.Actions.GroupOptionsEnable : AlriTra.Common.Actions.GroupOptionsDisable),
+                        ActionId = (int)(newGroup.Group.ConfigEnabled ? DranoRio.LogActions.GroupOptionsEnabled : DranoRio.LogActions.GroupOptionsDisabled),
                         EventTime = DateTime.UtcNow,
                         EmployeeId = currentEmployeeId,
                         GroupId = newGroup.Group.Id
@@ -283,7 +283,7 @@ namespace AtcSystemService
                     Zone newZone = dal.GetZoneById(newGroup.Group.ZoneId);
                     WcfEventLog log = new WcfEventLog()
                     {
-                        ActionId = (int)AlriTra.Common.Actions.GroupZoneChange,
+                        ActionId = (int)DranoRio.LogActions.GroupZoneChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = currentEmployeeId,
                         GroupId = newGroup.Group.Id,
@@ -337,7 +337,7 @@ namespace AtcSystemService
                 aeEvents.Union(ceEvents).Union(beEvents)
                     .ToList().ForEach(ld =>
                     {
-                        ld.ActionId = (int)AlriTra.Common.Actions.GroupChangedEmployeeDefaultProfile;
+                        ld.ActionId = (int)DranoRio.LogActions.GroupEmployeeChange;
                         ld.EventTime = DateTime.UtcNow;
                         ld.EmployeeId = currentEmployeeId;
                         eventLogs.Add(HandleEventLogEvent(ld));
@@ -368,7 +368,7 @@ namespace AtcSystemService
                 adeEvents.Union(bdeEvents)
                     .ToList().ForEach(ld =>
                     {
-                        ld.ActionId = (int)AlriTra.Common.Actions.GroupChangedDevice;
+                        ld.ActionId = (int)DranoRio.LogActions.GroupBoxChange;
                         ld.EventTime = DateTime.UtcNow;
                         ld.EmployeeId = currentEmployeeId;
                         eventLogs.Add(HandleEventLogEvent(ld));
@@ -400,7 +400,7 @@ namespace AtcSystemService
                 alEvents.Union(blEvents)
                     .ToList().ForEach(ld =>
                     {
-                        ld.ActionId = (int)AlriTra.Common.Actions.GroupChangedParentLocation;
+                        ld.ActionId = (int)DranoRio.LogActions.GroupLocationChange;
                         ld.EventTime = DateTime.UtcNow;
                         ld.EmployeeId = currentEmployeeId;
                         eventLogs.Add(HandleEventLogEvent(ld));

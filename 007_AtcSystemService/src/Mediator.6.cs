@@ -108,7 +108,7 @@ namespace AtcSystemService
                             // created the log data for the email and text events added 
                             returnValuesTmp.AddRange(emailAdded.Select(a => new WcfEventLog
                             {
-                                ActionId = (int)EventLogActions.EmailNotificationAdded,
+                                ActionId = (int)DranoRio.LogActions.NotificationEmailAdded,
                                 EventTime = DateTime.UtcNow,
                                 EmployeeId = responsibleEmployeeId,
                                 AffectedEmployeeId = notification.AssociatedEmployeeId,
@@ -120,7 +120,7 @@ namespace AtcSystemService
 
                             returnValuesTmp.AddRange(emailRemoved.Select(a => new WcfEventLog
                             {
-                                ActionId = (int)EventLogActions.EmailNotificationRemoved,
+                                ActionId = (int)DranoRio.LogActions.NotificationEmailRemoved,
                                 EventTime = DateTime.UtcNow,
                                 EmployeeId = responsibleEmployeeId,
                                 AffectedEmployeeId = notification.AssociatedEmployeeId,
@@ -132,7 +132,7 @@ namespace AtcSystemService
 
                             returnValuesTmp.AddRange(textAdded.Select(a => new WcfEventLog
                             {
-                                ActionId = (int)EventLogActions.TextNotificationAdded,
+                                ActionId = (int)DranoRio.LogActions.NotificationTextAdded,
                                 EventTime = DateTime.UtcNow,
                                 EmployeeId = responsibleEmployeeId,
                                 AffectedEmployeeId = notification.AssociatedEmployeeId,
@@ -144,7 +144,7 @@ namespace AtcSystemService
 
                             returnValuesTmp.AddRange(textRemoved.Select(a => new WcfEventLog
                             {
-                                ActionId = (int)EventLogActions.TextNotificationRemoved,
+                                ActionId = (int)DranoRio.LogActions.NotificationTextRemoved,
                                 EventTime = DateTime.UtcNow,
                                 EmployeeId = responsibleEmployeeId,
                                 AffectedEmployeeId = notification.AssociatedEmployeeId,

@@ -10,7 +10,6 @@ using AlriTra.Common;
 using Common.Resources;
 using AtcAdminDatabase;
 using AtcDataContracts;
-using AtcSystemService.Alarms;
 using Common;
 using Group = AtcAdminDatabase.Group;
 
@@ -465,14 +464,14 @@ namespace AtcSystemService
         public int LocationUpdate(WcfLocation location)
         {
             // decide what kind of location we got as input argument. Type conversion will be done in the following specific functions.
-            if (location.Type == WcfLocation.LocationTypes.Parent)
+            if (location.Type == (int)DranoRio.LocationTypes.Parent)
             {
                 ParentLocationUpdate(location);
                 // Id is read after the handler returns, because ParentLocationUpdate sets a new id
                 // on the same object when it adds a location.
                 return location.Id;
             }
-            if (location.Type == WcfLocation.LocationTypes.Child)
+            if (location.Type == (int)DranoRio.LocationTypes.Child)
             {
                 ChildLocationUpdate(location);
                 return location.Id;
@@ -600,7 +599,7 @@ namespace AtcSystemService
             {
                 // Each call stores a new parent row named "blank" with work-order entry off and no
                 // child locations, and returns its id; repeated calls leave several such rows.
-                var id = dal.AddParentLocation("blank", false, (new List<WcfLocation>()).ToArray());
+                var id = dal.AddParentLocation("blank", false, (new List<WcfLocation>()).ToArray(), null, null, null);
                 return id;
             }
         }

@@ -32,7 +32,7 @@ namespace AtcSystemService
                 {
                     var ev = new WcfEventLog
                     {
-                        ActionId = (int)EventLogActions.CreatedParentLocation,
+                        ActionId = (int)DranoRio.LogActions.ParentAddedChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = respId,
                         Data = newLocation.Name,
@@ -53,7 +53,7 @@ namespace AtcSystemService
                 {
                     var ev = new WcfEventLog
                     {
-                        ActionId = (int)EventLogActions.ChangedNameOfParentLocation,
+                        ActionId = (int)DranoRio.LogActions.ParentNameChange,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = respId,
                         Data = EventLogDataChangeFieldCreate(oldLocation.Location, newLocation.Name),
@@ -68,9 +68,9 @@ namespace AtcSystemService
                 {
                     int act;
                     if (newLocation.Deactivated)
-                        act = (int)EventLogActions.ParentLocationDeactivated;
+                        act = (int)DranoRio.LogActions.ParentDeactivated;
                     else
-                        act = (int)EventLogActions.ParentLocationReactivated;
+                        act = (int)DranoRio.LogActions.ParentReactivated;
 
                     var ev = new WcfEventLog
                     {
@@ -88,9 +88,9 @@ namespace AtcSystemService
                 {
                     int act;
                     if (newLocation.WorkOrderEntryEnabled)
-                        act = (int)EventLogActions.ParentLocationWorkOrderEntryEnabled;
+                        act = (int)DranoRio.LogActions.ParentWorkOrderEnabled;
                     else
-                        act = (int)EventLogActions.ParentLocationWorkOrderEntryDisabled;
+                        act = (int)DranoRio.LogActions.ParentWorkOrderDisabled;
 
                     var ev = new WcfEventLog
                     {
@@ -111,7 +111,7 @@ namespace AtcSystemService
                     var newZone = dal.GetZoneById(newLocation.ZoneId);
                     var ev = new WcfEventLog
                     {
-                        ActionId = (int)EventLogActions.ZoneChanged,
+                        ActionId = (int)DranoRio.LogActions.ParentLocationZoneChanged,
                         EventTime = DateTime.UtcNow,
                         EmployeeId = respId,
                         ParentId = oldLocation.ParentId,
@@ -131,7 +131,7 @@ namespace AtcSystemService
                         var text = string.Format("Removed child location {0}", oldChild.Location);
                         var ev = new WcfEventLog
                         {
-                            ActionId = (int)EventLogActions.UpdatedAreaChildLocations,
+                            ActionId = (int)DranoRio.LogActions.ParentChildChange,
                             EventTime = DateTime.UtcNow,
                             EmployeeId = respId,
                             Data = text,
@@ -149,7 +149,7 @@ namespace AtcSystemService
                     {
                         var ev = new WcfEventLog
                         {
-                            ActionId = (int)EventLogActions.UpdatedAreaChildLocations,
+                            ActionId = (int)DranoRio.LogActions.ParentChildChange,
                             EventTime = DateTime.UtcNow,
                             EmployeeId = respId,
                             Data = newChild.Name,
@@ -171,7 +171,7 @@ namespace AtcSystemService
                         var text = string.Format("Removed {0} parent location from {1} box", oldLocation.Location, oldbox.BoxName);
                         var ev = new WcfEventLog
                         {
-                            ActionId = (int)EventLogActions.BoxAreaLocationChanged,
+                            ActionId = (int)DranoRio.LogActions.ParentBoxChange,
                             EventTime = DateTime.UtcNow,
                             EmployeeId = respId,
                             Data = text,
@@ -195,7 +195,7 @@ namespace AtcSystemService
                         var text = string.Format("Added {0} parent location to {1} box", newLocation.Name, theBoxName);
                         var ev = new WcfEventLog
                         {
-                            ActionId = (int)EventLogActions.BoxAreaLocationChanged,
+                            ActionId = (int)DranoRio.LogActions.ParentBoxChange,
                             EventTime = DateTime.UtcNow,
                             EmployeeId = respId,
                             Data = text,
@@ -215,7 +215,7 @@ namespace AtcSystemService
                     {
                         var ev = new WcfEventLog
                         {
-                            ActionId = (int)EventLogActions.UpdateGroupParentArea,
+                            ActionId = (int)DranoRio.LogActions.GroupLocationChange,
                             EventTime = DateTime.UtcNow,
                             EmployeeId = respId,
                             GroupId = oldGroup.GroupId,
@@ -234,7 +234,7 @@ namespace AtcSystemService
                     {
                         var ev = new WcfEventLog
                         {
-                            ActionId = (int)EventLogActions.UpdateGroupParentArea,
+                            ActionId = (int)DranoRio.LogActions.GroupLocationChange,
                             EventTime = DateTime.UtcNow,
                             EmployeeId = respId,
                             GroupId = theGroup,
@@ -339,8 +339,8 @@ namespace AtcSystemService
                         // Each stored list is loaded only when the batch contains that profile
                         // type. The switch cases below dereference a list only for the matching
                         // type, so a null list is never reached.
-                        var oldAdminProfs = profileData.Any(p => p.Type == (int)ProfileType.Admin) ? dal.GetAdminProfiles() : null;
-                        var oldBoxProfs = profileData.Any(p => p.Type == (int)ProfileType.Box) ? dal.GetDeviceProfiles() : null;
+                        var oldAdminProfs = profileData.Any(p => p.Type == (int)ProfileTypes.Admin) ? dal.GetAdminProfiles() : null;
+                        var oldBoxProfs = profileData.Any(p => p.Type == (int)ProfileTypes.Device) ? dal.GetDeviceProfiles() : null;
 
                         var eventlogDataToSave = new List<WcfEventLog>();
                         // One timestamp is shared by every event from this batch, so all entries
@@ -369,9 +369,9 @@ namespace AtcSystemService
 
                             WcfProfileData profData = null;
                             bool newCheckStatus;
-                            switch ((ProfileType)prof.Type)
+                            switch ((ProfileTypes)prof.Type)
                             {
-                                case ProfileType.Admin:
+                                case ProfileTypes.Admin:
                                     profData = oldAdminProfs.FirstOrDefault(p => p.Id == prof.Id);
                                     // An admin profile that is new (not found in the stored list)
                                     // counts as having the check off. Creating one with the check
@@ -384,7 +384,7 @@ namespace AtcSystemService
                                     }
 
                                     break;
-                                case ProfileType.Box:
+                                case ProfileTypes.Device:
                                     profData = oldBoxProfs.FirstOrDefault(p => p.Id == prof.Id);
                                     break;
                                 default:
@@ -401,9 +401,9 @@ namespace AtcSystemService
                                 throw new ArgumentException("Attempt to modify protected profile");
                             }
 
-                            switch ((ProfileType)prof.Type)
+                            switch ((ProfileTypes)prof.Type)
                             {
-                                case ProfileType.Admin:
+                                case ProfileTypes.Admin:
                                     // This check compares against the stored names before this
                                     // batch's writes. A rename that frees a name for another
                                     // profile in the same batch is still rejected if the stored
@@ -414,7 +414,7 @@ namespace AtcSystemService
                                         throw new ArgumentException("Admin profile name already exists");
                                     }
                                     break;
-                                case ProfileType.Box:
+                                case ProfileTypes.Device:
                                     if (oldBoxProfs.Any(p => p.Name.Equals(prof.Name, StringComparison.OrdinalIgnoreCase) && p.Id != prof.Id))
                                     {
                                         Log.Write(Log.Type.ERROR, "Device Profile Name already in use: {0}", prof.Name);
@@ -428,16 +428,16 @@ namespace AtcSystemService
                             // takes the "created" branch.
                             prof.Id = dal.UpdateProfile(prof);
                             //log info time
-                            switch ((ProfileType)prof.Type)
+                            switch ((ProfileTypes)prof.Type)
                             {
-                                case ProfileType.Admin:
+                                case ProfileTypes.Admin:
                                     var oldProfile = oldAdminProfs.FirstOrDefault(p => p.Id == prof.Id);
                                     if (oldProfile == null)
                                     {
                                         eventlogDataToSave.Add(new WcfEventLog
                                         {
                                             EventTime = timeToSave,
-                                            ActionId = (int)EventLogActions.AdminProfileCreated,
+                                            ActionId = (int)DranoRio.LogActions.ProfileAdminAdded,
                                             EmployeeId = responsibleEmployeeId,
                                             Data = prof.Name
                                         });
@@ -457,7 +457,7 @@ namespace AtcSystemService
                                         eventlogDataToSave.Add(new WcfEventLog
                                         {
                                             EventTime = timeToSave,
-                                            ActionId = (int)EventLogActions.AdminProfileNameChanged,
+                                            ActionId = (int)DranoRio.LogActions.ProfileAdminNameChanged,
                                             EmployeeId = responsibleEmployeeId,
                                             Data = EventLogDataChangeFieldCreate(oldProfile.Name, prof.Name)
                                         });
@@ -479,7 +479,7 @@ namespace AtcSystemService
                                                 (new WcfEventLog
                                                      {
                                                          EventTime = timeToSave,
-                                                         ActionId = (int)EventLogActions.AdminProfileMinorTaskCreated,
+                                                         ActionId = (int)DranoRio.LogActions.ProfileAdminPermissionAdded,
                                                          EmployeeId = responsibleEmployeeId,
                                                          Data = string.Format("{0} - {1}",
                                                                               prof.Name,
@@ -492,7 +492,7 @@ namespace AtcSystemService
                                                 (new WcfEventLog
                                                      {
                                                          EventTime = timeToSave,
-                                                         ActionId = (int)EventLogActions.AdminProfileMinorTaskDeleted,
+                                                         ActionId = (int)DranoRio.LogActions.ProfileAdminPermissionRemoved,
                                                          EmployeeId = responsibleEmployeeId,
                                                          Data = string.Format("{0} - {1}",
                                                                               prof.Name,
@@ -503,14 +503,14 @@ namespace AtcSystemService
 
                                     break;
 
-                                case ProfileType.Box:
+                                case ProfileTypes.Device:
                                     var bOldProfile = oldBoxProfs.FirstOrDefault(p => p.Id == prof.Id);
                                     if (bOldProfile == null)
                                     {
                                         eventlogDataToSave.Add(new WcfEventLog
                                         {
                                             EventTime = timeToSave,
-                                            ActionId = (int)EventLogActions.BoxProfileCreated,
+                                            ActionId = (int)DranoRio.LogActions.ProfileDeviceAdded,
                                             EmployeeId = responsibleEmployeeId,
                                             Data = prof.Name
                                         });
@@ -527,7 +527,7 @@ namespace AtcSystemService
                                         eventlogDataToSave.Add(new WcfEventLog
                                         {
                                             EventTime = timeToSave,
-                                            ActionId = (int)EventLogActions.BoxProfileNameChanged,
+                                            ActionId = (int)DranoRio.LogActions.ProfileDeviceNameChanged,
                                             EmployeeId = responsibleEmployeeId,
                                             Data = EventLogDataChangeFieldCreate(bOldProfile.Name, prof.Name)
                                         });
@@ -543,7 +543,7 @@ namespace AtcSystemService
                                                 (new WcfEventLog
                                                      {
                                                          EventTime = timeToSave,
-                                                         ActionId = (int)EventLogActions.BoxProfileMinorTaskCreated,
+                                                         ActionId = (int)DranoRio.LogActions.ProfileDevicePermissionAdded,
                                                          EmployeeId = responsibleEmployeeId,
                                                          Data = string.Format("{0} - {1}",
                                                                               prof.Name,
@@ -556,7 +556,7 @@ namespace AtcSystemService
                                                 (new WcfEventLog
                                                      {
                                                          EventTime = timeToSave,
-                                                         ActionId = (int)EventLogActions.BoxProfileMinorTaskDeleted,
+                                                         ActionId = (int)DranoRio.LogActions.ProfileDevicePermissionRemoved,
                                                          EmployeeId = responsibleEmployeeId,
                                                          Data = string.Format("{0} - {1}",
                                                                               prof.Name,
@@ -576,7 +576,7 @@ namespace AtcSystemService
 
                         // The cached flag is recomputed with the same adapter inside the
                         // transaction, so it reflects this batch's box profile writes.
-                        if (profileData.Any(p => p.Type == (int)ProfileType.Box))
+                        if (profileData.Any(p => p.Type == (int)ProfileTypes.Device))
                         {
                             MultipleBoxIssuedToolCheckEnabledRefresh(dal);
                         }
@@ -584,7 +584,7 @@ namespace AtcSystemService
                         // Box profile changes always reach active boxes. Admin profile changes
                         // reach them only when the multiple-box issued tool check permission was
                         // turned on or off.
-                        if (profileData.Any(p => p.Type == (int)ProfileType.Box) || activeBoxesNeedUpdate)
+                        if (profileData.Any(p => p.Type == (int)ProfileTypes.Device) || activeBoxesNeedUpdate)
                         {
                             QueueBoxUpdatesForAllActiveBoxes(dal);
                         }

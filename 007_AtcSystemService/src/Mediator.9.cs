@@ -246,7 +246,7 @@ namespace AtcSystemService
                                                     .Concat(toolsExisting.Select(eii => eii.ToolId))
                                                     .Concat(remaps.Select(item => item.OriginalId))
                                                     .OrderBy(i => i)
-                                                    .Select(i => FoamFileSupport.ConvertToolIdToFoamPosition(i, drawer))
+                                                    .Select(i => AlriTra.FoamFileSupport.ConvertToolIdToFoamPosition(i, drawer))
                                                     .ToArray();
                     
                     // Assigns each remap the lowest foam position not taken by any id in the
@@ -271,7 +271,7 @@ namespace AtcSystemService
                         // and takes slot 2.
                         if ((check_val >= numNonRemapped) || (nonRemappedIds[check_val] != d)) {
                             // The remap is the next available slot in the foam file
-                            remaps[index].RemapId = FoamFileSupport.ConvertFoamPositionToToolId(d, drawer);
+                            remaps[index].RemapId = AlriTra.FoamFileSupport.ConvertFoamPositionToToolId(d, drawer);
                             // Only moving to the next remap after a free slot is found keeps d -
                             // index aligned with the occupied list.
                             index++;
@@ -312,7 +312,7 @@ namespace AtcSystemService
                         //Find out which was stolen
                         var evt = new WcfEventLog
                         {
-                            ActionId = (int) EventLogItems.ToolTagConflict,
+                            ActionId = (int) DranoRio.LogActions.ToolTagConflict,
                             EventTime = DateTime.UtcNow,
                             ToolId = usedIn.ToolId,
                             SerialNumber = usedIn.SerialNumber,
@@ -432,7 +432,7 @@ namespace AtcSystemService
                     {
                         var evt = new WcfEventLog
                         {
-                            ActionId = (int)EventLogItems.ToolAdded,
+                            ActionId = (int)DranoRio.LogActions.ToolAdded,
                             EventTime = DateTime.UtcNow,
                             ToolId = newTool.ToolId,
                             SerialNumber = newTool.SerialNumber,
@@ -497,7 +497,7 @@ namespace AtcSystemService
                         {
                             var evt = new WcfEventLog
                             {
-                                ActionId = (int)EventLogItems.ToolRemoved,
+                                ActionId = (int)DranoRio.LogActions.ToolDeactivated,
                                 EventTime = DateTime.UtcNow,
                                 ToolId = deactivatedTool.ToolId,
                                 SerialNumber = deactivatedTool.SerialNumber,
@@ -534,7 +534,7 @@ namespace AtcSystemService
                                 {
                                     var issuedLog = new WcfEventLog
                                     {
-                                        ActionId = (int)EventLogItems.ToolTakenOut,
+                                        ActionId = (int)DranoRio.LogActions.ToolTakenOut,
                                         EventTime = eventTime,
                                         ToolId = t.ToolId,
                                         SerialNumber = t.SerialNumber,
@@ -552,7 +552,7 @@ namespace AtcSystemService
                                 {
                                     var reassignTool = new WcfEventLog
                                     {
-                                        ActionId = (int)EventLogItems.ToolReassigned,
+                                        ActionId = (int)DranoRio.LogActions.ToolReassigned,
                                         EventTime = eventTime,
                                         ToolId = t.ToolId,
                                         SerialNumber = t.SerialNumber,
@@ -577,7 +577,7 @@ namespace AtcSystemService
                             {
                                 var issuedLog = new WcfEventLog
                                 {
-                                    ActionId = (int)EventLogItems.ItemRemoved,
+                                    ActionId = (int)DranoRio.LogActions.ItemRemoved,
                                     EventTime = eventTime,      //Note: use the shared time stamp here so the item_taken_out events have the same TS
                                     ToolId = t.ToolId,
                                     SerialNumber = t.SerialNumber,
@@ -612,7 +612,7 @@ namespace AtcSystemService
                     // a drawer closing.
                     EventLogCreate(new WcfEventLog
                     {
-                        ActionId = drawer == 0 ? (int)EventLogItems.ToolStorageDoorsClosed : (int)EventLogItems.DrawerClosed,
+                        ActionId = drawer == 0 ? (int)DranoRio.LogActions.DoorClosed : (int)DranoRio.LogActions.DrawerClosed,
                         SerialNumber = boxSerialNumber,
                         Drawer = drawer,
                         EventTime = DateTime.UtcNow

@@ -318,7 +318,7 @@ namespace AtcSystemService {
                             Log.Write("Removing custom report with no report files {0}.", rep.Name);
                             // Removing a report returns event log entries, each passed to the
                             // event log handler.
-                            foreach (var log in dal.RemoveCustomReport(rep.Id)) {
+                            foreach (var log in dal.RemoveCustomReport(rep.Id, null)) {
                                 HandleEventLogEvent(log);
                             }
                         }
@@ -405,7 +405,7 @@ namespace AtcSystemService {
             using (var dal = GetServiceDataAdapterLibrary()) {
                 try {
                     Log.Write(Log.Type.FULL_DEBUG, "Starting to process foam file for drawer {0} of box {1}", drawer, serialNumber);
-                    var foamDef = new Parser().ParseFoamFile(filePath);
+                    var foamDef = new AlriTra.Parser().ParseFoamFile(filePath);
 
                     var toolsInDrawer = dal.GetToolsInDrawer(serialNumber, drawer);
                     foreach (FoamItemRoi foamItem in foamDef.FoamItems) {

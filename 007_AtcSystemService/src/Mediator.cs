@@ -17,14 +17,17 @@ using AtcAdminDatabase;
 using AtcDataContracts;
 using DranoRio;
 using Common;
+using Resources = Common.Resources;
+using Group = AtcAdminDatabase.Group;
 
 namespace AtcSystemService
 {
-	public partial class Mediator
+	public partial class Mediator : IDisposable
 	{
 		#region Name lockers
 
 		private NamedLocker mNamedLocker = new NamedLocker();
+#if false // the GetLock/RunWithLock NamedLocker of Mediator.13.cs is the one every caller uses
 		private class NamedLocker
 		{
 			private Dictionary<object, NamedLock> mLockList = new Dictionary<object, NamedLock>();
@@ -84,6 +87,7 @@ namespace AtcSystemService
 				}
 			}
 		}
+#endif
 
 		#endregion
 		/// <summary>
@@ -402,7 +406,7 @@ namespace AtcSystemService
 						UserAuthenticationResultCodes loginResult = UserAuthenticationResultCodes.BadPass;
 
 						WcfEventLog wcf = new WcfEventLog();
-						wcf.ActionId = (int)ActionCodes.LoginFailed;
+						wcf.ActionId = (int)LogActions.LoginFailed;
 						wcf.EventTime = DateTime.UtcNow;
 						if (employee != null)
 						{
@@ -579,9 +583,9 @@ namespace AtcSystemService
 				{
 					int actionId;
 					if (newBox.Device.Deactivated)
-						actionId = (int)ActionCodes.BoxDeactinvatedChange;
+						actionId = (int)LogActions.BoxDeactivated;
 					else
-						actionId = (int)ActionCodes.BoxActinvatedChange;
+						actionId = (int)LogActions.BoxActinvatedChange;
 
 					WcfEventLog wcf = new WcfEventLog
 					{
@@ -614,7 +618,7 @@ namespace AtcSystemService
 
 					WcfEventLog wcf = new WcfEventLog
 					{
-						ActionId = (int)ActionCodes.GroupInheritedOptionsUpdated,
+						ActionId = (int)LogActions.BoxInheritOptionsChange,
 						EventTime = DateTime.UtcNow,
 						SerialNumber = newBox.Device.SerialNumber,
 						EmployeeId = currentEmployeeId,
@@ -647,7 +651,7 @@ namespace AtcSystemService
 				{
 					WcfEventLog wcf = new WcfEventLog
 					{
-						ActionId = (int)ActionCodes.BoxNameChanged,
+						ActionId = (int)LogActions.BoxNameChange,
 						EventTime = DateTime.UtcNow,
 						SerialNumber = newBox.Device.SerialNumber,
 						EmployeeId = currentEmployeeId,
@@ -663,7 +667,7 @@ namespace AtcSystemService
 				{
 					WcfEventLog wcf = new WcfEventLog
 					{
-						ActionId = (int)ActionCodes.BoxIdChanged,
+						ActionId = (int)LogActions.BoxIdChange,
 						EventTime = DateTime.UtcNow,
 						SerialNumber = newBox.Device.SerialNumber,
 						EmployeeId = currentEmployeeId,
@@ -679,7 +683,7 @@ namespace AtcSystemService
 				{
 					WcfEventLog wcf = new WcfEventLog
 					{
-						ActionId = (int)ActionCodes.BoxEmployeeIdChanged,
+						ActionId = (int)LogActions.BoxResponsibleEmployeeChange,
 						EventTime = DateTime.UtcNow,
 						SerialNumber = newBox.Device.SerialNumber,
 						EmployeeId = currentEmployeeId,
@@ -695,7 +699,7 @@ namespace AtcSystemService
 				{
 					WcfEventLog wcf = new WcfEventLog
 					{
-						ActionId = (int)ActionCodes.BoxInspectionDateChanged,
+						ActionId = (int)LogActions.BoxInspectionDateChange,
 						EventTime = DateTime.UtcNow,
 						SerialNumber = newBox.Device.SerialNumber,
 						EmployeeId = currentEmployeeId,
@@ -714,7 +718,7 @@ namespace AtcSystemService
 					{
 						WcfEventLog wcf = new WcfEventLog
 						{
-							ActionId = (int)ActionCodes.BoxNotesChanged,
+							ActionId = (int)LogActions.BoxNotesChange,
 							EventTime = DateTime.UtcNow,
 							SerialNumber = newBox.Device.SerialNumber,
 							EmployeeId = currentEmployeeId,
@@ -733,7 +737,7 @@ namespace AtcSystemService
 					Zone newZone = dal.GetZoneById(newBox.Device.ZoneId);
 
 					WcfEventLog wcf = new WcfEventLog(){
-						ActionId = (int)ActionCodes.BoxZoneChanged,
+						ActionId = (int)LogActions.BoxZoneChange,
 						EventTime = DateTime.UtcNow,
 						SerialNumber = newBox.Device.SerialNumber,
 						EmployeeId = currentEmployeeId,
@@ -750,7 +754,7 @@ namespace AtcSystemService
 					if (!newBox.GroupIds.Contains(group.GroupId))
 					{
 						WcfEventLog wcf = new WcfEventLog(){
-							ActionId = (int)ActionCodes.BoxGroup,
+							ActionId = (int)LogActions.BoxGroupChange,
 							EventTime = DateTime.UtcNow,
 							SerialNumber = newBox.Device.SerialNumber,
 							EmployeeId = currentEmployeeId,
@@ -766,7 +770,7 @@ namespace AtcSystemService
 					if (!oldBox.Groups.Any(x => x.GroupId == groupId))
 					{
 						WcfEventLog wcf = new WcfEventLog(){
-							ActionId = (int)ActionCodes.BoxGroup,
+							ActionId = (int)LogActions.BoxGroupChange,
 							EventTime = DateTime.UtcNow,
 							SerialNumber = newBox.Device.SerialNumber,
 							EmployeeId = currentEmployeeId,
@@ -786,7 +790,7 @@ namespace AtcSystemService
 					{
 						string s = string.Format("Removed {0} location", location.Location);
 						WcfEventLog wcf = new WcfEventLog(){
-							ActionId = (int)ActionCodes.BoxLocation,
+							ActionId = (int)LogActions.BoxLocationChange,
 							EventTime = DateTime.UtcNow,
 							SerialNumber = newBox.Device.SerialNumber,
 							EmployeeId = currentEmployeeId,
@@ -803,7 +807,7 @@ namespace AtcSystemService
 						ParentLocation parentLocation = dal.GetParentLocationFromId(locationId);
 						string s = string.Format("Added {0} location", parentLocation.Location);
 						WcfEventLog wcf = new WcfEventLog(){
-							ActionId = (int)ActionCodes.BoxLocation,
+							ActionId = (int)LogActions.BoxLocationChange,
 							EventTime = DateTime.UtcNow,
 							SerialNumber = newBox.Device.SerialNumber,
 							EmployeeId = currentEmployeeId,

@@ -9,8 +9,6 @@ using System.Drawing.Imaging;
 using System.DirectoryServices;
 using Common;
 using AlriTra.Common;
-using AtcSystemService.Properties;
-using AlriTra.Barcode;
 using AtcAdminDatabase;
 using ElnoNia;
 using AtcDataContracts;
@@ -18,8 +16,6 @@ using DranoRio;
 using DateTime = System.DateTime;
 using DirectoryEntry = System.DirectoryServices.DirectoryEntry;
 using DirectorySearcher = System.DirectoryServices.DirectorySearcher;
-using SortDirection = DranoRio.SortDirection;
-using System.Data.Entity.Validation;
 using System.Data;
 
 namespace AtcSystemService
@@ -47,7 +43,7 @@ namespace AtcSystemService
                     // current time.
                     newTool.StatusUpdates.Select(su => new WcfEventLog
                     {
-                        ActionId = su.Effect ? (int)EventActionTypes.ToolStatusBegin : (int)EventActionTypes.ToolStatusEnd,
+                        ActionId = su.Effect ? (int)LogActions.StatusSet : (int)LogActions.StatusCleared,
                         EventTime = su.Effect ? su.Status.DateEffective : DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -58,7 +54,7 @@ namespace AtcSystemService
 
                     newTool.StatusUpdates.Select(su => new WcfEventLog
                     {
-                        ActionId = su.Effect ? (int)EventActionTypes.ToolStatusChangeBegin : (int)EventActionTypes.ToolStatusChangeEnd,
+                        ActionId = su.Effect ? (int)LogActions.StatusUpdateSet : (int)LogActions.StatusUpdateClear,
                         EventTime = su.Effect ? su.Status.DateEffective : DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -72,7 +68,7 @@ namespace AtcSystemService
                 {
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int)EventActionTypes.ToolPartNumber,
+                        ActionId = (int)LogActions.PartNumberChange,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -87,7 +83,7 @@ namespace AtcSystemService
                 {
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int)EventActionTypes.ToolName,
+                        ActionId = (int)LogActions.ToolNameChange,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -102,7 +98,7 @@ namespace AtcSystemService
                 {
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int) EventActionTypes.ToolTag,
+                        ActionId = (int) LogActions.ToolTagChange,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -122,7 +118,7 @@ namespace AtcSystemService
                         // went from an actual color to no color
                         WcfEventLog el = new WcfEventLog
                         {
-                            ActionId = (int)EventActionTypes.ToolColorTagDelete,
+                            ActionId = (int)LogActions.DeletedColorTag,
                             EventTime = DateTime.UtcNow,
                             ToolId = newTool.ToolId,
                             SerialNumber = newTool.SerialNumber,
@@ -140,7 +136,7 @@ namespace AtcSystemService
                         // was added, now deleted
                         WcfEventLog el = new WcfEventLog
                         {
-                            ActionId = (int)EventActionTypes.ToolColorTagRemove,
+                            ActionId = (int)LogActions.ToolColorTagRemove,
                             EventTime = DateTime.UtcNow,
                             ToolId = newTool.ToolId,
                             SerialNumber = newTool.SerialNumber,
@@ -159,7 +155,7 @@ namespace AtcSystemService
                         // added or changed
                         WcfEventLog el = new WcfEventLog
                         {
-                            ActionId = (int) EventActionTypes.ToolColorTagChange,
+                            ActionId = (int) LogActions.AddedColorTag,
                             EventTime = DateTime.UtcNow,
                             ToolId = newTool.ToolId,
                             SerialNumber = newTool.SerialNumber,
@@ -184,7 +180,7 @@ namespace AtcSystemService
 
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int) EventActionTypes.ToolUserDefined01,
+                        ActionId = (int) LogActions.ToolUserDefinedField01Change,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -203,7 +199,7 @@ namespace AtcSystemService
 
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int) EventActionTypes.ToolUserDefined02,
+                        ActionId = (int) LogActions.ToolUserDefinedField02Change,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -218,7 +214,7 @@ namespace AtcSystemService
                 {
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int) EventActionTypes.ToolVerificationRequired,
+                        ActionId = (int) LogActions.ToolVerificationChange,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -235,7 +231,7 @@ namespace AtcSystemService
                     // is recorded.
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int) EventActionTypes.ToolImage,
+                        ActionId = (int) LogActions.InventoryPhotoChange,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -267,11 +263,11 @@ namespace AtcSystemService
                     {
                         case MaintenanceTypes.Calibration: 
                             newToolDueDate = newTool.CalibrationDate;
-                            dateEditedActionId = (int) EventActionTypes.CalibrationDateEdited;
+                            dateEditedActionId = (int) LogActions.CalibrationChange;
                             break;
                         case MaintenanceTypes.Inspection:
                             newToolDueDate = newTool.InspectionDate;
-                            dateEditedActionId = (int) EventActionTypes.InspectionDateEdited;
+                            dateEditedActionId = (int) LogActions.InspectionChange;
                             break;
                     }
 
@@ -298,7 +294,7 @@ namespace AtcSystemService
                 {
                     WcfEventLog el = new WcfEventLog
                     {
-                        ActionId = (int) EventActionTypes.ToolDeactivated,
+                        ActionId = (int) LogActions.ToolDeactivated,
                         EventTime = DateTime.UtcNow,
                         ToolId = newTool.ToolId,
                         SerialNumber = newTool.SerialNumber,
@@ -465,7 +461,7 @@ namespace AtcSystemService
                                 wcfTool.IssuedTool.EmployeeId = destinationEmployeeId;
                                 eventLogs.Add(new WcfEventLog
                                               {
-                                                  ActionId = (int) EventActionTypes.ToolTransferReceived,
+                                                  ActionId = (int) LogActions.ToolCustodyChange,
                                                   EventTime = sendTime,
                                                   ToolId = id.ToolId,
                                                   SerialNumber = id.SerialNumber,
@@ -551,7 +547,7 @@ namespace AtcSystemService
                                 WcfTool wcfTool = transferredTools.First(t => t.ToolId == id).CopyToWcfTool();
                                 eventLogs.Add(new WcfEventLog
                                 {
-                                    ActionId = (int)EventActionTypes.ToolTransferReceived,
+                                    ActionId = (int)LogActions.ToolCustodyChange,
                                     EventTime = sendTime,
                                     ToolId = id,
                                     SerialNumber = wcfTool.SerialNumber,

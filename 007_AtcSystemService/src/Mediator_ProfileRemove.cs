@@ -52,18 +52,18 @@ namespace AtcSystemService
                         eventLogList.Add(HandleEventLogEvent(new WcfEventLog
                         {
                             EventTime = timeOfEvents,
-                            ActionId = profileToRemove.Type == (int)AtcDataContracts.WorkingDatabase.AdminProfile.Type.Admin ? (int)EventLogParser.ActionIds.ATC_PROFILE_REMOVED : (int)EventLogParser.ActionIds.DEVICE_PROFILE_REMOVED,
+                            ActionId = profileToRemove.Type == (int)ProfileTypes.Admin ? (int)DranoRio.LogActions.ProfileAdminRemoved : (int)DranoRio.LogActions.ProfileDeviceRemoved,
                             EmployeeId = responsibleEmployeeId,
                             Data = dbProfile.Name
                         }));
 
                         var logStatement = string.Format("{0} -> {1}", profileToRemove.Name, profileToMigrateTo.Name);
-                        if (profileToRemove.Type == (int)AtcDataContracts.WorkingDatabase.AdminProfile.Type.Admin)
+                        if (profileToRemove.Type == (int)ProfileTypes.Admin)
                         {
                             var employeeIds = dal.MigrateAdminProfile(profileToRemove.Id, profileToMigrateTo.Id, responsibleEmployeeId, logStatement, timeOfEvents);
                             eventLogList.AddRange(employeeIds.Select(id => new WcfEventLog()
                                 {
-                                    ActionId = (int) EventLogParser.ActionIds.EMPLOYEE_UPDATE,
+                                    ActionId = (int) DranoRio.LogActions.EmployeeAdminProfileChange,
                                     AffectedEmployeeId = id,
                                     EmployeeId = responsibleEmployeeId,
                                     EventTime = timeOfEvents,

@@ -344,7 +344,7 @@ namespace AtcSystemService
                                     HandleEventLogEvent(
                                     new WcfEventLog
                                     {
-                                        ActionId = (int)EventLogParser.ActionIds.TOOL_ADDED,
+                                        ActionId = (int)DranoRio.LogActions.ToolAdded,
                                         EventTime = DateTime.UtcNow,
                                         SerialNumber = update.SerialNumber,
                                         ToolId = update.ToolId,
@@ -358,7 +358,7 @@ namespace AtcSystemService
                                     {
                                         eventLogList.Add(HandleEventLogEvent(new WcfEventLog
                                         {
-                                            ActionId = (int)EventLogParser.ActionIds.TOOL_ISSUED,
+                                            ActionId = (int)DranoRio.LogActions.ToolIssued,
                                             EventTime = DateTime.UtcNow,
                                             SerialNumber = update.SerialNumber,
                                             ToolId = update.ToolId,
@@ -402,7 +402,7 @@ namespace AtcSystemService
 
                                         var custodyLogEvent = new WcfEventLog
                                         {
-                                            ActionId = (int)EventLogParser.ActionIds.TOOL_CUSTODY_SWAP,
+                                            ActionId = (int)DranoRio.LogActions.ToolCustodyChange,
                                             EventTime = DateTime.UtcNow,
                                             ToolId = update.ToolId,
                                             SerialNumber = update.SerialNumber,

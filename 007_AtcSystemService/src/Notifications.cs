@@ -90,7 +90,7 @@ namespace AtcSystemService
             LogActions action = (LogActions)eventLog.ActionId;
             switch (action)
             {
-                case LogActions.BoxSystemError:
+                case LogActions.SystemError:
 
                     if (eventLog.SerialNumber != null)
                     {
@@ -98,8 +98,8 @@ namespace AtcSystemService
                     }
                     break;
 
-                case LogActions.ToolCheckOut:
-                case LogActions.ToolReturn:
+                case LogActions.ToolIssued:
+                case LogActions.ToolReturned:
                     SendToolStatusChangeNotificationFromAdmin(eventLog);
                     break;
 
@@ -728,7 +728,7 @@ namespace AtcSystemService
                                                 new WcfToolStatus(eventLogStatus, logData.EmployeeId, logData.EventTime),
                                                 (int)logData.ToolId,
                                                 logData.SerialNumber,
-                                                logData.ActionId == (int)LogActions.ToolCheckOut,
+                                                logData.ActionId == (int)LogActions.ToolIssued,
                                                 false);
 
                 SendToolStatusChangeNotification(update);

@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Xml.Serialization;
 using DranoRio;
 using AlriTra.Common;
+using AtcSystemService;
 using Ionic.Zip;
 using Microsoft.Win32;
 
@@ -1412,7 +1413,7 @@ namespace ServiceConfig
                                     SQLServer, DbName, HostDbUserName, HostPasswordBox.Password, AdminConsts.AdminGuiEntity)))
                                 {
                                     var telemetry = $"{Common.Resources.GUIStrings.From}: {CurrentSystemVersion} {Common.Resources.GUIStrings.To}: {updateVersion}";
-                                    var log = new EventLog { ActionId = (int)AtcEventLogCommandActionIds.BeginSystemUpdate, EventTime = DateTime.UtcNow, Data = telemetry };
+                                    var log = new EventLog { ActionId = (int)LogActions.ManualSystemSoftwareUpdate, EventTime = DateTime.UtcNow, Data = telemetry };
                                     dbContext.EventLogs.AddObject(log);
                                     dbContext.SaveChanges();
                                 }

@@ -27,6 +27,15 @@ namespace AlriTra
         {
             return int.Parse(drawer.ToString(CultureInfo.InvariantCulture) + position.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// The position of a pocket from its tool id: the digits after the drawer number (312 in
+        /// drawer 3 is position 12).
+        /// </summary>
+        public static int ConvertToolIdToFoamPosition(int toolId, int drawer)
+        {
+            return int.Parse(toolId.ToString(CultureInfo.InvariantCulture).Substring(drawer.ToString(CultureInfo.InvariantCulture).Length), CultureInfo.InvariantCulture);
+        }
     }
 
     /// <summary>
