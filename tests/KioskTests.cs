@@ -366,5 +366,22 @@ namespace AtcTests
             Assert.Equal("no room for this box", result.Error.Message);
             Assert.DoesNotContain(service.Calls, c => c.StartsWith("Inventory"));
         }
+
+        [Fact]
+        public void StoredSignaturesAndDefaultToleranceBecomeTheDetectorsPocket()
+        {
+            Func<int, int, int, ATCGUI.Color> color = (id, hue, type) => new ATCGUI.Color { colorID = id, hue = hue, saturation = 5, intensity = 90, amount = 60, Type = type };
+            var colors = new[] { color(4, 30, (int)SignatureType.PresentW), color(2, 20, (int)SignatureType.Absent), color(5, 40, (int)SignatureType.Present), color(1, 10, (int)SignatureType.Absent) };
+
+            AlriTra.Common.ToolRegion region = BoxDal.ToToolRegion(ATCGUI.ToolRegion.CreateToolRegion(100), colors);
+            ToolPocket pocket = BoxDal.ToToolPocket(new Pocket { PocketId = 11, Drawer = 1, Tolerance = 255 }, "wrench", 19, new[] { region }, 25);
+
+            Assert.Equal(new byte[] { 10, 20 }, region.absentSig.colors.Select(c => c.hue));
+            Assert.Equal(40, region.presentSigs[0].colors.Single().hue);
+            Assert.Equal(30, region.presentSigs[1].colors.Single().hue);
+            Assert.Null(region.presentSigs[2]);
+            Assert.True(pocket.IsDefaultTolerance);
+            Assert.Equal(25, pocket.tolerance);
+        }
     }
 }

@@ -191,11 +191,11 @@ namespace AtcTests
             agent.LockBoxCommandResponse += (v, d) => { lock (results) results.Add("lock " + v); };
 
             agent.UnlockToolBox(true);
-            Assert.True(MiddlewareFixture.WaitFor(() => results.Contains("unlock Success"), 10000));
+            Assert.True(MiddlewareFixture.WaitFor(() => results.Contains("unlock " + ReturnValue.Success), 10000));
             Assert.False(mBox.Pcb.Locked);
 
             agent.LockToolBox(true);
-            Assert.True(MiddlewareFixture.WaitFor(() => results.Contains("lock Success"), 10000));
+            Assert.True(MiddlewareFixture.WaitFor(() => results.Contains("lock " + ReturnValue.Success), 10000));
             Assert.True(mBox.Pcb.Locked);
             var lockFrames = mBox.Pcb.Received.Where(f => f.Command == PcbStandIn.LOCK_BOX).Select(f => f.Payload[0]).ToList();
             Assert.Equal(new byte[] { 1, 0 }, lockFrames.Skip(lockFrames.Count - 2).ToArray());

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Xml.Serialization;
+using AlriTra.Common;
 using AtcAdminDatabase;
 using ServiceConfig;
 using Xunit;
@@ -68,8 +69,8 @@ namespace AtcTests
         {
             // as UpdateSoftwareClick reads the version out of the package's name and checks it
             Assert.True(fileName.StartsWith("ATC-") && fileName.EndsWith(".atcu"));
-            var updateVersion = new AtcSystemService.AtcSoftwareVersion(fileName.Substring("ATC-".Length, fileName.Length - ".atcu".Length - "ATC-".Length));
-            var currentVersion = new AtcSystemService.AtcSoftwareVersion("8.10.2.0");
+            var updateVersion = new AlriTra.Common.AtcSoftwareVersion(fileName.Substring("ATC-".Length, fileName.Length - ".atcu".Length - "ATC-".Length));
+            var currentVersion = new AlriTra.Common.AtcSoftwareVersion("8.10.2.0");
 
             Assert.Equal(accepted, currentVersion.CanUpdateTo(updateVersion));
             if (accepted)
@@ -82,7 +83,7 @@ namespace AtcTests
         public void UpdatePackageWithoutAVersionInItsNameIsRefused()
         {
             string fileName = "ATC-latest.atcu";
-            Assert.ThrowsAny<Exception>(() => new AtcSystemService.AtcSoftwareVersion(fileName.Substring("ATC-".Length, fileName.Length - ".atcu".Length - "ATC-".Length)));
+            Assert.ThrowsAny<Exception>(() => new AlriTra.Common.AtcSoftwareVersion(fileName.Substring("ATC-".Length, fileName.Length - ".atcu".Length - "ATC-".Length)));
         }
 
         [Fact]
@@ -90,7 +91,7 @@ namespace AtcTests
         {
             // ExecuteSqlScript opens pack://application:,,,/ServiceConfig;component/Resources/<name>, which WPF serves
             // from the assembly's g.resources under the lower-cased relative path
-            var assembly = typeof(ArchiveImagePath).Assembly;
+            var assembly = typeof(EfDbOperator).Assembly;
             Assert.Equal("ServiceConfig", assembly.GetName().Name);
             using (var reader = new ResourceReader(assembly.GetManifestResourceStream("ServiceConfig.g.resources")))
             {
@@ -111,7 +112,14 @@ namespace AtcTests
         [Fact]
         public void ImagePurgeReadsTheTimeDevicesPutInArchiveImageNames()
         {
-            Assert.EndsWith(@"ArchiveImages\", ArchiveImagePath.GetArchiveImageRootPath(@"\\files\atc"));
+            // an image the service saved (UploadArchiveImage) lies under the root the purge walks
+            string server = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string name = "Dwr03Normal20240102030405T00A10234.jpg";
+            File.WriteAllText(ServiceFilePaths.GetFilePath(FileTypes.ArchiveImageNormal, server, name), "");
+            string root = ArchiveImagePath.GetArchiveImageRootPath(server);
+            Assert.EndsWith(@"ArchiveImages\", root);
+            Assert.Equal(name, Path.GetFileName(Assert.Single(Directory.GetFiles(root, "*.*", SearchOption.AllDirectories))));
+            Directory.Delete(server, true);
 
             // named as the device's ImageArchiver names it: Dwr + drawer + type + yyyyMMddHHmmss + serial
             Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), ArchiveImagePath.GetDateFromArchiveImageFileName("Dwr03Normal20240102030405ATC1234.jpg"));

@@ -10,9 +10,6 @@ namespace AtcAdminDatabase
         // device banner
         DeviceBannerUseCompanyText,      // ValueBoolean
         DeviceBannerCompanyText,         // ValueText
-        HasBanner,                       // ValueBoolean
-        ToolboxBannerMessage,            // ValueText
-        OverrideBannerText,              // ValueBoolean / ValueText
 
         // e-mail
         SmtpFromAddress,                 // ValueText
@@ -20,7 +17,6 @@ namespace AtcAdminDatabase
         SmtpHost,                        // ValueText
         SmtpPort,                        // ValueLong
         SmtpSsl,                         // ValueBoolean
-        SmtpSslActive,                   // ValueBoolean
         SmtpUserName,                    // ValueText
         SmtpKey,                         // ValueText (DES)
 
@@ -28,40 +24,22 @@ namespace AtcAdminDatabase
         DeviceAccessEnableLockOut,       // ValueBoolean
         DeviceAccessLockOutAttempts,     // ValueLong
         DeviceAccessLockOutDurationMinutes, // ValueLong
-        ServiceAccessLockoutEnabled,     // ValueBoolean
-        ServiceAccessAllowedAttempts,    // ValueLong
-        ServiceAccessLockoutDuration,    // ValueLong
-        ServiceLockoutEnabled,           // ValueBoolean
-        ServiceFailedAttemptsAllowed,    // ValueLong
-        ServiceLockoutDurationMinutes,   // ValueLong
         ServiceAccess,                   // ValueText (DES)
-        DeviceServicePassword,           // ValueText (DES)
 
         // user-defined tool field titles
         UserDefinedName01,               // ValueText
         UserDefinedName02,               // ValueText
-        UserDefinedField1,               // ValueText
-        UserDefinedField2,               // ValueText
-        UDF01Label,                      // ValueText
-        UDF02Label,                      // ValueText
-        ToolUserDefined01Label,          // ValueText
-        ToolUserDefined02Label,          // ValueText
 
         // sign-in
         UserAuthenticationMode,          // ValueLong
-        AuthenticationMode,              // ValueLong
         AuthenticateType,                // ValueLong
 
         // devices
         CardScannerConfiguration,        // ValueLong
         DeviceChargerDelay,              // ValueLong
-        ChargerShutdownDelay,            // ValueLong
-        ChargerShutdownDelaySeconds,     // ValueLong
 
         // issued tools past due
         IssuedToolPastDueLength,         // ValueLong
-        IssuedToolsPastDueTimeLength,    // ValueLong
-        EmailSentMinutesUntilIssuedToolPastDueIsMet, // ValueLong
 
         // maintenance
         AllowAtcMaintenanceDateEdit,     // ValueBoolean

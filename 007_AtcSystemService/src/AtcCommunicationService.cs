@@ -236,8 +236,8 @@ namespace AtcSystemService
                     var tools = db.GetToolsInBox(serialNumber)
                         .Where(x => x.Deactivated == false);
                     var aliases = db.GetToolOriginalPartNumbers();
-                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UDF01Label);
-                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UDF02Label);
+                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName01);
+                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName02);
                     
                     return tools.Select(x => ToolToAtcTool(x, aliases, label1, label2)).ToArray();
                 }
@@ -274,8 +274,8 @@ namespace AtcSystemService
 
                     var tools = db.GetToolsInBox(serialNumber).Where(x => x.Deactivated == false);
                     var aliases = db.GetToolOriginalPartNumbers();
-                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UDF01Label);
-                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UDF02Label);
+                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName01);
+                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName02);
 
                     return tools.Select(x => ToolToAtcTool(x, aliases, label1, label2)).ToArray();
                 }
@@ -306,7 +306,7 @@ namespace AtcSystemService
                     ToolName = tool.ToolName,
                     PartNumber = tool.PartNumber,
                     Drawer = tool.Drawer,
-                    StatusIds = tool.ToolStatuses.Where(t => t.State != (int)ToolState.Staged).Select(x => x.StatusId).ToArray(),
+                    StatusIds = tool.ToolStatuses.Where(t => t.State != (int)ToolStatusState.Added).Select(x => x.StatusId).ToArray(),
                     VerificationRequired = tool.VerificationRequired,
                     Deactivated = tool.Deactivated,
                     Tag = tool.Tag
@@ -608,8 +608,8 @@ namespace AtcSystemService
 
         private void SendToolUpdate(IServiceReadOnlyDal dal, Tool oldTool, AtcTool tool, int atcEmployeeId)
         {
-            var label1 = dal.LoadTextParameter(AdminDbParameterNames.UDF01Label);
-            var label2 = dal.LoadTextParameter(AdminDbParameterNames.UDF02Label);
+            var label1 = dal.LoadTextParameter(AdminDbParameterNames.UserDefinedName01);
+            var label2 = dal.LoadTextParameter(AdminDbParameterNames.UserDefinedName02);
 
             WcfTool wcfTool = oldTool.CopyToWcfTool();
             wcfTool.ToolName = tool.ToolName;
@@ -899,8 +899,8 @@ namespace AtcSystemService
 
                 Tool tool = dal.GetTool(toolId, serialNumber);
                 var aliases = dal.GetToolOriginalPartNumbers();
-                var label1 = dal.LoadTextParameter(AdminDbParameterNames.UDF01Label);
-                var label2 = dal.LoadTextParameter(AdminDbParameterNames.UDF02Label);
+                var label1 = dal.LoadTextParameter(AdminDbParameterNames.UserDefinedName01);
+                var label2 = dal.LoadTextParameter(AdminDbParameterNames.UserDefinedName02);
                 return ToolToAtcTool(tool, aliases, label1, label2);
             }
             catch (Exception ex)
@@ -921,8 +921,8 @@ namespace AtcSystemService
                 {
                     var tools = db.GetToolsByDisplayedPartNumber(partNumber, includeDeactivated);
                     var aliases = db.GetToolOriginalPartNumbers();
-                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UDF01Label);
-                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UDF02Label);
+                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName01);
+                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName02);
 
                     return tools.Select(x => ToolToAtcTool(x, aliases, label1, label2)).ToArray();
                 }
@@ -1023,8 +1023,8 @@ namespace AtcSystemService
                 using (var db = GetServiceDataAdapterLibrary())
                 {
                     var aliases = db.GetToolOriginalPartNumbers();
-                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UDF01Label);
-                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UDF02Label);
+                    var label1 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName01);
+                    var label2 = db.LoadTextParameter(AdminDbParameterNames.UserDefinedName02);
 
                     List<IssuedTool> list;
 

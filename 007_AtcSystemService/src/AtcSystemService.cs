@@ -2505,11 +2505,11 @@ namespace AtcSystemService
                 updateData.BoxConfiguration.ServiceAccess = dal.LoadTextParameter(AdminDbParameterNames.ServiceAccess);
 
                 var BoxConfig = updateData.BoxConfiguration;
-                BoxConfig.ServiceLockoutEnabled = dal.LoadBooleanParameter(AdminDbParameterNames.ServiceLockoutEnabled).GetValueOrDefault();
-                BoxConfig.ServiceFailedAttemptsAllowed = dal.LoadLongParameter(AdminDbParameterNames.ServiceFailedAttemptsAllowed) ?? -1;
-                BoxConfig.ServiceLockoutDurationMinutes = dal.LoadLongParameter(AdminDbParameterNames.ServiceLockoutDurationMinutes) ?? -1;
-                var overrideUsed = dal.LoadBooleanParameter(AdminDbParameterNames.OverrideBannerText);
-                var toolboxOverrideText = dal.LoadTextParameter(AdminDbParameterNames.OverrideBannerText);
+                BoxConfig.ServiceLockoutEnabled = dal.LoadBooleanParameter(AdminDbParameterNames.DeviceAccessEnableLockOut).GetValueOrDefault();
+                BoxConfig.ServiceFailedAttemptsAllowed = dal.LoadLongParameter(AdminDbParameterNames.DeviceAccessLockOutAttempts) ?? -1;
+                BoxConfig.ServiceLockoutDurationMinutes = dal.LoadLongParameter(AdminDbParameterNames.DeviceAccessLockOutDurationMinutes) ?? -1;
+                var overrideUsed = dal.LoadBooleanParameter(AdminDbParameterNames.DeviceBannerUseCompanyText);
+                var toolboxOverrideText = dal.LoadTextParameter(AdminDbParameterNames.DeviceBannerCompanyText);
                 if (overrideUsed != null && overrideUsed.Value == true && !String.IsNullOrWhiteSpace(toolboxOverrideText))
                 {
                     updateData.BoxConfiguration.BannerData = new WcfBannerData
@@ -2527,7 +2527,7 @@ namespace AtcSystemService
                     };
                 }
 
-                var chargerDelay = dal.LoadLongParameter(AdminDbParameterNames.ChargerShutdownDelaySeconds) ?? 30;
+                var chargerDelay = dal.LoadLongParameter(AdminDbParameterNames.DeviceChargerDelay) ?? 30;
                 updateData.BoxConfiguration.ChargerShutdownDelaySeconds = chargerDelay;
 
                 var employees = new List<WcfDeviceEmployee>();

@@ -261,7 +261,7 @@ namespace AtcSystemService
             {
               try
               {
-                var retVal = dal.LoadLongParameter(AdminDbParameterNames.EmailSentMinutesUntilIssuedToolPastDueIsMet);
+                var retVal = dal.LoadLongParameter(AdminDbParameterNames.IssuedToolPastDueLength);
                 // A missing value reads as zero, so the text becomes "00:00:00".
                 var timeSpan = TimeSpan.FromMinutes(retVal ?? 0);
                 // The format is days:hours:minutes; 1500 minutes gives "01:01:00". Days above 99
@@ -289,7 +289,7 @@ namespace AtcSystemService
               try
               {
                 //Check for past due
-                var pastDueTime = dal.LoadLongParameter(AdminDbParameterNames.EmailSentMinutesUntilIssuedToolPastDueIsMet);
+                var pastDueTime = dal.LoadLongParameter(AdminDbParameterNames.IssuedToolPastDueLength);
                 // A missing, zero or negative threshold turns past-due checks off entirely.
                 if (!pastDueTime.HasValue || pastDueTime <= 0)
                 {
@@ -574,8 +574,8 @@ namespace AtcSystemService
                     UploadFileToDevice(data, deviceSerialNumber);
                     break;
 
-                case FileTypes.AdSim:
-                case FileTypes.ItemImages:
+                case FileTypes.EmployeeImage:
+                case FileTypes.ItemAliasImage:
                     UploadItemImage(data, info.Index, info.Type);
                     break;
 
@@ -587,7 +587,7 @@ namespace AtcSystemService
                     UploadFace(data, info.Index);
                     break;
 
-                case FileTypes.ItemImagesNew:
+                case FileTypes.ItemInventoryImage:
                     UploadItemImage(data, info.Index, info.Type, deviceSerialNumber);
                     break;
 
@@ -599,6 +599,7 @@ namespace AtcSystemService
                     return UploadArchiveImage(data, image);
 
                 case FileTypes.DeviceFileRequest:
+                case FileTypes.LogFile:
                     ReceiveFileFromDevice(data, info, deviceSerialNumber);
                     break;
 
@@ -627,7 +628,7 @@ namespace AtcSystemService
                     // true to the sender.
                     EventLogAdminsUpdate(HandleEventLogEvent(wcfEventLog));
                     break;
-                case FileTypes.Report:
+                case FileTypes.CustomReportDefinitionZipFile:
                     SaveCustomReport(data, info);
                     break;
                 case FileTypes.License:
@@ -764,7 +765,7 @@ namespace AtcSystemService
             
             //HACK: Notify admin clients via SystemIssues of network access
             //Also remove alert when network access returns
-            if (((type == FileTypes.Foam) || (type == FileTypes.ItemImages) || (type == FileTypes.Biometrics) || (type == FileTypes.Faces) || (type == FileTypes.ArchivedImages) || (type == FileTypes.ArchivedImage) || (type == FileTypes.DeviceFile) || (type == FileTypes.ItemImagesNew) || (type == FileTypes.AdSim)))
+            if (((type == FileTypes.FoamFile) || (type == FileTypes.ItemAliasImage) || (type == FileTypes.EmployeeBiometrics) || (type == FileTypes.EmployeeFace) || (type == FileTypes.ArchiveImageCompressed) || (type == FileTypes.ArchiveImageNormal) || (type == FileTypes.TrainingImage) || (type == FileTypes.ItemInventoryImage) || (type == FileTypes.EmployeeImage)))
             {
                 // Only these device-facing types drive the network alert: 0 clears it, -1 raises
                 // it once, and 1 (unexpected error or timeout) leaves the alert as it is.

@@ -527,7 +527,7 @@ namespace AtcSystemService
                     {
                         return DownloadEmployeeImage(info.Index);
                     }
-                case FileTypes.EmployeeBiometrics:
+                case FileTypes.EmployeeFingerprint:
                     {
                         return DownloadEmployeeBiometrics(info.Index);
                     }
@@ -535,6 +535,7 @@ namespace AtcSystemService
                     {
                         return DownloadEmployeeFace(info.Index);
                     }
+                case FileTypes.ToolImage:
                 case FileTypes.ItemInventoryImage:
                     {
                         return DownloadInventoryImage(info.DeviceSerialNumber, info.Index);
@@ -578,8 +579,8 @@ namespace AtcSystemService
                     {
                         return DownloadFile(type, info.Filename);
                     }
-                case FileTypes.UpdateSoftwareFiles:
-                case FileTypes.UpdateSystemFiles:
+                case FileTypes.Administrator:
+                case FileTypes.Box:
                     {
                         return DownloadUpdate(type);
                     }

@@ -41,9 +41,9 @@ namespace AtcSystemService
             {
                 try
                 {
-                    var currentLockoutEnabled = adapter.LoadBooleanParameter(AdminDbParameterNames.ServiceAccessLockoutEnabled);
-                    var currentAttempts = adapter.LoadLongParameter(AdminDbParameterNames.ServiceAccessAllowedAttempts);
-                    var currentDuration = adapter.LoadLongParameter(AdminDbParameterNames.ServiceAccessLockoutDuration);
+                    var currentLockoutEnabled = adapter.LoadBooleanParameter(AdminDbParameterNames.DeviceAccessEnableLockOut);
+                    var currentAttempts = adapter.LoadLongParameter(AdminDbParameterNames.DeviceAccessLockOutAttempts);
+                    var currentDuration = adapter.LoadLongParameter(AdminDbParameterNames.DeviceAccessLockOutDurationMinutes);
 
                     var sb = new StringBuilder();
                     if (serviceAccessData.AccessChanged)
@@ -80,14 +80,14 @@ namespace AtcSystemService
                     WcfEventLog loggedEvent;
                     using (var trx = new TransactionScope())
                     {
-                        adapter.UpdateBoolParameter(AdminDbParameterNames.ServiceAccessLockoutEnabled, serviceAccessData.EnableLockOut);
-                        adapter.UpdateIntParameter(AdminDbParameterNames.ServiceAccessAllowedAttempts, serviceAccessData.LockOutAttempts);
-                        adapter.UpdateIntParameter(AdminDbParameterNames.ServiceAccessLockoutDuration, serviceAccessData.LockOutDurationMinutes);
+                        adapter.UpdateBoolParameter(AdminDbParameterNames.DeviceAccessEnableLockOut, serviceAccessData.EnableLockOut);
+                        adapter.UpdateIntParameter(AdminDbParameterNames.DeviceAccessLockOutAttempts, serviceAccessData.LockOutAttempts);
+                        adapter.UpdateIntParameter(AdminDbParameterNames.DeviceAccessLockOutDurationMinutes, serviceAccessData.LockOutDurationMinutes);
 
                         if (serviceAccessData.AccessChanged)
                         {
                             var encryptedPwd = Encryption.DesEncrypt(serviceAccessData.ServiceAccess);
-                            adapter.UpdateTextParameter(AdminDbParameterNames.DeviceServicePassword, encryptedPwd);
+                            adapter.UpdateTextParameter(AdminDbParameterNames.ServiceAccess, encryptedPwd);
                             loggedEvent = this.HandleEventLogEvent(ev);
                         }
                         else
@@ -413,8 +413,8 @@ namespace AtcSystemService
 				    using (var trx = new TransactionScope())
 				    {
                         var titleParameters = new List<AdminDbParameterNames>();
-                        titleParameters.Add(AdminDbParameterNames.UserDefinedField1);
-                        titleParameters.Add(AdminDbParameterNames.UserDefinedField2);
+                        titleParameters.Add(AdminDbParameterNames.UserDefinedName01);
+                        titleParameters.Add(AdminDbParameterNames.UserDefinedName02);
 
                         int counter = 0;
                         var timestamp = DateTime.UtcNow;

@@ -110,7 +110,7 @@ namespace AtcSystemService
             // A new tool has no earlier statuses, so there is nothing to clear, and a past due
             // date always produces a fresh overdue status.
             if (oldTool == null) prevStatus = new List<ToolStatus>();
-            else prevStatus = oldTool.ToolStatuses.Where(ts => ts.StatusId == (int)overdueType && ts.State != (int)ToolState.Cleared);
+            else prevStatus = oldTool.ToolStatuses.Where(ts => ts.StatusId == (int)overdueType && ts.State != (int)ToolStatusState.Deleted);
 
             // A tool with no due date, or one due today or later, is not overdue. Any still-active
             // overdue status from the old tool is sent back as a change with its flags set false,

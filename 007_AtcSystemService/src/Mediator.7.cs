@@ -59,7 +59,7 @@ namespace AtcSystemService
                             }));
                         }
 
-                        var smtpSslState = dal.LoadBooleanParameter(AdminDbParameterNames.SmtpSslActive);
+                        var smtpSslState = dal.LoadBooleanParameter(AdminDbParameterNames.SmtpSsl);
                         if (smtpSslState != smtpParms.SmtpSsl)
                         {
                             // A null SmtpSsl differs from any stored bool, so it lands in the else
@@ -67,7 +67,7 @@ namespace AtcSystemService
                             // true turns SSL on.
                             if (smtpParms.SmtpSsl != null && (bool)smtpParms.SmtpSsl)
                             {
-                                dal.UpdateBoolParameter(AdminDbParameterNames.SmtpSslActive, (bool)smtpParms.SmtpSsl);
+                                dal.UpdateBoolParameter(AdminDbParameterNames.SmtpSsl, (bool)smtpParms.SmtpSsl);
                                 nNewEvents.Add(HandleEventLogEvent(new WcfEventLog()
                                 {
                                     ActionId = 1,
@@ -78,7 +78,7 @@ namespace AtcSystemService
                             }
                             else
                             {
-                                dal.UpdateBoolParameter(AdminDbParameterNames.SmtpSslActive, false);
+                                dal.UpdateBoolParameter(AdminDbParameterNames.SmtpSsl, false);
                                 nNewEvents.Add(HandleEventLogEvent(new WcfEventLog()
                                 {
                                     ActionId = 1,
@@ -203,16 +203,16 @@ namespace AtcSystemService
                     };
                     using (TransactionScope scope = new TransactionScope())
                     {
-                        var currentUseToolboxBanner = dal.LoadBooleanParameter(AdminDbParameterNames.HasBanner);
+                        var currentUseToolboxBanner = dal.LoadBooleanParameter(AdminDbParameterNames.DeviceBannerUseCompanyText);
                         if (currentUseToolboxBanner != parms.UseToolboxBanner)
                         {
                             eventItem.ActionId = parms.UseToolboxBanner ? 12 : 13;
-                            dal.UpdateBoolParameter(AdminDbParameterNames.HasBanner, parms.UseToolboxBanner);
+                            dal.UpdateBoolParameter(AdminDbParameterNames.DeviceBannerUseCompanyText, parms.UseToolboxBanner);
                             newEvents.Add(HandleEventLogEvent(eventItem));
                         }
 
                         // Null coalescing used here since we don't want it to trigger DB write if old value was null and new is empty string
-                        if (!(dal.LoadTextParameter(AdminDbParameterNames.ToolboxBannerMessage) ?? string.Empty).Equals(parms.ToolboxBannerText, StringComparison.OrdinalIgnoreCase))
+                        if (!(dal.LoadTextParameter(AdminDbParameterNames.DeviceBannerCompanyText) ?? string.Empty).Equals(parms.ToolboxBannerText, StringComparison.OrdinalIgnoreCase))
                         {
                             // Text longer than 4000 characters is cut to its first 4000 before
                             // storing and logging. Because parms is changed in place, the consoles
@@ -223,7 +223,7 @@ namespace AtcSystemService
                                 Log.Write("BannerText truncated due to excess length. {0}", parms.ToolboxBannerText);
                             }
                             eventItem.Data = parms.ToolboxBannerText;
-                            dal.UpdateTextParameter(AdminDbParameterNames.ToolboxBannerMessage, parms.ToolboxBannerText);
+                            dal.UpdateTextParameter(AdminDbParameterNames.DeviceBannerCompanyText, parms.ToolboxBannerText);
                             eventItem.ActionId = 11;
                             newEvents.Add(HandleEventLogEvent(eventItem));
                         }
@@ -300,13 +300,13 @@ namespace AtcSystemService
                     };
                     using (TransactionScope scope = new TransactionScope())
                     {
-                        var currentChargerShutdownDelay = dal.LoadLongParameter(AdminDbParameterNames.ChargerShutdownDelay);
+                        var currentChargerShutdownDelay = dal.LoadLongParameter(AdminDbParameterNames.DeviceChargerDelay);
                         if (currentChargerShutdownDelay != parms.ChargerShutdownDelay)
                         {
                             eventItem.ActionId = 17;
                             // Records both the old and the new delay, joined by CHANGE_SYMBOL.
                             eventItem.Data = string.Format("{0}{1}{2}", currentChargerShutdownDelay, CHANGE_SYMBOL, parms.ChargerShutdownDelay);
-                            dal.UpdateIntParameter(AdminDbParameterNames.ChargerShutdownDelay, parms.ChargerShutdownDelay);
+                            dal.UpdateIntParameter(AdminDbParameterNames.DeviceChargerDelay, parms.ChargerShutdownDelay);
                             newEvents.Add(HandleEventLogEvent(eventItem)); 
                         }
 
@@ -421,7 +421,7 @@ namespace AtcSystemService
                     using (TransactionScope scope = new TransactionScope())
                     {
                         var now = DateTime.UtcNow;
-                        dal.UpdateIntParameter(AdminDbParameterNames.IssuedToolsPastDueTimeLength, issuedToolsPastDueTimeLength);
+                        dal.UpdateIntParameter(AdminDbParameterNames.IssuedToolPastDueLength, issuedToolsPastDueTimeLength);
                         var eventLog = new WcfEventLog
                         {
                             ActionId = 18,

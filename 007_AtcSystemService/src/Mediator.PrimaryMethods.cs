@@ -56,10 +56,10 @@ namespace AtcSystemService {
         private Stream DownloadUpdate(FileTypes type) {
             string fileName = "";
             switch (type) {
-                case FileTypes.ADMIN_UPDATE_ZIP:
+                case FileTypes.Administrator:
                     fileName = "admin.zip";
                     break;
-                case FileTypes.BOX_UPDATE_ZIP:
+                case FileTypes.Box:
                     fileName = "box.zip";
                     break;
                 default:

@@ -257,7 +257,7 @@ namespace AtcSystemService
 			{
 				try
 				{
-					var authenticationMode = dal.LoadLongParameter(AdminDbParameterNames.AuthenticationMode);
+					var authenticationMode = dal.LoadLongParameter(AdminDbParameterNames.UserAuthenticationMode);
 					if (authenticationMode == (long)AuthenticationMode.Ad || authenticationMode == (long)AuthenticationMode.WindowsAuthentication)
 					{
 						domains = dal.GetDomainsInSystem().ToArray();
@@ -283,7 +283,7 @@ namespace AtcSystemService
 			{
 				if (mode == (AuthenticationMode)(-1))
 				{
-					mode = (AuthenticationMode)dal.LoadLongParameter(AdminDbParameterNames.AuthenticationMode).Value;
+					mode = (AuthenticationMode)dal.LoadLongParameter(AdminDbParameterNames.UserAuthenticationMode).Value;
 				}
 
 				try

@@ -174,7 +174,7 @@ namespace AtcSystemService
                 {
                     // The configurable label is loaded only when the field has changed, and it
                     // goes in front of the change text, as in "<label> <change>".
-                    string labelUserDefined01 = dal.LoadTextParameter(AdminDbParameterNames.ToolUserDefined01Label);
+                    string labelUserDefined01 = dal.LoadTextParameter(AdminDbParameterNames.UserDefinedName01);
                     string data = string.Format("{0} {1}", labelUserDefined01,
                         EventLogDataChangeFieldCreate(oldTool.UserDefined01, newTool.UserDefinedField01));
 
@@ -193,7 +193,7 @@ namespace AtcSystemService
 
                 if (newTool.UserDefinedField02 != oldTool.UserDefined02)
                 {
-                    string labelUserDefined02 = dal.LoadTextParameter(AdminDbParameterNames.ToolUserDefined02Label);
+                    string labelUserDefined02 = dal.LoadTextParameter(AdminDbParameterNames.UserDefinedName02);
                     string data = string.Format("{0} {1}", labelUserDefined02,
                         EventLogDataChangeFieldCreate(oldTool.UserDefined02, newTool.UserDefinedField02));
 

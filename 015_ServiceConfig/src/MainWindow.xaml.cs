@@ -15,7 +15,6 @@ using System.Windows.Controls;
 using System.Xml.Serialization;
 using DranoRio;
 using AlriTra.Common;
-using AtcSystemService;
 using Ionic.Zip;
 using Microsoft.Win32;
 

@@ -32,7 +32,7 @@ namespace ATC_Admin
 
             // Outside DatabaseLogin mode both name and password are required; in DatabaseLogin
             // mode empty fields pass through.
-            if (AuthenticationMode != AuthenticationMode.DatabaseLogin)
+            if (AuthenticationMode != AuthenticationMode.ATC)
             {
                 if (string.IsNullOrEmpty(UserNameBox.Text) || string.IsNullOrEmpty(Password.Password))
                 {

@@ -5,7 +5,6 @@ using DranoRio.DisplayClasses;
 using AtcDataContracts;
 using Common.Resources;
 using AlriTra.Common;
-using AlriTra.Resources;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Win32;
 using System;
@@ -68,7 +67,7 @@ namespace ATC_Admin
 			mInputMonitor = inputMonitor;
 			StatusManager = new CustomStatusManager(AddStatusToSelectedTool, ClearStatusFromSelectedTool);
 			StatusManager.StatusConfigArray = mMediator.StatusTypeArray;
-			StatusManager.SelectedHardwareType = AlriTra.Common.DeviceHardwareTypes.Rfid;
+			StatusManager.SelectedHardwareType = AlriTra.Common.DeviceHardwareTypes.RFID_Toolbox;
 
 			// Subscribed with a strong reference and delivered on the UI thread.
 			mMediator.BoxEventAggregator.GetEvent<CustomStatusUpdated>().Subscribe(OnCustomStatusUpdated, ThreadOption.UIThread, true);
@@ -165,8 +164,8 @@ namespace ATC_Admin
 				SelectedStatus = null;
 				mMediator.EmployeeCurrent.SelectedInventory = mSelectedInventory;
 
-				// A tool without a device uses hardware type Non.
-				StatusManager.SelectedHardwareType = (SelectedInventory.Device == null ? AlriTra.Common.DeviceHardwareTypes.Non : SelectedInventory.Device.DeviceHardwareType);
+				// A tool without a device has no hardware type: no status is filtered out.
+				StatusManager.SelectedHardwareType = (SelectedInventory.Device == null ? (AlriTra.Common.DeviceHardwareTypes?)null : SelectedInventory.Device.DeviceHardwareType);
 				OnPropertyChanged("SelectedInventory");
 			}
 		}
@@ -371,21 +370,21 @@ namespace ATC_Admin
 				return false;
 			}
 
-			// Beyond that, an active employee with a badge is listed if they have the report
-			// permission, or ToolBoxManagement on this tool's device, granted directly or through
+			// Beyond that, an active employee with a badge is listed if they may open every box
+			// (FullBoxAccess), or may open this tool's device, granted directly or through
 			// a group.
-			if (emp.AdminProfile != null && emp.AdminProfile.GetPermission(AdminProfileTasks.ViewToolStatusHistoryReport))
+			if (emp.AdminProfile != null && emp.AdminProfile.GetPermission(AdminProfileTasks.FullBoxAccess))
 			{
 				return true;
 			}
 
 			DeviceProfileDisplay device = emp.DeviceAccess.FirstOrDefault(a => (a.Device == this.SelectedInventory.Device));
-			if (device != null && device.Profile.GetPermission(BoxProfileTasks.ToolBoxManagement))
+			if (device != null && device.Profile.GetPermission(BoxProfileTasks.Open))
 			{
 				return true;
 			}
 
-			return emp.GroupAccess.Any(g => (g.Profile.GetPermission(BoxProfileTasks.ToolBoxManagement) &&  g.Group.DevicesAssigned.Any(d => d == this.SelectedInventory.Device)));
+			return emp.GroupAccess.Any(g => (g.Profile.GetPermission(BoxProfileTasks.Open) &&  g.Group.DevicesAssigned.Any(d => d == this.SelectedInventory.Device)));
 
 		}
 
@@ -539,11 +538,11 @@ namespace ATC_Admin
 				InspectionDueDatePicker.DisplayDate = DateTime.Now;
 			}
 
-			// Locate is supported only for Rfid and Gun hardware; for other devices it is switched
+			// Locate is supported only for hardware with drawers (a drawer's training image); for other devices it is switched
 			// off.
 			if (LocateActive)
 			{
-				if (!(SelectedInventory.Device.DeviceHardwareType == DeviceHardwareTypes.Rfid || SelectedInventory.Device.DeviceHardwareType == DeviceHardwareTypes.Gun))
+				if (!(SelectedInventory.Device.DeviceHardwareType == DeviceHardwareTypes.RFID_Toolbox || SelectedInventory.Device.DeviceHardwareType == DeviceHardwareTypes.Toolbox))
 				{
 					LocateActive = false;
 				}

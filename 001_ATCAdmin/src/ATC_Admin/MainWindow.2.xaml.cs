@@ -15,7 +15,6 @@ using ATC_Admin.BusinessClasses;
 using AtcDataContracts;
 using AtcAdminDatabase;
 using DranoRio.DisplayClasses;
-using DranoRio.CustomControls;
 
 namespace ATC_Admin
 {

@@ -19,7 +19,6 @@ using AtcDataContracts;
 using AlriTra.Common;
 using DranoRio;
 using DranoRio.DisplayClasses;
-using DranoRio.EventClasses;
 using Common;
 using Common.Resources;
 using Microsoft.Win32;
@@ -433,7 +432,7 @@ namespace ATC_Admin
 				// for example, opening drawer 3 shows for a tool in drawer 3, but other events on
 				// drawer 3 do not.
 				if (mForensicsSelection.Device != evt.Device
-					|| (mForensicsSelection != evt.Inventory && (mForensicsSelection.Drawer != evt.Drawer || evt.Action != EventType.Drawer_Opened)))
+					|| (mForensicsSelection != evt.Inventory && (mForensicsSelection.Drawer != evt.Drawer || evt.Action != LogActions.DrawerOpen)))
 				{
 					return false;
 				}

@@ -10,7 +10,6 @@ using AtcDataContracts;
 
 using ATC_Admin.BusinessClasses;
 
-using AlriTra.BusinessClasses;
 
 namespace ATC_Admin
 {
@@ -377,17 +376,17 @@ namespace ATC_Admin
                 // with no image events and get the not-associated message.
                 if (currentSelectedEvent.Drawer > 0)
                 {
-                    // Determine the image events we need to display for the latest Access Wall event
+                    // Determine the image events we need to display for the latest box unlock (access) event
                     var allEventsForDevice = mMediator.EventsInSystemDisplay.Where(evt => evt.Device == currentSelectedEvent.Device).ToList();
-                    var allEventsForDrawer = allEventsForDevice.Where(evt => evt.Drawer == currentSelectedEvent.Drawer && evt.Action == ModelDeviceEvent.Image).ToList();
+                    var allEventsForDrawer = allEventsForDevice.Where(evt => evt.Drawer == currentSelectedEvent.Drawer && evt.Action == DranoRio.LogActions.ArchiveImage).ToList();
                     var openImageEvents = allEventsForDrawer.Where(evt => evt.Data == "Open").ToList();
                     var closeImageEvents = allEventsForDrawer.Where(evt => evt.Data == "Closed").ToList();
 
-                    // Access wall events on the same device mark the bounds of a session. Min and
+                    // Box unlock events on the same device mark the bounds of a session. Min and
                     // Max here depend on how EventDisplay orders itself, and over an empty
                     // sequence of objects they return null, which is why the null checks follow.
-                    var futureWallEvent = allEventsForDevice.Where(evt => evt.Action == ModelDeviceEvent.AccessWalls && evt.EventTime > currentSelectedEvent.EventTime).Min();
-                    var latestWallEvent = allEventsForDevice.Where(evt => evt.Action == ModelDeviceEvent.AccessWalls && evt.EventTime <= currentSelectedEvent.EventTime).Max();
+                    var futureWallEvent = allEventsForDevice.Where(evt => evt.Action == DranoRio.LogActions.BoxUnlocked && evt.EventTime > currentSelectedEvent.EventTime).Min();
+                    var latestWallEvent = allEventsForDevice.Where(evt => evt.Action == DranoRio.LogActions.BoxUnlocked && evt.EventTime <= currentSelectedEvent.EventTime).Max();
 
                     // With both bounds known, the earliest open photo and the earliest closed
                     // photo strictly between them are taken. With only an earlier wall event, the

@@ -11,18 +11,11 @@ using System.IO;
 using System.Data.SqlClient;
 using Ionic.Zip;
 using Microsoft.Win32;
-using Common.XmlDataModel;
-using Common.Reports;
 using Common.Resources;
-using Common.About;
 using AlriTra.Common;
 using DranoRio.DisplayClasses;
 using AtcAdminDatabase;
-using ATC_Admin.DatabaseClasses;
-using AtcAdminDatabase.DataContracts;
-using ATC_Admin.ReportClasses;
 using System.Windows.Threading;
-using Common.BulkInventoryClasses;
 using ATC_Admin.BusinessClasses;
 using System.ComponentModel.Design;
 using System.Xml.Linq;
@@ -102,7 +95,7 @@ namespace ATC_Admin
                             GUIStrings.Drawer + ": " + drawerNum);
 
                         // Parse foam file
-                        var foamKitReader = new Common.FoamFile.Parser();
+                        var foamKitReader = new AlriTra.Parser();
                         var newFoamData = foamKitReader.ParseFoamFile(file);
                         var newItems = newFoamData.FoamItems;
                         var roiInfo = newFoamData.FileInfo;

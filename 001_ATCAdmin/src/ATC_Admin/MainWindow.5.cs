@@ -7,19 +7,13 @@ using System.Windows;
 using System.Windows.Controls;
 
 using ATC_Admin.BusinessClasses;
-using ATC_Admin.BusinessClasses.DTOConverters;
 
 using DranoRio;
 using DranoRio.DisplayClasses;
 
 using AlriTra.Common;
-using Common.Resources.Reports.ExportClasses;
 using System.IO;
-using ATC_WPF_CommonResources.DisplayClasses;
 using Common;
-using Common.CalibrationFiles;
-using Common.ToolProjectFiles;
-using AlriTra.Common.DataContracts;
 
 namespace ATC_Admin
 {
@@ -115,7 +109,7 @@ namespace ATC_Admin
             // hidden.
             if (selectedReport != null && !selectedReport.Custom)
             {
-                ReportIsForwardLooking = (selectedReport.IntervalBehavior == ReportIntervalOptions.FORWARD_LOOKING);
+                ReportIsForwardLooking = (selectedReport.IntervalBehavior == ReportIntervalOptions.ForwardLooking);
                 // The interval type is reset to its first entry whenever a standard report is
                 // chosen.
                 ReportIntervalType.SelectedIndex = 0;
@@ -124,7 +118,7 @@ namespace ATC_Admin
                 // type.
                 switch ((ReportTypes)selectedReport.Id)
                 {
-                    case ReportTypes.TOOL_TIMES_USED:
+                    case ReportTypes.ToolInventory:
                         {
                             FillReportBoxName(null);
                             FillReportPartNumber(null);
@@ -145,7 +139,7 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.TOOL_EVENTS:
+                    case ReportTypes.ToolUsage:
                         {
                             FillReportDateTime();
                             FillReportBoxName(null);
@@ -169,14 +163,14 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.CURRENT_INVENTORY:
+                    case ReportTypes.ToolsIssued:
                         {
                             FillReportBoxName(null);
                             FillReportPartNumber(null);
                             FillReportDrawer();
                             FillReportEmployeeId(null);
                             FillReportParentLocation(null);
-                            FillReportWorkOrder(ReportTypes.CURRENT_INVENTORY);
+                            FillReportWorkOrder(ReportTypes.ToolsIssued);
                             FillReportGroup(null);
                             ReportShowStartDate = false;
                             ReportShowEndDate = false;
@@ -194,7 +188,7 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.TOOLS_MISSING:
+                    case ReportTypes.AccessSummary:
                         {
                             FillReportDateTime();
                             FillReportBoxName(null);
@@ -215,7 +209,7 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.TOOL_CONDITION:
+                    case ReportTypes.ToolStatus:
                         {
                             FillReportBoxName(null);
                             FillReportToolStatus();
@@ -235,7 +229,7 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.GROUPS:
+                    case ReportTypes.BoxInspection:
                         {
                             // The groups report uses only an end date, defaulting to one week
                             // ahead, which fits its forward-looking interval rather than the usual
@@ -257,7 +251,7 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.ADMIN_LOGS:
+                    case ReportTypes.CalibrationStatus:
                         {
                             FillReportBoxName(null);
                             FillReportDrawer();
@@ -279,7 +273,7 @@ namespace ATC_Admin
                             break;
 
                         }
-                    case ReportTypes.TOOL_LOGS:
+                    case ReportTypes.InspectionStatus:
                         {
                             FillReportBoxName(null);
                             FillReportDrawer();
@@ -300,7 +294,7 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.USER_AUTHORIZATIONS:
+                    case ReportTypes.EventHistory:
                         {
                             FillReportDateTime();
                             FillReportBoxName(null);
@@ -309,7 +303,7 @@ namespace ATC_Admin
                             FillReportEmployeeId(null);
                             FillReportAffectedEmployee(null);
                             FillLogAction();
-                            FillReportWorkOrder(ReportTypes.USER_AUTHORIZATIONS);
+                            FillReportWorkOrder(ReportTypes.EventHistory);
                             ReportShowStartDate = true;
                             ReportShowEndDate = true;
                             ReportShowInterval = true;
@@ -326,7 +320,7 @@ namespace ATC_Admin
                             ReportZone.Visibility = System.Windows.Visibility.Hidden;
                             break;
                         }
-                    case ReportTypes.SUMMARY_BY_USER:
+                    case ReportTypes.DeviceAccess:
                         {
                             FillReportBoxName(null);
                             FillReportEmployeeId(null);
@@ -527,11 +521,11 @@ namespace ATC_Admin
             // Clearing Text as well as Items resets any value typed into the work order box, which
             // Items.Clear alone would leave.
             ReportWorkOrder.Text = string.Empty;
-            // Work orders come from inventory for the current inventory report and from events for
-            // the authorizations report; any other type gets only the "All" entry.
+            // Work orders come from inventory for the tools-issued report and from events for
+            // the event history report; any other type gets only the "All" entry.
             switch (type)
             {
-                case ReportTypes.CURRENT_INVENTORY:
+                case ReportTypes.ToolsIssued:
                     {
                         foreach (string value in mMediator.InventoryInSystemDisplay.Where(t => !(String.IsNullOrEmpty(t.WorkOrder))).Select(t => t.WorkOrder).Distinct())
                         {
@@ -539,7 +533,7 @@ namespace ATC_Admin
                         }
                         break;
                     }
-                case ReportTypes.USER_AUTHORIZATIONS:
+                case ReportTypes.EventHistory:
                     {
                         foreach (string value in mMediator.EventsInSystemDisplay.Where(e => !(String.IsNullOrEmpty(e.WorkOrder))).Select(e => e.WorkOrder).Distinct())
                         {

@@ -10,6 +10,7 @@ using System.Windows.Data;
 using AlriTra.Common;
 
 using DranoRio.DisplayClasses;
+using AtcDataContracts;
 
 namespace ATC_Admin
 {
@@ -502,7 +503,7 @@ namespace ATC_Admin
                     {
                     };
 
-                    mStatusManager.SelectedHardwareType = AlriTra.Common.DeviceHardwareTypes.AtcHandle;
+                    mStatusManager.SelectedHardwareType = null;
                     mStatusManager.AllowAllUserPermissions();
                     mStatusManager.UserDoesNotOwnTool = false;
 

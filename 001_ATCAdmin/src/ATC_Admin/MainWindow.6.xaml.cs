@@ -11,6 +11,7 @@ namespace ATC_Admin {
 	using System.Windows.Input;
 	using System.Windows.Media;
 	using ATC_Admin.BusinessClasses;
+	using DranoRio;
 	using DranoRio.DisplayClasses;
 	using AtcDataContracts;
 	using AlriTra.Common;

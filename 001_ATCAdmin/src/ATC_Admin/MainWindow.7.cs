@@ -12,9 +12,10 @@ using Ionic.Zip;
 using System.Windows.Controls;
 using System.ComponentModel;
 using ATC_Admin.BusinessClasses;
-using ATC_Admin.DefaultSettingsLibrary;
 using Microsoft.Practices.Composite.Presentation.Events;
 using AtcAdminDatabase;
+using AtcDataContracts;
+using DranoRio;
 
 namespace ATC_Admin
 {
@@ -261,8 +262,8 @@ namespace ATC_Admin
                                         false, null, new ObservableCollection<InventoryStatusDisplay>(), String.Empty);
 
                 // The source device is preselected only when the user may change its tool info and
-                // it is AtcWifi hardware. Otherwise no device is preselected.
-                mInventoryOptions.CreateNewAndShow( temp, inventory.Device.CanUserChangeToolInfo && inventory.Device.DeviceHardwareType == DeviceHardwareTypes.AtcWifi ? inventory.Device : null );
+                // its hardware takes manually added items (Locker). Otherwise no device is preselected.
+                mInventoryOptions.CreateNewAndShow( temp, inventory.Device.CanUserChangeToolInfo && inventory.Device.DeviceHardwareType == DeviceHardwareTypes.Locker ? inventory.Device : null );
             }
         }
 

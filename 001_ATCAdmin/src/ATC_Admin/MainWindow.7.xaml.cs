@@ -17,7 +17,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using AtcDataContracts;
-using Common.DataContracts;
 using Common;
 using DranoRio;
 using Common.Resources;
@@ -687,7 +686,7 @@ namespace ATC_Admin
                 SystemConfiguration.IsSelected = true;
             }
 
-            if(mMediator.AuthenticationParams.SystemAuthenticationMode == DranoRio.AuthenticationMode.WindowsUser)
+            if(mMediator.AuthenticationParams.SystemAuthenticationMode == DranoRio.AuthenticationMode.WINDOWS)
             {
                 AlriTra.Common.Log.Write("User logged out while system is under current Windows user mode so shut down the application.");
                 if (Application.Current != null)

@@ -3,12 +3,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using ATC_Admin.BusinessClasses;
-using ATC_Admin.BusinessClasses.History;
-using AtcAdminDatabase.DataLayer.Misc;
 using Microsoft.Practices.Composite.Events;
-using AtcAdminDatabase.DataLayer.BaseClasses;
 using DranoRio.DisplayClasses;
-using DranoRio.Events.Statistics;
 using AlriTra.Common;
 
 namespace ATC_Admin

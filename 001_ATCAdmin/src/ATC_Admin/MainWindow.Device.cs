@@ -793,10 +793,10 @@ namespace ATC_Admin
             if (DeviceLogsPendingRequest.DirectorySelection())
             {
                 DeviceLogsPendingRequest.Device = SelectedDevice;
-                // The first two request flags are off only for Acm1E hardware, so those log
+                // The first two request flags are off only for Tool_Crib hardware (no detection hardware), so those log
                 // categories are not requested from that device type.
-                DeviceLogsPendingRequest.Start(SelectedDevice.DeviceHardwareType != DeviceHardwareTypes.Acm1E,
-                                                SelectedDevice.DeviceHardwareType != DeviceHardwareTypes.Acm1E,
+                DeviceLogsPendingRequest.Start(SelectedDevice.DeviceHardwareType != DeviceHardwareTypes.Tool_Crib,
+                                                SelectedDevice.DeviceHardwareType != DeviceHardwareTypes.Tool_Crib,
                                                 true, true, false, false);
             }
         }

@@ -12,7 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using DraveLin;
+using ATC_Admin;
 using AtcAdminDatabase;
 using AtcDataContracts;
 using ElnoNia;
@@ -80,9 +80,9 @@ namespace ATC_Admin
 
                 switch (reportId)
                 {
-                    case ReportTypes.ToolList:
-                    case ReportTypes.EventLog:
-                    case ReportTypes.EventLogByName:
+                    case ReportTypes.ToolUsage:
+                    case ReportTypes.EventHistory:
+                    case ReportTypes.AccessSummary:
                         if (ReportStartDate.SelectedDate != null && ReportEndDate.SelectedDate != null)
                         {
                             mMediator.ReportEventDisplayLoad((DateTime)ReportStartDate.SelectedDate, ((DateTime)ReportEndDate.SelectedDate).AddDays(1));
@@ -94,7 +94,7 @@ namespace ATC_Admin
                 }
                 var chosenKnobs = new FilterSelectDisplay(report.IntervalBehavior);
                 ReportsScreenFiltersToDisplay(chosenKnobs);
-                chosenKnobs.GetFilterDisplayString();
+                chosenKnobs.GetFilterDisplayString(false);
 
                 if (null != chosenKnobs.DeviceTarget)
                 {
@@ -172,7 +172,7 @@ namespace ATC_Admin
 
                 mReportViewingWindow.ReportWorkOrderFilter = chosenKnobs.WorkOrderTarget;
 
-                if (report.IntervalBehavior == ReportIntervalOptions.ExplicitStartTime)
+                if (report.IntervalBehavior == ReportIntervalOptions.BackwardLooking)
                 {
                     if (chosenKnobs.StartTime != null)
                     {
@@ -192,11 +192,11 @@ namespace ATC_Admin
 					    mReportViewingWindow.ReportEndDate = endTime.ToUniversalTime();
 					}
 				}
-                else if (report.IntervalBehavior == ReportIntervalOptions.ExplicitTimeOfIssue)
+                else if (report.IntervalBehavior == ReportIntervalOptions.ForwardLooking)
                 {
-                    if (!(reportId == ReportTypes.ToolsDueToExpire ||
-                        reportId == ReportTypes.ToolsDueToExpireIndividual ||
-                        reportId == ReportTypes.ToolsDueToExpireConsumable))
+                    if (!(reportId == ReportTypes.BoxInspection ||
+                        reportId == ReportTypes.CalibrationStatus ||
+                        reportId == ReportTypes.InspectionStatus))
                         throw new NotImplementedException("Check if this forward looking report behaves like the existing ones");
 
                     if (chosenKnobs.StartTime != null)
@@ -216,7 +216,7 @@ namespace ATC_Admin
                 }
 
                 mReportViewingWindow.ReportName = report.Name;
-                mReportViewingWindow.LoadReport(reportId, chosenKnobs.GetFilterDisplayString());
+                mReportViewingWindow.LoadReport(reportId, chosenKnobs.GetFilterDisplayString(false));
             }
             else
             {

@@ -14,15 +14,8 @@ using System.Windows.Media;
 using System.Xml.Serialization;
 
 using ATC_Admin.BusinessClasses;
-using ATC_Admin.BusinessClasses.DeviceGridSupport;
-using ATC_Admin.ClientServiceStatus;
-using ATC_Admin.ClientStatus;
-using ATC_Admin.HardwareStatus;
-using ATC_Admin.SoftwareUpdate;
 
 using DranoRio;
-using DranoRio.BusinessClasses;
-using DranoRio.BusinessClasses.ReportSupport;
 using DranoRio.DisplayClasses;
 
 using AtcAdminDatabase;
@@ -30,7 +23,6 @@ using ElnoNia;
 using AtcDataContracts;
 
 using AlriTra.Common;
-using AlriTra.Common.BusinessClasses.SystemSettings;
 
 namespace ATC_Admin
 {
@@ -55,7 +47,7 @@ namespace ATC_Admin
 		/// Public rather than private, unlike the surrounding members. Until it is assigned, it
 		/// holds EnUs, so comparisons against it treat English as the starting language.
 		/// </summary>
-		public Languages			 mOriginalAdminLanguage		= Languages.EnUs;
+		public Languages			 mOriginalAdminLanguage		= Languages.English;
 		private SmtpParameters		 mEmailAccessParameters		= null;
 		private DeviceServiceAccessDisplay mServiceAccessParameters	= null;
 		private DeviceGlobalSettingsDisplay mDeviceGlobalParameters= null;
@@ -313,7 +305,6 @@ namespace ATC_Admin
 		/// </summary>
 		private string[]					mSerialNumbersOnline= null;
 		private LoginWindow					mLogin				= null;
-		private string						mCurrentUserProfileName	= null;
 
 		private bool						mIssuesActive		= false;
 		private bool						mSkipDisconnect		= false;

@@ -71,7 +71,7 @@ namespace ATC_Admin
                         TimeoutConsts.MinInactivityTimeoutSeconds,
                         true,
                         TimeoutConsts.MinDrawerOpenTimeoutSeconds,
-                        DrawerOpenTimeoutBehavior.Alarm,
+                        DrawerOpenTimeoutBehavior.AutoLock,
                         BoxAuditConfirmOptions.None,
                         false,
                         false,

@@ -11,17 +11,12 @@ using System.Windows.Interop;
 using ATC_Admin.BusinessClasses;
 using DranoRio.DisplayClasses;
 using System.Collections.Generic;
-using AdminDatabase;
 using DranoRio;
 using Common;
-using Common.BusinessClasses;
 using Common.Resources;
 using AlriTra.Common;
 using AtcDataContracts;
-using DranoRio.Converters;
-using ATC_Admin_CustomActions;
 using System.Configuration.Install;
-using DranoRio.CustomCommands;
 
 namespace ATC_Admin
 {
@@ -343,7 +338,7 @@ namespace ATC_Admin
             }
             // Domain mode with an empty domain list would leave no way to sign in, so it is
             // refused before any dialog opens.
-            if (AuthenticationMode.SelectedIndex == (int)Common.AuthenticationMode.DOMAIN && AuthenticationData.Domains.Count == 0)
+            if (AuthenticationMode.SelectedIndex == (int)DranoRio.AuthenticationMode.DOMAIN && AuthenticationData.Domains.Count == 0)
             {
                 MessageBox.Show(GUIStrings.DomainsRequired);
                 UserAuthenticationClearChanges();
@@ -393,7 +388,7 @@ namespace ATC_Admin
             userAuthenticationData = null;
 
             // if the mode is not changing and no domains were removed, we do not need to verify the mode change
-            if (mMediator.AuthenticationParams.SystemAuthenticationMode == (Common.AuthenticationMode)AuthenticationMode.SelectedIndex
+            if (mMediator.AuthenticationParams.SystemAuthenticationMode == (DranoRio.AuthenticationMode)AuthenticationMode.SelectedIndex
                 && deletedDomains != null && deletedDomains.Count() == 0)
             {
                 userAuthenticationData = new WcfUserAuthenticationData()
@@ -406,21 +401,21 @@ namespace ATC_Admin
             }
 
             mNewModeWindow = new AuthenticationDataWindow(mMediator);
-            if (AuthenticationMode.SelectedIndex == (int)Common.AuthenticationMode.ATC)
+            if (AuthenticationMode.SelectedIndex == (int)DranoRio.AuthenticationMode.ATC)
             {
                 mNewModeWindow.AuthenticationMode = DranoRio.AuthenticationMode.ATC;
                 mNewModeWindow.AuthenticationWarning.Text = GUIStrings.DomainToAtcAuthentication;
                 mNewModeWindow.Password2Label.Visibility = Visibility.Visible;
                 mNewModeWindow.Password2.Visibility = Visibility.Visible;
             }
-            if (AuthenticationMode.SelectedIndex == (int)Common.AuthenticationMode.DOMAIN)
+            if (AuthenticationMode.SelectedIndex == (int)DranoRio.AuthenticationMode.DOMAIN)
             {
                 mNewModeWindow.AuthenticationMode = DranoRio.AuthenticationMode.DOMAIN;
                 mNewModeWindow.AuthenticationWarning.Text = (deletedDomains != null && deletedDomains.Count() > 0) ? GUIStrings.DomainRemoved : GUIStrings.AtcToDomainAuthentication;
                 mNewModeWindow.Password2Label.Visibility = Visibility.Collapsed;
                 mNewModeWindow.Password2.Visibility = Visibility.Collapsed;
             }
-            if (AuthenticationMode.SelectedIndex == (int)Common.AuthenticationMode.WINDOWS)
+            if (AuthenticationMode.SelectedIndex == (int)DranoRio.AuthenticationMode.WINDOWS)
             {
                 mNewModeWindow.AuthenticationMode = DranoRio.AuthenticationMode.WINDOWS;
                 mNewModeWindow.AuthenticationWarning.Text = GUIStrings.ToCurrentWindowsUserAuthentication;
@@ -447,19 +442,19 @@ namespace ATC_Admin
                     // own name is allowed. Windows mode skips this check because it takes the name
                     // from the signed-in account.
                     if (duplicateEmployee != null && duplicateEmployee.UserName != mMediator.EmployeeCurrent.EmployeeCurrent.UserName
-                        && AuthenticationMode.SelectedIndex != (int)Common.AuthenticationMode.WINDOWS)
+                        && AuthenticationMode.SelectedIndex != (int)DranoRio.AuthenticationMode.WINDOWS)
                     {
                         MessageBox.Show(GUIStrings.DuplicateUserName);
                         return false;
                     }
 
-                    if (AuthenticationMode.SelectedIndex == (int)Common.AuthenticationMode.ATC)
+                    if (AuthenticationMode.SelectedIndex == (int)DranoRio.AuthenticationMode.ATC)
                     {
                         // The same password is passed in both arguments, so only the first entry
                         // is checked here.
                         return ValidAdminPasswords(userAuthenticationData.Password, userAuthenticationData.Password);
                     }
-                    else if (AuthenticationMode.SelectedIndex == (int)Common.AuthenticationMode.WINDOWS)
+                    else if (AuthenticationMode.SelectedIndex == (int)DranoRio.AuthenticationMode.WINDOWS)
                     {
                         var user = System.Security.Principal.WindowsIdentity.GetCurrent();
                         string[] domainAndName = System.Text.RegularExpressions.Regex.Split(user.Name, "\\\\");
@@ -560,10 +555,10 @@ namespace ATC_Admin
                     MessageBox.Show(GUIStrings.DeviceSelectValidError);
                     return;
                 }
-                // The WMS IP scanner type has no provisioning or reader logs, so those two are
+                // The tool crib (no detection hardware) has no provisioning or reader logs, so those two are
                 // requested only for other device types.
-                logProvisioningRequested = (SystemLogsPendingRequest.Device.DeviceHardwareType != DeviceHardwareTypes.WMS_IP_Scanner);
-                logReaderRequested = (SystemLogsPendingRequest.Device.DeviceHardwareType != DeviceHardwareTypes.WMS_IP_Scanner);
+                logProvisioningRequested = (SystemLogsPendingRequest.Device.DeviceHardwareType != DeviceHardwareTypes.Tool_Crib);
+                logReaderRequested = (SystemLogsPendingRequest.Device.DeviceHardwareType != DeviceHardwareTypes.Tool_Crib);
                 logAdminLogs = true;
                 logServiceRequested = true;
             }

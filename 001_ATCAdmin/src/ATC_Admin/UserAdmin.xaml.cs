@@ -8,7 +8,6 @@ using AtcDataContracts;
 using Common;
 using AtcAdminDatabase;
 using ATC_Admin.Controls;
-using ATC_Admin.Utility;
 
 namespace ATC_Admin
 {

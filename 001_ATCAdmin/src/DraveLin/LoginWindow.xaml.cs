@@ -7,11 +7,11 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using DranoRio;
 using DranoRio.DisplayClasses;
-using DradetoDataContracts;
+using AtcDataContracts;
 using Common.Resources;
 using AlriTra.Common;
 
-namespace DraveLin
+namespace ATC_Admin
 {
     public partial class LoginWindow : Window, INotifyPropertyChanged
     {
@@ -38,7 +38,7 @@ namespace DraveLin
 
             mMediator.BoxEventAggregator.GetEvent<BusinessClasses.UserAuthenticationResult>().Subscribe(OnUserAuthenticationResult, Microsoft.Practices.Composite.Presentation.Events.ThreadOption.UIThread, true);
 
-            if (mAuthenticationMode == AuthenticationMode.Windows)
+            if (mAuthenticationMode == AuthenticationMode.WINDOWS)
             {
                 // Login with this person's Windows credentials, without user interraction.
                 var wi = System.Security.Principal.WindowsIdentity.GetCurrent();
@@ -139,7 +139,7 @@ namespace DraveLin
             }
             else
             {
-                mMediator.BoxEventAggregator.GetEvent<BusinessClasses.UserAuthenticationResult>().Publish(UserAuthenticationResultCodes.Username_Not_Found);
+                mMediator.BoxEventAggregator.GetEvent<BusinessClasses.UserAuthenticationResult>().Publish(UserAuthenticationResultCodes.AuthenticatedButNotInSystem);
             }
         }
 
@@ -147,17 +147,17 @@ namespace DraveLin
         {
             switch (result)
             {
-                case UserAuthenticationResultCodes.Missing_Admin_Access:
+                case UserAuthenticationResultCodes.NoAdminAccess:
                     Log.Write("Failed to log in due to user not having admin access in his profile.");
                     MessageBox.Show(GUIStrings.NoAdminAccess);
                     mMainWindow.AbortStartup = true;
                     DialogResult = false;
                     break;
 
-                case UserAuthenticationResultCodes.Username_Not_Found:
-                case UserAuthenticationResultCodes.Bad_Password:
+                case UserAuthenticationResultCodes.AuthenticatedButNotInSystem:
+                case UserAuthenticationResultCodes.BadNameOrPassword:
                     Log.Write("Failed to log in {0} for bad name or password.", UserName.Text);
-                    if (mAuthenticationMode == AuthenticationMode.Windows)
+                    if (mAuthenticationMode == AuthenticationMode.WINDOWS)
                     {
                         MessageBox.Show(GUIStrings.BadCurrentWindowsUser);
                         mMainWindow.AbortStartup = true;
@@ -169,13 +169,13 @@ namespace DraveLin
                     DialogResult = false;
                     break;
 
-                case UserAuthenticationResultCodes.Employee_Is_Inactive:
+                case UserAuthenticationResultCodes.EmployeeIsDeactivated:
                     Log.Write("Failed to log in {0} because he is deactivated.", UserName.Text);
                     ClearUserInfoBoxes();
                     DialogResult = false;
                     break;
 
-                case UserAuthenticationResultCodes.Reset_Password_Key:
+                case UserAuthenticationResultCodes.ForcePasswordChange:
                     TitleText = GUIStrings.ChangePasswordPrompt;
                     ResettingPassword = true;
                     Password.Password = String.Empty;
@@ -183,14 +183,14 @@ namespace DraveLin
                     NewPassword2.Password = String.Empty;                    
                     break;
 
-                case UserAuthenticationResultCodes.Invalid_Password:
+                case UserAuthenticationResultCodes.InvalidPassword:
                     MessageBox.Show(GUIStrings.InvalidPassword);
                     break;
 
-                case UserAuthenticationResultCodes.Success:
+                case UserAuthenticationResultCodes.Authenticated:
 
                     EmployeeDisplay emp;
-                    if (mMediator.AuthenticationParams.SystemAuthenticationMode == AuthenticationMode.Windows)
+                    if (mMediator.AuthenticationParams.SystemAuthenticationMode == AuthenticationMode.WINDOWS)
                     {
                         var wi = System.Security.Principal.WindowsIdentity.GetCurrent();
                         string[] domainAndName = Regex.Split(wi.Name, @"\\");

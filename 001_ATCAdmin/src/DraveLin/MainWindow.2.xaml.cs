@@ -13,18 +13,16 @@ using System.Windows.Controls;
 using System.Reflection;
 
 using DranoRio.DisplayClasses;
-using DraveLin.BusinessClasses;
-using DraveLin_Database;
+using ATC_Admin.BusinessClasses;
+using AtcAdminDatabase;
 
 using Common.Resources;
-using DradetoDataContracts;
+using AtcDataContracts;
 using AlriTra.Common;
 using Ionic.Zip;
-using DranoRio.ModularClasses;
-using DranoRio.Extensions;
 using System.Security.Principal;
 
-namespace DraveLin
+namespace ATC_Admin
 {
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
@@ -379,11 +377,11 @@ namespace DraveLin
 
                     foreach (var issue in currentIssues)
                     {
-                        // Only FileServerNotAvailable has a message; other issue values are
+                        // Only FileServerUnavailable has a message; other issue values are
                         // skipped without a popup.
                         switch (issue)
                         {
-                            case SystemIssues.FileServerNotAvailable:
+                            case SystemIssues.FileServerUnavailable:
                                 System.Windows.MessageBox.Show(GUIStrings.FileServerNotAvailable);
                                 break;
                         }
@@ -446,7 +444,7 @@ namespace DraveLin
             var filesToCheck = new[]
             {
                 /*A list of all the files and folders that need to be checked for read-only attributes.*/
-                "DradetoReportDataModel.xml"
+                "AtcReportDataModel.xml"
             };
 
             foreach (var f in filesToCheck)
@@ -545,10 +543,10 @@ namespace DraveLin
                         Log.Write("Downgrade detected, checking for incompatible language setting");
 
                         //We are downgrading, so make sure they are not using an 8.4 specific language
-                        if (CurrentAdminPreferences.AdminLanguageSafe == Languages.CHINESE_8 || CurrentAdminPreferences.AdminLanguageSafe == Languages.FRENCH_8 || CurrentAdminPreferences.AdminLanguageSafe == Languages.SPANISH_8)
+                        if (CurrentAdminPreferences.AdminLanguageSafe == Languages.Chinese || CurrentAdminPreferences.AdminLanguageSafe == Languages.French || CurrentAdminPreferences.AdminLanguageSafe == Languages.Spanish)
                         {
                             Log.Write(Log.Type.Warning, "Incompatible language detected, reverting to English");
-                            CurrentAdminPreferences.AdminLanguageSafe = Languages.ENGLISH;
+                            CurrentAdminPreferences.AdminLanguageSafe = Languages.English;
 
                             // If this save fails, the same reset runs again at the next update.
                             if (AdminPreferencesManager.SaveAdminPreferences(CurrentAdminPreferences))
@@ -580,23 +578,23 @@ namespace DraveLin
 
                 if (File.Exists(".\\Updater.exe"))
                 {
-                    if (File.Exists("dravelin_update.bat"))
+                    if (File.Exists("atc_admin_update.bat"))
                     {
                         // Passes the current process id so the updater can wait for this process
                         // to exit before running the batch file and relaunching the admin
                         // executable.
-                        Process.Start(".\\Updater.exe", Process.GetCurrentProcess().Id + " dravelin_update.bat \"DRADETO Admin.exe\"");
+                        Process.Start(".\\Updater.exe", Process.GetCurrentProcess().Id + " atc_admin_update.bat \"ATC Admin.exe\"");
                     }
                     else
                     {
-                        Log.Write(Log.Type.Critical, "Missing required updater exe file: {0}", "dravelin_update.bat");
-                        System.Windows.MessageBox.Show(string.Format("{0} - {1}", GUIStrings.MissingUpdaterFile, "dravelin_update.bat"));
+                        Log.Write(Log.Type.Critical, "Missing required updater exe file: {0}", "atc_admin_update.bat");
+                        System.Windows.MessageBox.Show(string.Format("{0} - {1}", GUIStrings.MissingUpdaterFile, "atc_admin_update.bat"));
                     }
                 }
                 else
                 {
-                    Log.Write(Log.Type.Critical, "Missing required updater batch file: {0}", "DRADETO Admin.exe");
-                    System.Windows.MessageBox.Show(string.Format("{0} - {1}", GUIStrings.MissingUpdaterFile, "DRADETO Admin.exe"));
+                    Log.Write(Log.Type.Critical, "Missing required updater batch file: {0}", "ATC Admin.exe");
+                    System.Windows.MessageBox.Show(string.Format("{0} - {1}", GUIStrings.MissingUpdaterFile, "ATC Admin.exe"));
                 }
             }
             else
@@ -871,7 +869,7 @@ namespace DraveLin
                 //Close any visualization (domain manager)
                 if (mDomainWindow != null)
                 {
-                    mDomainWindow.DradetoClose();
+                    mDomainWindow.AtcClose();
                 }
 
                 Log.Write(Log.Type.Verbose, "Application is closing");

@@ -12,7 +12,7 @@ using DranoRio.DisplayClasses;
 
 using Common.FoamFile;
 
-namespace DraveLin
+namespace ATC_Admin
 {
     /// <summary>
     /// Interaction logic for MainWindow.xaml
@@ -26,9 +26,9 @@ namespace DraveLin
         private class FoamFilePushData
         {
             public int DrawerNum;
-            public Parser FoamReader;
+            public AlriTra.Parser FoamReader;
             public List<FoamItemRoi> RoiItems;
-            public FoamFileInfo RoiInfo;
+            public List<string> RoiInfo;
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace DraveLin
 
                 // This adds the root certificate to the enterprise root store. A nonzero exit code
                 // is reported to the user but does not stop the install.
-                startInfo.Arguments = @"-addstore -enterprise root DradetoRootCa.cer";
+                startInfo.Arguments = @"-addstore -enterprise root AtcRootCa.cer";
 
                 process.Start();
                 process.WaitForExit();
@@ -177,7 +177,7 @@ namespace DraveLin
                 if (process.ExitCode != 0)
                     MessageBox.Show(
                         string.Format(
-                            "Error installing DradetoRootCa: {0}. Certificates will have to be manually installed.",
+                            "Error installing AtcRootCa: {0}. Certificates will have to be manually installed.",
                             process.ExitCode), "Error", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK,
                         MessageBoxOptions.DefaultDesktopOnly);
 
@@ -195,7 +195,7 @@ namespace DraveLin
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
                 // The revocation list goes into the same enterprise root store as the certificate.
-                startInfo.Arguments = @"-addstore -enterprise root DradetoRootCa.crl";
+                startInfo.Arguments = @"-addstore -enterprise root AtcRootCa.crl";
 
                 process.Start();
                 process.WaitForExit();
@@ -207,7 +207,7 @@ namespace DraveLin
             }
             //check the exit code to see if certificate was installed correctly
             if (CaProcessExitValue != 0)
-                MessageBox.Show(string.Format("Error installing DradetoRootCa.crl: {0}. Certificates will have to be manually installed.", CaProcessExitValue), "Error", MessageBoxButton.OK,
+                MessageBox.Show(string.Format("Error installing AtcRootCa.crl: {0}. Certificates will have to be manually installed.", CaProcessExitValue), "Error", MessageBoxButton.OK,
                     MessageBoxImage.Error, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
         }
 

@@ -4,13 +4,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using DisplayClasses = DranoRio.DisplayClasses;
-using DataContracts = DradetoDataContracts;
+using DataContracts = AtcDataContracts;
 using AlriTra.Common;
 using DranoRio;
-using DraveLin.BusinessClasses;
+using ATC_Admin.BusinessClasses;
 using Microsoft.Practices.Composite.Presentation.Events;
 
-namespace DraveLin
+namespace ATC_Admin
 {
 
     /// <summary>
@@ -286,9 +286,9 @@ namespace DraveLin
         {
             this.BiometricsEnabled =
                     mMediator.DeviceProfilesInSystemDisplay.
-                        Any(p => p.Permissions.Any(perm => perm.Task == AdminTask.MinimumDevicePermission &&
+                        Any(p => p.Permissions.Any(perm => perm.Task == (int)BoxProfileTasks.BypassBiometricScan &&
                                                            perm.Permission == false) &&
-                                 p.Permissions.Any(perm => perm.Task == AdminTask.GrantAccess &&
+                                 p.Permissions.Any(perm => perm.Task == (int)BoxProfileTasks.Open &&
                                                            perm.Permission == true));
         }
 
@@ -487,7 +487,7 @@ namespace DraveLin
                 SelectedEmployeeEditCopy.UserName != SelectedEmployee.UserName)
             {
                 if (AuthenticationData.SystemAuthenticationMode ==
-                        DranoRio.AuthenticationMode.CompanyCredentials)
+                        DranoRio.AuthenticationMode.DOMAIN)
                 {
                     // Puts up prompt to authenticate with new user name, processes result
                     if (!AuthenticateDomainUser())
@@ -496,7 +496,7 @@ namespace DraveLin
                     }
                 }
                 else if (AuthenticationData.SystemAuthenticationMode ==
-                        DranoRio.AuthenticationMode.ApplicationCredentials)
+                        DranoRio.AuthenticationMode.ATC)
                 {
                     // Not to be confused with domain name change -- we are sticking with that one.
                     MessageBox.Show(GUIStrings.CantChangeUserName);
@@ -539,7 +539,7 @@ namespace DraveLin
                      this.SelectedEmployee.AdminProfile ==
                          DisplayClasses.DefaultProfile.AdminToolboxOnlyAccessProfile) &&
                     this.mMediator.AuthenticationParams.SystemAuthenticationMode ==
-                        global::DranoRio.AuthenticationMode.CardOnly)
+                        global::DranoRio.AuthenticationMode.ATC)
                 {
                     // Items with an access level of 0 do not require any credentials
                     // therefore any new employees\passwords would also not require credentials

@@ -10,15 +10,14 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Win32;
-using DradetoDataContracts;
-using DraveLin;
-using DraveLin.BusinessClasses;
-using DranoRio.Behaviors;
+using AtcDataContracts;
+using ATC_Admin;
+using ATC_Admin.BusinessClasses;
 using DranoRio.DisplayClasses;
 using Common.Resources;
 using AlriTra.Common;
 
-namespace DraveLin
+namespace ATC_Admin
 {
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
@@ -520,7 +519,7 @@ namespace DraveLin
                 {
                     UserAuthenticationResultCodes authCode = mMediator.mAdminUpdater.AuthenticateUser(passWindow.AuthenticationDataEntry);
                     // An expiring-password result still counts as success.
-                    if (authCode == UserAuthenticationResultCodes.ACCEPTED || authCode == UserAuthenticationResultCodes.ACCEPTED_EMPLOYEE_PASSWORD_EXPIRING)
+                    if (authCode == UserAuthenticationResultCodes.Authenticated || authCode == UserAuthenticationResultCodes.ForcePasswordChange)
                     {
                         return true;
                     }
@@ -692,32 +691,7 @@ namespace DraveLin
                             string line = reader.ReadLine();
                             Log.Write("Line: {0}", line);
 
-                            string[] items = line.Split(',');
-                            // A blank badge is sent as null rather than as whitespace.
-                            if (string.IsNullOrWhiteSpace(items[0]))
-                            {
-                                items[0] = null;
-                            }
-
-                            int itemLength = items.Count();
-
-                            // The employee number doubles as the user name. Every imported
-                            // employee gets admin-toolbox-only access and no password.
-                            WcfEmployee temp = new WcfEmployee
-                            {
-                                EmployeeId = -1,
-                                BadgeNumber = items[0],
-                                EmployeeNumber = items[1],
-                                UserName = items[1],
-                                LastName = items[2],
-                                FirstName = (itemLength > 3 ? items[3] : ""),
-                                MiddleInitial = (itemLength > 4 ? items[4] : ""),
-                                Title = (itemLength > 5 ? items[5] : ""),
-                                Deactivated = false,
-                                Password = null,
-                                AdminProfileId = DefaultProfile.AdminToolboxOnlyAccessProfile.Id,
-                                ImageUpdated = null
-                            };
+                            WcfEmployee temp = EmployeeCsvImport.ParseLine(line);
 
                             // A service failure only increments the error count. The loop
                             // continues and the totals are only logged.

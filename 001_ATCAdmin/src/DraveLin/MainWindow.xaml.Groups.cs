@@ -3,12 +3,12 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using DraveLin;
+using ATC_Admin;
 using DranoRio;
 using DranoRio.DisplayClasses;
 using AlriTra.Common;
 
-namespace DraveLin
+namespace ATC_Admin
 {
     public partial class MainWindow : Window, INotifyPropertyChanged
     {

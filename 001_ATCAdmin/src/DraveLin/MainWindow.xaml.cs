@@ -1,4 +1,4 @@
-using DradetoDataContracts;
+using AtcDataContracts;
 using AlriTra.Common;
 using System;
 using System.Collections.Generic;
@@ -13,12 +13,12 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using DranoRio;
 using DranoRio.DisplayClasses;
-using DraveLinDatabase;
+using AtcAdminDatabase;
 using Microsoft.Practices.Composite.Events;
-using DraveLin.BusinessClasses;
+using ATC_Admin.BusinessClasses;
 
 
-namespace DraveLin
+namespace ATC_Admin
 {
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
@@ -753,11 +753,11 @@ namespace DraveLin
 
             // Warn user about biometrics if needed
             if (listChanges.Any(
-                (p => (p.Permissions.Any((perm => ((perm.Task == (int)BoxProfileTasks.BypassWithFingerprint)
+                (p => (p.Permissions.Any((perm => ((perm.Task == (int)BoxProfileTasks.BypassBiometricScan)
                     && perm.Permission == true)))
                  || p.Id == -1)
                  && p.EditValues.Permissions.Any(
-                    (perm) => perm.Task == (int)BoxProfileTasks.BypassWithFingerprint
+                    (perm) => perm.Task == (int)BoxProfileTasks.BypassBiometricScan
                         && perm.Permission == false)))
                 && !BiometricsEnabled)
             {
@@ -765,7 +765,7 @@ namespace DraveLin
                     "Warning user about biometrics being required due to custom profile change");
 
                 TypeConverter localizer = TypeDescriptor.GetConverter(typeof(BoxProfileTasks));
-                String headerString = BoxProfileTaskToHeaderString(localizer, BoxProfileTasks.BypassWithFingerprint);
+                String headerString = BoxProfileTaskToHeaderString(localizer, BoxProfileTasks.BypassBiometricScan);
 
                 MessageBoxResult result = MessageBox.Show(String.Format(
                     Common.Resources.GUIStrings.FingerprintRequiredWarning,

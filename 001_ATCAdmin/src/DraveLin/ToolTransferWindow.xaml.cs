@@ -1,4 +1,4 @@
-using DraveLin.BusinessClasses;
+using ATC_Admin.BusinessClasses;
 using DranoRio;
 using DranoRio.DisplayClasses;
 using Common.Resources;
@@ -11,7 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-namespace DraveLin
+namespace ATC_Admin
 {
     /// <summary>
     /// Interaction logic for ToolTransfer.xaml

@@ -408,7 +408,12 @@ namespace ATCGUI.BusinessClasses
                 case DeviceHardwareTypes.Toolbox:
                 case DeviceHardwareTypes.RFID_Toolbox:
                     if (mToolMonitor == null) { mToolMonitor = new ToolMonitor(this); }
-                    if (mMediatorAgent == null) { mMediatorAgent = new MediatorAgent(this); }
+                    if (mMediatorAgent == null)
+                    {
+                        // The middleware keeps its trained tool data in this box's database.
+                        SimpleDALFactory.SetDataAdapterLibrary(() => new BoxDal(DbConnection));
+                        mMediatorAgent = new MediatorAgent(this);
+                    }
                     break;
                 case DeviceHardwareTypes.Locker:
                     if (mToolMonitorLocker == null) { mToolMonitorLocker = new ToolMonitorLocker(this); }

@@ -138,6 +138,23 @@ namespace AlriTra
 
         public void WriteFoamFile(string fileName, List<string> fileInfo, List<FoamItemRoi> items, int drawer)
         {
+            string dir = Path.GetDirectoryName(fileName);
+            if (!string.IsNullOrEmpty(dir))
+                Directory.CreateDirectory(dir);
+            File.WriteAllText(fileName, FoamFileText(fileInfo, items, drawer));
+        }
+
+        /// <summary>
+        /// The same file written to a stream, which is left open at its end (the admin zips it).
+        /// </summary>
+        public void WriteFoamFile(Stream stream, List<string> fileInfo, List<FoamItemRoi> items, int drawer)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(FoamFileText(fileInfo, items, drawer));
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        private static string FoamFileText(List<string> fileInfo, List<FoamItemRoi> items, int drawer)
+        {
             var sb = new StringBuilder();
             foreach (var line in fileInfo)
                 sb.AppendLine(line);
@@ -164,10 +181,7 @@ namespace AlriTra
                     sb.AppendLine();
                 }
             }
-            string dir = Path.GetDirectoryName(fileName);
-            if (!string.IsNullOrEmpty(dir))
-                Directory.CreateDirectory(dir);
-            File.WriteAllText(fileName, sb.ToString());
+            return sb.ToString();
         }
     }
 }

@@ -1,7 +1,5 @@
-using ATC_Admin.DisplayClasses;
 using AtcDataContracts;
 using AlriTra.Common;
-using PubSubMethods;
 using System.Linq;
 using System.ServiceModel;
 using Log = AlriTra.Common.Log;

@@ -10,21 +10,19 @@ using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
 using System.Windows;
-using AtcAdminClientPortal.Windows;
 using AtcAdminDatabase;
 using ElnoNia;
 using AtcDataContracts;
 using AlriTra.Common;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Events;
-using Microsoft.Practices.Composite.Presentation.Regions;
 using Microsoft.Win32;
 using DranoRio;
 using DranoRio.DisplayClasses;
-using DranoRio.Controls;
 using Ionic.Zip;
 using System.Security;
 using Common;
+using Common.Resources;
 
 #endregion
 

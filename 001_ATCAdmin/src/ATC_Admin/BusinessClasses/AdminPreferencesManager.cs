@@ -45,7 +45,7 @@ namespace ATC_Admin.BusinessClasses
                 else
                 {
                     Log.Write(Log.Type.WARNING_LOG, "Could not parse language from config file, defaulting to english");
-                    preferences.AdminLanguageSafe = Languages.ENGLISH;
+                    preferences.AdminLanguageSafe = Languages.English;
                 }
 
                 // Older files keep services as parallel comma-separated lists; entry idx of each
@@ -83,7 +83,7 @@ namespace ATC_Admin.BusinessClasses
 
                 preferences = new AdminPreferences
                 {
-                    AdminLanguageSafe = Languages.ENGLISH,
+                    AdminLanguageSafe = Languages.English,
                     ServiceConnectionConfigs = new ServiceConnectionConfig[]
                         {
                             defaultConfig
@@ -103,7 +103,7 @@ namespace ATC_Admin.BusinessClasses
 
                 preferences = new AdminPreferences
                 {
-                    AdminLanguageSafe = Languages.ENGLISH,
+                    AdminLanguageSafe = Languages.English,
                     ServiceConnectionConfigs = new ServiceConnectionConfig[]
                         {
                             defaultConfig

@@ -1,4 +1,3 @@
-using ATC_Admin.DisplayClasses;
 using AtcDataContracts;
 using System.ServiceModel;
 

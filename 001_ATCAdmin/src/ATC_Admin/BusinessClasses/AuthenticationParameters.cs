@@ -64,7 +64,7 @@ namespace ATC_Admin.BusinessClasses
 			if (!System.Enum.IsDefined(typeof(AuthenticationMode), number))
 			{
 				Log.Write(Log.Type.ERROR, "Value {0} not defined for AuthenticationMode, defaulting to ATCBased", number);
-				return AuthenticationMode.ATCBased;
+				return AuthenticationMode.ATC;
 			}
 			return (AuthenticationMode)number;
 		}

@@ -40,7 +40,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() {DataType = DbStreamDataType.EmployeeData};
+            var request = new DbStreamRequest() {DataType = DbStreamDataType.Employees};
 
 
             tempStream = mStreamProxy.DbStream(request);
@@ -58,7 +58,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.EmployeeData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Employees };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -76,7 +76,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.EmployeeBoxesData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Employees_Boxes };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -91,7 +91,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.EmployeeGroupsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Employees_Groups };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -108,7 +108,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.ToolsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Tools };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -129,7 +129,7 @@ namespace ATC_Admin.BusinessClasses
 
             var request = new DbStreamRequest()
             {
-                DataType = DbStreamDataType.ToolsFromCustomerData, SerialNumber = serialNumber
+                DataType = DbStreamDataType.ToolsForSerialNumber, SerialNumber = serialNumber
             };
 
             tempStream = mStreamProxy.DbStream(request);
@@ -148,7 +148,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.DevicesData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Devices };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -168,7 +168,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.GroupsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Groups };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -185,7 +185,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.ParentLocationsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.ParentLocations };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -201,7 +201,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.ChildLocationsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.ChildLocations };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -217,7 +217,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.ToolAliasesData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.ToolAliases };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -236,7 +236,7 @@ namespace ATC_Admin.BusinessClasses
 
             var request = new DbStreamRequest()
             {
-                DataType = DbStreamDataType.EventLogsData, StartTime = startDate, EndTime = endDate
+                DataType = DbStreamDataType.Events, StartTime = startDate, EndTime = endDate
             };
 
             tempStream = mStreamProxy.DbStream(request);
@@ -253,7 +253,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.AdministrationParameterData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.AdminParameters };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -269,7 +269,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.LocationDeviceData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Locations_Devices };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -286,7 +286,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.LocationGroupData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Locations_Groups };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -303,7 +303,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.LocationLocationData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Locations_Locations };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -319,7 +319,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.GroupDeviceAssociationsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Groups_Devices };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -336,7 +336,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.DeviceProfileData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.DeviceProfiles };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -351,7 +351,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.AdministratorProfileData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.AdminProfiles };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -367,7 +367,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.NotificationsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Notifications };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -388,7 +388,7 @@ namespace ATC_Admin.BusinessClasses
 
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.RoiFromEeventIdData, IdNumber = eventId };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.RoiForEventId, IdNumber = eventId };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -408,7 +408,7 @@ namespace ATC_Admin.BusinessClasses
 
             var request = new DbStreamRequest()
             {
-                DataType = DbStreamDataType.RoiFromToolIdData,
+                DataType = DbStreamDataType.RoiForToolIdentifier,
                 SerialNumber = tool.SerialNumber,
                 IdNumber = tool.ToolId
             };
@@ -429,7 +429,7 @@ namespace ATC_Admin.BusinessClasses
 
             var request = new DbStreamRequest()
             {
-                DataType = DbStreamDataType.RoiFromForensicsData,
+                DataType = DbStreamDataType.RoiForForensics,
                 IdNumber = roi.ToolId,
                 SerialNumber = roi.SerialNumber,
                 EndTime = roi.eventTime
@@ -453,7 +453,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.DomainsInSystemData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Domains };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -470,7 +470,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.LocalFileServerData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.LocalFileServers };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -485,7 +485,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.OriginalPartNumbersData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.OriginalPartNumbers };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -515,7 +515,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.ReportsData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Reports };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -530,7 +530,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.ZoneData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.Zones };
 
             tempStream = mStreamProxy.DbStream(request);
 
@@ -545,7 +545,7 @@ namespace ATC_Admin.BusinessClasses
         {
             Stream tempStream = null;
 
-            var request = new DbStreamRequest() { DataType = DbStreamDataType.ScheduledReportData };
+            var request = new DbStreamRequest() { DataType = DbStreamDataType.ScheduledReports };
 
             tempStream = mStreamProxy.DbStream(request);
 

@@ -6,7 +6,6 @@ using System.Windows;
 using AtcDataContracts;
 using System.Windows.Controls;
 using Common;
-using TALTENIA_CommonUtilities;
 
 namespace ATC_Admin.Controls
 {

@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using AtcAdminDatabase;
 using AtcDataContracts;
 using Common;
-using ATC_Admin.AtcAdminService;
-using EdgeUI.Controls;
 
 namespace ATC_Admin.Controls
 {

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace DraveLin.BusinessClasses
+namespace ATC_Admin.BusinessClasses
 {
     public partial class AdminMediator : INotifyPropertyChanged
     {

@@ -8,7 +8,7 @@ using AlriTra.Common;
 using Microsoft.Practices.Composite.Presentation.Events;
 using GUIStrings = Common.Resources.GUIStrings;
 
-namespace DraveLin.BusinessClasses
+namespace ATC_Admin.BusinessClasses
 {
     /// <summary>
     /// Plays queued alert sounds one at a time on a background worker and reports each queued file

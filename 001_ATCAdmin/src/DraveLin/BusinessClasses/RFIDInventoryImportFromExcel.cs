@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using DradetoDataContracts;
+using AtcDataContracts;
 using Common;
 using AlriTra.Common;
 using Excel = Microsoft.Office.Interop.Excel;
 using GUIStrings = Common.Resources.GUIStrings;
 
-namespace DraveLin.BusinessClasses
+namespace ATC_Admin.BusinessClasses
 {
     /// <summary>
     /// Reads tool rows from the worksheet's used range and turns each into an RFID tool issued to

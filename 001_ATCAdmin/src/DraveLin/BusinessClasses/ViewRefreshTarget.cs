@@ -1,11 +1,9 @@
 using DranoRio.DisplayClasses;
-using GUILookup;
-using GUILookup.AdvancedDataGrid;
-using DradetoDataContracts;
+using AtcDataContracts;
 using AlriTra.Common;
 using GUIStrings = Common.Resources.GUIStrings;
 
-namespace DraveLin.BusinessClasses
+namespace ATC_Admin.BusinessClasses
 {
     /// <summary>
     /// Names the view or data set that a refresh applies to.

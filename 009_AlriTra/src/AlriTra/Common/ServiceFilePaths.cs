@@ -5,7 +5,7 @@ namespace AlriTra.Common
     /// <summary>
     /// Where the service keeps each kind of file under the file server path: one folder per kind,
     /// created when first asked for. The spellings of the saved custom report files (Report,
-    /// REPORT, SavedReport) share one folder.
+    /// REPORT, SavedReport) share one folder; the archive image folders lie under the ArchiveImages root.
     /// </summary>
     public static class ServiceFilePaths
     {
@@ -42,6 +42,9 @@ namespace AlriTra.Common
                     return "Reports";
                 case FileTypes.ScheduledReport:
                     return "ScheduledReports";
+                case FileTypes.ArchiveImageNormal:
+                case FileTypes.ArchiveImageCompressed:
+                    return Path.Combine(ArchiveImagePath.ArchiveImagesFolder, type.ToString());
                 default:
                     return type.ToString();
             }

@@ -8,7 +8,6 @@ namespace AlriTra.Common
     public enum ReturnValue
     {
         Ok,
-        Success,
         Failure,
         Failed,
         AlertToolUsageProblem,
@@ -31,7 +30,6 @@ namespace AlriTra.Common
         InspectionOverdue,
         InstanceFailure,
         LOCKED_WHEN_UNLOCKED_EXPECTED,
-        NoError,
         NoFile,
         NotInitialized,
         OperationSucceeded,
@@ -49,8 +47,11 @@ namespace AlriTra.Common
         WARNING,
         WrongLocation,
         WrongToolRemoved,
-        // Upper-case spellings of the same results.
+        // Other spellings of the same results: the middleware reports Success, the lockers Ok and
+        // the kiosk waits for OK or NoError, all for one successful result.
         OK = Ok,
+        Success = Ok,
+        NoError = Ok,
         SUCCESS = Success,
         FAILURE = Failure,
         FAILED = Failed

@@ -3,19 +3,29 @@ using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 
-namespace ServiceConfig
+namespace AlriTra.Common
 {
     /// <summary>
     /// Where the archive (drawer audit) images sit under the file storage location, and the time a
-    /// device stamped into each image's name. A device names an image as its ImageArchiver writes it:
-    /// "Dwr" + drawer (2 digits) + image type + local time (yyyyMMddHHmmss) + serial number + ".jpg",
-    /// for example Dwr03Normal20240102030405ATC1234.jpg.
+    /// device stamped into each image's name. The service files an uploaded image whose name holds
+    /// "Normal" as ArchiveImageNormal and every other as ArchiveImageCompressed; both folders lie
+    /// under the ArchiveImages root (ServiceFilePaths), which the image purge walks. A device names
+    /// an image as its ImageArchiver writes it: "Dwr" + drawer (at least 2 digits) + image type +
+    /// local time (yyyyMMddHHmmss) + serial number + ".jpg", for example Dwr03Normal20240102030405T00A10234.jpg.
     /// </summary>
     public static class ArchiveImagePath
     {
-        private const string ArchiveImagesFolder = @"ArchiveImages\";
+        public const string ArchiveImagesFolder = @"ArchiveImages\";
 
-        private static readonly Regex ArchiveImageName = new Regex(@"^Dwr\d{2}[A-Za-z]+(\d{14})", RegexOptions.Compiled);
+        private static readonly Regex ArchiveImageName = new Regex(@"^Dwr\d{2,}[A-Za-z]+(\d{14})", RegexOptions.Compiled);
+
+        public static string GetArchiveImagePathFromFileName(string fileName, string fileServerPath)
+        {
+            var type = fileName.Contains(ImageType.Normal.ToString())
+                ? FileTypes.ArchiveImageNormal
+                : FileTypes.ArchiveImageCompressed;
+            return ServiceFilePaths.GetFilePath(type, fileServerPath);
+        }
 
         /// <summary>
         /// The root folder of all archive images; it ends with "ArchiveImages\" (the image purge

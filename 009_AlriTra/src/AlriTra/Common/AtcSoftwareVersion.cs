@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AlriTra.Common;
+using System.Reflection;
 
-namespace AtcSystemService
+namespace AlriTra.Common
 {
     /// <summary>
     /// A software release number (major.minor.build.revision) as an update package names it, and the
-    /// rules the service checks before it installs a system update (UpdateSystemSoftware).
+    /// rules checked before a system or a cabinet moves to another release.
     /// </summary>
     public class AtcSoftwareVersion
     {
@@ -26,6 +26,14 @@ namespace AtcSystemService
             mVersion = new Version(version);
         }
 
+        /// <summary>
+        /// The release running now (the version of the program that was started).
+        /// </summary>
+        public static AtcSoftwareVersion Current
+        {
+            get { return new AtcSoftwareVersion((Assembly.GetEntryAssembly() ?? typeof(AtcSoftwareVersion).Assembly).GetName().Version.ToString()); }
+        }
+
         public bool SameVersion(AtcSoftwareVersion other)
         {
             return other != null && mVersion.Equals(other.mVersion);
@@ -38,6 +46,14 @@ namespace AtcSystemService
         public bool CanUpdateTo(AtcSoftwareVersion other)
         {
             return other != null && other.mVersion.Major == mVersion.Major;
+        }
+
+        /// <summary>
+        /// A cabinet updates only to a release it may update to that also runs its own kind of hardware.
+        /// </summary>
+        public bool CanUpdateTo(AtcSoftwareVersion other, DeviceHardwareTypes hardware, DeviceHardwareRevisions revision, ChargerConfig charger)
+        {
+            return CanUpdateTo(other) && !UnsupportedHardware(other).Contains(hardware);
         }
 
         /// <summary>
@@ -56,6 +72,14 @@ namespace AtcSystemService
         public bool SupportsVersion3bHardware()
         {
             return mVersion.Major >= FirstMajorReleaseWithVersion3bHardware;
+        }
+
+        /// <summary>
+        /// Going back to an older release than the one running needs the database made readable for it first.
+        /// </summary>
+        public bool RequiresManualDbIntervention()
+        {
+            return mVersion < Current.mVersion;
         }
 
         public override string ToString()
