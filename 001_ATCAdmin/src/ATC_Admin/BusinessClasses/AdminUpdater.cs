@@ -889,7 +889,7 @@ namespace ATC_Admin.BusinessClasses
 
         public bool InventoryPhotoUpload(ToolIdentifier id, string path)
         {
-            return PushFile(path, new WcfFileTransferInfo { Type = FileTypes.ItemImagesNew, Index = id.ToolId, DeviceSerialNumber = id.SerialNumber, Filename = Path.GetFileName(path) });
+            return PushFile(path, new WcfFileTransferInfo { Type = FileTypes.ItemInventoryImage, Index = id.ToolId, DeviceSerialNumber = id.SerialNumber, Filename = Path.GetFileName(path) });
         }
 
         public bool PushStreamToDevice(Stream zipStream, string serialNumber)
