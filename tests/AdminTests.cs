@@ -236,6 +236,8 @@ namespace AtcTests
                 service.Callback.OnBoxesOnlineUpdate(new[] { "SN1", "SN2" });
                 Assert.True(pushed.WaitOne(10000));
                 Assert.Equal(new[] { "SN1", "SN2" }, online);
+                // A refused tool update reaches its callers as the service's fault (they show its message).
+                Assert.ThrowsAny<FaultException>(() => updater.UpdateInventoryToService(new WcfTool { SerialNumber = "SN1" }, 7));
             }
         }
 

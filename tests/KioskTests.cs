@@ -202,6 +202,33 @@ namespace AtcTests
             }
         }
 
+        [Fact]
+        public void CameraAuditMarksTheDrawersAndHearsOfEachDrawerScannedDuringIt()
+        {
+            var mediator = NewMediator();
+            var events = mediator.BoxEventAggregator;
+            int marked = 0, bad = 0;
+            var good = new List<int>();
+            events.GetEvent<MediatorDrawersMarkedForAudit>().Subscribe(o => marked++, true);
+            events.GetEvent<MediatorDrawerGoodScanDuringAudit>().Subscribe(d => good.Add(d), true);
+            events.GetEvent<MediatorDrawerBadScanDuringAudit>().Subscribe(o => bad++, true);
+            var scan = new DrawerToolDetectionStates { toolStates = new Dictionary<int, PocketDetectionData>() };
+
+            // Outside an audit a drawer scan is no news for the audit.
+            scan.drawer = 2;
+            events.GetEvent<MediatorToolDetectionStates>().Publish(scan);
+
+            mediator.AuditingBox = true;
+            events.GetEvent<MediatorMarkDrawersForAudit>().Publish(null);
+            scan.drawer = 3;
+            events.GetEvent<MediatorToolDetectionStates>().Publish(scan);
+            events.GetEvent<MediatorIncompleteDrawerScan>().Publish(new BadDrawerScanPayload { Drawer = 4, Value = ReturnValue.Error, Description = "closed too fast" });
+
+            Assert.Equal(1, marked);
+            Assert.Equal(new[] { 3 }, good);
+            Assert.Equal(1, bad);
+        }
+
         // ---- joining a service ----
 
         /// <summary>

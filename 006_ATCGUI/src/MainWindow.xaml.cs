@@ -287,11 +287,11 @@ namespace ATCGUI
                 HardwareConfigurationValues config = validator.SerialNumberToHardwareConfig(response);
 
                 // The parameters must be saved before Initialize is rerun so that it reads the new
-                // hardware configuration. The boolean ChargerConfig is true whenever the numeric
+                // hardware configuration. The boolean ChargerConfiguration is true whenever the numeric
                 // config is nonzero.
                 mMediator.SetLongParameter(BoxParameterNames.DeviceHardwareType, (int)config.HardwareType);
-                mMediator.SetLongParameter(BoxParameterNames.ChargerConfig, (int)config.ChargerConfig);
-                mMediator.SetBooleanParameter(BoxParameterNames.ChargerConfig, ((int)config.ChargerConfig != 0));
+                mMediator.SetLongParameter(BoxParameterNames.ChargerConfiguration, (int)config.ChargerConfig);
+                mMediator.SetBooleanParameter(BoxParameterNames.ChargerConfiguration, ((int)config.ChargerConfig != 0));
                 mMediator.SetTextParameter(BoxParameterNames.BoxSerialNumber, response);
                 Log.Write(Log.Type.Info, "System serial number changed to {0}", response);
 

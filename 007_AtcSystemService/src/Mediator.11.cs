@@ -561,6 +561,7 @@ namespace AtcSystemService
             switch (info.Type)
             {
                 case FileTypes.SystemUpload:
+                case FileTypes.Zip:
                     UploadSystemFiles(data, info.Index);
                     break;
 

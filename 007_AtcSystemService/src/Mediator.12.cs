@@ -576,6 +576,9 @@ namespace AtcSystemService
                 case FileTypes.EventLogReport:
                 case FileTypes.InventoryReport:
                 case FileTypes.WeeklyTransactionReportZip:
+                case FileTypes.AdminFiles:
+                case FileTypes.Sound_En: case FileTypes.Sound_Fr: case FileTypes.Sound_De: case FileTypes.Sound_It: case FileTypes.Sound_Pt:
+                case FileTypes.Sound_Es: case FileTypes.Sound_Ko: case FileTypes.Sound_Ja: case FileTypes.Sound_Zh:
                     {
                         return DownloadFile(type, info.Filename);
                     }

@@ -30,7 +30,7 @@ namespace ATC_Admin
         {
             Log.Write("User input");
 
-            // Outside DatabaseLogin mode both name and password are required; in DatabaseLogin
+            // Outside ATC mode both name and password are required; in ATC
             // mode empty fields pass through.
             if (AuthenticationMode != AuthenticationMode.ATC)
             {

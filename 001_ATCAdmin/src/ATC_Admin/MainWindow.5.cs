@@ -231,7 +231,7 @@ namespace ATC_Admin
                         }
                     case ReportTypes.BoxInspection:
                         {
-                            // The groups report uses only an end date, defaulting to one week
+                            // The box inspection report uses only an end date, defaulting to one week
                             // ahead, which fits its forward-looking interval rather than the usual
                             // last seven days.
                             ReportEndDate.SelectedDate = DateTime.Now.AddDays(7).Date;

@@ -45,7 +45,7 @@ namespace ATC_Admin
 		private AdminPreferences	 mCurrentAdminPreferences	= null;
 		/// <summary>
 		/// Public rather than private, unlike the surrounding members. Until it is assigned, it
-		/// holds EnUs, so comparisons against it treat English as the starting language.
+		/// holds English, so comparisons against it treat English as the starting language.
 		/// </summary>
 		public Languages			 mOriginalAdminLanguage		= Languages.English;
 		private SmtpParameters		 mEmailAccessParameters		= null;

@@ -160,7 +160,7 @@ namespace DranoRio.DisplayClasses
             CanUserChangeInfo = profile.GetPermission(BoxProfileTasks.ChangeBoxGroupInfo);
             CanUserChangeOptions = profile.GetPermission(BoxProfileTasks.ChangeBoxGroupOptions);
             CanUserChangePermissions = profile.GetPermission(BoxProfileTasks.ChangeBoxGroupPermissions);
-            // History is also visible to anyone holding the toolbox management admin right, even
+            // History is also visible to anyone holding the full box viewer admin right, even
             // without a group permission.
             mHistoryViewable = profile.GetPermission(BoxProfileTasks.ViewInfo) || mEmployeeCurrent.EmployeeCurrent.AdminProfile.GetPermission(AdminProfileTasks.FullBoxViewer);
             // A deactivated group is hidden from the current user even when history is viewable.

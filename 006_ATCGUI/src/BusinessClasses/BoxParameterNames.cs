@@ -12,7 +12,6 @@ namespace AlriTra.Common
         BoxAuditDrawerConfirm,
         BoxAuditIssuedToolConfirm,
         BoxSerialNumber,
-        ChargerConfig,
         ChargerConfiguration,
         DbSyncTimeStamp,
         DefaultTolerance,

@@ -84,8 +84,13 @@ namespace ATCGUI.BusinessClasses
         public string EmployeeName
         {
             get { return mEmployeeName; }
-            set { mEmployeeName = value; OnPropertyChanged("EmployeeName"); }
+            set { mEmployeeName = value; OnPropertyChanged("EmployeeName"); OnPropertyChanged("Employee"); }
         }
+
+        /// <summary>
+        /// The main screen's Employee column: the name of the employee holding the tool.
+        /// </summary>
+        public string Employee { get { return mEmployeeName; } }
 
         private string mTag;
         public string Tag

@@ -25,14 +25,30 @@ namespace ATCGUI.BusinessClasses
         /// </summary>
         public const string ConfigFilePath = "ATCGUIConfig.xml";
 
+        /// <summary>
+        /// The middleware's foam folders (ToolTrainer, beside the program folder): a foam file the
+        /// service sends waits in "pending foam files" until training takes it, and training leaves
+        /// the drawer's foam in "aligned foam files".
+        /// </summary>
         public static string GetFoamFileFullPath(FoamFileTypes type, int drawer)
         {
-            return Path.Combine("Foam", type.ToString(), string.Format("Drawer{0:D2}.ffl", drawer));
+            switch (type)
+            {
+                case FoamFileTypes.TrainedAtService:
+                    return Path.Combine("..", "Box_Config", "pending foam files", string.Format("drawer{0}.txt", drawer));
+                case FoamFileTypes.Aligned:
+                    return Path.Combine("..", "Box_Config", "aligned foam files", string.Format("drawer{0}.txt", drawer));
+                default:
+                    return Path.Combine("Foam", type.ToString(), string.Format("Drawer{0:D2}.ffl", drawer));
+            }
         }
 
+        /// <summary>
+        /// The drawer's picture that training leaves (the middleware's wrong-tool image).
+        /// </summary>
         public static string GetTrainedDrawerImagePath(int drawer)
         {
-            return Path.Combine("Images", string.Format("Trained{0:D2}.jpg", drawer));
+            return Path.Combine("..", "Images", string.Format("Drawer{0}WrongTool.jpg", drawer));
         }
 
         /// <summary>

@@ -105,6 +105,8 @@ namespace ATCGUI.BusinessClasses
                     ReportServiceTimeDelta(heartBeat.ServiceTime - DateTime.UtcNow);
                 }
                 ProcessFileTransfers();
+                // Each poll round refreshes the date-sensitive tool statuses (calibration, inspection).
+                BoxEventAggregator.GetEvent<MediatorLongPollTimeout>().Publish(new object());
             }
             catch (Exception e)
             {
@@ -215,8 +217,9 @@ namespace ATCGUI.BusinessClasses
 
         /// <summary>
         /// The service stored files for the box (a zip it names) and asks the box to fetch them:
-        /// the zip is downloaded and unpacked into the program folder. The callback is one-way, so
-        /// the work runs apart from it.
+        /// the zip is downloaded and unpacked into the cabinet's root, the folder above the program
+        /// folder (its entries name box\..., Box_Config\...). The callback is one-way, so the work
+        /// runs apart from it.
         /// </summary>
         public void RequestUploadZippedFile(string filename)
         {
@@ -228,7 +231,7 @@ namespace ATCGUI.BusinessClasses
                     FileStreamer streamer = NewFileStreamer();
                     string zipPath = System.IO.Path.GetFileName(filename);
                     streamer.GetDeviceFilesFromService(filename, zipPath);
-                    ExtractInto(zipPath, ".");
+                    ExtractInto(zipPath, "..");
                     System.IO.File.Delete(zipPath);
                 }
                 catch (Exception e)

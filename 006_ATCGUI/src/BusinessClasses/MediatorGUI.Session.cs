@@ -194,8 +194,8 @@ namespace ATCGUI.BusinessClasses
         }
 
         /// <summary>
-        /// Locker door: the unlock completes the login; closing the door after a session starts the
-        /// RFID scan that finds the tools taken and returned.
+        /// Locker door: the unlock completes the login; closing the door after a session (or during
+        /// a locker audit) starts the RFID scan that finds the tools taken and returned.
         /// </summary>
         private void OnLockerDoorStateChange(DoorStatusInfo status)
         {
@@ -208,7 +208,7 @@ namespace ATCGUI.BusinessClasses
             {
                 BoxEventAggregator.GetEvent<MediatorLogInComplete>().Publish(new MsgResponse { Value = ReturnValue.NoError, Description = "" });
             }
-            else if (!status.Open && !status.Unlocked && !status.Unlocking && UserLoggedIn && !ToolDetectionActive && !AuditingBox)
+            else if (!status.Open && !status.Unlocked && !status.Unlocking && UserLoggedIn && !ToolDetectionActive)
             {
                 ToolDetectionActive = true;
                 BoxEventAggregator.GetEvent<RequestRfidScan>().Publish(LockerReadTimeMSecs);

@@ -103,6 +103,9 @@ namespace ATCGUI.BusinessClasses
             BoxEventAggregator.GetEvent<ToolStatusChange>().Subscribe(OnToolStatusChange, ThreadOption.UIThread, true);
             BoxEventAggregator.GetEvent<SessionStatusSummary>().Subscribe(OnSessionStatusSummary, ThreadOption.UIThread, true);
             BoxEventAggregator.GetEvent<MediatorIncompleteDrawerScan>().Subscribe(OnIncompleteDrawerScan, ThreadOption.UIThread, true);
+            BoxEventAggregator.GetEvent<UpdateBox>().Subscribe(OnBoxDataUpdated, ThreadOption.BackgroundThread, true);
+            BoxEventAggregator.GetEvent<BoxAssimilated>().Subscribe(OnBoxDataUpdated, ThreadOption.BackgroundThread, true);
+            SubscribeAudit();
 
             if (mMainWindow != null)
             {
@@ -326,9 +329,7 @@ namespace ATCGUI.BusinessClasses
                 ReadConfigFile();
                 LoadStatusTypes();
 
-                LogoutMonitor.InactivityTimeout = LoadLongParameter(BoxParameterNames.AutoLogOffTimeout, 0).Value;
-                LogoutMonitor.DrawerOpenTimeout = LoadLongParameter(BoxParameterNames.DrawerOpenTimeout, 0).Value;
-                LogoutMonitor.AutoLogOffEnabled = LogoutMonitor.InactivityTimeout > 0;
+                LoadLogoutTimeouts();
 
                 CreateParts();
             }
@@ -355,6 +356,32 @@ namespace ATCGUI.BusinessClasses
                 config.ReadXml(reader);
             }
             ShutdownWindows = config.ShutdownOS;
+        }
+
+        private void LoadLogoutTimeouts()
+        {
+            LogoutMonitor.InactivityTimeout = LoadLongParameter(BoxParameterNames.AutoLogOffTimeout, 0).Value;
+            LogoutMonitor.DrawerOpenTimeout = LoadLongParameter(BoxParameterNames.DrawerOpenTimeout, 0).Value;
+            LogoutMonitor.AutoLogOffEnabled = LogoutMonitor.InactivityTimeout > 0;
+        }
+
+        /// <summary>
+        /// The service's data was written to the database (a server push, or a join): the settings
+        /// are read again and the camera middleware gets the image options.
+        /// </summary>
+        private void OnBoxDataUpdated(object unused)
+        {
+            if (DbConnection == null)
+            {
+                return;
+            }
+            LoadSettings();
+            LoadStatusTypes();
+            LoadLogoutTimeouts();
+            if (mMediatorAgent != null)
+            {
+                BoxEventAggregator.GetEvent<SetMiddlewareImageStorageOptions>().Publish(new ImageOptions { StorageOptions = AuditImageOption, Quality = ImageQuality });
+            }
         }
 
         private void ReportInitialization(ReturnValue value, string description)
@@ -546,6 +573,10 @@ namespace ATCGUI.BusinessClasses
         /// </summary>
         private void OnIncompleteDrawerScan(BadDrawerScanPayload payload)
         {
+            if (AuditingBox)
+            {
+                BoxEventAggregator.GetEvent<MediatorDrawerBadScanDuringAudit>().Publish(payload);
+            }
             if (!payload.TrainingMode)
             {
                 CreateLogEvent(LogActions.IncompleteDrawerScanUnresolved, payload.Drawer, payload.Description);

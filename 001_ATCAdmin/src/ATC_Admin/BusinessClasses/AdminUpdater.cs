@@ -23,7 +23,9 @@ namespace ATC_Admin.BusinessClasses
     /// The admin's gateway to the ATC System Service: the duplex client of IAdminClientService (its
     /// pushes arrive in AdminClientServiceCallback and are republished as events) and the streamed
     /// IAdminClientStreamService for files. Every write of the admin goes through here; a failed call
-    /// is logged and reported to the caller by its return value (false, -1 or null).
+    /// is logged and reported to the caller by its return value (false, -1 or null), except where the
+    /// callers wait for an exception (tool updates, transfers, unlocks, refreshes and the uploads of
+    /// licence, system files, software, sounds and foam files).
     /// </summary>
     public class AdminUpdater : IDisposable
     {
@@ -328,17 +330,12 @@ namespace ATC_Admin.BusinessClasses
             }
         }
 
+        /// <summary>
+        /// A refusal reaches the caller as the service's fault (its callers show the fault's message).
+        /// </summary>
         public WcfTool UpdateInventoryToService(WcfTool tool, int employeeId)
         {
-            try
-            {
-                return mService.UpdateTool(tool, employeeId);
-            }
-            catch (Exception e)
-            {
-                Log.Write(Log.Type.Error, "Failed to update tool {0}: {1}", tool.LogInfo(), e);
-                return null;
-            }
+            return mService.UpdateTool(tool, employeeId);
         }
 
         public bool UpdateDeviceToService(WcfDeviceUpdateData device, int currentEmployeeId)
@@ -892,19 +889,30 @@ namespace ATC_Admin.BusinessClasses
             return PushFile(path, new WcfFileTransferInfo { Type = FileTypes.ItemInventoryImage, Index = id.ToolId, DeviceSerialNumber = id.SerialNumber, Filename = Path.GetFileName(path) });
         }
 
+        /// <summary>
+        /// For the uploads below, whose callers learn of a failure by an exception.
+        /// </summary>
+        private static bool Refused(WcfFileTransferInfo info)
+        {
+            throw new IOException(string.Format("The service did not take the file: {0}", info.LogInfo()));
+        }
+
         public bool PushStreamToDevice(Stream zipStream, string serialNumber)
         {
-            return PushFile(zipStream, new WcfFileTransferInfo { Type = FileTypes.DeviceUpload, DeviceSerialNumber = serialNumber });
+            var info = new WcfFileTransferInfo { Type = FileTypes.DeviceUpload, DeviceSerialNumber = serialNumber };
+            return PushFile(zipStream, info) || Refused(info);
         }
 
         public bool UploadFiles(FileTypes type, SystemStreamUploadData data)
         {
-            return PushFile(data.StreamData, new WcfFileTransferInfo { Type = type, Index = data.CurrentEmployeeId });
+            var info = new WcfFileTransferInfo { Type = type, Index = data.CurrentEmployeeId };
+            return PushFile(data.StreamData, info) || Refused(info);
         }
 
         public bool UploadSystemFiles(SystemUploadData data)
         {
-            return PushFile(data.Path, new WcfFileTransferInfo { Type = FileTypes.SystemUpload, Index = data.CurrentEmployeeId, Filename = Path.GetFileName(data.Path) });
+            var info = new WcfFileTransferInfo { Type = FileTypes.SystemUpload, Index = data.CurrentEmployeeId, Filename = Path.GetFileName(data.Path) };
+            return PushFile(data.Path, info) || Refused(info);
         }
 
         /// <summary>
@@ -912,7 +920,8 @@ namespace ATC_Admin.BusinessClasses
         /// </summary>
         public bool UpdateSystemSoftware(SystemUpdateData data)
         {
-            return PushFile(data.Path, new WcfFileTransferInfo { Type = FileTypes.ApplicationUpdate, Index = data.CurrentEmployeeId, Filename = data.Version });
+            var info = new WcfFileTransferInfo { Type = FileTypes.ApplicationUpdate, Index = data.CurrentEmployeeId, Filename = data.Version };
+            return PushFile(data.Path, info) || Refused(info);
         }
 
         #endregion Files to the service

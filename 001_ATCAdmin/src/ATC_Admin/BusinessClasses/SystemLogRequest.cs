@@ -163,8 +163,11 @@ namespace ATC_Admin.BusinessClasses
 
         private void OnRequestedFileReady(WcfFileTransferInfo info)
         {
+            // The service keeps (and announces) the device's zip as "<index>.<requested name>".
             string pending = mPendingDeviceFile;
-            if (pending == null || info == null || !string.Equals(info.Filename, pending, StringComparison.OrdinalIgnoreCase))
+            if (pending == null || info == null || info.Filename == null
+                || !(string.Equals(info.Filename, pending, StringComparison.OrdinalIgnoreCase)
+                     || info.Filename.EndsWith("." + pending, StringComparison.OrdinalIgnoreCase)))
             {
                 return;
             }
@@ -172,7 +175,7 @@ namespace ATC_Admin.BusinessClasses
             mMediator.mAdminUpdater.PullFileToPath(new WcfFileTransferInfo
             {
                 Type = FileTypes.DeviceFiles,
-                Filename = pending,
+                Filename = info.Filename,
                 DeviceSerialNumber = info.DeviceSerialNumber
             }, Path.Combine(mDirectory, Path.GetFileName(pending)));
             InProgress = false;

@@ -5,7 +5,7 @@ namespace AlriTra.Common
     /// <summary>
     /// Where the service keeps each kind of file under the file server path: one folder per kind,
     /// created when first asked for. The spellings of the saved custom report files (Report,
-    /// REPORT, SavedReport) share one folder; the archive image folders lie under the ArchiveImages root.
+    /// REPORT, SavedReport, CustomReportArchive) share one folder; the archive image folders lie under the ArchiveImages root.
     /// </summary>
     public static class ServiceFilePaths
     {
@@ -39,12 +39,17 @@ namespace AlriTra.Common
                 case FileTypes.Report:
                 case FileTypes.REPORT:
                 case FileTypes.SavedReport:
+                case FileTypes.CustomReportArchive:
                     return "Reports";
                 case FileTypes.ScheduledReport:
                     return "ScheduledReports";
                 case FileTypes.ArchiveImageNormal:
                 case FileTypes.ArchiveImageCompressed:
                     return Path.Combine(ArchiveImagePath.ArchiveImagesFolder, type.ToString());
+                case FileTypes.Sound_En: case FileTypes.Sound_Fr: case FileTypes.Sound_De: case FileTypes.Sound_It: case FileTypes.Sound_Pt:
+                case FileTypes.Sound_Es: case FileTypes.Sound_Ko: case FileTypes.Sound_Ja: case FileTypes.Sound_Zh:
+                    // a language's device sounds lie where the system files (the admin's sound zips) put them: box\Sounds\<language>
+                    return Path.Combine(FileTypes.SystemFiles.ToString(), "box", "Sounds", type.SoundFileToLanguage().ToString());
                 default:
                     return type.ToString();
             }
