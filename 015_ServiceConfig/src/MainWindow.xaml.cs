@@ -1426,7 +1426,7 @@ namespace ServiceConfig
                             try
                             {
                                 Log.Write("Running updater to complete update");
-                                var arguments = System.Diagnostics.Process.GetCurrentProcess().Id + " AtcServiceUpdater.bat " + "\"AtcSystemServiceHost.exe\" " + serviceName;
+                                var arguments = System.Diagnostics.Process.GetCurrentProcess().Id + " AtcServiceUpdater.bat " + "\"AtcSystemServiceHost.exe\" \"" + serviceName + "\"";
                                 System.Diagnostics.Process.Start(@".\Updater.exe", arguments);
                             }
                             catch (Exception ex)
