@@ -181,5 +181,32 @@ namespace AtcTests
             Assert.Null(issue.AffectedEmployeeId);
             Assert.Equal(550, issue.Data.Length);
         }
+
+        [Fact]
+        public void DeviceFile_IsKeptWhereTheDownloadCheckLetsTheAdminPullIt()
+        {
+            // A device's requested zip (PushFile) is kept as "<index>.<name>"; the admin then pulls it
+            // under that name as DeviceFiles, which only passes the download check in transfertemp.
+            // (The pull itself opens "transfertemp\\<name>" after File.Exists, which Mono answers
+            // false for backslash paths even with MONO_IOMAP, so the check is asked directly.)
+            var mediator = (AtcSystemService.Mediator)FormatterServices.GetUninitializedObject(typeof(AtcSystemService.Mediator));
+            SetField(mediator, "mPreferences", new AtcAdminDatabase.Preferences { FileServerPath = NewFolder("fs007_") });
+            SetField(mediator, "mAdminConnections", new List<AtcSystemService.AtcSystemService>());
+            string name = "4.SN1" + DateTime.UtcNow.Ticks + ".zip";
+            try
+            {
+                mediator.PushFile(new MemoryStream(new byte[] { 1, 2, 3 }), new WcfFileTransferInfo { Type = FileTypes.LogFile, Index = 4, Filename = name.Substring(2), DeviceSerialNumber = "SN1" });
+
+                var check = typeof(AtcSystemService.Mediator).GetMethod("IsValidDownloadDir", BindingFlags.Static | BindingFlags.NonPublic);
+                var args = new object[] { mediator.GetFilePath(FileTypes.DeviceFiles, name), null };
+                Assert.True((bool)check.Invoke(null, args));
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.GetFullPath((string)args[1])));
+            }
+            finally
+            {
+                File.Delete(Path.Combine("transfertemp", name));
+                Directory.Delete(mediator.Preferences.FileServerPath, true);
+            }
+        }
     }
 }

@@ -1178,7 +1178,7 @@ namespace AtcSystemService
                 {
                     if (atcSystemParameter == (int)AdminDbParameterNames.IsToolMaintenanceEditableThroughWebService)
                     {
-                        bool? value = db.LoadBooleanParameter(AdminDbParameterNames.IsToolMaintenanceEditableThroughWebService);
+                        bool? value = db.LoadBooleanParameter(AdminDbParameterNames.AllowAtcMaintenanceDateEdit);
                         if(value == null)
                         {
                             return new AtcSystemParameter() { Result = false };

@@ -2148,13 +2148,13 @@ namespace AtcSystemService
 
                     List<int> drawerNumWithNewDefaults = dbLibrary.GetDrawersWithActiveNullDefaultPartNumbers(serialNumber);
 
-                    string drawerDirectoryName = mMediator.GetFilePath(FileTypes.FoamData, serialNumber);
+                    string drawerDirectoryName = mMediator.GetFilePath(FileTypes.FoamFile, serialNumber);
                     if (!Directory.Exists(drawerDirectoryName))
                     {
                         Directory.CreateDirectory(drawerDirectoryName);
                     }
 
-                    string drawerTrainingDirectoryName = mMediator.GetFilePath(FileTypes.DrawerImage, serialNumber);
+                    string drawerTrainingDirectoryName = mMediator.GetFilePath(FileTypes.TrainingImage, serialNumber);
                     // Go through all possible drawers and make sure we have them all, or
                     // at least log the ones we don't have
                     for (int i = 1; i <= drawerNum; ++i)

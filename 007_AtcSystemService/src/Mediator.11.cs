@@ -601,6 +601,8 @@ namespace AtcSystemService
 
                 case FileTypes.DeviceFileRequest:
                 case FileTypes.LogFile:
+                case FileTypes.FoamData:
+                case FileTypes.DrawerImage:
                     ReceiveFileFromDevice(data, info, deviceSerialNumber);
                     break;
 

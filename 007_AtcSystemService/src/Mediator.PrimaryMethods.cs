@@ -133,7 +133,7 @@ namespace AtcSystemService {
                 // Deactivated employees are excluded from the keep list, so their image files are
                 // removed and the loop below clears their ImageUpdated date as well.
                 var employeeIndexes = CleanupFileDirectory(employeesThatHaveImages.Where(e => !e.Deactivated).Select(e => e.EmployeeId).ToList(),
-                                                           GetFilePath(FileTypes.EMPLOYEE_IMAGE),
+                                                           GetFilePath(FileTypes.EmployeeImage),
                                                            new List<string>() { ".jpg" });
 
                 try {
@@ -166,7 +166,7 @@ namespace AtcSystemService {
                 var employeesThatHaveBiometrics = employeesDatabase.Where(e => e.BiometricsUpdated.HasValue).ToList();
                 // Same rule as for images, using .bin files and the BiometricsUpdated column.
                 var employeeIndexes = CleanupFileDirectory(employeesThatHaveBiometrics.Where(e => !e.Deactivated).Select(e => e.EmployeeId).ToList(),
-                                                           GetFilePath(FileTypes.EMPLOYEE_BIOMETRICS),
+                                                           GetFilePath(FileTypes.EmployeeBiometrics),
                                                            new List<string>() { ".bin" });
 
                 try {
@@ -198,7 +198,7 @@ namespace AtcSystemService {
                 // Same rule again for face templates stored as .tmp files and the
                 // BiometricsFaceUpdated column.
                 var employeeIndexes = CleanupFileDirectory(employeesThatHaveBiometrics.Where(e => !e.Deactivated).Select(e => e.EmployeeId).ToList(),
-                                                           GetFilePath(FileTypes.EMPLOYEE_BIOMETRICS_FACE),
+                                                           GetFilePath(FileTypes.EmployeeFace),
                                                            new List<string>() { ".tmp" });
 
                 try {
@@ -227,7 +227,7 @@ namespace AtcSystemService {
                     throw new NullReferenceException("Failed to fetch employees from db.");
                 }
 
-                var imagesRootFolder = GetFilePath(FileTypes.INVENTORY_IMAGE);
+                var imagesRootFolder = GetFilePath(FileTypes.ItemInventoryImage);
                 if (!Directory.Exists(imagesRootFolder)) {
                     Directory.CreateDirectory(imagesRootFolder);
                 }
@@ -278,7 +278,7 @@ namespace AtcSystemService {
                 // Aliases have no deactivated state here, so every alias with an image date is
                 // kept if its .jpg exists.
                 var aliasIndexes = CleanupFileDirectory(aliasesWithImages.Select(a => a.Id).ToList(),
-                                                        GetFilePath(FileTypes.ALIAS_IMAGE),
+                                                        GetFilePath(FileTypes.ItemAliasImage),
                                                         new List<string>() { ".jpg" });
 
                 try {
@@ -401,7 +401,7 @@ namespace AtcSystemService {
             var drawerId = e.Argument as DrawerId;
             string serialNumber = drawerId.SerialNumber;
             int drawer = drawerId.Drawer;
-            string filePath = GetFilePath(FileTypes.DRAWER_FOAM, string.Format("drawer{0}.txt", drawer), serialNumber);
+            string filePath = GetFilePath(FileTypes.FoamFile, string.Format("drawer{0}.txt", drawer), serialNumber);
             using (var dal = GetServiceDataAdapterLibrary()) {
                 try {
                     Log.Write(Log.Type.FULL_DEBUG, "Starting to process foam file for drawer {0} of box {1}", drawer, serialNumber);
@@ -478,8 +478,8 @@ namespace AtcSystemService {
                 var drawerId = e.Argument as DrawerId;
                 string serialNumber = drawerId.SerialNumber;
                 int drawer = drawerId.Drawer;
-                string trainingImageFilePath = GetFilePath(FileTypes.DRAWER_TRAINING, string.Format("Drawer{0}TrainingImage.jpg", drawer), serialNumber);
-                string orgTrainingImageFilePath = GetFilePath(FileTypes.DRAWER_TRAINING, string.Format("Drawer{0}WrongTool.jpg", drawer), serialNumber);
+                string trainingImageFilePath = GetFilePath(FileTypes.TrainingImage, string.Format("Drawer{0}TrainingImage.jpg", drawer), serialNumber);
+                string orgTrainingImageFilePath = GetFilePath(FileTypes.TrainingImage, string.Format("Drawer{0}WrongTool.jpg", drawer), serialNumber);
 
                 // Delete existing training image file.
                 if (File.Exists(trainingImageFilePath)) {

@@ -3,7 +3,8 @@ using System.IO;
 namespace AlriTra.Common
 {
     /// <summary>
-    /// Where the service keeps each kind of file under the file server path: one folder per kind,
+    /// Where the service keeps each kind of file under the file server path (files in transit: the
+    /// working folder's transfertemp): one folder per kind,
     /// created when first asked for. The spellings of the saved custom report files (Report,
     /// REPORT, SavedReport, CustomReportArchive) share one folder; the archive image folders lie under the ArchiveImages root.
     /// </summary>
@@ -11,13 +12,20 @@ namespace AlriTra.Common
     {
         public static string GetFilePath(FileTypes type, string fileServerPath)
         {
-            string folder = Path.Combine(fileServerPath, FolderName(type));
+            // files in transit to and from devices stay in the service's own transfertemp folder,
+            // where its download check (IsValidDownloadDir) and daily cleanup look for them
+            string folder = type == FileTypes.TemporaryStorage || type == FileTypes.DeviceFiles ? "transfertemp" : Path.Combine(fileServerPath, FolderName(type));
             Directory.CreateDirectory(folder);
             return folder;
         }
 
         public static string GetFilePath(FileTypes type, string fileServerPath, string fileName)
         {
+            // no name (the service's zip extraction with no subfolder): the folder itself
+            if (fileName == null)
+            {
+                return GetFilePath(type, fileServerPath);
+            }
             return Path.Combine(GetFilePath(type, fileServerPath), fileName);
         }
 
