@@ -242,12 +242,15 @@ namespace ATCGUI.BusinessClasses
         }
 
         /// <summary>
-        /// The service asks for one of the box's files: it is zipped and sent under the name the
-        /// service gave.
+        /// The service asks for one of the box's files: it is zipped (by its name alone, at the
+        /// zip's root) and sent under the name the service gave. A drawer's foam (FoamData) and
+        /// training picture (DrawerImage) are the ones training left, by 1-based drawer number.
         /// </summary>
         public void RequestDownloadZippedFiles(WcfFileTransferInfo fileInfo, string destinationFilename)
         {
-            string path = new FileTransferRequest { Type = fileInfo.Type, Index = fileInfo.Index, FileTime = fileInfo.ModificationDateTime }.GetRelativeFilePath(SerialNumber);
+            string path = fileInfo.Type == FileTypes.FoamData ? FileConstants.GetFoamFileFullPath(FileConstants.FoamFileTypes.Aligned, fileInfo.Index)
+                : fileInfo.Type == FileTypes.DrawerImage ? FileConstants.GetTrainedDrawerImagePath(fileInfo.Index)
+                : new FileTransferRequest { Type = fileInfo.Type, Index = fileInfo.Index, FileTime = fileInfo.ModificationDateTime }.GetRelativeFilePath(SerialNumber);
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 string zipPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetFileName(destinationFilename));
@@ -257,7 +260,7 @@ namespace ATCGUI.BusinessClasses
                     {
                         if (System.IO.File.Exists(path))
                         {
-                            zip.AddFile(path, System.IO.Path.GetDirectoryName(path));
+                            zip.AddFile(path, string.Empty);
                         }
                         zip.Save(zipPath);
                     }
