@@ -208,5 +208,47 @@ namespace AtcTests
             Assert.False(string.IsNullOrEmpty(vm.UserInstructions));
             Assert.Equal(Common.Resources.GUIStrings.LicensesNotFound, vm.UserInstructions);
         }
+
+        /// <summary>
+        /// Login windows that answer at once: the face window as FaceRecognitionLoginVM does on a match.
+        /// </summary>
+        private sealed class MatchingFaceWindows : DranoRio.IBiometricWindows
+        {
+            public readonly List<DranoRio.BiometricTypes> Shown = new List<DranoRio.BiometricTypes>();
+            public BiometricsResult SetupVerification(DranoRio.BiometricTypes type) { return BiometricsResult.OK; }
+            public BiometricsResult SetupEnrollment(DranoRio.BiometricTypes type) { return BiometricsResult.OK; }
+            public void ShowLogin(DranoRio.BiometricTypes type, string templateFilePath, Action<BiometricsResult> callback)
+            {
+                Shown.Add(type);
+                callback(type == DranoRio.BiometricTypes.FacialRecognition ? BiometricsResult.OK : BiometricsResult.Failed);
+            }
+            public void ShowEnrollment(DranoRio.BiometricTypes type, Action<byte[], int> callback) { callback(null, 0); }
+        }
+
+        [Fact]
+        public void KioskBiometricLogin_FaceMatch_LogsInWithoutFingerprint()
+        {
+            var employee = new ATCGUI.BusinessClasses.Employee { EmployeeId = 987601, FaceTimeStamp = DateTime.UtcNow };
+            string facePath = ATCGUI.BusinessClasses.FileConstants.GetEmployeeFacePath(employee.EmployeeId);
+            Directory.CreateDirectory(Path.GetDirectoryName(facePath));
+            File.WriteAllBytes(facePath, new byte[] { 1 });
+            var windows = new MatchingFaceWindows();
+            DranoRio.BiometricsGui.Windows = windows;
+            try
+            {
+                var manager = new ATCGUI.BusinessClasses.BiometricsManager();
+                manager.Initialize();
+                ATCGUI.BusinessClasses.BiometricLoginResults results = null;
+                manager.BiometricLogin(employee, r => results = r);
+
+                Assert.True(results.Success);
+                Assert.Equal(DranoRio.BiometricTypes.FacialRecognition, Assert.Single(windows.Shown));
+            }
+            finally
+            {
+                DranoRio.BiometricsGui.Windows = null;
+                File.Delete(facePath);
+            }
+        }
     }
 }

@@ -189,6 +189,7 @@ namespace AtcTests
             var results = new List<string>();
             agent.UnlockBoxCommandResponse += (v, d) => { lock (results) results.Add("unlock " + v); };
             agent.LockBoxCommandResponse += (v, d) => { lock (results) results.Add("lock " + v); };
+            agent.UserLogoutComplete += (v, d) => { lock (results) results.Add("logout " + v); };
 
             agent.UnlockToolBox(true);
             Assert.True(MiddlewareFixture.WaitFor(() => results.Contains("unlock " + ReturnValue.Success), 10000));
@@ -197,6 +198,8 @@ namespace AtcTests
             agent.LockToolBox(true);
             Assert.True(MiddlewareFixture.WaitFor(() => results.Contains("lock " + ReturnValue.Success), 10000));
             Assert.True(mBox.Pcb.Locked);
+            // a kept-alive lock (the audit's) is also reported as the end of the session's uploads
+            Assert.True(MiddlewareFixture.WaitFor(() => results.Contains("logout " + ReturnValue.Success), 10000));
             var lockFrames = mBox.Pcb.Received.Where(f => f.Command == PcbStandIn.LOCK_BOX).Select(f => f.Payload[0]).ToList();
             Assert.Equal(new byte[] { 1, 0 }, lockFrames.Skip(lockFrames.Count - 2).ToArray());
         }
@@ -346,6 +349,8 @@ namespace AtcTests
                 string.Join(" | ", messages.Select(m => m.Type + ":" + m.Message)));
             Assert.Contains(messages, m => m.Type == CalMessageType.ConfigComplete);
             Assert.True(mBox.DefaultCamera.Configured);
+            // all cameras off (code 1), the camera to listen (code 2) and back to operation (code 3)
+            Assert.Equal(new byte[] { 1, 2, 3 }, mBox.Pcb.Received.Where(f => f.Command == 0x64).Select(f => f.Payload[0]).Take(3).ToArray());
             // the caboose (last camera) gets camera ID 5
             Assert.Contains(mBox.DefaultCamera.Received, f => f.Command == CameraStandIn.C_cmd_Set_Camera_Id && f.Payload[0] == 5);
             Assert.Equal(Enumerable.Range(3, 11).ToArray(), mBox.Dal.Emptied.Distinct().OrderBy(d => d).ToArray());

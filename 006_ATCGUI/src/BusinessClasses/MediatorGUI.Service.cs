@@ -490,6 +490,7 @@ namespace ATCGUI.BusinessClasses
                 foreach (WcfDeviceEmployee wcf in employees)
                 {
                     ATCGUI.Employee existing = db.Employees.Include("Profiles").FirstOrDefault(e => e.EmployeeId == wcf.Id);
+                    QueueEmployeeFileDownloads(db, wcf, existing);
                     if (existing == null)
                     {
                         db.Employees.AddObject(wcf.ToDbEmployee(profiles));
@@ -509,6 +510,23 @@ namespace ATCGUI.BusinessClasses
                     }
                 }
                 db.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// As LegacyDeviceServiceCallback.UpdateEmployee does for one employee: a new employee's
+        /// picture, and each picture, fingerprint or face template whose time stamp changed to a
+        /// time, are fetched from the service to where the login reads them.
+        /// </summary>
+        private static void QueueEmployeeFileDownloads(AtcBoxEntities db, WcfDeviceEmployee wcf, ATCGUI.Employee existing)
+        {
+            var types = new List<FileTypes>();
+            if (existing == null || (wcf.ImageUpdated != null && existing.ImageTimeStamp != wcf.ImageUpdated)) { types.Add(FileTypes.EmployeeImage); }
+            if (wcf.BiometricsUpdated != null && (existing == null || existing.BiometricsTimeStamp != wcf.BiometricsUpdated)) { types.Add(FileTypes.EmployeeFingerprint); }
+            if (wcf.BiometricsFaceUpdated != null && (existing == null || existing.FaceTimeStamp != wcf.BiometricsFaceUpdated)) { types.Add(FileTypes.EmployeeFace); }
+            foreach (FileTypes type in types)
+            {
+                new FileTransferRequest { Type = type, Index = wcf.Id, FileTime = DateTime.UtcNow, DownloadFromService = true }.AddToDbNoSave(db);
             }
         }
 

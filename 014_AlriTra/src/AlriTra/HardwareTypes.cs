@@ -133,6 +133,11 @@ namespace AlriTra
         UnlockMaintenance
     }
 
+    /// <summary>
+    /// Camera power requests the PCB turns into CAMERA_SET_POWER. The configurator's names are the
+    /// PCB's codes: ExitAll is the all-camera code 1 (Sleep), Listen the per-camera code 2 (Low),
+    /// Operate the per-camera code 3 (PowerDownFirmware, which Full sends to all cameras).
+    /// </summary>
     public enum PowerState
     {
         Full,
@@ -140,9 +145,9 @@ namespace AlriTra
         Sleep,
         PowerDownFirmware,
         PowerDownFinal,
-        ExitAll,
-        Listen,
-        Operate
+        ExitAll = Sleep,
+        Listen = Low,
+        Operate = PowerDownFirmware
     }
 
     /// <summary>

@@ -41,7 +41,6 @@ namespace AlriTra
 
         // lock tracking
         private LockCommand? mPendingLockCommand;
-        private bool mPendingKeepAlive = true;
         private bool mExpectLocked = true;
 
         private CameraSystemConfig mPendingSystemConfig;
@@ -469,7 +468,6 @@ namespace AlriTra
             lock (mLock)
             {
                 mPendingLockCommand = LockCommand.Lock;
-                mPendingKeepAlive = keepAlive;
                 mExpectLocked = true;
             }
             MediatorLockBoxRequested?.Invoke(LockCommand.Lock);
@@ -506,7 +504,6 @@ namespace AlriTra
         public void PCBResponse(ResponseErrorTypes response)
         {
             LockCommand? pending;
-            bool keepAlive;
             bool shutdown;
             lock (mLock)
             {
@@ -514,11 +511,9 @@ namespace AlriTra
                 if (shutdown)
                     mShutdownRequested = false;
                 pending = mPendingLockCommand;
-                keepAlive = mPendingKeepAlive;
                 if (pending != null && response != ResponseErrorTypes.busy)
                 {
                     mPendingLockCommand = null;
-                    mPendingKeepAlive = true;
                 }
             }
             MediatorPCBResponded?.Invoke(0, response);
@@ -538,10 +533,8 @@ namespace AlriTra
                 if (wasLock)
                 {
                     SendPendingCameraOptions();
-                    if (!keepAlive)
-                    {
-                        MediatorUserLogoutComplete?.Invoke(ReturnValue.Success, null);
-                    }
+                    // the GUI's logout and audit wait for this after every lock, kept alive or not
+                    MediatorUserLogoutComplete?.Invoke(ReturnValue.Success, null);
                 }
             }
             else

@@ -147,7 +147,8 @@ namespace AlriTra.Common
     public enum BiometricsResult
     {
         OK,
-        Success,
+        // The same result: the face login reports OK for a match, the kiosk waits for Success.
+        Success = OK,
         Failed,
         Failure,
         Canceled,
