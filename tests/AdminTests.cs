@@ -308,5 +308,21 @@ namespace AtcTests
             // Fewer than three fields ends the import.
             Assert.Throws<IndexOutOfRangeException>(() => EmployeeCsvImport.ParseLine(lines[2]));
         }
+
+        [Fact]
+        public void ZonePushedInactiveIsRemovedFromTheAdminsZones()
+        {
+            var mediator = Mediator(1);
+            mediator.mUpdateLock = new object();
+            SetField(mediator, "mZoneUpdateQueue", new Queue<WcfZone>());
+            SetField(mediator, "mZonesInSystemDisplay", new RangeObservableCollection<ZoneDisplay>());
+
+            mediator.UpdateZone(new WcfZone { Id = 4, Name = "North", Description = "", Active = true });
+            Assert.Equal("North", mediator.ZoneGet(4).Name);
+
+            // The service answers and broadcasts a delete as the zone with Active false.
+            mediator.UpdateZone(new WcfZone { Id = 4, Name = "North", Description = "", Active = false });
+            Assert.Null(mediator.ZoneGet(4));
+        }
     }
 }

@@ -899,9 +899,15 @@ namespace ATC_Admin.BusinessClasses
 
                 while (mZoneUpdateQueue.Count > 0)
                 {
-                    var temp = new ZoneDisplay(mZoneUpdateQueue.Dequeue());
+                    var update = mZoneUpdateQueue.Dequeue();
+                    var temp = new ZoneDisplay(update);
                     var zone = ZoneGet(temp.Id);
-                    if (zone == null)
+                    if (!update.Active)
+                    {
+                        // an inactive zone is a deleted one
+                        if (zone != null) ZonesInSystemDisplay.Remove(zone);
+                    }
+                    else if (zone == null)
                     {
                         ZonesInSystemDisplay.Add(temp);
                     }
@@ -932,9 +938,15 @@ namespace ATC_Admin.BusinessClasses
 
                 while (mScheduledReportUpdateQueue.Count > 0)
                 {
-                    var temp = BuildScheduledReportDisplay(mScheduledReportUpdateQueue.Dequeue());
+                    var update = mScheduledReportUpdateQueue.Dequeue();
+                    var temp = BuildScheduledReportDisplay(update);
                     var report = ScheduledReportsInSystemDisplay.FirstOrDefault(r => r.Id == temp.Id);
-                    if (report == null)
+                    if (update.Deactivated)
+                    {
+                        // a deactivated report is a deleted one
+                        if (report != null) ScheduledReportsInSystemDisplay.Remove(report);
+                    }
+                    else if (report == null)
                     {
                         ScheduledReportsInSystemDisplay.Add(temp);
                     }
