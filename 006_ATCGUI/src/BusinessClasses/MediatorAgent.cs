@@ -290,12 +290,9 @@ namespace ATCGUI.BusinessClasses
         {
           AlriTra.Common.FileTypes type = imagetype == ImageType.AUDIT ? AlriTra.Common.FileTypes.Csf : AlriTra.Common.FileTypes.Jpeg;
 
-          // The timestamp starts at a fixed offset into the path: 11 for audit (Csf) files and 9
-          // for Jpeg files. Changing the directory layout of saved images shifts these offsets,
-          // and ParseExact then throws.
-          int subPathStartIndex = type == AlriTra.Common.FileTypes.Csf ?
-              11 :
-              9; // the file time is embedded right after the subdirectory information
+          // The middleware names archive images Dwr<drawer, 2 digits><image type><time><serial>.jpg, so the
+          // timestamp starts right after the image type's name.
+          int subPathStartIndex = path.IndexOf(imagetype.ToString(), StringComparison.Ordinal) + imagetype.ToString().Length; // the file time is embedded right after the image type
 
           // The 14 characters read here must match yyyyMMddHHmmss exactly, for example
           // "20240102030405". Any other characters make ParseExact throw a FormatException inside
