@@ -326,6 +326,12 @@ namespace AtcAdminDatabase
                         orClauses.Add(@"(el.SerialNumber IS NULL AND COALESCE(el.EmployeeId, el.AffectedEmployeeId, el.ParentId, el.ChildId, el.GroupId) IS NULL)");
                     }
 
+                    if (report.LogActionFilter != null)
+                    {
+                        andClauses.Add(@"el.ActionId = @actionFilter");
+                        command.Parameters.Add(new SqlParameter("@actionFilter", report.LogActionFilter.Value));
+                    }
+
                     // The AND filters narrow the result, and the OR group widens visibility inside
                     // it. The result is WHERE time AND (filters) AND (vis1 OR vis2 ...).
                     if (andClauses.Count > 0)

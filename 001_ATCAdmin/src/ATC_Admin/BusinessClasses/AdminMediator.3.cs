@@ -173,6 +173,7 @@ namespace ATC_Admin.BusinessClasses
                     NotificationsInSystemDisplay.AddRange(dal.GetNotifications().Select(NotificationDisplayCreate).ToList());
 
                     ReportsInSystemDisplay.Clear();
+                    ReportsInSystemDisplay.AddRange(Enum.GetValues(typeof(ReportTypes)).Cast<ReportTypes>().Select(t => new ReportDisplay(t)).ToList());
                     ReportsInSystemDisplay.AddRange(dal.GetReports().Select(r => new ReportDisplay(r)).ToList());
                     ScheduledReportsInSystemDisplay.Clear();
                     ScheduledReportsInSystemDisplay.AddRange(dal.GetScheduledReports().Select(BuildScheduledReportDisplay).ToList());

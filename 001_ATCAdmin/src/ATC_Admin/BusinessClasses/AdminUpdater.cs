@@ -703,7 +703,7 @@ namespace ATC_Admin.BusinessClasses
                     var content = new MemoryStream();
                     entry.Extract(content);
                     content.Position = 0;
-                    if (string.Equals(Path.GetExtension(entry.FileName), ".xml", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(Path.GetExtension(entry.FileName), ".rpx", StringComparison.OrdinalIgnoreCase))
                     {
                         xmlFile = content;
                     }
