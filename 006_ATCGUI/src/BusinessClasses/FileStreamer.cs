@@ -60,8 +60,8 @@ namespace ATCGUI.BusinessClasses
                 using (new OperationContextScope((IContextChannel)channel))
                 {
                     OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader(
-                        "GenericContext" + typeof(WcfFileTransferInfo).Name, "net.clr:Common.GenericContext",
-                        new FileTransferContext { Value = info }));
+                        Common.GenericContext<WcfFileTransferInfo>.HeaderName, Common.GenericContext<WcfFileTransferInfo>.HeaderNamespace,
+                        new Common.GenericContext<WcfFileTransferInfo>(info)));
                     return channel.PushFile(data);
                 }
             }
@@ -69,16 +69,6 @@ namespace ATCGUI.BusinessClasses
             {
                 Close(channel);
             }
-        }
-
-        /// <summary>
-        /// The header's content as the service's GenericContext of WcfFileTransferInfo reads it.
-        /// </summary>
-        [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Common")]
-        private class FileTransferContext
-        {
-            [DataMember]
-            public WcfFileTransferInfo Value;
         }
 
         private void Pull(Func<ILegacyDeviceStreamService, Stream> open, string outputFilePath)

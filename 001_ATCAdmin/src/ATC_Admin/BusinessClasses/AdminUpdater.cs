@@ -814,16 +814,8 @@ namespace ATC_Admin.BusinessClasses
         #region Files to the service
 
         /// <summary>
-        /// The service reads what the pushed stream is from a header beside it (its GenericContext of
-        /// WcfFileTransferInfo).
+        /// What the pushed stream is travels beside it, in the service's GenericContext header.
         /// </summary>
-        [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Common")]
-        private class FileTransferContext
-        {
-            [DataMember]
-            public WcfFileTransferInfo Value;
-        }
-
         private bool PushFile(Stream data, WcfFileTransferInfo info)
         {
             IAdminClientStreamService channel = null;
@@ -837,8 +829,8 @@ namespace ATC_Admin.BusinessClasses
                 using (new OperationContextScope((IContextChannel)channel))
                 {
                     OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader(
-                        "GenericContext" + typeof(WcfFileTransferInfo).Name, "net.clr:Common.GenericContext",
-                        new FileTransferContext { Value = info }));
+                        Common.GenericContext<WcfFileTransferInfo>.HeaderName, Common.GenericContext<WcfFileTransferInfo>.HeaderNamespace,
+                        new Common.GenericContext<WcfFileTransferInfo>(info)));
                     return channel.PushFile(data);
                 }
             }

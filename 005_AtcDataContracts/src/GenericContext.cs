@@ -10,8 +10,8 @@ namespace Common
     [DataContract]
     public class GenericContext<T>
     {
-        internal static readonly string HeaderName = "GenericContext" + typeof(T).Name;
-        internal const string HeaderNamespace = "net.clr:Common.GenericContext";
+        public static readonly string HeaderName = "GenericContext" + typeof(T).Name;
+        public const string HeaderNamespace = "net.clr:Common.GenericContext";
 
         [DataMember]
         public readonly T Value;
