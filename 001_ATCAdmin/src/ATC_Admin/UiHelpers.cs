@@ -31,21 +31,3 @@ namespace ATC_Admin
         }
     }
 }
-
-namespace ATC_Admin
-{
-    using System.ComponentModel;
-    using System.Globalization;
-    using AlriTra.Common;
-
-    public static class BiometricsResultExtensions
-    {
-        /// <summary>
-        /// The result's text in the user's language (the enum's localized type converter).
-        /// </summary>
-        public static string ToLocalizedString(this BiometricsResult result)
-        {
-            return TypeDescriptor.GetConverter(typeof(BiometricsResult)).ConvertToString(null, CultureInfo.CurrentUICulture, result);
-        }
-    }
-}
