@@ -164,6 +164,26 @@ namespace AtcTests
         }
 
         [Fact]
+        public void LogoutWaitingOnAnOpenDrawerLocksOnceThePcbReportsTheDrawersClosed()
+        {
+            var mediator = NewMediator();
+            using (var logout = new LogOutManagerBox(mediator))
+            {
+                var locked = new ManualResetEvent(false);
+                mediator.MediatorRequestLockOfBox += (s, e) => locked.Set();
+                mediator.UserLoggingOut = true;
+                var boxState = mediator.BoxEventAggregator.GetEvent<MediatorBoxStateChanged>();
+
+                boxState.Publish(new BoxStateMsg { State = BoxState.Drawer2 });
+                Assert.False(locked.WaitOne(1500));
+
+                // The state the PCB sends when the last drawer shuts.
+                boxState.Publish(new BoxStateMsg { State = BoxState.DrawersClosed });
+                Assert.True(locked.WaitOne(5000));
+            }
+        }
+
+        [Fact]
         public void LogoutWithNobodyLoggedInDoesNothing()
         {
             var mediator = NewMediator();

@@ -120,11 +120,9 @@ namespace DranoRio
         AccessDeniedBiometrics = 0x00000837, //2103
         AccessDeniedBiometricsError = 0x00000838,
         AccessDeniedBiometricsNoFile = 0x00000839,
-        BoxInitializeFailure = 0x0000083A,
         DefineSystemCompleteDeleteDrawer = 0x0000083B,
         DefineSystemWindowProcessError = 0x0000083C,
         UpdateStatusNotifications = 0x0000083D,
-        LOG_ISSUED_TOOL = 0x0000083E,
         AuditCancelled = 0x0000083F,
         BadAuthenticationPacketClosingSocket = 0x00000840,
         BadCompletionSessionUnauthenticated = 0x00000841,

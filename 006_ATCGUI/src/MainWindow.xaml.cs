@@ -979,7 +979,7 @@ namespace ATCGUI
                 MainGrid.Visibility = Visibility.Collapsed;
                 ErrorDisplayBlock.Visibility = Visibility.Visible;
                 ErrorDisplayBlock.Text = Common.Resources.GUIStrings.InitializeFailure + "\n" + result.Description;
-                mMediator.CreateLogEvent(LogActions.BoxInitializeFailure, Common.Resources.GUIStrings.InitializeFailure + " " + result.Description);
+                mMediator.CreateLogEvent(LogActions.SystemError, Common.Resources.GUIStrings.InitializeFailure + " " + result.Description);
             }
             // The splash is removed on every path except the privilege restart, which returns
             // early.
@@ -1044,8 +1044,9 @@ namespace ATCGUI
         {
             Log.Write("User Input");
 
-            // Logging out from the main screen is disabled for this hardware type.
-            if (mMediator.HardwareType == DeviceHardwareTypes.RFID_Toolbox)
+            // Logging out from the main screen is disabled for lockers: their session ends with
+            // the scan after the door is locked again.
+            if (mMediator.HardwareType == DeviceHardwareTypes.Locker)
             {
                 return;
             }

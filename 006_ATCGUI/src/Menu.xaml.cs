@@ -264,9 +264,9 @@ namespace ATCGUI
         /// </summary>
         private void OnBoxAuditClick(object sender, RoutedEventArgs e)
         {
-            // Toolbox boxes reuse one BoxAuditWindow. Other hardware gets a new AuditWindow per
-            // click, which logout closes rather than hides.
-            if (mMediator.HardwareType == DeviceHardwareTypes.Toolbox)
+            // Boxes with drawers (the camera toolboxes) reuse one BoxAuditWindow. Other hardware
+            // gets a new AuditWindow per click, which logout closes rather than hides.
+            if (DeviceHardware.HasDrawers(mMediator.HardwareType))
             {
                 if (mBoxAuditWindow == null)
                 {

@@ -26,7 +26,6 @@ namespace AlriTra.Common
         LogoutAfterDrawerOpenTimeout,
         MSG_LockSettle,
         MSG_UnlockSettle,
-        PermittedHardware,
         PlayAudioAfterDrawerOpenTimeout,
         PromptToReturnOthersTool,
         ServiceAccessBadAttempts,

@@ -231,12 +231,13 @@ namespace ATCGUI.BusinessClasses
                     {
                         using (var entities = new AtcBoxEntities(mMediator.DbConnection))
                         {
-                            var boxParameterName = BoxParameterNames.PermittedHardware.ToString();
+                            var boxParameterName = BoxParameterNames.DeviceHardwareType.ToString();
                             var param = entities.Parameters.Where(d => d.Name == boxParameterName).FirstOrDefault();
 
-                            // Without the permitted hardware parameter the box is treated as
-                            // unconfigured; the loop exits without completing the transaction, so
-                            // nothing is applied and no event is published.
+                            // Without the hardware type (written when the serial number is
+                            // entered) the box is treated as unconfigured; the loop exits without
+                            // completing the transaction, so nothing is applied and no event is
+                            // published.
                             if (param == null) break;
 
                             mMediator.UpdateBoxConfigurationData(entities, data);

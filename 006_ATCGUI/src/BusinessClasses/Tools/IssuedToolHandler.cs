@@ -112,7 +112,7 @@ namespace ATCGUI.BusinessClasses.Tools
         }
         // Only statuses that actually matched at least one issued tool are returned.
         returnVal.StatusWarningList = statusWarningList.Where(bi => bi.ToolsWithStatus.Count > 0).ToList();
-        mMediator.CreateLogEventList(LogActions.LOG_ISSUED_TOOL, issuedTools, logEventMessage);
+        mMediator.CreateLogEventList(LogActions.ToolIssued, issuedTools, logEventMessage);
       }
       else
       {

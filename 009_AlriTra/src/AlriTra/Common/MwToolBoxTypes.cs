@@ -16,12 +16,13 @@ namespace AlriTra.Common
         Drawer1, Drawer2, Drawer3, Drawer4, Drawer5, Drawer6, Drawer7,
         Drawer8, Drawer9, Drawer10, Drawer11, Drawer12, Drawer13, Drawer14,
         BoxErrorDrawerClosed,
-        Opened,
-        Present,
-        InterfaceClosed,
         NONE,
         ALL = 0xFF,
-        Closed = DrawersClosed
+        // Other names the GUI reads for the all-drawers-closed report.
+        Closed = DrawersClosed,
+        Opened = DrawersClosed,
+        Present = DrawersClosed,
+        InterfaceClosed = DrawersClosed
     }
 
     /// <summary>
