@@ -10,7 +10,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DranoRio;
 using DranoRio.Reports;
 using ElnoNia;
-using GrapeCity.ActiveReports.Export.Xml.Section;
+using ElnoNia.Exporters;
 using Xunit;
 using X = DocumentFormat.OpenXml.Spreadsheet;
 
@@ -120,7 +120,7 @@ namespace AtcTests
             };
             report.Run();
             string file = Path.Combine(NewFolder(), "history.txt");
-            new TextExport().Export(report.Document, file);
+            new TextExporter().Export(report.Document, file, null);
 
             string row = File.ReadAllLines(file).Single(l => l.Contains("PN-5"));
             Assert.StartsWith(new DateTime(2026, 3, 2, 12, 0, 0).ToString("g") + "\tTool added\tPN-5", row);

@@ -60,6 +60,23 @@ namespace AtcTests
             }
         }
 
+        [Fact]
+        public void StorageLocationTestAsLocalSystemWritesAsTheCaller()
+        {
+            // OnTestFileStorageLocation's body: Local System cannot be logged on to, so no logon is tried
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            using (new Impersonator("Local System", "NT AUTHORITY", ""))
+            {
+                var testFilePath = Path.Combine(folder, "test.txt");
+                using (var outputFile = File.CreateText(testFilePath))
+                {
+                    outputFile.WriteLine("This is a test.  This is only a test.");
+                }
+                File.Delete(testFilePath);
+            }
+            Directory.Delete(folder);
+        }
+
         [Theory]
         [InlineData("ATC-8.10.3.0.atcu", true)]
         [InlineData("ATC-8.0.0.1.atcu", true)]

@@ -8,8 +8,9 @@ namespace ServiceConfig
     /// <summary>
     /// Runs the code inside its using block as another Windows account (LogonUser, then
     /// WindowsIdentity.Impersonate); Dispose returns to the caller's own account. ServiceConfig uses it
-    /// to test the file storage location as the account the ATC service runs under. A failed logon
-    /// throws a Win32Exception; where advapi32 does not exist (not Windows) the P/Invoke throws.
+    /// to test the file storage location as the account the ATC service runs under; for Local System
+    /// (NT AUTHORITY) it neither logs on nor impersonates. A failed logon throws a Win32Exception;
+    /// where advapi32 does not exist (not Windows) the P/Invoke throws.
     /// </summary>
     public class Impersonator : IDisposable
     {
@@ -28,6 +29,14 @@ namespace ServiceConfig
 
         public Impersonator(string userName, string domainName, string password)
         {
+            // LogonUser cannot log on as Local System, the service's account; the elevated caller's own
+            // identity stands for it, so the block runs as the caller.
+            if (string.Equals(domainName, "NT AUTHORITY", StringComparison.OrdinalIgnoreCase)
+                && string.Equals(userName, "Local System", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+
             // the built-in service accounts (domain "NT AUTHORITY") log on only as a service
             var logonType = string.Equals(domainName, "NT AUTHORITY", StringComparison.OrdinalIgnoreCase)
                 ? LOGON32_LOGON_SERVICE

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Data.Sql;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -419,6 +420,29 @@ namespace ServiceConfig
 
         private void SQLBrowseButton_Click(object sender, RoutedEventArgs e)
         {
+            Log.Write("User input");
+
+            // offers the SQL Server instances that answer on the network as "server\instance"
+            Cursor = System.Windows.Input.Cursors.Wait;
+            DataTable sources = SqlDataSourceEnumerator.Instance.GetDataSources();
+            Cursor = null;
+
+            var menu = new ContextMenu { PlacementTarget = SQLBrowseButton };
+            foreach (DataRow row in sources.Rows)
+            {
+                string instance = row["InstanceName"] as string;
+                string server = string.IsNullOrEmpty(instance) ? (string)row["ServerName"] : row["ServerName"] + @"\" + instance;
+                var item = new MenuItem { Header = new TextBlock { Text = server } };
+                item.Click += (s, a) => SQLServer = server;
+                menu.Items.Add(item);
+            }
+
+            if (menu.Items.Count == 0)
+            {
+                MessageBox.Show("No SQL Server instances were found.");
+                return;
+            }
+            menu.IsOpen = true;
         }
 
         private void ExecuteSqlScript(string connectionName, string fileName)

@@ -1,14 +1,4 @@
 // Stand-in for the report engine's page settings: written from the reports' generated code (004).
-namespace GrapeCity.ActiveReports.Document.Section
-{
-    public enum PageOrientation
-    {
-        Default,
-        Portrait,
-        Landscape
-    }
-}
-
 namespace GrapeCity.ActiveReports
 {
     using GrapeCity.ActiveReports.Document.Section;

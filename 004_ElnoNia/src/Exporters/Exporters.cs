@@ -45,7 +45,7 @@ namespace ElnoNia.Exporters
     public class PdfExporter : NamedTypeExporter
     {
         public PdfExporter()
-            : base("GrapeCity.ActiveReports.Export.Pdf.Section.PdfExport", "GrapeCity.ActiveReports.v7")
+            : base("GrapeCity.ActiveReports.Export.Pdf.Section.PdfExport", "GrapeCity.ActiveReports.Export.Pdf.v7")
         { }
 
         public override string DefaultExtension => ".pdf";
@@ -56,7 +56,7 @@ namespace ElnoNia.Exporters
     public class HtmlExporter : NamedTypeExporter
     {
         public HtmlExporter()
-            : base("GrapeCity.ActiveReports.Export.Html.Section.HtmlExport", "GrapeCity.ActiveReports.v7")
+            : base("GrapeCity.ActiveReports.Export.Html.Section.HtmlExport", "GrapeCity.ActiveReports.Export.Html.v7")
         { }
 
         public override string DefaultExtension => ".html";
@@ -67,7 +67,7 @@ namespace ElnoNia.Exporters
     public class RtfExporter : NamedTypeExporter
     {
         public RtfExporter()
-            : base("GrapeCity.ActiveReports.Export.Word.Section.RtfExport", "GrapeCity.ActiveReports.v7")
+            : base("GrapeCity.ActiveReports.Export.Word.Section.RtfExport", "GrapeCity.ActiveReports.Export.Word.v7")
         { }
 
         public override string DefaultExtension => ".rtf";
@@ -78,7 +78,7 @@ namespace ElnoNia.Exporters
     public class TextExporter : NamedTypeExporter
     {
         public TextExporter()
-            : base("GrapeCity.ActiveReports.Export.Xml.Section.TextExport", "GrapeCity.ActiveReports.v7")
+            : base("GrapeCity.ActiveReports.Export.Xml.Section.TextExport", "GrapeCity.ActiveReports.Export.Xml.v7")
         { }
 
         public override string DefaultExtension => ".txt";

@@ -22,8 +22,15 @@ namespace ElnoNia.Exporters
             return typeof(SectionDocument).Assembly.GetName().Version.ToString();
         }
 
+        private static string GetPublicKeyToken()
+        {
+            byte[] token = typeof(SectionDocument).Assembly.GetName().GetPublicKeyToken();
+            return token == null || token.Length == 0 ? "null" : BitConverter.ToString(token).Replace("-", "").ToLowerInvariant();
+        }
+
         /// <summary>
-        /// Pins the exporter assembly to the version of the loaded report document assembly.
+        /// Pins the exporter assembly to the version and public key token of the loaded report document
+        /// assembly.
         /// </summary>
         protected SectionReportExporter(string type, string assembly)
             : this(type, assembly, GetAssemblyVersion())
@@ -31,8 +38,8 @@ namespace ElnoNia.Exporters
 
         protected SectionReportExporter(string type, string assembly, string version)
         {
-            mFullTypeName = string.Format("{0}, {1}, Version={2}, Culture=neutral, PublicKeyToken=cc4967777c49a3ff",
-                type, assembly, version);
+            mFullTypeName = string.Format("{0}, {1}, Version={2}, Culture=neutral, PublicKeyToken={3}",
+                type, assembly, version, GetPublicKeyToken());
         }
 
         protected Type CreateType()
