@@ -264,6 +264,43 @@ namespace AtcTests
         }
 
         [Fact]
+        public void KioskDrawerTraining_CollectsAbsentThenPresentSignaturesAndCompletesTheDrawer()
+        {
+            var mediator = mBox.Running();
+            SynchronizationContext.SetSynchronizationContext(null);
+            var gui = new ATCGUI.BusinessClasses.MediatorGUI(null);
+            new ATCGUI.BusinessClasses.MediatorAgent(gui);
+            var steps = new ATCGUI.BusinessClasses.DrawerTrainingSteps(gui) { Drawer = 1 };
+            int prompts = 0, trained = 0;
+            steps.Prompt += () => Interlocked.Increment(ref prompts);
+            steps.Trained += () => Interlocked.Increment(ref trained);
+            // the wrong-tool image the cameras take after the first present pass
+            Directory.CreateDirectory(Path.Combine("..", "Images"));
+            Directory.CreateDirectory("Images");
+            File.WriteAllText(Path.Combine("Images", "wrongtool.jpg"), "jpg");
+            Func<int> suspends = () => mBox.Pcb.Received.Count(f => f.Command == (ushort)ATC_HardwareCommands.SET_SYSTEM_MODE && f.Payload[0] == (byte)SystemMode.Suspend);
+            int suspended = suspends();
+
+            // the foam is processed: the trainer now waits for the tools to be removed
+            gui.BoxEventAggregator.GetEvent<ATCGUI.BusinessClasses.MediatorDrawerTrainingDataProcessed>().Publish(new DranoRio.MsgResponse { Value = ReturnValue.Success });
+            mediator.UploadROIData(0, 1, new List<CameraROIData> { Seen(TestDal.Backing) });
+            // then for them to be replaced (after the cameras are set to half resolution)
+            Assert.True(MiddlewareFixture.WaitFor(() =>
+            {
+                mediator.UploadROIData(0, 1, new List<CameraROIData> { Seen(TestDal.Tool) });
+                lock (mBox.Dal.Inserted) return mBox.Dal.Inserted.Contains(Tuple.Create(100, SignatureType.PresentA));
+            }, 15000));
+            // the box is suspended for the wrong-tool image, which the cameras then save
+            Assert.True(MiddlewareFixture.WaitFor(() => suspends() > suspended, 10000));
+            mediator.ArchiveImageReady(new ArchiveImageData { drawer = 1, type = ImageType.SilhouetteTune, fileName = "wrongtool.jpg" });
+            mediator.ReportArchiveImageUploadComplete(null);
+
+            Assert.True(MiddlewareFixture.WaitFor(() => trained == 1 && !mediator.TrainingMode, 15000));
+            Assert.Equal(2, prompts);
+            Assert.True(File.Exists(Path.Combine("..", "Images", "Drawer1WrongTool.jpg")));
+        }
+
+        [Fact]
         public void SilhouetteTuning_ParsesFoamFileAndAlignsItToThePocketInTheImage()
         {
             string dir = Path.Combine(Path.GetTempPath(), "atc-foam-" + Guid.NewGuid().ToString("N"));

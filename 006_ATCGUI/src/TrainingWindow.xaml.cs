@@ -8,11 +8,12 @@ namespace ATCGUI
 {
     /// <summary>
     /// Trains a drawer: sends the drawer's foam file to the middleware (MediatorTrainDrawer), shows
-    /// its progress, answers its questions and completes the training when the data is processed.
+    /// its progress, answers its questions and prompts for the signature steps (DrawerTrainingSteps).
     /// </summary>
     public partial class TrainingWindow : Window
     {
         private readonly MediatorGUI mMediator;
+        private readonly DrawerTrainingSteps mSteps;
         private int mDrawer;
 
         public TrainingWindow(MediatorGUI mediator)
@@ -31,6 +32,9 @@ namespace ATCGUI
             aggregator.GetEvent<MediatorPresentSigsAquired>().Subscribe(OnPresentSignaturesAcquired, ThreadOption.UIThread, true);
             aggregator.GetEvent<DrawerTrainingAlignmentError>().Subscribe(OnAlignmentError, ThreadOption.UIThread, true);
             aggregator.GetEvent<MediatorIncompleteDrawerScan>().Subscribe(OnIncompleteDrawerScan, ThreadOption.UIThread, true);
+            mSteps = new DrawerTrainingSteps(mMediator);
+            mSteps.Prompt += () => OnReadyForDrawerOpen(null);
+            mSteps.Trained += EndTraining;
         }
 
         /// <summary>
@@ -67,6 +71,7 @@ namespace ATCGUI
                 return;
             }
             mDrawer = (int)DrawerSelect.SelectedItem;
+            mSteps.Drawer = mDrawer;
             mMediator.TrainingActive = true;
             TrainButton.IsEnabled = false;
             mMediator.BoxEventAggregator.GetEvent<MediatorDrawerTrainingActive>().Publish(mDrawer);
@@ -111,17 +116,12 @@ namespace ATCGUI
         private void OnDataProcessed(MsgResponse response)
         {
             StatusText.Text = response.Description;
-            if (MediatorGUI.IsSuccess(response.Value))
-            {
-                mMediator.BoxEventAggregator.GetEvent<MediatorTrainingComplete>().Publish(mDrawer);
-                mMediator.BoxEventAggregator.GetEvent<MediatorDrawerTrainingSuccess>().Publish(new object());
-                EndTraining();
-            }
         }
 
         private void EndTraining()
         {
             mMediator.TrainingActive = false;
+            mSteps.Drawer = 0;
             TrainButton.IsEnabled = true;
             mMediator.BoxEventAggregator.GetEvent<RefreshToolList>().Publish(mDrawer);
         }

@@ -1,6 +1,7 @@
 // Stands in for the RF IDeas pcProx managed API (pcProxAPI.dll) and its USB badge reader, with only
-// the members the admin's AdminInputMonitor uses. No badge reader is attached to this machine: no
-// device is found, so no connection is made and no card is ever reported.
+// the members the admin's AdminInputMonitor and the kiosk's RfIdeasInputMonitor use. No badge
+// reader is attached to this machine: no device is found, so no connection is made and no card is
+// ever reported.
 namespace RFIDeas_pcProxAPI
 {
     public static class pcProxDLLAPI

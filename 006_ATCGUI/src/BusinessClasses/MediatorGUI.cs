@@ -43,6 +43,7 @@ namespace ATCGUI.BusinessClasses
         private BoxDisplay mBox;
         private ICollectionView mInventoryViewMainScreen;
         private Login.KeyboardInputMonitor mInputMonitor;
+        private Login.RfIdeasInputMonitor mBadgeReader;
 
         private Employee mCurrentEmployee;
         private Employee mPendingEmployee;
@@ -115,7 +116,7 @@ namespace ATCGUI.BusinessClasses
 
         /// <summary>
         /// With a screen: the biometric login windows (L5_Biometrics) are what BiometricsGui shows,
-        /// and badges typed by keyboard-wedge readers are read.
+        /// and badges typed by keyboard-wedge readers or held to the RF IDeas USB reader are read.
         /// </summary>
         private void AttachScreen()
         {
@@ -123,6 +124,9 @@ namespace ATCGUI.BusinessClasses
 
             mInputMonitor = new Login.KeyboardInputMonitor();
             mInputMonitor.LoginAttempt += OnLoginAttempt;
+            mBadgeReader = new Login.RfIdeasInputMonitor();
+            mBadgeReader.LoginAttempt += OnLoginAttempt;
+            mBadgeReader.Connect();
         }
 
         /// <summary>
