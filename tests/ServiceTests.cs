@@ -96,20 +96,23 @@ namespace AtcTests
         }
 
         [Fact]
-        public void ReportScheduler_FindsEveryReportLibraryItChecksBesideTheService()
+        public void ReportScheduler_TurnsItselfOnWithTheBuildOutputBesideIt()
         {
-            // VerifyReportDlls asks kernel32's LoadLibrary for each file, which Mono on Linux lacks
-            // (DllNotFoundException): its own list is read from its code, and each file is looked for
-            // beside the service as LoadLibrary(@".\name") finds it there.
-            MethodInfo verify = typeof(EmailSupport).Assembly.GetType("AtcSystemService.ReportScheduler").GetMethod("VerifyReportDlls", BindingFlags.Instance | BindingFlags.NonPublic);
-            byte[] il = verify.GetMethodBody().GetILAsByteArray();
-            var files = Enumerable.Range(0, il.Length - 4).Where(i => il[i] == 0x72 && il[i + 4] == 0x70) // ldstr
-                .Select(i => verify.Module.ResolveString(BitConverter.ToInt32(il, i + 1))).Where(s => s.EndsWith(".dll")).Select(s => s.Substring(2)).ToList();
-            Assert.Equal(12, files.Count);
-            string folder = AppDomain.CurrentDomain.BaseDirectory; // the build output: the service and what it ships with
-            foreach (string file in files)
+            // The service runs from its own folder, where VerifyReportDlls looks for the report libraries
+            // (LoadLibrary(@".\name"), here the kernel32 stand-in); the build output is that folder.
+            var mediator = (AtcSystemService.Mediator)FormatterServices.GetUninitializedObject(typeof(AtcSystemService.Mediator));
+            SetField(mediator, "mPreferences", new AtcAdminDatabase.Preferences { DatabaseServer = "127.0.0.1", DatabaseName = "ATC" });
+            string folder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            try
             {
-                Assert.Equal(Path.GetFileNameWithoutExtension(file), AssemblyName.GetAssemblyName(Path.Combine(folder, file)).Name);
+                Type type = typeof(EmailSupport).Assembly.GetType("AtcSystemService.ReportScheduler");
+                var scheduler = Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { mediator }, null);
+                Assert.False((bool)type.GetField("mNoReportDlls", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scheduler));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = folder;
             }
         }
 
