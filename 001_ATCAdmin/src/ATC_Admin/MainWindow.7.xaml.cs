@@ -326,6 +326,7 @@ namespace ATC_Admin
             mMediator.BoxEventAggregator.GetEvent<ServiceReconnect>().Subscribe(OnServiceReconnect, ThreadOption.UIThread, true);
             mMediator.BoxEventAggregator.GetEvent<ServiceHeartbeatSuccess>().Subscribe(OnServiceHeartbeatSuccess, ThreadOption.UIThread, true);
             mMediator.BoxEventAggregator.GetEvent<NewSystemIssue>().Subscribe(OnNewSystemIssue, ThreadOption.UIThread, true);
+            mMediator.BoxEventAggregator.GetEvent<MediatorReportAdminError>().Subscribe(OnReportAdminError, ThreadOption.UIThread, true);
             mMediator.BoxEventAggregator.GetEvent<CustomStatusUpdated>().Subscribe(NotificationOnCustomStatusUpdated, ThreadOption.UIThread, true);
             mMediator.BoxEventAggregator.GetEvent<CustomDescriptionUpdated>().Subscribe(ReportsOnCustomDescriptionUpdated, ThreadOption.UIThread, true);
 

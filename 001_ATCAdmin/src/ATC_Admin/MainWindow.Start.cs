@@ -12,32 +12,24 @@ namespace ATC_Admin
         internal System.Windows.Controls.TabItem DevelTabs;
 
         /// <summary>
-        /// The main window has no markup: each named layout element declared in MainWindow.Layout.cs
-        /// is created here, the tab control becomes the window's content, and ConnectLayoutEvents
-        /// attaches the handlers (it needs every element set).
+        /// The main window's markup is MainWindowLayout.xaml, which has no x:Class: it is loaded here, each
+        /// named layout element declared in MainWindow.Layout.cs is assigned from it by name, the layout
+        /// becomes the window's content, and ConnectLayoutEvents attaches the handlers (it needs every
+        /// element set).
         /// </summary>
         private void InitializeComponent()
         {
+            var layout = (FrameworkElement)Application.LoadComponent(new Uri("/ATC Admin;component/src/ATC_Admin/MainWindowLayout.xaml", UriKind.Relative));
             foreach (FieldInfo field in typeof(MainWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
             {
-                if (!field.IsAssembly || field.GetValue(this) != null
-                    || !typeof(DependencyObject).IsAssignableFrom(field.FieldType)
-                    || field.FieldType.IsAbstract || field.FieldType.GetConstructor(Type.EmptyTypes) == null)
+                if (field.IsAssembly && typeof(DependencyObject).IsAssignableFrom(field.FieldType))
                 {
-                    continue;
+                    field.SetValue(this, layout.FindName(field.Name));
                 }
-
-                object element = Activator.CreateInstance(field.FieldType);
-                var frameworkElement = element as FrameworkElement;
-                if (frameworkElement != null)
-                {
-                    frameworkElement.Name = field.Name;
-                }
-                field.SetValue(this, element);
             }
 
             Title = "ATC Admin";
-            Content = MainWindowTabControl;
+            Content = layout;
             ConnectLayoutEvents();
         }
     }

@@ -312,6 +312,15 @@ namespace ATC_Admin
             ReportSystemIssues();
         }
 
+        /// <summary>
+        /// An error published for the admin user (MediatorReportAdminError), such as a missing sound file.
+        /// </summary>
+        private void OnReportAdminError(DranoRio.MsgResponse error)
+        {
+            Log.Write(Log.Type.Error, error.Description);
+            System.Windows.MessageBox.Show(error.Description, GUIStrings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+
         private void TriggerServiceHeartbeat()
         {
             // The ping runs on its own low-priority thread so a slow or hanging service call
