@@ -20,7 +20,7 @@ namespace ATC_Admin
         private void InitializeComponent()
         {
             var layout = (FrameworkElement)Application.LoadComponent(new Uri("/ATC Admin;component/src/ATC_Admin/MainWindowLayout.xaml", UriKind.Relative));
-            foreach (FieldInfo field in typeof(MainWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            foreach (FieldInfo field in typeof(MainWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (field.IsAssembly && typeof(DependencyObject).IsAssignableFrom(field.FieldType))
                 {
