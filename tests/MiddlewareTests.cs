@@ -154,7 +154,8 @@ namespace AtcTests
 
     /// <summary>
     /// 014 AlriTra middleware: start-up, box lock/unlock to the PCB, tool detection, drawer training,
-    /// calibration dot columns and camera system configuration, through the middleware's own classes.
+    /// calibration dot columns, camera calibration and camera system configuration, through the
+    /// middleware's own classes.
     /// </summary>
     public class MiddlewareTests : IClassFixture<MiddlewareFixture>
     {
@@ -329,6 +330,85 @@ namespace AtcTests
         }
 
         [Fact]
+        public void UpdateCalStatus_ConfiguratorEndReachesTheGuiAsTheDefineSystemWindowsEnd()
+        {
+            var mediator = mBox.Running();
+            var messages = new List<string>();
+            mediator.MyGUIAgent.CalStatusUpdate += m => { lock (messages) messages.Add(m.Type + ":" + m.Message); };
+
+            mediator.UpdateCalStatus(new CalMessage { Type = CalMessageType.ConfigComplete, Message = "done" });
+            mediator.UpdateCalStatus(new CalMessage { Type = CalMessageType.ConfigFail, Message = "failed" });
+
+            Assert.Equal(new[] { "SuccessMessage:done", "ErrorMessage:failed" }, messages);
+        }
+
+        /// <summary>
+        /// A calibration picture as a camera sends it (EE header, then one byte a pixel) of the default
+        /// window at START_ROW: a dark ground and, with dots, the strip's CALIBRATION_COLS x CALIBRATION_ROWS
+        /// white dots 14 pixels apart in the middle, bent down by up to 3 pixels towards its ends.
+        /// </summary>
+        private static byte[] StripPicture(bool dots)
+        {
+            int w = CalConsts.CAMERA_DEFAULT_WINDOW_WIDTH, h = CalConsts.CAMERA_DEFAULT_WINDOW_HEIGHT;
+            var picture = new byte[27 + w * h];
+            // header size, width, height, frames, first row, exposure (big-endian), ..., gains
+            var header = new[] { 0, 27, w >> 8, w & 0xFF, h >> 8, h & 0xFF, 1, CalConsts.START_ROW >> 8, CalConsts.START_ROW & 0xFF, 0, 0, 0, 100 };
+            for (int i = 0; i < picture.Length; i++)
+                picture[i] = (byte)(i < header.Length ? header[i] : i < 21 ? 0 : i < 27 ? 64 : 20);
+            for (int c = 0; dots && c < CalConsts.CALIBRATION_COLS; c++)
+                for (int r = 0; r < CalConsts.CALIBRATION_ROWS; r++)
+                {
+                    double x = w / 2 + (c - CalConsts.CALIBRATION_COLS / 2) * 14, bend = (x - w / 2) / (w / 2);
+                    double y = h / 2 + (r - CalConsts.CALIBRATION_ROWS / 2) * 14 + 3 * bend * bend;
+                    for (int py = (int)y - 5; py <= y + 5; py++)
+                        for (int px = (int)x - 5; px <= x + 5; px++)
+                            if ((px - x) * (px - x) + (py - y) * (py - y) <= 16)
+                                picture[27 + py * w + px] = 200;
+                }
+            return picture;
+        }
+
+        private static List<CalMessage> Calibrate(MediatorMW mediator, CalMessageType type)
+        {
+            var messages = new List<CalMessage>();
+            mediator.MyGUIAgent.CalStatusUpdate += m => { lock (messages) messages.Add(m); };
+            mediator.MyGUIAgent.SendCalMessage(new CalMessage { Type = type, Message = "SN1" });
+            Assert.True(MiddlewareFixture.WaitFor(() => messages.Any(m => m.Type == CalMessageType.SuccessMessage || m.Type == CalMessageType.ErrorMessage), 60000),
+                string.Join(" | ", messages.Select(m => m.Type + ":" + m.Message)));
+            return messages;
+        }
+
+        [Fact]
+        public void Calibrator_FullCalibrationOfADrawnStripSendsTheCameraItsDewarpTable()
+        {
+            var mediator = mBox.Running();
+            mBox.Camera0.Picture = StripPicture(true);
+
+            var messages = Calibrate(mediator, CalMessageType.Full);
+            Assert.Contains(messages, m => m.Type == CalMessageType.SuccessMessage);
+            // 85 x 5 (x, y) offsets in quarter pixels: the bent ends lie below the straight grid, the middle above
+            var table = mBox.Camera0.Received.Last(f => f.Command == (ushort)ATC_HardwareCommands.C_cmd_tagCode_upload).Payload;
+            Assert.Equal(4 + 85 * 5 * 4, table.Length);
+            Assert.Equal(new short[] { 85, 5 }, new[] { BitConverter.ToInt16(table, 0), BitConverter.ToInt16(table, 2) });
+            Assert.InRange(BitConverter.ToInt16(table, 4 + 2), 6, 10);
+            Assert.InRange(BitConverter.ToInt16(table, 4 + (42 * 5 + 2) * 4 + 2), -6, -2);
+            Assert.InRange(ConfigNode.Load(mBox.ConfigPath).CameraCalibration[0].drawerCalData[0].fidSpacingInPixels, 13.9, 14.1);
+        }
+
+        [Fact]
+        public void Calibrator_PictureWithoutDotsEndsInTheNoContrastError()
+        {
+            var mediator = mBox.Running();
+            mBox.Camera0.Picture = StripPicture(false);
+
+            var messages = Calibrate(mediator, CalMessageType.Full);
+
+            var end = messages.Single(m => m.Type == CalMessageType.SuccessMessage || m.Type == CalMessageType.ErrorMessage);
+            Assert.Equal(CalMessageType.ErrorMessage, end.Type);
+            Assert.Contains(CalDotFindResults.NoContrastError.ToString(), end.Message);
+        }
+
+        [Fact]
         public void Configurator_ConfiguresTheNewCameraAndSavesTheLayout()
         {
             var mediator = mBox.Running();
@@ -345,9 +425,9 @@ namespace AtcTests
 
             mediator.MyGUIAgent.SetCameraSystemConfig(new CameraSystemConfig { cameraCount = 1, drawerCount = 2, drawerPositions = new byte[] { 0, 1 } });
 
-            Assert.True(MiddlewareFixture.WaitFor(() => messages.Any(m => m.Type == CalMessageType.ConfigComplete || m.Type == CalMessageType.ConfigFail), 60000),
+            Assert.True(MiddlewareFixture.WaitFor(() => messages.Any(m => m.Type == CalMessageType.SuccessMessage || m.Type == CalMessageType.ErrorMessage), 60000),
                 string.Join(" | ", messages.Select(m => m.Type + ":" + m.Message)));
-            Assert.Contains(messages, m => m.Type == CalMessageType.ConfigComplete);
+            Assert.Contains(messages, m => m.Type == CalMessageType.SuccessMessage);
             Assert.True(mBox.DefaultCamera.Configured);
             // all cameras off (code 1), the camera to listen (code 2) and back to operation (code 3)
             Assert.Equal(new byte[] { 1, 2, 3 }, mBox.Pcb.Received.Where(f => f.Command == 0x64).Select(f => f.Payload[0]).Take(3).ToArray());

@@ -178,11 +178,13 @@ namespace AtcDevices
     /// reports its bootloader status (BL_QUERY_RESPONSE), and on the boot instruction (0x5D/0xA1)
     /// restarts into its application: it reconnects and reports its health (C_cmd_Get_Camera_Health)
     /// for the instance number it holds, flagging a missing ID and system configuration until it has
-    /// been sent both. Every camera command is answered with C_cmd_Response success.
+    /// been sent both. Every camera command is answered with C_cmd_Response success, the picture command
+    /// (C_cmd_Take_Image) with the Picture it is given after the success code.
     /// </summary>
     public class CameraStandIn : IDisposable
     {
         public const ushort C_cmd_Response = 1;
+        public const ushort C_cmd_Take_Image = 4;
         public const ushort C_cmd_Get_Camera_Health = 8;
         public const ushort C_cmd_Set_One_Camera_Config = 15;
         public const ushort C_cmd_Set_Camera_Id = 16;
@@ -211,6 +213,11 @@ namespace AtcDevices
         }
 
         public bool Configured { get { return mHasConfig && mHasId; } }
+
+        /// <summary>
+        /// The picture (as the camera sends it) the camera answers C_cmd_Take_Image with.
+        /// </summary>
+        public byte[] Picture;
 
         public List<DeviceFrame> Received
         {
@@ -274,7 +281,8 @@ namespace AtcDevices
                     {
                         if (frame.Command == C_cmd_Set_One_Camera_Config) mHasConfig = true;
                         if (frame.Command == C_cmd_Set_Camera_Id) mHasId = true;
-                        Send(stream, C_cmd_Response, new byte[] { (byte)frame.Command, 0 });
+                        var picture = frame.Command == C_cmd_Take_Image ? Picture ?? new byte[0] : new byte[0];
+                        Send(stream, C_cmd_Response, new byte[] { (byte)frame.Command, 0 }.Concat(picture).ToArray());
                     }
                     CommandReceived?.Invoke(frame);
                 }

@@ -30,6 +30,7 @@ namespace AlriTra
         private ToolTrainer mToolTrainer;
         private ImageArchiver mImageArchiver;
         private Configurator mConfigurator;
+        private Calibrator mCalibrator;
         private SendMaintCommand mMaintenanceControl;
 
         // system initialization
@@ -107,6 +108,7 @@ namespace AlriTra
             MyGUIAgent = new GUIAgent(this);
             mImageArchiver = new ImageArchiver(this);
             mConfigurator = new Configurator(this);
+            mCalibrator = new Calibrator(this);
             mMaintenanceControl = new SendMaintCommand(this, "Mediator");
             mMaintenanceControl.MaintCommandResult += OnMaintenanceCommandResult;
 
@@ -283,7 +285,7 @@ namespace AlriTra
         /// </summary>
         public bool CalInProcess
         {
-            get { return mConfigurator != null && mConfigurator.InProcess; }
+            get { return (mConfigurator != null && mConfigurator.InProcess) || (mCalibrator != null && mCalibrator.InProcess); }
         }
 
         #endregion
@@ -654,6 +656,7 @@ namespace AlriTra
 
         public void NewCalImageAlert(byte[] eeImage, int Camera)
         {
+            mCalibrator.CalImageReceived(eeImage, Camera);
             MyGUIAgent.SendCalibrationImage(eeImage, Camera);
         }
 
@@ -908,6 +911,7 @@ namespace AlriTra
         public void CancelCameraSystemConfig()
         {
             mConfigurator.CancelConfiguration();
+            mCalibrator.Cancel();
         }
 
         public void SetOneCameraSystemConfig(CameraSystemConfig data, int cameraInstance)
@@ -926,6 +930,14 @@ namespace AlriTra
                 case CalMessageType.LOCK:
                 case CalMessageType.UNLOCK:
                     QueryLockState();
+                    break;
+                case CalMessageType.Full:
+                case CalMessageType.StartDewarpCalibration:
+                case CalMessageType.StartHorzCalibration:
+                case CalMessageType.WhiteBalanceCalibration:
+                case CalMessageType.DebugDataMode:
+                case CalMessageType.UpdateSelectedDrawers:
+                    mCalibrator.Start(message);
                     break;
                 default:
                     UpdateCalStatus(new CalMessage { Type = CalMessageType.ErrorMessage, Message = GUIStrings.UnknownResponse });
@@ -963,6 +975,15 @@ namespace AlriTra
                 {
                     mPendingSystemConfig = null;
                 }
+            }
+            // the configurator's end goes to the GUI as the end its windows wait for
+            if (message.Type == CalMessageType.ConfigComplete || message.Type == CalMessageType.ConfigFail)
+            {
+                message = new CalMessage
+                {
+                    Type = message.Type == CalMessageType.ConfigComplete ? CalMessageType.SuccessMessage : CalMessageType.ErrorMessage,
+                    Message = message.Message
+                };
             }
             MediatorCalStatusUpdate?.Invoke(message);
         }

@@ -137,6 +137,12 @@ namespace AlriTra.Common
         /// The image brightness the camera aims for (recorded at calibration, -1 when unknown).
         /// </summary>
         public int targetIntensity = -1;
+        /// <summary>
+        /// First column of the camera's window (null until the horizontal calibration set it) and the rows
+        /// the window falls across its width.
+        /// </summary>
+        public int? windowColumn;
+        public int windowSkew;
     }
 
     /// <summary>
