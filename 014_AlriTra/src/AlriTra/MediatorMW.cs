@@ -11,8 +11,8 @@ namespace AlriTra
 {
     /// <summary>
     /// The middleware's mediator: it creates the colleagues (GUI agent, PCB, cameras, tool detector,
-    /// tool trainer, image archiver, configurator and its own maintenance command sender) and is the
-    /// only way they talk to each other. A colleague calls one of the IMediator methods; the mediator
+    /// tool trainer, image archiver, configurator, calibrator and its own maintenance command sender) and
+    /// is the only way they talk to each other. A colleague calls one of the IMediator methods; the mediator
     /// keeps what it must know and raises the matching event for the colleagues that listen.
     /// GetMediator makes the single instance and starts the system initialization: the result comes
     /// as MediatorSystemInitResult once the PCB, every camera and the tool detector are ready.
