@@ -183,6 +183,10 @@ namespace AtcTests
             }
 
             Assert.Equal(new[] { "SmtpHost" }, updater.GetMissingParameters(Enum.GetNames(typeof(AdminDbParameterNames)).Where(n => n != "SmtpHost")));
+
+            // status types: every default (a new database), or the one an older database lacks
+            Assert.Equal(16, updater.GetMissingStatusTypes(new int[0]).Count);
+            Assert.Equal("Calibration overdue", Assert.Single(updater.GetMissingStatusTypes(Enumerable.Range(1, 16).Where(id => id != 9))).CommonNameEn);
         }
 
         [Fact]

@@ -208,5 +208,50 @@ namespace AtcTests
                 Directory.Delete(mediator.Preferences.FileServerPath, true);
             }
         }
+
+        [Fact]
+        public void SoftwareUpdate_UploadedReleaseLandsWhereDownloadsAndTheHostLookForIt()
+        {
+            // A release as the admin uploads it: the three inner zips, each AES-encrypted under the
+            // password the service derives from the release name (Mediator.11 ExtractUpdateFilesFromStream).
+            const string release = "8.10.3.0";
+            var mediator = (AtcSystemService.Mediator)FormatterServices.GetUninitializedObject(typeof(AtcSystemService.Mediator));
+            SetField(mediator, "mPreferences", new AtcAdminDatabase.Preferences { FileServerPath = NewFolder("fs007_"), DatabaseUser = "atc", DatabasePassword = "-" });
+            var upload = new MemoryStream();
+            using (var zip = new Ionic.Zip.ZipFile { Password = Common.Encryption.DesEncrypt(release + "UPDATE_PASSWORD_SALT"), Encryption = Ionic.Zip.EncryptionAlgorithm.WinZipAes256 })
+            {
+                foreach (var name in new[] { "service", "admin", "box" })
+                {
+                    var inner = new MemoryStream();
+                    using (var part = new Ionic.Zip.ZipFile())
+                    {
+                        part.AddEntry(name + ".txt", name);
+                        part.Save(inner);
+                    }
+                    zip.AddEntry(name + ".zip", inner.ToArray());
+                }
+                zip.Save(upload);
+            }
+            upload.Position = 0;
+            try
+            {
+                // the release is unpacked, then logging the update fails: no database (its password does not even open)
+                Assert.ThrowsAny<Exception>(() => mediator.PushFile(upload, new WcfFileTransferInfo { Type = FileTypes.ApplicationUpdate, Filename = release, Index = 1 }));
+
+                // DownloadUpdate hands out Updates\<version>\admin.zip and box.zip; the host unpacks service.zip from there
+                foreach (var name in new[] { "service", "admin", "box" })
+                {
+                    using (var zip = Ionic.Zip.ZipFile.Read(Path.Combine(AtcSystemService.Mediator.GetUpdateFolder(release), name + ".zip")))
+                    {
+                        Assert.Equal(name + ".txt", zip.Entries.Single().FileName);
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(AtcSystemService.Mediator.GetUpdateFolder(release), true);
+                Directory.Delete(mediator.Preferences.FileServerPath, true);
+            }
+        }
     }
 }

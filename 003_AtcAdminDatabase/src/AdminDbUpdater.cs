@@ -4,6 +4,7 @@ using System.Data.EntityClient;
 using System.Data.Metadata.Edm;
 using System.Linq;
 using AlriTra.Common;
+using AtcDataContracts;
 
 namespace AtcAdminDatabase
 {
@@ -11,7 +12,8 @@ namespace AtcAdminDatabase
     /// Brings an existing ATC-Administrator database up to what this build's model maps: creates
     /// the tables it lacks, adds the columns it lacks (a NOT NULL one with a DEFAULT so existing rows
     /// stay valid), adds the foreign keys of the tables it created, and adds a Parameters row for
-    /// each AdminDbParameterNames member (the DAL only updates rows that exist). Nothing is dropped
+    /// each AdminDbParameterNames member (the DAL only updates rows that exist) and a StatusTypes row
+    /// for each default status type (ToolStatuses and the DAL look them up by id). Nothing is dropped
     /// or altered.
     /// </summary>
     public class AdminDbUpdater
@@ -45,6 +47,12 @@ namespace AtcAdminDatabase
                 {
                     Log.Write("AdminDbUpdater: adding parameter {0}", name);
                     context.Parameters.AddObject(new Parameter { Name = name });
+                }
+
+                foreach (StatusType status in GetMissingStatusTypes(context.StatusTypes.Select(s => s.Id).ToList()))
+                {
+                    Log.Write("AdminDbUpdater: adding status type {0}", status.Id);
+                    context.StatusTypes.AddObject(status);
                 }
 
                 context.SaveChanges();
@@ -112,6 +120,17 @@ namespace AtcAdminDatabase
         {
             var existing = new HashSet<string>(existingNames.Where(n => n != null));
             return Enum.GetNames(typeof(AdminDbParameterNames)).Where(n => !existing.Contains(n)).ToList();
+        }
+
+        /// <summary>
+        /// The default status types (StatusTypeConsts.GetDefault of the ToolState ids NOT_AVAILABLE
+        /// to REPLACEMENT_REQUESTED) that have no StatusTypes row yet.
+        /// </summary>
+        public List<StatusType> GetMissingStatusTypes(IEnumerable<int> existingIds)
+        {
+            var existing = new HashSet<int>(existingIds);
+            return Enumerable.Range((int)ToolState.NOT_AVAILABLE, (int)ToolState.REPLACEMENT_REQUESTED)
+                .Where(id => !existing.Contains(id)).Select(id => new StatusType(StatusTypeConsts.GetDefault(id))).ToList();
         }
 
         private static string Key(string table, string column)

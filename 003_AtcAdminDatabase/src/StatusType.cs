@@ -946,9 +946,9 @@ namespace AtcAdminDatabase
             AbbrvNameJa = wcf.NameAbbreviation.JA;
             AbbrvNameZh = wcf.NameAbbreviation.ZH;
 
-            // BackgroundColor must be non-null. Its text is copied as given, and no format check
-            // is done here.
-            BackgroundColor = wcf.BackgroundColor;
+            // The column is NOT NULL: no colour (the built-in defaults of StatusTypeConsts) is kept
+            // as empty text. Its text is copied as given, and no format check is done here.
+            BackgroundColor = wcf.BackgroundColor ?? string.Empty;
             // The eleven flags are copied one by one. A new flag added to both types must be added
             // here, in ToWcf and in LogInfo, or it will be lost on one side of the round trip.
             ToolboxEnabled = wcf.ToolboxEnabled;

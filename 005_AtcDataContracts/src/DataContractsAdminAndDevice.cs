@@ -82,7 +82,7 @@ namespace AtcDataContracts
         InvalidPassword,
         NoDomains,
         NoAdminAccess,
-        // The service's (007) names for the same results, and two of its own.
+        // The service's (007) names for the same results, and one of its own.
         Success = Authenticated,
         AcceptedUser = Authenticated,
         AuthenticationSuccessful = Authenticated,
@@ -95,7 +95,7 @@ namespace AtcDataContracts
         CommunicationError = NoDomains,
         ToolOuttOnlyUser = NoAdminAccess,
         ChangePasswordDenied = 9,
-        ChangeCurrentPassword = 10,
+        ChangeCurrentPassword = ForcePasswordChange,
     }
 
     public enum SystemIssues

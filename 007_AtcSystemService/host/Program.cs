@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
@@ -9,6 +10,7 @@ using System.ServiceProcess;
 using System.Threading;
 using AlriTra.Common;
 using AtcDataContracts;
+using Ionic.Zip;
 
 namespace AtcSystemService.Host
 {
@@ -136,12 +138,27 @@ namespace AtcSystemService.Host
         }
 
         /// <summary>
-        /// The Mediator asks for a restart (after a software update): stopping lets the service
-        /// manager (or the updater) start the new version.
+        /// The Mediator asks for a restart after a software update (the release's name): as
+        /// ServiceConfig's manual update does, the release's service.zip is unpacked into Update\,
+        /// Updater.exe is started to copy it over this folder (AtcServiceUpdater.bat) once this
+        /// process has exited and to start the service again, and the host stops.
         /// </summary>
-        private void OnKillMeNow(string reason)
+        private void OnKillMeNow(string release)
         {
-            Log.Write("The mediator asked the service to stop: {0}", reason);
+            Log.Write("The mediator asked the service to stop for the update to {0}", release);
+            try
+            {
+                using (var zip = ZipFile.Read(Path.Combine(Mediator.GetUpdateFolder(release), "service.zip")))
+                {
+                    zip.ExtractAll("Update", ExtractExistingFileAction.OverwriteSilently);
+                }
+                Process.Start(Path.Combine(".", "Updater.exe"),
+                    Process.GetCurrentProcess().Id + " AtcServiceUpdater.bat \"AtcSystemServiceHost.exe\" \"" + ServiceName + "\"");
+            }
+            catch (Exception e)
+            {
+                Log.Write(Log.Type.Error, "Failed to start the software update: {0}", e);
+            }
             Log.Flush();
             StopHost();
         }

@@ -922,7 +922,7 @@ namespace AtcSystemService
         private void ExtractUpdateFilesFromStream(Stream data, string release)
         {
             var fileName = SaveZipStreamToTempFile(data);
-            var fileDirectory = GetFilePath(FileTypes.ApplicationUpdate, release);
+            var fileDirectory = GetUpdateFolder(release);
 
             using (var zip = ZipFile.Read(fileName))
             {
@@ -952,6 +952,16 @@ namespace AtcSystemService
             // Runs only when extraction succeeds; if the checks or extraction throw, the temporary
             // zip stays on disk.
             File.Delete(fileName);
+        }
+
+        /// <summary>
+        /// Where a release's service.zip, admin.zip and box.zip are kept: Updates\(release) in the
+        /// service's folder, where DownloadUpdate, ServiceConfig's manual update and the host's
+        /// update look for them.
+        /// </summary>
+        public static string GetUpdateFolder(string release)
+        {
+            return Path.Combine("Updates", release);
         }
 
         private string SaveZipStreamToTempFile(Stream data)

@@ -135,7 +135,7 @@ namespace AtcSystemService
                  * We now need to handle any run scripts that will handle DB or other class file changes
                  */
                 
-                var db_script_file_path = GetFilePath(FileTypes.ServiceCode, "service.zip", release);
+                var db_script_file_path = Path.Combine(GetUpdateFolder(release), "service.zip");
                 if( File.Exists(db_script_file_path))
                 {
                     ExtractZipFile(db_script_file_path, FileTypes.ServiceProcessorCode, null);
