@@ -777,8 +777,9 @@ namespace ATC_Admin.BusinessClasses
         }
 
         /// <summary>
-        /// Downloads the admin release from the service and unpacks it into the working directory
-        /// (it holds atc_admin_update.bat, which Updater.exe runs after this program exits).
+        /// Downloads the admin release from the service and unpacks it into Update\ (the running program's
+        /// files can't be replaced): atc_admin_update.bat, which Updater.exe runs after this program exits,
+        /// copies it over the admin's files.
         /// </summary>
         public bool GetSoftwareUpdate()
         {
@@ -794,7 +795,7 @@ namespace ATC_Admin.BusinessClasses
                 memory.Position = 0;
                 using (var zip = ZipFile.Read(memory))
                 {
-                    zip.ExtractAll(".", ExtractExistingFileAction.OverwriteSilently);
+                    zip.ExtractAll("Update", ExtractExistingFileAction.OverwriteSilently);
                 }
                 return true;
             }
