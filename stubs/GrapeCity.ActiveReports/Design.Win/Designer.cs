@@ -1,5 +1,5 @@
 // Stand-in for the report engine's WinForms designer, toolbox, report explorer and designer images
-// (GrapeCity.ActiveReports.Design.*): written from the custom report designer form (011). Not a designer: it shows
+// (GrapeCity.ActiveReports.Design.Win.v7): written from the custom report designer form (011). Not a designer: it shows
 // the report's sections and controls as a tree, edits the selected one in the host's PropertyGrid, adds a control
 // of the kind double-clicked in the toolbox to the selected section, and deletes the selected control.
 namespace GrapeCity.ActiveReports.Design

@@ -1,4 +1,4 @@
-// Stand-in for the report engine's WinForms viewer (GrapeCity.ActiveReports.Viewer.Win): written from the report
+// Stand-in for the report engine's WinForms viewer (GrapeCity.ActiveReports.Viewer.Win.v7): written from the report
 // viewing window (004). No page renderer: it lists the document's lines; double-clicking a line that carries a
 // hyperlink raises HyperLink.
 namespace GrapeCity.ActiveReports.Viewer.Win
