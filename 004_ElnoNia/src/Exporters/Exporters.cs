@@ -89,7 +89,7 @@ namespace ElnoNia.Exporters
     public class TiffExporter : NamedTypeExporter
     {
         public TiffExporter()
-            : base("GrapeCity.ActiveReports.Export.Image.Tiff.Section.TiffExport", "GrapeCity.ActiveReports.v7")
+            : base("GrapeCity.ActiveReports.Export.Image.Tiff.Section.TiffExport", "GrapeCity.ActiveReports.Export.Image.v7")
         { }
 
         public override string DefaultExtension => ".tiff";
