@@ -247,6 +247,12 @@ namespace ATC_Admin
             }
         }
 
+        /// <summary>
+        /// The hour and minute boxes of the scheduled report's time of day (0:00 to 23:59): set from the
+        /// edit copy's TimeOfDay when the edit copy is set, and read back into it when it is saved.
+        /// </summary>
+        public ATC_Admin.BusinessClasses.TimeSpanDisplay ReportTimeOfDay { get; } = new ATC_Admin.BusinessClasses.TimeSpanDisplay(0, 1439, 0);
+
         public bool ReportIsForwardLooking
         {
             get
@@ -293,9 +299,10 @@ namespace ATC_Admin
 
         private bool ReportsSaveChanges()
         {
-            // Screen filters are copied into the edit copy before validation, so the checks see
-            // what is on screen.
+            // Screen filters and the time of day are copied into the edit copy before validation,
+            // so the checks see what is on screen.
             ReportsScreenFiltersToDisplay(SelectedScheduledReportEditCopy.Filters);
+            SelectedScheduledReportEditCopy.TimeOfDay = ReportTimeOfDay.TimeLength;
             string errorMessage = SelectedScheduledReportEditCopy.CheckForNoExecuteCases();
             if (errorMessage != null)
             {

@@ -481,6 +481,8 @@ namespace ATC_Admin
                 if (mSelectedScheduledReportEditCopy != value)
                 {
                     mSelectedScheduledReportEditCopy = value;
+                    if (value != null)
+                        ReportTimeOfDay.Reset((int)value.TimeOfDay.TotalMinutes);
                     OnPropertyChanged("SelectedScheduledReportEditCopy");
                 }
             }
