@@ -200,6 +200,22 @@ namespace AtcTests
         }
 
         [Fact]
+        public void CribLoginEndsLoggedInThoughNoLockHardwareAnswersTheUnlock()
+        {
+            var mediator = NewMediator();
+            // What Initialize reads from the database and the badge scan finds there.
+            typeof(MediatorGUI).GetProperty("HardwareType").GetSetMethod(true).Invoke(mediator, new object[] { DeviceHardwareTypes.Tool_Crib });
+            var employee = new ATCGUI.BusinessClasses.Employee { EmployeeId = 7, EmployeeName = "Crib user" };
+            typeof(MediatorGUI).GetProperty("PendingEmployee").GetSetMethod(true).Invoke(mediator, new object[] { employee });
+
+            // The work location screen's last step.
+            mediator.UnlockBox(true);
+
+            Assert.True(mediator.UserLoggedIn);
+            Assert.Same(employee, mediator.CurrentEmployee);
+        }
+
+        [Fact]
         public void AlertUpdatesAddRefreshAndRemoveOneEntryPerTypeAndIndex()
         {
             var mediator = NewMediator();

@@ -15,7 +15,7 @@ namespace ATCGUI.BusinessClasses
         {
             using (AtcBoxEntities db = new AtcBoxEntities(dbConnection))
             {
-                int rows = db.ExecuteStoreCommand("UPDATE Employees SET EmployeeNumber = NULL");
+                int rows = db.ExecuteStoreCommand("UPDATE Employees SET EmployeeNumber = ''");
                 Log.Write("Cleared employee numbers of {0} employees for the older software", rows);
             }
         }

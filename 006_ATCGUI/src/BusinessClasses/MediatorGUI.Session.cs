@@ -108,6 +108,18 @@ namespace ATCGUI.BusinessClasses
         }
 
         /// <summary>
+        /// A tool crib has no lock hardware to answer the unlock (login, or staying logged in after
+        /// an audit): it is open at once, so the answer is given here, as LockBox gives the lock's.
+        /// </summary>
+        private void OnUnlockToolBox(bool prodMode)
+        {
+            if (HardwareType == DeviceHardwareTypes.Tool_Crib)
+            {
+                BoxEventAggregator.GetEvent<MediatorLogInComplete>().Publish(new MsgResponse { Value = ReturnValue.NoError, Description = "" });
+            }
+        }
+
+        /// <summary>
         /// The hardware answered the unlock: a success starts the session of the pending employee.
         /// </summary>
         private void OnLogInComplete(MsgResponse response)

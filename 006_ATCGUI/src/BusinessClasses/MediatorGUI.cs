@@ -96,6 +96,7 @@ namespace ATCGUI.BusinessClasses
             BoxEventAggregator.GetEvent<ReportLogEvent>().Subscribe(OnReportLogEvent, ThreadOption.BackgroundThread, true);
             BoxEventAggregator.GetEvent<ReportLogEventList>().Subscribe(OnReportLogEventList, ThreadOption.BackgroundThread, true);
             BoxEventAggregator.GetEvent<ShutdownSystemRequest>().Subscribe(OnShutdownSystemRequest, ThreadOption.UIThread, true);
+            BoxEventAggregator.GetEvent<MediatorUnlockToolBox>().Subscribe(OnUnlockToolBox, true);
             BoxEventAggregator.GetEvent<MediatorLogInComplete>().Subscribe(OnLogInComplete, ThreadOption.UIThread, true);
             BoxEventAggregator.GetEvent<MediatorLogoutComplete>().Subscribe(OnLogoutComplete, ThreadOption.UIThread, true);
             BoxEventAggregator.GetEvent<MediatorBlockNewUser>().Subscribe(OnBlockNewUser, ThreadOption.UIThread, true);
