@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Windows;
-using System.Windows.Media.Imaging;
 using AlriTra.Common;
 using ATCGUI.BusinessClasses;
 using Microsoft.Practices.Composite.Presentation.Events;
@@ -41,12 +39,7 @@ namespace ATCGUI
         {
             try
             {
-                BitmapImage bitmap = new BitmapImage();
-                bitmap.BeginInit();
-                bitmap.CacheOption = BitmapCacheOption.OnLoad;
-                bitmap.StreamSource = new MemoryStream(image.Image);
-                bitmap.EndInit();
-                CalImageView.Source = bitmap;
+                CalImageView.Source = ImageFileSupport.EEBayerToWriteableBMP(image.Image);
             }
             catch (Exception e)
             {
