@@ -189,6 +189,9 @@ namespace AtcTests
             var fault = RoundTrip(new AtcFault(ExceptionTypes.FileDoesNotExist) { Message = "File does not exist" }, out xml);
             Assert.Equal(ExceptionTypes.FileDoesNotExist, fault.Fault);
             Assert.Contains("File does not exist", fault.GetErrorForLog());
+            // the service's join faults arrive as the codes the kiosk's Assimilator explains
+            Assert.Equal(new[] { ExceptionTypes.InvalidCredentials, ExceptionTypes.InsufficientPermission, ExceptionTypes.DatabaseError },
+                new[] { ExceptionTypes.InvalidCredential, ExceptionTypes.InsufficientPrivileges, ExceptionTypes.DatabaseFailure }.Select(f => RoundTrip(new AtcFault(f), out xml).Fault).ToArray());
 
             // The short wire names stay on the wire.
             var names = RoundTrip(new WcfToolOriginalPartNumbers { PartNumber = "P1", OriginalPartNumber = "P0" }, out xml);

@@ -420,9 +420,24 @@ namespace AtcTests
         {
             var mediator = mBox.Running();
             mBox.Camera0.Picture = StripPicture(true);
+            Func<int> boots = () => mBox.Camera0.Received.Count(f => f.Command == PcbStandIn.BOOT_COMMAND && f.Payload[0] == 0xA1);
+            int booted = boots();
 
+            // a PCB that fails to initialise in the restart after the calibration ends it in the error
+            EventHandler failRestart = (s, e) => mediator.PCBReady(new Error(ReturnValue.FAIL, "PCB: restart failed"));
+            mediator.MediatorReinitializeSystemRequest += failRestart;
             var messages = Calibrate(mediator, CalMessageType.Full);
+            mediator.MediatorReinitializeSystemRequest -= failRestart;
+            var end = messages.Single(m => m.Type == CalMessageType.SuccessMessage || m.Type == CalMessageType.ErrorMessage);
+            Assert.Equal(CalMessageType.ErrorMessage + ":FAIL: PCB: restart failed", end.Type + ":" + end.Message);
+            Assert.False(mediator.SystemInitialized);
+            // the camera still restarts into its application (it reconnects 100 ms after the boot command)
+            Assert.True(MiddlewareFixture.WaitFor(() => boots() > booted, 10000));
+            Thread.Sleep(300);
+
+            messages = Calibrate(mediator, CalMessageType.Full);
             Assert.Contains(messages, m => m.Type == CalMessageType.SuccessMessage);
+            Assert.True(mediator.SystemInitialized);
             // 85 x 5 (x, y) offsets in quarter pixels: the bent ends lie below the straight grid, the middle above
             var table = mBox.Camera0.Received.Last(f => f.Command == (ushort)ATC_HardwareCommands.C_cmd_tagCode_upload).Payload;
             Assert.Equal(4 + 85 * 5 * 4, table.Length);

@@ -61,10 +61,11 @@ namespace AtcDataContracts
         ATC_FAULT_ACCESS_DENIED,
         ATC_FAULT_INVALID_ATTRIBUTE_CHANGE,
         ATC_FAULT_INVALID_TOOL_IDENTIFIER,
+        // The service's (007) names for the same codes.
         Unhandled = UnhandledException,
-        InvalidCredential,
-        InsufficientPrivileges,
-        DatabaseFailure,
+        InvalidCredential = InvalidCredentials,
+        InsufficientPrivileges = InsufficientPermission,
+        DatabaseFailure = DatabaseError,
     }
 
     /// <summary>

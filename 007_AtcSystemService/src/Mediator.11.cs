@@ -956,8 +956,9 @@ namespace AtcSystemService
 
         /// <summary>
         /// Where a release's service.zip, admin.zip and box.zip are kept: Updates\(release) in the
-        /// service's folder, where DownloadUpdate, ServiceConfig's manual update and the host's
-        /// update look for them.
+        /// service's folder, where ServiceConfig's manual update and the host's update look for them.
+        /// DownloadUpdate reads the folder of the release the service itself runs (8.10.2.0), so admins
+        /// and devices are offered a pushed release once the service runs it.
         /// </summary>
         public static string GetUpdateFolder(string release)
         {

@@ -252,6 +252,8 @@ namespace AlriTra
 
 		private void OnSystemInitResult(ReturnValue status, string msg)
 		{
+			if (status != ReturnValue.Success && mErrorReason == null && StateMachine.CurrentState == CalStates.Reinit)
+				mErrorReason = string.Format("{0}: {1}", status, msg);
 			StateMachine.Process(CalEvents.SystemReinitialized);
 		}
 
