@@ -293,9 +293,10 @@ namespace ATC_Admin.BusinessClasses
                         // Deactivation state is compared before Update overwrites the stored
                         // device. A change means every tool on the box must be reloaded, because
                         // deactivated tools are excluded from the status counts.
-                        deactivatedChanged = device.Deactivated != temp.Deactivated;
+                        var deviceDeactivatedChanged = device.Deactivated != temp.Deactivated;
+                        deactivatedChanged |= deviceDeactivatedChanged;
                         
-                        if (deactivatedChanged || update.ForceInventoryUpdate)
+                        if (deviceDeactivatedChanged || update.ForceInventoryUpdate)
                         {
                             UpdateAllInventoryForDevice(temp);
                         }
