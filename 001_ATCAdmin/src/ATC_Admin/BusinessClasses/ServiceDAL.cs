@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AtcAdminDatabase;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using AtcDataContracts;
 
@@ -23,7 +24,33 @@ namespace ATC_Admin.BusinessClasses
         {
 
             mFormatter = new BinaryFormatter();
+            mFormatter.Binder = new ContractTypeBinder();
             mStreamProxy = serviceProxy;
+        }
+
+        //limits the types that can be read from the service streams to the data contracts, their enums and basic framework types
+        private sealed class ContractTypeBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("Unexpected type in stream: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray) return IsAllowed(type.GetElementType());
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsAllowed)) return false;
+                if (type.Assembly == typeof(WcfEmployee).Assembly || type.IsEnum) return true;
+                if (type.Assembly != typeof(object).Assembly) return false;
+                if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal) ||
+                    type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(DateTimeOffset) || type == typeof(Guid))
+                    return true;
+                return type.Namespace == "System.Collections.Generic" ||
+                       (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>));
+            }
         }
 
 
