@@ -195,7 +195,7 @@ namespace ATC_Admin
                             {
                                 // The location name is read from the binding on column 1; First()
                                 // throws if no parent has that name.
-                                ParentLocationsListBox.SelectedItem = ParentLocationsListBox.Items.Cast<Location>().Where (Current => Current.Name == ((ListParser) Source.Columns[1].ClipboardContentBinding).ParsedText).Select (Loc => Loc.Id).First();
+                                ParentLocationsListBox.SelectedItem = ParentLocationsListBox.Items.Cast<Location>().Where (Current => Current.Name == ((ListParser) Source.Columns[1].ClipboardContentBinding).ParsedText).First();
                                 MainWindowTabControl.SelectedIndex = (Int32) TabIndexes.Locations;
                                 break;
                             }
