@@ -101,12 +101,13 @@ namespace ATC_Admin
 
         private void GroupOnMakeNewCopy (Object sender, RoutedEventArgs RoutedEventArgs)
         {
-            if (ShowMessageBox (MessageStrings.CopyGroupConfigToNewMessage, MessageStrings.CopyGroupConfigToNewTitle, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+            if (GroupsListBox.SelectedItem != null &&
+                ShowMessageBox (MessageStrings.CopyGroupConfigToNewMessage, MessageStrings.CopyGroupConfigToNewTitle, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 LockGroupEdit();
                 ExpectedAdminEvents++;
 
-                // This cast throws if the context menu is used with no group selected.
+                // The condition above ensures a group is selected before this cast.
                 AdminCallBacks.CopyGroupConfigurationToNew ((UInt64) GroupsListBox.SelectedItem, AdminCallBacks.GroupModified,
                                                                 AdminSessionId, AdminSessionToken);
             }
