@@ -219,10 +219,10 @@ namespace ATC_Admin
                                         // Do this, in case the slice has shifted (that is, what was visible has shifted by
                                         // the number of events retrieved with this scroll operation).
                                         //
-                                        LogPriorToFirstVisible = VipersCommonLibrary.Log.Log.BinarySearch<ATCEvent> (EventClientSideVisibleSlice, (ATCEvent) FirstVisibleRow.Item);
+                                        LogPriorToFirstVisible = VipersCommonLibrary.Log.Log.BinarySearch<ATCEvent> (EventClientSide, (ATCEvent) FirstVisibleRow.Item);
                                         OrdinalPosition = VipersCommonLibrary.Log.Log.FindInLog<ATCEvent> (EventClientSide, HistoryPageDataGrid.SelectedIndex);
 
-                                        HistoryPageDataGrid.SelectedItem = EventClientSideVisibleSlice[OrdinalPosition];
+                                        HistoryPageDataGrid.SelectedItem = EventClientSide[OrdinalPosition];
                                         HistoryPageDataGrid.ScrollIntoView (EventClientSide[LogPriorToFirstVisible], null);
                                     }
 
@@ -342,10 +342,12 @@ namespace ATC_Admin
             EmployeeTabContext.IsEnabled = EmployeesAlreadyLoaded == EmployeesLoaded;
 
             // SingleOrDefault throws if two parents share the name; null disables the jump.
-            Parent = ParentLocationsListBox.Items.Cast<Location>().SingleOrDefault (CurrentParent => CurrentParent.Name == ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent);
+            Parent = HistoryPageDataGrid.SelectedItem == null ? null : ParentLocationsListBox.Items.Cast<Location>().SingleOrDefault (CurrentParent => CurrentParent.Name == ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent);
 
             // The parent jump waits for groups, not locations, to finish loading.
             LocationParentTabContext.IsEnabled = GroupsAlreadyLoaded == GroupsLoaded ? Parent != null : false;
+
+            LocationChildTabContext.IsEnabled = false;
 
             if (ParentLocationsListBox.Items.Count > 0)
             {
@@ -365,12 +367,12 @@ namespace ATC_Admin
 
         private void HistoryOnGoToBoxTabClick (Object sender, RoutedEventArgs RoutedEventArgs)
         {
-            ((DataGrid) sender).SelectedIndex = -1;
             BoxFilterBox.Text = "^" + ((ATCEvent) HistoryPageDataGrid.SelectedItem).BoxName + "$";
             // The filter is applied at once instead of waiting on the debounce timer, so the
             // container lookup below sees the filtered list.
             DeviceOnFilterTimerTick (null, null);
-            ((ListBoxItem) DevicesListBox.ItemContainerGenerator.ContainerFromIndex(AllDevices.IndexOf (GetDeviceById (((ATCEvent) HistoryPageDataGrid.SelectedItem).BoxId)))).IsSelected = true;
+            ((ListBoxItem) DevicesListBox.ItemContainerGenerator.ContainerFromIndex(DevicesListBox.Items.IndexOf (GetDeviceById (((ATCEvent) HistoryPageDataGrid.SelectedItem).BoxId)))).IsSelected = true;
+            HistoryPageDataGrid.SelectedIndex = -1;
 
             ((Action) (() => {MainWindowTabControl.SelectedIndex = (Int32) TabIndexes.Boxes;})) ();
         }
@@ -406,7 +408,7 @@ namespace ATC_Admin
             ParentLocationFilterBox.Text = "^" + ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent + "$";
             LocationOnParentFilterTimerTick (null, null);
             // Single() throws unless exactly one parent location has this name.
-            ParentLocationsListBox.SelectedItem = ParentLocationsListBox.Items.Cast<Location>().Where (CurrentLocation => CurrentLocation.Name == ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent).Select (CurrentLocation => CurrentLocation.Id).Single();
+            ParentLocationsListBox.SelectedItem = ParentLocationsListBox.Items.Cast<Location>().Where (CurrentLocation => CurrentLocation.Name == ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent).Single();
 
             ((Action) (() => {MainWindowTabControl.SelectedIndex = (Int32) TabIndexes.Locations;})) ();
         }
