@@ -22,6 +22,8 @@ namespace ATC_Admin
     /// </summary>
     public partial class MainWindow
     {
+        private Boolean LocationNewParentClearing;
+
         private void LocationOnActivate()
         {
             UpdateActiveLocationButtons();
@@ -149,11 +151,12 @@ namespace ATC_Admin
 
             // Selecting in one list clears the other, which raises this handler again with one
             // list empty.
-            if (ParentLocationsListBox.SelectedItem == null && ChildLocationsListBox.SelectedItem == null)
+            if (ParentLocationsListBox.SelectedItem == null && ChildLocationsListBox.SelectedItem == null && !LocationNewParentClearing)
             {
                 ShowMessageBox (MessageStrings.ListSelectionRequiredMessage, MessageStrings.EditRecordTitle, MessageBoxButton.OK, MessageBoxImage.Information);
             }
-            else if (ParentLocationsListBox.SelectedItem != null)
+            else if (ParentLocationsListBox.SelectedItem != null &&
+                     (ChildLocationsListBox.SelectedItem == null || RoutedEventArgs.OriginalSource != ChildLocationsListBox))
             {
                 LocationId = (UInt64) ParentLocationsListBox.SelectedItem;
 
@@ -216,7 +219,9 @@ namespace ATC_Admin
         {
             Location                            NewLocation;
 
+            LocationNewParentClearing = true;
             ParentLocationsListBox.SelectedItem = null;
+            LocationNewParentClearing = false;
 
             NewLocation = new Location();
 
