@@ -526,10 +526,11 @@ namespace ATC_Admin
                     else if (fileName.StartsWith(firmwareHeader) && fileName.EndsWith(fileFooter))
                     {   // System Update
                         AtcSoftwareVersion updateVer;
+                        AtcSoftwareVersion currentVer;
                         try
                         {
                             updateVer = new AtcSoftwareVersion(fileName.Substring(firmwareHeader.Length, fileName.Length - fileFooter.Length - firmwareHeader.Length));
-                            AtcSoftwareVersion currentVer = new AtcSoftwareVersion("8.10.2.0");
+                            currentVer = new AtcSoftwareVersion(mMediator.StartupPreferences.ServiceVersion.ToString());
                             if (!currentVer.CanUpdateTo(updateVer))
                             {
                                 Log.Write(Log.Type.Error, "Software version not compatible; Current Version = {0}, Update Version = {1}", currentVer.ToString(), updateVer.ToString());
@@ -552,7 +553,7 @@ namespace ATC_Admin
                             MessageBox.Show(Common.Resources.GUIStrings.FailedToLoadSystemUpdateFile);
                             return; // catch and exit here before typical confirmation window.
                         }
-                        if (MessageBox.Show(Common.Resources.GUIStrings.SystemUpdateAreYouSure + "\n     " + Common.Resources.GUIStrings.CurrentVersion + ": 8.10.2.0" + "\n     " + Common.Resources.GUIStrings.UpdateVersion + ": " + updateVer.ToString(), Common.Resources.GUIStrings.ConfirmSystemUpdate, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                        if (MessageBox.Show(Common.Resources.GUIStrings.SystemUpdateAreYouSure + "\n     " + Common.Resources.GUIStrings.CurrentVersion + ": " + currentVer.ToString() + "\n     " + Common.Resources.GUIStrings.UpdateVersion + ": " + updateVer.ToString(), Common.Resources.GUIStrings.ConfirmSystemUpdate, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             try
                             {
