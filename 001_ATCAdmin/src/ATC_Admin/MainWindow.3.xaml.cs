@@ -93,7 +93,7 @@ namespace ATC_Admin
 		{
 			Log.Write("User input");
 			EventDisplay selected = DashboardHistoryDataGrid.SelectedItem as EventDisplay;
-			if (selected.Inventory != null)
+			if (selected != null && selected.Inventory != null)
 			{
 				EnterForensicsMode(selected.Inventory);
 				HistoryPageDataGrid.SelectedItem = selected;
@@ -578,7 +578,7 @@ namespace ATC_Admin
 			HistoryTabExportToExcel.IsEnabled = true;
 		}
 		/// <summary>
-		/// Runs on a BackgroundWorker thread, reading ListOfEvents and the GUIStrings there.
+		/// Runs on a BackgroundWorker thread, reading the GUIStrings there and ListOfEvents on the UI thread.
 		/// Failures are caught here and only reported, so the completed handler sees no error for
 		/// them.
 		/// </summary>
@@ -605,11 +605,12 @@ namespace ATC_Admin
 					GUIStrings.Info
 				};
 				int i = 0;
-				// The array is sized from the view's current filtered count, and the loop walks
-				// the same view, so rows follow the on-screen filter and sort; if the view changed
-				// between the two passes the row count would no longer match.
-				string[,] values = new string[ListOfEvents.Cast<EventDisplay>().Count(), fields.Count];
-				foreach (object evt in ListOfEvents)
+				// The view's current filtered rows are copied once on the UI thread, and the array
+				// is sized from and filled with that copy, so rows follow the on-screen filter and
+				// sort.
+				List<EventDisplay> events = (List<EventDisplay>)Dispatcher.Invoke(new Func<List<EventDisplay>>(() => ListOfEvents.Cast<EventDisplay>().ToList()));
+				string[,] values = new string[events.Count, fields.Count];
+				foreach (object evt in events)
 				{
 					int j = 0;
 					EventDisplay e2 = (EventDisplay)evt;
