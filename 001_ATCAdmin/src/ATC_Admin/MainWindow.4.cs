@@ -346,6 +346,7 @@ namespace ATC_Admin
             {
                 AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.Error, "OnHistoryDateFilterChanged failed: {0}", ex);
                 MessageBox.Show(Common.Resources.GUIStrings.UnhandledError);
+                PleaseWaitRequest(false, Common.Resources.GUIStrings.UpdatingHistory);
             }
         }
 
