@@ -717,7 +717,7 @@ namespace ATC_Admin
             try
             {
                 // now check it to be sure it isn't too big
-                using (var ifs = new System.IO.FileStream(dialog.FileName, System.IO.FileMode.Open))
+                using (var ifs = new System.IO.FileStream(dialog.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
                     // The 2,000,000-byte cap is checked before any zipping, so an oversized file
                     // is rejected without being read into memory; the probe stream is closed
