@@ -240,22 +240,32 @@ namespace ATC_Admin
                                 // The child filter is left unanchored.
                                 ChildLocationFilterBox.Text = Path.Child;
                                 StatisticsDeviceBox.Text = ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).BoxName;
-                                ((ListBoxItem) DevicesListBox.ItemContainerGenerator.ContainerFromIndex(AllDevices.IndexOf (GetDeviceById (((ATCEvent) DashboardHistoryDataGrid.SelectedItem).BoxId)))).IsSelected = true;
+                                ListBoxItem DeviceItem = (ListBoxItem) DevicesListBox.ItemContainerGenerator.ContainerFromIndex(AllDevices.IndexOf (GetDeviceById (((ATCEvent) DashboardHistoryDataGrid.SelectedItem).BoxId)));
+                                if (DeviceItem != null)
+                                {
+                                    DeviceItem.IsSelected = true;
+                                }
                                 break;
                             }
 
                             case DeviceProperties.Relay:
                             {
                                 ParentLocationFilterBox.Text = "^" + ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).Drawer + "$";
-                                // First() throws if no location has this drawer name.
-                                SelectLocationById (GetInventoryList().Where (ExistingLocation => ExistingLocation.Name == ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).Drawer).Select (ExistingLocation => ExistingLocation.Id).First());
+                                // Nothing is selected if no location has this drawer name.
+                                foreach (var LocationId in GetInventoryList().Where (ExistingLocation => ExistingLocation.Name == ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).Drawer).Select (ExistingLocation => ExistingLocation.Id).Take (1))
+                                {
+                                    SelectLocationById (LocationId);
+                                }
                                 break;
                             }
 
                             case DeviceProperties.Detect:
                             {
                                 ParentLocationFilterBox.Text = "^" + ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).Drawer + "$";
-                                SelectLocationById (GetInventoryList().Where (ExistingLocation => ExistingLocation.Name == ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).Drawer).Select (ExistingLocation => ExistingLocation.Id).First());
+                                foreach (var LocationId in GetInventoryList().Where (ExistingLocation => ExistingLocation.Name == ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).Drawer).Select (ExistingLocation => ExistingLocation.Id).Take (1))
+                                {
+                                    SelectLocationById (LocationId);
+                                }
                                 break;
                             }
 
@@ -266,7 +276,11 @@ namespace ATC_Admin
                                 ParentLocationFilterBox.Text = "^" + Path.Parent + "$";
                                 ChildLocationFilterBox.Text = Path.Child;
                                 StatisticsDeviceBox.Text = ((ATCEvent) DashboardHistoryDataGrid.SelectedItem).BoxName;
-                                ((ListBoxItem) DevicesListBox.ItemContainerGenerator.ContainerFromIndex(AllDevices.IndexOf (GetDeviceById (((ATCEvent) DashboardHistoryDataGrid.SelectedItem).BoxId)))).IsSelected = true;
+                                ListBoxItem DeviceItem = (ListBoxItem) DevicesListBox.ItemContainerGenerator.ContainerFromIndex(AllDevices.IndexOf (GetDeviceById (((ATCEvent) DashboardHistoryDataGrid.SelectedItem).BoxId)));
+                                if (DeviceItem != null)
+                                {
+                                    DeviceItem.IsSelected = true;
+                                }
                                 break;
                             }
                         }
