@@ -516,6 +516,8 @@ namespace ATC_Admin
         {
             PleaseWaitRequest(true, GUIStrings.UpdatingGroup);
             var resultId = 0;
+            try
+            {
             
                 var currentEmployeeId = mMediator.EmployeeCurrent.EmployeeCurrent.Id;
                 // Relationships are not taken from the edit copy. They are rebuilt from the
@@ -562,8 +564,14 @@ namespace ATC_Admin
                     MessageBox.Show(GUIStrings.FailedToSaveChanges);
                 }
             
-            // The wait indicator is cleared only on this path, so an exception from the service
-            // call would leave it showing.
+            }
+            catch (Exception ex)
+            {
+                Log.Write("Failed to update group to service: {0}", ex);
+                MessageBox.Show(GUIStrings.FailedToSaveChanges);
+                resultId = -1;
+            }
+            // The wait indicator is cleared here whether or not the service call succeeded.
             PleaseWaitRequest(false, GUIStrings.UpdatingGroup);
             return resultId != -1;
         }
