@@ -828,6 +828,7 @@ namespace ATC_Admin
                 WcfZone result = ZoneSendUpdateToService(z);
                 if (result != null)
                 {
+                    mMediator.UpdateZone(result);
                     ZonesGrid.SelectedItem = null;
                 }
             }
