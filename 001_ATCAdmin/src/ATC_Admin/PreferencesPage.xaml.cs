@@ -189,9 +189,17 @@ namespace ATC_Admin
                 return;
             }
 
+            UInt16 SmtpPort;
+
+            // A port that is not a number, or is above 65535, is rejected.
+            if (!UInt16.TryParse (SmtpHost[1], out SmtpPort))
+            {
+                ShowMessageBox (MessageStrings.InvalidSmtpHostMessage, MessageStrings.InvalidSmtpHostTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
             CurrentInfo.SmtpHost = SmtpHost[0];
-            // A port that is not a number, or is above 65535, throws here.
-            CurrentInfo.SmtpPort = Convert.ToUInt16 (SmtpHost[1], 10);
+            CurrentInfo.SmtpPort = SmtpPort;
 
             CurrentInfo.SmtpEnableSsl = (Boolean) SmtpSsl.IsChecked;
 
