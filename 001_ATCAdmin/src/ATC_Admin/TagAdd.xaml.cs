@@ -360,6 +360,7 @@ namespace ATC_Admin
                 // This restores the tag the item had when it was selected, so the rejected scan is
                 // undone. Returning false keeps the user on this item.
                 SelectedInventory.NewTag = mSavedTag;
+                mScanningTag = false;
             }
             else
             {
