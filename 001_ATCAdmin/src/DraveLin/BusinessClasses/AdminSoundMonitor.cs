@@ -32,6 +32,16 @@ namespace ATC_Admin.BusinessClasses
                 .Subscribe(OnPlaySound, ThreadOption.UIThread, true);
             mBack = new BackgroundWorker();
             mBack.DoWork += OnDoWork;
+            mBack.RunWorkerCompleted += OnWorkCompleted;
+        }
+
+        private void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs args)
+        {
+            mProcessingQueue = false;
+            if (mMediator.SoundQueue.Count > 0)
+            {
+                OnPlaySound(null);
+            }
         }
 
         /// <summary>
@@ -41,7 +51,7 @@ namespace ATC_Admin.BusinessClasses
         {
             // A run is already draining the queue, so this request is dropped; sounds queued
             // meanwhile are picked up when the loop re-reads the count.
-            if (mProcessingQueue)
+            if (mProcessingQueue || mBack.IsBusy)
             {
                 return;
             }
