@@ -729,8 +729,8 @@ namespace ATC_Admin
         }
 
         /// <summary>
-        /// The photo is fetched again only when the refreshed employee is the one on screen. The
-        /// logged-in employee's own photo takes the value now in EmployeeImageSource.
+        /// The photo is fetched again when the refreshed employee is the one on screen or the
+        /// logged-in employee. The logged-in employee's own photo takes that employee's photo.
         /// </summary>
         private void EmployeeOnRefreshImage(EmployeeDisplay employee)
         {
@@ -747,7 +747,7 @@ namespace ATC_Admin
             // Since image is updated, even if the employee is not selected, there may be current employee updates.
             if (mMediator.EmployeeCurrent != null && mMediator.EmployeeCurrent.EmployeeCurrent == employee)
             {
-                mMediator.EmployeeCurrent.ImageSource = this.EmployeeImageSource;
+                mMediator.EmployeeCurrent.ImageSource = (SelectedEmployee == employee) ? this.EmployeeImageSource : mMediator.mAdminUpdater.GetEmployeePhoto(employee.Id, employee.ImageUpdateTime);
             }
         }
     }
