@@ -130,6 +130,8 @@ namespace ATC_Admin
 
             mDevicesWithIssuedInventory = intermediary.Select(t => t.Device).Distinct().ToList();
 
+            RefreshComboboxes();
+
             // Setting SelectedItem raises the SelectionChanged handlers, so a preset source
             // employee also rebuilds the receiver access list.
             if (sourceEmployee != null)
@@ -311,9 +313,14 @@ namespace ATC_Admin
             {
                 var selectedDevice = BoxesCombobox.SelectedItem as DeviceDisplay;
                 // This replaces any intersection built from the source employee, so the
-                // destination list now follows only the chosen box. Clearing the box leaves the
-                // last list in place.
+                // destination list now follows only the chosen box. Clearing the box rebuilds the
+                // list from the source employee.
                 mEmployeeAccessList = mMediator.CreateEmployeeAccessList(selectedDevice);
+            }
+            else
+            {
+                mEmployeeAccessList = mMediator.CreateEmployeeAccessList(null);
+                OnSourceSelectionChange(sender, e);
             }
 
             RefreshComboboxes();
