@@ -150,8 +150,8 @@ namespace DranoRio.DisplayClasses
                     {
                         InactivityTimeout =
                             Math.Min(
-                                Math.Max(TimeoutConsts.MinDrawerOpenTimeoutSeconds, mInactivityTimeout),
-                                TimeoutConsts.MaxDrawerOpenTimeoutSeconds);
+                                Math.Max(TimeoutConsts.MinInactivityTimeoutSeconds, mInactivityTimeout),
+                                TimeoutConsts.MaxInactivityTimeoutSeconds);
 
                         // For example, a stored 0 rises to MinDrawerOpenTimeoutSeconds. A value
                         // above the maximum drops to MaxDrawerOpenTimeoutSeconds.
