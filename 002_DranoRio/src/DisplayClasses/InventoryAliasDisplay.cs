@@ -230,10 +230,12 @@ namespace DranoRio.DisplayClasses
 
                 // The lists count as unchanged when each contains every item of the other. Order
                 // and duplicate counts are ignored, so for example [A, B, B] matches [B, A]. The
-                // update's collection instance is then shared with the copy.
+                // copy's own collection is then refilled with the update's items.
                 if (mCopy.mDefaultPartNumbersAssigned.Except(mDefaultPartNumbersAssigned).Count() == 0 && mDefaultPartNumbersAssigned.Except(mCopy.mDefaultPartNumbersAssigned).Count() == 0)
                 {
-                    mCopy.mDefaultPartNumbersAssigned = update.mDefaultPartNumbersAssigned;
+                    List<string> updatedPartNumbers = update.mDefaultPartNumbersAssigned.ToList();
+                    mCopy.mDefaultPartNumbersAssigned.Clear();
+                    mCopy.mDefaultPartNumbersAssigned.AddRange(updatedPartNumbers);
                 }
                 mCopy.Refresh();
             }
