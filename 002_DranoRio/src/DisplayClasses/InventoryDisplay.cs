@@ -482,6 +482,8 @@ namespace DranoRio.DisplayClasses
                     editCopy.mInspectionDate = update.mInspectionDate;
                 if (editCopy.mDeactivated == mDeactivated)
                     editCopy.mDeactivated = update.mDeactivated;
+                if (editCopy.mAliasAssigned == mAliasAssigned)
+                    editCopy.mAliasAssigned = update.mAliasAssigned;
                 // Remove those that are no longer in the statuses list
                 if (mStatuses != null)
                 {
@@ -506,6 +508,8 @@ namespace DranoRio.DisplayClasses
                 }
                 if (update.mStatuses != null)
                 {
+                    if (editCopy.mStatuses == null)
+                        editCopy.mStatuses = new ObservableCollection<InventoryStatusDisplay>();
                     // add those that are new.
                     foreach (var status in update.mStatuses.ToList())
                     {
@@ -572,7 +576,7 @@ namespace DranoRio.DisplayClasses
                 Tag = mRfidTag,
                 ColorTag = mColorTag,
                 SerialNumber = Device == null ? null : Device.SerialNumber,
-                Statuses = Statuses.Select(s => s.ToWcf()).ToArray(),
+                Statuses = Statuses?.Select(s => s.ToWcf()).ToArray(),
                 ToolId = Id,
                 ToolName = mDescription,
                 UserDefinedField01 = UserDefined01,
