@@ -286,9 +286,8 @@ namespace AtcAdminDatabase
             mAtcAdminContext.Reports.AddObject(newDb);
             mAtcAdminContext.SaveChanges();
 
-            // The new Id is read back by name, case-insensitively, so with duplicate names this
-            // may return the Id of an older report rather than newDb.
-            return mAtcAdminContext.Reports.Where(x => x.Name.Equals(report.Name, StringComparison.OrdinalIgnoreCase)).First().Id;
+            // Id is filled in by SaveChanges, so it is read only after the save.
+            return newDb.Id;
         }
 
         /// <summary>
