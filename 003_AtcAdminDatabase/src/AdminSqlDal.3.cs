@@ -363,9 +363,10 @@ namespace AtcAdminDatabase
             }
             catch (Exception e)
             {
-                // The exception is logged and not rethrown, and the SaveChanges below still runs,
-                // so the scalar changes can be saved even if rebuilding the links failed.
+                // The exception is logged and rethrown, so the SaveChanges below does not run
+                // when rebuilding the links failed.
                 Log.Write(Log.Type.warning, "DAL: AddEmployee failed to add the employee to the database. {0}", e);
+                throw;
             }
 
             mAtcAdminContext.SaveChanges();
@@ -673,9 +674,10 @@ namespace AtcAdminDatabase
             }
             catch (Exception e)
             {
-                // Failures while rebuilding links are only logged; SaveChanges still runs, so the
-                // group can be saved with partly rebuilt or empty relationships.
+                // Failures while rebuilding links are logged and rethrown, so SaveChanges does not
+                // run with partly rebuilt or empty relationships.
                 Log.Write(Log.Type.warning, "DAL: UpdateBox failed to update the  groups to employees or groups to boxes junction table. {0}", e);
+                throw;
             }
 
             mAtcAdminContext.SaveChanges();
