@@ -271,10 +271,11 @@ namespace AtcAdminDatabase {
                 }
             } catch (Exception ex) {
                 Log.Write(Log.Type.ERROR, "DAL: UpdateParentLocation failed to update the parent location in the database. {0}", ex);
+                throw;
             }
 
-            // Runs even after a logged failure, so changes applied before the exception are still
-            // saved; a missing parentId gives a null reference that is caught and logged.
+            // Reached only when the update succeeded; a missing parentId gives a null reference
+            // that is caught, logged and rethrown.
             mAtcAdminContext.SaveChanges();
         }
         #endregion
@@ -360,10 +361,11 @@ namespace AtcAdminDatabase {
                 }
             } catch (Exception ex) {
                 Log.Write(Log.Type.ERROR, "DAL: UpdateChildLocation failed to update the child location in the database. {0}", ex);
+                throw;
             }
 
-            // Saved outside the try, so partial changes made before a caught exception are
-            // persisted.
+            // Reached only when the changes above succeeded; a caught exception is logged and
+            // rethrown.
             mAtcAdminContext.SaveChanges();
         }
         #endregion
