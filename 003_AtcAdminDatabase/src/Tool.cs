@@ -427,9 +427,8 @@ namespace AtcAdminDatabase {
             DefaultPartNumber = wcfTool.DefaultPartNumber;
             DefaultToolName = wcfTool.DefaultToolName;
             Drawer = wcfTool.Drawer;
-            // TimesIssued is reset to 0 instead of being taken from the message, so loading into
-            // an existing tool clears its issue count.
-            TimesIssued = 0;
+            // TimesIssued is not taken from the message and keeps its current value, so loading
+            // into an existing tool preserves its issue count.
             VerificationRequired = wcfTool.VerificationRequired;
             UserDefined01 = wcfTool.UserDefinedField01;
             UserDefined02 = wcfTool.UserDefinedField02;
