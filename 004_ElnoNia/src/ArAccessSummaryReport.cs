@@ -186,6 +186,7 @@ namespace ElnoNia
                 }
 
                 // Writes always target sheet 0, whatever sheets are added.
+                SpreadBuilderExcelWorkBook = new Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 mRowIndex = 0;
 
@@ -479,13 +480,13 @@ namespace ElnoNia
 
             public override int GetHashCode(EventDisplay obj)
             {
-                // A null item hashes to 0; otherwise the hash is the item's Id.
+                // A null item hashes to 0; otherwise the hash combines the item's Device and Employee.
                 if (obj == null)
                 {
                     return 0;
                 }
 
-                return obj.Id;
+                return (obj.Device == null ? 0 : obj.Device.GetHashCode()) ^ (obj.Employee == null ? 0 : obj.Employee.GetHashCode());
             }
         }
     }
