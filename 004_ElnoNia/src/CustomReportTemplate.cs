@@ -66,14 +66,16 @@ namespace ElnoNia
             // Null when the query cannot be turned into SQL; see GetSqlFromQuery.
             string strsql = GetSqlFromQuery(query);
 
-            SqlConnection sqlconn = new SqlConnection(connectionString);
-            sqlconn.Open();
-            DataSet ds = new DataSet();
-            SqlDataAdapter adapter = new SqlDataAdapter(strsql, sqlconn);
-            adapter.Fill(ds, "Temp");
-            this.DataSource = ds;
-            // The single table filled above is named "Temp", and it becomes the data member.
-            this.DataMember = ds.Tables[0].ToString();
+            using (SqlConnection sqlconn = new SqlConnection(connectionString))
+            {
+                sqlconn.Open();
+                DataSet ds = new DataSet();
+                SqlDataAdapter adapter = new SqlDataAdapter(strsql, sqlconn);
+                adapter.Fill(ds, "Temp");
+                this.DataSource = ds;
+                // The single table filled above is named "Temp", and it becomes the data member.
+                this.DataMember = ds.Tables[0].ToString();
+            }
 
             bool singleDetail = true;
 
