@@ -180,6 +180,11 @@ namespace ElnoNia
 
             }
 
+            if (!ReportGrid.Children.Contains(ErrorMessage))
+            {
+                ReportGrid.Children.Add(ErrorMessage);
+            }
+
             Visibility = Visibility.Visible;
 
             if (DoneCreatingReport != null)
@@ -705,6 +710,7 @@ namespace ElnoNia
                             e.Inventory != null && e.Action == LogActions.ToolIssued &&
                             (boxFilter == null || e.Device.SerialNumber.Equals(boxFilter, StringComparison.OrdinalIgnoreCase)) &&
                             (ReportDrawerFilter == -1 || e.Drawer == ReportDrawerFilter) &&
+                            (ReportEmployeeIdFilter == -1 || (e.Employee != null && e.Employee.Id == ReportEmployeeIdFilter)) &&
                             (ReportParentIdFilter == -1 || (e.ParentLocation != null && e.ParentLocation.Id == ReportParentIdFilter))
                             &&
                             e.EventTime >= ReportStartDate && e.EventTime <= ReportEndDate).ToList())
@@ -727,8 +733,8 @@ namespace ElnoNia
 
             List<ToolUsageData> toolUsageData;
             
-            // -1 means no employee filter; the employee id is not used in the event query, so the
-            // only effect of an employee filter is to drop rows with zero issues.
+            // -1 means no employee filter; with an employee filter, rows with zero issues by that
+            // employee are dropped.
             if (ReportEmployeeIdFilter == -1)
             {
                 toolUsageData = toolDictionary.Values.ToList();
