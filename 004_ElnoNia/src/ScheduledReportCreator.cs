@@ -48,6 +48,11 @@ namespace ElnoNia
             // exported.
             using (SectionReport activeReport = (report.Custom) ? LoadAndRunCustomReport(report, out excelBook) : LoadAndRunBuiltInReport(data, out excelBook))
             {
+                if (activeReport == null)
+                {
+                    throw new InvalidOperationException(string.Format("Custom report {0} could not be loaded or run", report.ReportId));
+                }
+
                 Log.Write("Saving scheduled report as {0}", report.AttachmentType.ToString());
 
                 switch (report.AttachmentType)
