@@ -49,11 +49,11 @@ namespace AtcDataContracts
 
             var emailEvents = new StringBuilder();
             // Each event prints by its enum name followed by ", ", so two events log as "A, B, ".
-            EmailEvents.ToList().ForEach(e => emailEvents.Append(String.Format("{0}, ", e.ToString())));
+            (EmailEvents ?? new NotificationEvents[0]).ToList().ForEach(e => emailEvents.Append(String.Format("{0}, ", e.ToString())));
             builder.Append(String.Format("EmailEventIds = {0}; ", emailEvents));
 
             var textEvents = new StringBuilder();
-            TextEvents.ToList().ForEach(e => textEvents.Append(String.Format("{0}, ", e.ToString())));
+            (TextEvents ?? new NotificationEvents[0]).ToList().ForEach(e => textEvents.Append(String.Format("{0}, ", e.ToString())));
             builder.Append(String.Format("TextEventIds = {0}; ", textEvents.ToString()));
 
             builder.Append(String.Format("AssociatedEmployeeId = {0}; ", AssociatedEmployeeId));
