@@ -523,6 +523,7 @@ namespace ATCGUI
                     {
                         AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.MESSAGE, "About to show image for drawer {0}", mOpenDrawer);
                         ShowToolIdWindowForDrawer(mOpenDrawer);
+                        mToolIdWindow.AreYouSureImageResponse -= OnAreYouSureResponse;
                         mToolIdWindow.AreYouSureImageResponse -= OnConfirmDrawerResponse;
                         mToolIdWindow.AreYouSureImageResponse += OnConfirmDrawerResponse;
                         // Tools in the open drawer held by employees other than the locked
@@ -712,6 +713,7 @@ namespace ATCGUI
             {
                 mFinalPending[i] = false;
             }
+            Array.Clear(mConfirmedDrawers, 0, mConfirmedDrawers.Length);
             this.mFirstBadgeScanned = false;
             this.mMediator.BoxEventAggregator.GetEvent<ATCGUI.BusinessClasses.MediatorDrawersMarkedForAudit>().Subscribe(OnDrawersMarkedForAudit, ThreadOption.UIThread, true);
             this.mMediator.BoxEventAggregator.GetEvent<ATCGUI.BusinessClasses.BoxSecuredResult>().Subscribe(this.OnLockBoxResult, ThreadOption.UIThread, true);
@@ -749,6 +751,7 @@ namespace ATCGUI
 
             BusinessClasses.LogoutMonitor.StartAutoLogoffTimer("BoxAuditWindow");
 
+            this.CancelButtonEnabled = true;
             this.DisplayAuditIdle();
         }
         #region STATE_MACHINE
@@ -895,6 +898,7 @@ namespace ATCGUI
 
         private void OnEnterMonitorDrawersState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, BoxAuditWindow> source, AuditStates oldstate, AuditStates newstate)
         {
+            this.CancelButtonEnabled = true;
             StringBuilder strEventBalance = new StringBuilder("Event Balances = ");
             foreach(var i in mEventBalance)
             {
@@ -955,6 +959,7 @@ namespace ATCGUI
 
         private void OnEnterRescanBadgeState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, BoxAuditWindow> source, AuditStates oldstate, AuditStates newstate)
         {
+            this.mFirstBadgeScanned = false;
             this.mMediator.BoxEventAggregator.GetEvent<ATCGUI.BusinessClasses.ValidBadgeScanned>().Subscribe(OnAuditBadgeScanned, ThreadOption.UIThread, true);
             this.mMediator.PlaySound(AlriTra.Common.SoundFiles.ATCFragmentScanToInitiate);
             this.UserPromptText.Text = Common.Resources.GUIStrings.ScanAuditorBadge;
@@ -977,8 +982,8 @@ namespace ATCGUI
             }
             else
             {
-                // Cancel stays disabled while the box is locked and images download. UnlockingBox
-                // enables it again.
+                // Cancel stays disabled while the box is locked and images download. UnlockingBox,
+                // MonitorDrawers and the end of the audit enable it again.
                 this.CancelButtonEnabled = false;
                 this.UserPromptText.Text = Common.Resources.GUIStrings.DownloadingImages;
                 this.mMediator.LockBox(true);
