@@ -16,6 +16,7 @@ namespace ATCGUI.BusinessClasses
         public static event MakeAutoLogOff MakeAutoLogOffEvent;
         public static bool UseDrawerOpenTimer { get; set; }
         private static Timer mTimer;
+        private static readonly object mTimerLock = new object();
 
 
         /// <summary>
@@ -25,6 +26,7 @@ namespace ATCGUI.BusinessClasses
         public static void StartAutoLogoffTimer(string name)
         {
             stopList.RemoveAll(n => n == name);
+            lock (mTimerLock)
             if (AutoLogOffEnabled && stopList.Count == 0 && InactivityTimeout != 0)
             {
                 if (mTimer == null)
@@ -46,6 +48,7 @@ namespace ATCGUI.BusinessClasses
 
         public static void Close()
         {
+            lock (mTimerLock)
             if (mTimer != null)
             {
                 mTimer.Stop();
@@ -61,21 +64,27 @@ namespace ATCGUI.BusinessClasses
         /// </summary>
         private static void TimerElapsed(object sender, System.EventArgs e)
         {
-            if (mTimer != null)
+            lock (mTimerLock)
             {
+                if (mTimer == null || !ReferenceEquals(sender, mTimer))
+                {
+                    return;
+                }
                 mTimer.Stop();
                 mTimer = null;
+            }
 
-                if (MakeAutoLogOffEvent != null && AutoLogOffEnabled)
-                {
-                    Log.Write("GUI: LogoutMonitor timer elapsed!");
-                    MakeAutoLogOffEvent();
-                }
+            var handler = MakeAutoLogOffEvent;
+            if (handler != null && AutoLogOffEnabled)
+            {
+                Log.Write("GUI: LogoutMonitor timer elapsed!");
+                handler();
             }
         }
 
         public static void ResetAutoLogoffTimer()
         {
+            lock (mTimerLock)
             if (AutoLogOffEnabled && mTimer != null)
             {
                 mTimer.Enabled = false;
@@ -96,6 +105,7 @@ namespace ATCGUI.BusinessClasses
         public static void StopAutoLogoffTimer(string name)
         {
             if (!stopList.Contains(name)) { stopList.Add(name); }
+            lock (mTimerLock)
             if (AutoLogOffEnabled && mTimer != null)
             {
                 Log.Write("Stopping auto-logout timer");
