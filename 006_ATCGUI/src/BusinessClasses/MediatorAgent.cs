@@ -456,8 +456,9 @@ namespace ATCGUI.BusinessClasses
         {
           AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.Error, "Camera target intensity DID NOT MATCH recorded value");
           // The recorded parameter wins over the camera value. Writing it back into element 0
-          // throws if the array could not be read above, and that exception is not caught here.
-          mMediator.CameraCalDataArray[0].camChipData.targetIntensity = mMediator.CameraTargetIntensity; // hardcode it.
+          // fails if the array could not be read above, and that failure is logged.
+          try { mMediator.CameraCalDataArray[0].camChipData.targetIntensity = mMediator.CameraTargetIntensity; } // hardcode it.
+          catch (Exception ex) { AlriTra.Common.Log.Write(ex); }
           // Returning false makes a successful init be reported as CALIBRATION_REQUIRED.
           return false;
         }
