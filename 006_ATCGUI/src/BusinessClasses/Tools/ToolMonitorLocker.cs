@@ -153,7 +153,7 @@ namespace ATCGUI.BusinessClasses.Tools
                         mIssuedToolsAtSessionStart.Remove( updatedItem );
                     }
                 }
-                else
+                else if ( updatedItem.Drawer == 0 )
                 {
                     // A tool that had no tag was held in the tagless list, so it moves to the
                     // tagged list before its new tag is checked.
