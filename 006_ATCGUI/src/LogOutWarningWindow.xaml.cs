@@ -34,8 +34,8 @@ namespace ATCGUI
 		}
 
 		/// <summary>
-		/// Stays true unless the user logs out explicitly, so every other close re-arms the
-		/// auto-logoff.
+		/// Stays true unless this window logs the user out (Log Out or the countdown reaching 0),
+		/// so every other close re-arms the auto-logoff.
 		/// </summary>
 		private bool mRestartAutoLogoutAtClose = true, mTimerEnabled;
 		/// <summary>
@@ -113,6 +113,7 @@ namespace ATCGUI
 					DispatcherPriority.Normal,
 					new Action(() =>
 					{
+						mRestartAutoLogoutAtClose = false;
 						mMediator.LogOutUser(mKeepAlive, firedFromTimerThread: true);
 						this.Close();
 					}));
