@@ -21,6 +21,7 @@ namespace ATCGUI
             // answered as OK.
             mMediator.BoxEventAggregator.GetEvent<MediatorUserLoggingOut>().Subscribe(OnUserLoggingOut, Microsoft.Practices.Composite.Presentation.Events.ThreadOption.UIThread, true);   
  
+            Closed += (sender, e) => mMediator.BoxEventAggregator.GetEvent<MediatorUserLoggingOut>().Unsubscribe(OnUserLoggingOut);
             InitializeComponent();
             DataContext = this;
             DialogText = questionText;
