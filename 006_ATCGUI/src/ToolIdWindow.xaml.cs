@@ -385,9 +385,13 @@ namespace ATCGUI
             ToolInfoGrid.Visibility = System.Windows.Visibility.Visible;
             CaptionBox.Children.Clear();
 
-            ToolName = string.Format("{0} / {1}", tool.PartNumber, tool.ToolName);
-            IssuedTo = string.Format("{0}: {1}", GUIStrings.Employee, tool.EmployeeName);
-            if (!String.IsNullOrEmpty(tool.ChildLocation) && !String.IsNullOrWhiteSpace(tool.ChildLocation))
+            ToolName = tool == null ? "" : string.Format("{0} / {1}", tool.PartNumber, tool.ToolName);
+            IssuedTo = tool == null ? "" : string.Format("{0}: {1}", GUIStrings.Employee, tool.EmployeeName);
+            if (tool == null)
+            {
+                Location = "";
+            }
+            else if (!String.IsNullOrEmpty(tool.ChildLocation) && !String.IsNullOrWhiteSpace(tool.ChildLocation))
             {
                 Location = string.Format("{0}: {1}/{2}", GUIStrings.Location, tool.ParentLocation, tool.ChildLocation);
             }
@@ -430,8 +434,9 @@ namespace ATCGUI
         {
             if (unsubscribe2)
                 mMediator.BoxEventAggregator.GetEvent<MediatorToolDetectionStates>().Unsubscribe(OnToolDetectionStart);
-            // Reset on every close, whichever way the window closes.
-            mMediator.ShowingBadToolStatus = false;
+            // Reset on every close when a mediator is present, whichever way the window closes.
+            if (mMediator != null)
+                mMediator.ShowingBadToolStatus = false;
             ClearRectangles();
             base.OnClosing(e);
         }
