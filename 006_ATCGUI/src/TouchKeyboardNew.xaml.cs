@@ -192,8 +192,8 @@ namespace ATCGUI
         /// </summary>
         private void OnSpaceClick(object sender, RoutedEventArgs e)
         {
-            // space key press
-            SendSpecialKey(Key.Space);
+            // space char as text input
+            SendCharKey(' ');
         }
 
         /// <summary>
