@@ -218,12 +218,12 @@ namespace ATCGUI
 		
 		        // This handles a page number that points past the last item, for example after a
 		        // resize leaves fewer pages. With total 10, qtyToShow 4 and page 4, startFrom is
-		        // 12, so endIn becomes 9 and startFrom becomes 5. The page counter is then stepped
+		        // 12, so endIn becomes 9 and startFrom becomes 6. The page counter is then stepped
 		        // back by one below.
 		        if(startFrom > (total - 1))
 		        {
 			        endIn = total - 1;
-			        startFrom = (total - 1) - qtyToShow;
+			        startFrom = Math.Max(0, total - qtyToShow);
 			        pagePressed = true;
 		        }
 		
@@ -647,6 +647,7 @@ namespace ATCGUI
             mMediator.KeyCaptureActive = true;
 
             mChildScreenShown = false;
+            mSubChildScreenShown = false;
 
             WorkOrderEntryBlock.Text = "";
 
