@@ -277,7 +277,7 @@ namespace AtcSystemService
                 throw new FaultException<AtcFault>(new AtcFault(ExceptionTypes.ElementExceedsMaxLength) { Message = "Name field exceeds max length" });
             }
 
-            if (update.Description.Length > 255)
+            if (update.Description != null && update.Description.Length > 255)
             {
                 Log.Write(Log.Type.ERROR, "Received update that is not valid from {0}, description exceeds max length", responsibleEmployeeId);
                 throw new FaultException<AtcFault>(new AtcFault(ExceptionTypes.ElementExceedsMaxLength) { Message = "Description field exceeds max length" });
