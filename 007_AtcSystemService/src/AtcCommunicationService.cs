@@ -1576,7 +1576,8 @@ namespace AtcSystemService
                 updatedEmployee.UserName = employee.UserName;
                 updatedEmployee.ForcePasswordChange = employee.ForcePasswordChange;
 
-                updatedEmployee.Password = string.IsNullOrEmpty(employee.Password) ? null : Encryption.DesEncrypt(employee.Password);
+                updatedEmployee.Password = string.IsNullOrEmpty(employee.Password) ? null
+                    : employee.Password == oldEmployee.Password ? oldEmployee.Password : Encryption.DesEncrypt(employee.Password);
 
                 updatedEmployee.BadgeNumber = employee.BadgeNumber == null || employee.BadgeNumber.Length <= MaxFieldLength ? employee.BadgeNumber : oldEmployee.BadgeNumber;
                 updatedEmployee.Title = employee.Title == null || employee.Title.Length <= MaxFieldLength ? employee.Title : oldEmployee.Title;
