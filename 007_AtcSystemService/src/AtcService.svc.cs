@@ -392,6 +392,10 @@ namespace AtcSystemService
                                 throw;
                             }
                         }
+                        else
+                        {
+                            throw;
+                        }
                     }
                     catch (EntityCommandExecutionException e)
                     {
@@ -640,8 +644,9 @@ namespace AtcSystemService
 
             var newId = dal.AddLocalFileServer(lfs);
 
-            // For an employee id below 0, no event log is written and the returned WcfEventLog is
-            // empty.
+            // For an employee id below 0, no event log is written and the returned WcfEventLog
+            // carries only the new id in AlternateInt.
+            ret.AlternateInt = newId;
             if (responsibleEmployeeId >= 0)
             {
                 var el = new WcfEventLog
