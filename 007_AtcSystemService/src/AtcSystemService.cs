@@ -1294,7 +1294,7 @@ namespace AtcSystemService
                     {
                         foreach (SoundFiles fileType in Enum.GetValues(typeof(SoundFiles)))
                         {
-                            if (File.Exists(String.Format("{0}{1}.wav", directory, fileType.ToString())))
+                            if (File.Exists(Path.Combine(directory, String.Format("{0}.wav", fileType.ToString()))))
                             {
                                 DateTime fileDate = File.GetCreationTimeUtc(directory);
                                 fileInfo.Add(new WcfFileTransferInfo
@@ -2721,6 +2721,10 @@ namespace AtcSystemService
                             {
                                 throw;
                             }
+                        }
+                        else
+                        {
+                            throw;
                         }
                     }
                     catch (EntityCommandExecutionException e)
