@@ -527,7 +527,7 @@ namespace AtcSystemService
                             // and after the write it would find no difference.
                             eventLogs = eventLogs.Union(ReportChildLocationChanges(dal, location)).ToList();
 
-                            dal.UpdateChildLocation(location.Id, location.Name, location.Deactivated, location.WorkOrderEntryEnabled, location.Locations.ToList(), location.ZoneId);
+                            dal.UpdateChildLocation(location.Id, location.Name, location.Deactivated, location.WorkOrderEntryEnabled, location.Locations == null ? new List<WcfLocation>() : location.Locations.ToList(), location.ZoneId);
                             Log.Write("Successfully updated child location {0} in the database.", location.Name);
                         }
                         else
@@ -537,7 +537,7 @@ namespace AtcSystemService
                             // the row it just created, and admins are sent that id. Here the
                             // events come after the insert, which is the reverse of the update
                             // branch.
-                            location.Id = dal.AddChildLocation(location.Name, location.WorkOrderEntryEnabled, location.Locations.ToList(), location.ZoneId);
+                            location.Id = dal.AddChildLocation(location.Name, location.WorkOrderEntryEnabled, location.Locations == null ? new List<WcfLocation>() : location.Locations.ToList(), location.ZoneId);
                             eventLogs = eventLogs.Union(ReportChildLocationChanges(dal, location, true)).ToList();
                             Log.Write("Successfully added new child location {0} in the database.", location.Name);
                         }
@@ -618,7 +618,7 @@ namespace AtcSystemService
                         Data = newLocation.Name,
                         ChildId = oldLocation.ChildId
                     }));
-                    foreach (WcfLocation parent in newLocation.Locations)
+                    foreach (WcfLocation parent in newLocation.Locations ?? Enumerable.Empty<WcfLocation>())
                     {
                         string log = string.Format("Added parent location {0}", parent.Name);
                         eventLogs.Add(HandleEventLogEvent(new WcfEventLog
