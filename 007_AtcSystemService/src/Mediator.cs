@@ -315,6 +315,10 @@ namespace AtcSystemService
 						{
 							return UserAuthenticationResultCodes.ToolOuttOnlyUser;
 						}
+						if (employeeAccount.Deactivated)
+						{
+							return UserAuthenticationResultCodes.Deactivated;
+						}
 
 						return UserAuthenticationResultCodes.Success;
 					}
