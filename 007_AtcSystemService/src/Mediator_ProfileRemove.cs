@@ -110,6 +110,7 @@ namespace AtcSystemService
                 catch (Exception e)
                 {
                     Log.Write(e);
+                    throw;
                 }
             }
         }
