@@ -196,7 +196,7 @@ namespace AtcSystemService
             try
             {
                 // Stopped for the duration of the work so a slow pass cannot overlap with the next
-                // 90-second tick; restarted only if the pass ends without an exception.
+                // 90-second tick; restarted when the pass ends, including after an exception.
                 mPastDueIssuedToolTimer.Stop();
 
                 lock (mCacheLockObject)
@@ -227,6 +227,7 @@ namespace AtcSystemService
             catch (Exception ex)
             {
                 Log.Write(ex);
+                StartThePastDueIssuedToolsTimer();
             }
         }
 
