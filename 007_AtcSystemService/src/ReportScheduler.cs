@@ -550,7 +550,16 @@ namespace AtcSystemService
         /// <param name="e"></param>
         private void OnNextReportTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            FireTheReportScheduler(this, null);
+            try
+            {
+                FireTheReportScheduler(this, null);
+            }
+            catch (Exception ex)
+            {
+                // The scan stopped the timer before failing, so re-arm it with the last interval.
+                Log.Write(Log.Type.Error, ex);
+                mTimer.Start();
+            }
         }
 
 
