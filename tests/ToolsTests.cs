@@ -48,10 +48,10 @@ namespace AtcTests
         }
 
         [Fact]
-        public void StringKeepsTheTrailingSpaceOfTheJoinedArguments()
+        public void StringIsStoredAsTheArgumentsJoinedWithoutATrailingSpace()
         {
             Run("2", "1", Key, "Name", "hello", "world");
-            Assert.Equal("hello world ", Registry.GetValue(Key, "Name", null));
+            Assert.Equal("hello world", Registry.GetValue(Key, "Name", null));
         }
 
         [Fact]

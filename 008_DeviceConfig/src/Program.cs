@@ -73,14 +73,13 @@ namespace DeviceConfig
                         }
 
 
-                        // Every argument from index 4 on is joined with a trailing space, so "1 2
-                        // 3" becomes "1 2 3 ". Binary splitting then yields an empty last token,
-                        // which is warned about and skipped. int.Parse accepts the trailing space
-                        // for DWord. A String value is stored with the space included.
+                        // Every argument from index 4 on is joined with single spaces, so "1 2
+                        // 3" becomes "1 2 3". No trailing space is added, so a String value is
+                        // stored exactly as given.
                         StringBuilder sb = new StringBuilder();
                         for (int i = 4; i < args.Count(); i++)
                         {
-                            sb.Append(string.Format("{0} ", args[i]));
+                            sb.Append(string.Format(i > 4 ? " {0}" : "{0}", args[i]));
                         }
 
                         RegistryEdit(new RegistryEditData
