@@ -116,7 +116,7 @@ namespace AlriTra.Common
 							blue = (byte)((data[startGreen] + data[startBlue]) / 2);
 							red = (byte)((data[startRed + 1] + data[startRed - 1]) / 2);
 						}
-						*pBuff++ = (int)((blue << 16) + (green << 8) + red);
+						*pBuff++ = (int)((red << 16) + (green << 8) + blue);
 						startGreen++; startRed++; startBlue++;
 					}
 				}
@@ -291,8 +291,8 @@ namespace AlriTra.Common
 
 				// Need BeginInit when image has been changed after loading (such as modify filename)
 				bmp.BeginInit();
-				// For WPF, Relative = within application directory!
-				bmp.UriSource = new Uri(file.FullName, UriKind.Relative);
+				// FullName is an absolute path, so the Uri is absolute.
+				bmp.UriSource = new Uri(file.FullName, UriKind.Absolute);
 				// OnLoad reads the whole file at EndInit, so the file is not held open afterwards.
 				bmp.CacheOption = BitmapCacheOption.OnLoad;
 				bmp.EndInit();
