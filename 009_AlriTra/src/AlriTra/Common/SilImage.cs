@@ -41,8 +41,8 @@ namespace AlriTra.Common
                     int y = xOffset + tool.toolData.roiRows[testRow].rowStrips[stripInRow].length;
                     // Strip ends are scaled the same way as the corner; pixels past the scaled
                     // width are dropped.
-                    int start = (int)(pixelsPerPoint * (xOffset + offsetY) + 0.5);
-                    int end = (int)(pixelsPerPoint * (y + offsetY) + 0.5);
+                    int start = (int)(pixelsPerPoint * (xOffset + offsetX) + 0.5);
+                    int end = (int)(pixelsPerPoint * (y + offsetX) + 0.5);
                     for (int pixel = start; pixel < Math.Min(end, tool.toolData.width); pixel++)
                     {
                         image[row * tool.toolData.width + pixel] = 0xFF;
