@@ -81,12 +81,12 @@ namespace Common.FoamFile
 
         /// <summary>
         /// Paints every item except Undefined in a colour chosen by its type, then paints
-        /// silhouettes once more on top. Only the x of ulc is checked for a negative value here.
+        /// silhouettes once more on top. Items with a negative ulc are rejected.
         /// </summary>
         public static WriteableBitmap PaintFoamFileObjects(
                                       List<FoamItemRoi> foamItems)
         {
-            var validationItem = foamItems.FirstOrDefault(fi => fi.ulc.x < 0);
+            var validationItem = foamItems.FirstOrDefault(fi => fi.ulc.x < 0 || fi.ulc.y < 0);
             if (validationItem != null)
             {
                 throw new System.ArgumentOutOfRangeException(string.Format("Negative ULC values for part number {0} position {1} : <{2}, {3}>", validationItem.id, validationItem.position, validationItem.ulc.x, validationItem.ulc.y));
