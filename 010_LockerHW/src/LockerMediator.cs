@@ -211,7 +211,8 @@ namespace LockerHW
             lock (mScanLockObject)
             {
                 mCharger.RelayOpen();
-
+                try
+                {
                 List<int> localSinglePortScan = new List<int>();
                 // This list object is reused for every port, with only its single element changed,
                 // so each read plan built from it holds one port.
@@ -244,9 +245,13 @@ namespace LockerHW
                     System.Threading.Thread.Sleep(5000);    //Arbitrary - extending this gives more time for reading
                 }
 
+                }
+                finally
+                {
                 //put back the original target port(s) after we're done scanning
                 mTagReader.SetAntennaeTargets(connectedPorts);
                 mCharger.RelayClose();
+                }
             }
 
             update = new LockerDiagnosticsUpdate(DiagnosticsUpdateTypes.Finished);
@@ -261,18 +266,13 @@ namespace LockerHW
         /// </summary>
         private void DisposeInitTimer()
         {
-            if (mChargerInitTimer != null)
+            // The field is swapped to null atomically, so only one caller gets the timer instance
+            // and stops it; any other caller sees null and does nothing.
+            System.Timers.Timer timer = Interlocked.Exchange(ref mChargerInitTimer, null);
+            if (timer != null)
             {
-                // This locks on the timer object itself, and the field is then set to null. A
-                // second caller that already passed the null check can still lock the old
-                // instance, but Stop and the event unsubscribe are harmless when repeated; a later
-                // dereference of the field is not, because the field is then null.
-                lock (mChargerInitTimer)
-                {
-                    mChargerInitTimer.Stop();
-                    mChargerInitTimer.Elapsed -= OnChargerInitTimerElapsed;
-                    mChargerInitTimer = null;
-                }
+                timer.Stop();
+                timer.Elapsed -= OnChargerInitTimerElapsed;
             }
         }
 
