@@ -55,6 +55,10 @@ namespace ObmeNia
         {
             // The casts below hold because the type cannot change once a file is chosen. So
             // mExport was built for this same item.
+            if (exporttypecomboBox.SelectedItem == null)
+            {
+                return;
+            }
             switch (exporttypecomboBox.SelectedItem.ToString())
             {
                 case "Excel":
