@@ -50,11 +50,13 @@ namespace ObmeNia
                 //load report
                 mFullReportName = mFileOpenDialog.FileName;
                 Text = GUIStrings.DesignerTitle + ":  " + Path.GetFileName(mFullReportName);
-                XmlTextReader layoutReader = new XmlTextReader(mFullReportName);
-                // The designer is reset before loading so the new layout does not merge into the
-                // report currently open.
-                arDesigner.NewReport();
-                ((SectionReport)arDesigner.Report).LoadLayout(layoutReader);
+                using (XmlTextReader layoutReader = new XmlTextReader(mFullReportName))
+                {
+                    // The designer is reset before loading so the new layout does not merge into the
+                    // report currently open.
+                    arDesigner.NewReport();
+                    ((SectionReport)arDesigner.Report).LoadLayout(layoutReader);
+                }
             }
             catch (Exception ex)
             {
@@ -107,8 +109,8 @@ namespace ObmeNia
                     // was already written by then.
                     Directory.CreateDirectory(Path.GetDirectoryName(queryFilePath));
                     // mQuery stays null until a query has been created or opened, so saving a
-                    // layout alone reaches this call with no query.
-                    mQuery.SaveToFile(queryFilePath);
+                    // layout alone writes no query file.
+                    mQuery?.SaveToFile(queryFilePath);
                 }
                 else
                 {
@@ -175,13 +177,15 @@ namespace ObmeNia
                 // is shown.
                 if (ConnectionString != null)
                 {
-                    SqlConnection connection = new SqlConnection(ConnectionString);
-                    connection.Open();
                     System.Data.DataSet dataSet = new System.Data.DataSet();
-                    SqlDataAdapter dataAdapter = new SqlDataAdapter(mQueryText, connection);
-                    // The result table is named "Temp"; DataMember is then taken from the first
-                    // table so the report binds to that result.
-                    dataAdapter.Fill(dataSet, "Temp");
+                    using (SqlConnection connection = new SqlConnection(ConnectionString))
+                    using (SqlDataAdapter dataAdapter = new SqlDataAdapter(mQueryText, connection))
+                    {
+                        connection.Open();
+                        // The result table is named "Temp"; DataMember is then taken from the first
+                        // table so the report binds to that result.
+                        dataAdapter.Fill(dataSet, "Temp");
+                    }
                     SectionReport report = (SectionReport)arDesigner.Report;
                     report.DataSource = dataSet;
                     report.DataMember = dataSet.Tables[0].ToString();
