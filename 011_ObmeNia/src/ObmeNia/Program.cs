@@ -21,7 +21,13 @@ namespace ObmeNia
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             // Expects at least four arguments, joined with spaces into the connection string;
-            // fewer throws before the window opens.
+            // with fewer, a message is shown and the window does not open.
+            if (args.Length < 4)
+            {
+                Log.Write("Expected at least four arguments, got {0}", args.Length);
+                MessageBox.Show("ObmeNia must be started with a connection string (four arguments).", "ObmeNia", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             string connectionString = $"{args[0]} {args[1]} {args[2]} {args[3]}";
             Application.Run(new FormDesigner(connectionString));
         }
