@@ -108,6 +108,12 @@ namespace L5_Biometrics
         /// </summary>
         public void EmergencyCancel()
         {
+            // Nothing is left to cancel once Finish has reported, as when a result closes the window.
+            if (mCallback == null)
+            {
+                return;
+            }
+
             if (mCloseTimer != null)
             {
                 mCloseTimer.Stop();
@@ -115,14 +121,16 @@ namespace L5_Biometrics
                 mCloseTimer = null;
             }
 
-            // Reports NeurotecLibrariesMissing rather than Cancelled when the window closes, and
-            // does not dispose the client, face view or subject as Finish does.
-            mCallback?.Invoke(AlriTra.Common.BiometricsResult.NeurotecLibrariesMissing);
+            // Cancels the pending verification, disposes the client, face view and subject
+            // through Finish, and reports Cancelled once.
+            CancelExecute();
+            Finish(AlriTra.Common.BiometricsResult.Cancelled);
         }
 
         /// <summary>
         /// Disposes every SDK object and detaches the timer before the callback, so the callback
-        /// runs at most once per cleanup path and must not touch these objects afterwards.
+        /// must not touch these objects afterwards. The callback is dropped before it runs, so it
+        /// runs at most once.
         /// </summary>
         private void Finish(AlriTra.Common.BiometricsResult result)
         {
@@ -138,7 +146,9 @@ namespace L5_Biometrics
                 mCloseTimer = null;
             }
 
-            mCallback?.Invoke(result);
+            Action<AlriTra.Common.BiometricsResult> callback = mCallback;
+            mCallback = null;
+            callback?.Invoke(result);
         }
 
         public async Task TakePictures()
