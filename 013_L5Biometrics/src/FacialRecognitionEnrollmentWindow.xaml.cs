@@ -35,8 +35,17 @@ namespace L5_Biometrics
 
         private async void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
-            await mVm.Initialize();
-            await mVm.StartVideoAsync();
+            try
+            {
+                await mVm.Initialize();
+                await mVm.StartVideoAsync();
+            }
+            catch (Exception ex)
+            {
+                AlriTra.Common.Log.Write(ex);
+                // Closing the window cancels enrollment through OnClosed.
+                Close();
+            }
         }
 
         protected override void OnClosed(EventArgs e)
