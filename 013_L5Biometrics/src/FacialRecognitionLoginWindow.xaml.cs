@@ -53,6 +53,7 @@ namespace L5_Biometrics
 
         protected override void OnClosed(EventArgs e)
         {
+            mVm?.EmergencyCancel();
             // The host is disposed here because the window created it.
             mFaceViewHost?.Dispose();
             base.OnClosed(e);
