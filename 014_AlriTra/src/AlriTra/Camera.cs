@@ -385,7 +385,7 @@ namespace AlriTra
                         mTakeImagePending = false;
                         try
                         {
-                            mMultiBuff.msgData = new byte[mMultiBuff.dataSize];
+                            mMultiBuff.msgData = new byte[mMultiBuff.msg ? mMultiBuff.dataSize : data.Length - 2];
                             Array.Copy(data, 2, mMultiBuff.msgData, 0, data.Length - 2);
                             if (mMultiBuff.msg)
                             {
@@ -421,11 +421,21 @@ namespace AlriTra
                                                                type = (ImageType)data[1],
                                                                time = DateTime.Now
                                                            };
-                            mMultiBuff.msgData = new byte[mMultiBuff.dataSize - 2];
-                            Array.Copy(data, 2, mMultiBuff.msgData, 0, data.Length - 2);
-                            mMultiBuff.dataRead = data.Length;
-                            mMultiBuff.cmd = ATC_HardwareCommands.C_cmd_Send_Archive_Image;
                             mMultiBuff.imageData = imgData;
+                            if (mMultiBuff.msg)
+                            {
+                                mMultiBuff.msgData = new byte[mMultiBuff.dataSize - 2];
+                                Array.Copy(data, 2, mMultiBuff.msgData, 0, data.Length - 2);
+                                mMultiBuff.dataRead = data.Length;
+                                mMultiBuff.cmd = ATC_HardwareCommands.C_cmd_Send_Archive_Image;
+                            }
+                            else
+                            {
+                                mMultiBuff.msgData = new byte[data.Length - 2];
+                                Array.Copy(data, 2, mMultiBuff.msgData, 0, data.Length - 2);
+                                mMultiBuff.imageData.eeData = mMultiBuff.msgData;
+                                mEdiator.ProcessArchiveImageData(mMultiBuff.imageData);
+                            }
                         }
                     }
                     catch (Exception ex)
