@@ -102,6 +102,7 @@ namespace AlriTra
             mMediator.MediatorPCBResponded-=onMediatorPCBResponded;
 
             mDelayTimer.Elapsed -= onDelayTimer_Elapsed;
+            mDelayTimer.Stop();
         }
 
         void UpdateStatus(CalMessageType type, string status)
