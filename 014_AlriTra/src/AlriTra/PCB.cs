@@ -982,6 +982,7 @@ namespace AlriTra
             catch(Exception e)
             {
                 Log.Write(Log.Type.ERROR, $"Failed to send command {mPendingCommand} to PCB: {e}");
+                isCmdPending = false;
             }
         }
 
