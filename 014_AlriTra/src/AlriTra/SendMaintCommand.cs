@@ -25,6 +25,7 @@ namespace AlriTra {
         /// </summary>
         private readonly System.Timers.Timer mCameraCmdTimer = new System.Timers.Timer(7000.0);
         private int mCamerasReported;
+        private bool mCameraFailed;
         private AlriTra.Common.Error mError;
         private bool mPcbSuccess;
         private bool mPcbFailure;
@@ -42,6 +43,7 @@ namespace AlriTra {
         private void OnCameraCmdTimerElapsed(object sender, ElapsedEventArgs e) {
             mCameraCmdTimer.Stop();
             Log.Write(Log.Type.CONSOLE_ONLY, "Cameras did not respond to maintenance command {0}", mOwner);
+            mCameraFailed = true;
             // This runs on a timer thread, so it can race with a late camera response; the state
             // machine only takes CameraError while in SendingCommand.
             StateMachine.Process(MaintEvents.CameraError);
@@ -79,9 +81,11 @@ namespace AlriTra {
             if (StateMachine.CurrentState == MaintStates.Idle) {
                 return;
             }
-            // For CameraID.All every camera must answer; the decision uses the response of the
-            // last camera only, so an earlier camera's error is not seen. For a single camera the
-            // first answer completes the count.
+            // For CameraID.All every camera must answer; an error from any camera fails the
+            // request. For a single camera the first answer completes the count.
+            if (response != ResponseErrorTypes.None) {
+                mCameraFailed = true;
+            }
             if (mCamera == CameraID.All) {
                 mCamerasReported++;
             }
@@ -91,7 +95,7 @@ namespace AlriTra {
             // Equality, not >=, so responses after the count is reached do nothing more.
             if (mCamerasReported == mMediator.NumCameras) {
                 mCameraCmdTimer.Stop();
-                if (response == ResponseErrorTypes.None)
+                if (!mCameraFailed)
                     StateMachine.Process(MaintEvents.CameraSuccess);
                 else
                     StateMachine.Process(MaintEvents.CameraError);
@@ -104,9 +108,10 @@ namespace AlriTra {
             }
             if (response == ResponseErrorTypes.None) {
                 if (StateMachine.CurrentState == MaintStates.SettingProductionMode) {
-                    // mError is set only after the return mode is confirmed; reaching Idle any
-                    // other way reports the generic failure.
-                    mError = new Error(ReturnValue.SUCCESS, "Successfully sent command to camera in maintenance mode.");
+                    // mError is set only after the return mode is confirmed and no camera failed;
+                    // reaching Idle any other way reports the generic failure.
+                    if (!mCameraFailed)
+                        mError = new Error(ReturnValue.SUCCESS, "Successfully sent command to camera in maintenance mode.");
                     mPcbSuccess = true;
                 } else if (StateMachine.CurrentState == MaintStates.SettingManualMode) {
                     mPcbSuccess = true;
@@ -151,7 +156,7 @@ namespace AlriTra {
                 // path sets mError, so a failed restore is reported as failure.
                 mStateMachine.AddTransition(MaintStates.SettingManualMode, MaintStates.Idle, MaintEvents.PcbErrror);
                 mStateMachine.AddTransition(MaintStates.SendingCommand, MaintStates.SettingProductionMode, MaintEvents.CameraSuccess);
-                mStateMachine.AddTransition(MaintStates.SendingCommand, MaintStates.Idle, MaintEvents.CameraError);
+                mStateMachine.AddTransition(MaintStates.SendingCommand, MaintStates.SettingProductionMode, MaintEvents.CameraError);
                 mStateMachine.AddTransition(MaintStates.SettingProductionMode, MaintStates.Idle, MaintEvents.PcbSuccess);
                 mStateMachine.AddTransition(MaintStates.SettingProductionMode, MaintStates.Idle, MaintEvents.PcbErrror);
                 mStateMachine.StateChange += OnStateMachineStateChange;
@@ -171,6 +176,7 @@ namespace AlriTra {
             // is raised.
             ExitStateMachine();
             mCamerasReported = 0;
+            mCameraFailed = false;
             if (mError != null) {
                 if (MaintCommandResult != null)
                     MaintCommandResult(mError);
@@ -217,7 +223,9 @@ namespace AlriTra {
                 default:
                     Log.Write(Log.Type.CONSOLE_ONLY, "SendMaintCommand does not support this command: {0}", cmd.ToString());
                     // An unsupported command fails straight away: CameraError takes SendingCommand
-                    // to Idle without restoring the system mode.
+                    // to SettingProductionMode, which restores the return mode, and failure is reported.
+                    mCameraCmdTimer.Stop();
+                    mCameraFailed = true;
                     mStateMachine.Process(MaintEvents.CameraError);
                     break;
             }
