@@ -163,17 +163,16 @@ namespace AlriTra {
                     Log.Write("Tool Detector not processing Camera{0} signature data due to the system having been in training mode and still needing this camera to complete a set of data.", camera);
                     return;
                 }
-                // The queue index uses the drawer as given, while the trained flags and mTools
-                // below use drawer - 1, so a drawer of 14 is outside this 14-wide array.
-                mDrawerRegionsQueue[drawer, camera].Enqueue(regions);
-                Log.Write("Camera{0} reported data to tool detector for drawer {1} queue position {2}.", camera, drawer, mDrawerRegionsQueue[drawer, camera].Count());
+                // The queue index uses drawer - 1, as do the trained flags and mTools below.
+                mDrawerRegionsQueue[drawer - 1, camera].Enqueue(regions);
+                Log.Write("Camera{0} reported data to tool detector for drawer {1} queue position {2}.", camera, drawer, mDrawerRegionsQueue[drawer - 1, camera].Count());
                     
                 // Determine if each camera has reported its ROI data.
                 bool allCamerasReported = true;
                 // The loop variable counts cameras despite its name; only the first NumCameras
                 // queues are checked.
                 for (int drawerIndex = 0; drawerIndex < mMediator.NumCameras; drawerIndex++) {
-                    allCamerasReported &= (mDrawerRegionsQueue[drawer, drawerIndex].Count > 0);
+                    allCamerasReported &= (mDrawerRegionsQueue[drawer - 1, drawerIndex].Count > 0);
                 }
 
                 // If all cameras have reported updated ROI data, combine it
@@ -184,14 +183,14 @@ namespace AlriTra {
                     // Each round takes one set from every camera. Tag data is optional, and older
                     // tag sets stay queued if more tags than ROI sets came in.
                     for (int drawerCount = 0; drawerCount < mMediator.NumCameras; drawerCount++) {
-                        var dequeuedROIData = mDrawerRegionsQueue[drawer, drawerCount].Dequeue();
+                        var dequeuedROIData = mDrawerRegionsQueue[drawer - 1, drawerCount].Dequeue();
                         if (dequeuedROIData != null) {
                             allRegions.AddRange(dequeuedROIData);
                         }
                         //check for Tag data
-                        if (mDrawerTagsQueue[drawer, drawerCount].Count > 0) {
+                        if (mDrawerTagsQueue[drawer - 1, drawerCount].Count > 0) {
                             //add Tag data
-                            var dequeuedTagData = mDrawerTagsQueue[drawer, drawerCount].Dequeue();
+                            var dequeuedTagData = mDrawerTagsQueue[drawer - 1, drawerCount].Dequeue();
                             if (dequeuedTagData != null) {
                                 allTags.AddRange(dequeuedTagData);
                             }
@@ -269,8 +268,8 @@ namespace AlriTra {
                 }
                 // Tags are only queued here; they are consumed when the ROI set for the same
                 // drawer completes.
-                mDrawerTagsQueue[drawer, camera].Enqueue(tags);
-                Log.Write("Camera{0} reported tag data to tool detector for drawer {1} queue position {2}.", camera, drawer, mDrawerTagsQueue[drawer, camera].Count());
+                mDrawerTagsQueue[drawer - 1, camera].Enqueue(tags);
+                Log.Write("Camera{0} reported tag data to tool detector for drawer {1} queue position {2}.", camera, drawer, mDrawerTagsQueue[drawer - 1, camera].Count());
             }
         }
 
