@@ -263,6 +263,8 @@ namespace AlriTra
             int weightedGeneric = 0;
             foreach (var targetRegion in tool.regions)
             {
+                if (targetRegion.presentSigs[maxPresentScoreIndex] == null)
+                    continue;
                 int score = ToolSignatureAnalyzer.CalculateGenericAbsentScore(
                     targetRegion.presentSigs[maxPresentScoreIndex], DEFAULT_BACKING_HUE, DEFAULT_FOAM_HUE);
                 weightedGeneric += score * targetRegion.pixelCount;
