@@ -575,10 +575,10 @@ using IATCDAL = AlriTra.Common.IATCDAL;
               (StateMachine.CurrentState == TrainingStates.StoringSelectedToolsAbsentSignatures) ||
               (StateMachine.CurrentState == TrainingStates.StoringSelectedToolsPresentSignatures))
           {
-            // A complete set from any drawer other than the one being trained is discarded, and
-            // the user is asked to rescan the target drawer. The state does not change, so the
-            // next scan is tried again.
-            if (drawer != mDrawer)
+            // A complete set from any drawer other than zero or the one being trained is
+            // discarded, and the user is asked to rescan the target drawer. The state does not
+            // change, so the next scan is tried again.
+            if (drawer != 0 && drawer != mDrawer)
             {
               mCameraData.Clear();
               string descr = string.Format("{0} {1} {2}.", GUIStrings.WrongDrawer, GUIStrings.CameraRescanDrawer, mDrawer);
@@ -1517,6 +1517,7 @@ using IATCDAL = AlriTra.Common.IATCDAL;
             firstRoi.height = roi.toolData.height;
             firstRoi.width = 0;
             firstRoi.roiImage = null;
+            roi.toolData = firstRoi;
           }
           else
           {
@@ -1862,9 +1863,9 @@ using IATCDAL = AlriTra.Common.IATCDAL;
       {
         Log.Write(Log.Type.Full, "Barfed trying to open db connection: {0}", ex);
       }
-      // A true mForceAbsentSigs skips straight to requesting replaced tools. Otherwise the removal
-      // request for absent signatures follows.
-      StateMachine.Process(mForceAbsentSigs ? TrainingEvents.SkipAbsentSignatures : TrainingEvents.DoAbsentSignatures);
+      // A true mForceAbsentSigs leads to the removal request for absent signatures. Otherwise
+      // training skips straight to requesting replaced tools.
+      StateMachine.Process(mForceAbsentSigs ? TrainingEvents.DoAbsentSignatures : TrainingEvents.SkipAbsentSignatures);
     }
 
     private void OnEnterCheckingIfWrongToolImageNeeded(StateMachine<TrainingStates, TrainingEvents, ToolTrainer> sm, TrainingStates prevState, TrainingStates currentState)
