@@ -232,17 +232,23 @@ namespace Mediator
                     // while the board restarts.
                     mBusy = true;
                     UwfEnableAttemptActive = true;
-                    SendStatusMessage("Enabling UWF");
-                    AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.Error, "UWF unexpectedly diabled ... attempting to reenable");
-                    SendAndLogSshCommand(client, "uwfmgr filter enable");
-                    SendAndLogSshCommand(client, "shutdown /r /t 5");
+                    try
+                    {
+                        SendStatusMessage("Enabling UWF");
+                        AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.Error, "UWF unexpectedly diabled ... attempting to reenable");
+                        SendAndLogSshCommand(client, "uwfmgr filter enable");
+                        SendAndLogSshCommand(client, "shutdown /r /t 5");
 
-                    SendStatusMessage("Enabling UWF - Waiting for OS (~60 sec)");
-                    // Blocks the calling thread for 35 s. The SSH client is disposed only after
-                    // this callback returns.
-                    Thread.Sleep(35000); // 10 seconds for shutdown then 30 seconds as a minimum to wait for OS to boot
-                    mBusy = false;
-                    UwfEnableAttemptActive = false;
+                        SendStatusMessage("Enabling UWF - Waiting for OS (~60 sec)");
+                        // Blocks the calling thread for 35 s. The SSH client is disposed only after
+                        // this callback returns.
+                        Thread.Sleep(35000); // 10 seconds for shutdown then 30 seconds as a minimum to wait for OS to boot
+                    }
+                    finally
+                    {
+                        mBusy = false;
+                        UwfEnableAttemptActive = false;
+                    }
                     recoveryCallback.Invoke();
                     return;
                 }
