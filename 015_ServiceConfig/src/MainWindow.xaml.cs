@@ -1409,6 +1409,7 @@ namespace ServiceConfig
                                 Log.Write("Failed to copy the software update zip files into the updates directory. {0}", ex);
                                 MessageBox.Show(
                                     "Failed to copy the software update zip files into the updates directory.");
+                                return;
                             }
 
                             try
