@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using System.Threading;
 using ATC_Admin.BusinessClasses;
@@ -239,6 +240,31 @@ namespace AtcTests
                 // A refused tool update reaches its callers as the service's fault (they show its message).
                 Assert.ThrowsAny<FaultException>(() => updater.UpdateInventoryToService(new WcfTool { SerialNumber = "SN1" }, 7));
             }
+        }
+
+        private class StreamServiceDouble : IAdminClientStreamService
+        {
+            public object Data;
+            public Stream DownloadAdminUpdate() { throw new NotSupportedException(); }
+            public Stream PullFile(WcfFileTransferInfo info) { throw new NotSupportedException(); }
+            public bool PushFile(Stream data) { throw new NotSupportedException(); }
+
+            // The service writes each data set with a BinaryFormatter, as AtcSystemService.FillDbStream does.
+            public Stream DbStream(DbStreamRequest data)
+            {
+                var stream = new MemoryStream();
+                new BinaryFormatter().Serialize(stream, Data);
+                stream.Position = 0;
+                return stream;
+            }
+        }
+
+        [Fact]
+        public void ServiceDalReadsTheToolsTheServiceStreams()
+        {
+            var service = new StreamServiceDouble { Data = new List<WcfTool> { new WcfTool { SerialNumber = "SN1", DetectionType = DetectionTypeFlags.Rfid } } };
+            var tools = new ServiceDAL(service).GetTools();
+            Assert.Equal(DetectionTypeFlags.Rfid, tools.Single().DetectionType);
         }
 
         private string WriteSheet(List<string> headers, string[,] rows)
