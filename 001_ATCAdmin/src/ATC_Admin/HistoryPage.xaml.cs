@@ -265,10 +265,10 @@ namespace ATC_Admin
                                         // Do this, in case the slice has shifted (that is, what was visible has shifted by
                                         // the number of events retrieved with this scroll operation).
                                         //
-                                        LogPriorToFirstVisible = VipersCommonLibrary.Log.Log.BinarySearch<ATCEvent> (EventClientSideVisibleSlice, (ATCEvent) FirstVisibleRow.Item);
+                                        LogPriorToFirstVisible = VipersCommonLibrary.Log.Log.BinarySearch<ATCEvent> (EventClientSide, (ATCEvent) FirstVisibleRow.Item);
                                         OrdinalPosition = VipersCommonLibrary.Log.Log.FindInLog<ATCEvent> (EventClientSide, HistoryPageDataGrid.SelectedIndex);
 
-                                        HistoryPageDataGrid.SelectedItem = EventClientSideVisibleSlice[OrdinalPosition];
+                                        HistoryPageDataGrid.SelectedItem = EventClientSide[OrdinalPosition];
                                         HistoryPageDataGrid.ScrollIntoView (EventClientSide[LogPriorToFirstVisible], null);
                                     }
 
@@ -379,10 +379,10 @@ namespace ATC_Admin
 
         private void HistoryOnGoToEmployeeTabClick (Object sender, RoutedEventArgs RoutedEventArgs)
         {
-            ((DataGrid) sender).SelectedIndex = -1;
             EmployeeFilterBox.Text = "^" + ((ATCEvent) HistoryPageDataGrid.SelectedItem).Employee + "$";
             EmployeeOnFilterTimerTick (null, null);
             ((ListBoxItem) EmployeesListBox.ItemContainerGenerator.ContainerFromIndex(EmployeesListBox.Items.IndexOf (((ATCEvent) HistoryPageDataGrid.SelectedItem).EmployeeId))).IsSelected = true;
+            HistoryPageDataGrid.SelectedIndex = -1;
 
             ((Action) (() => {MainWindowTabControl.SelectedIndex = (Int32) TabIndexes.Employees;})) ();
         }
@@ -404,18 +404,17 @@ namespace ATC_Admin
 
         private void HistoryOnGoToLocationParentTabClick (Object sender, RoutedEventArgs RoutedEventArgs)
         {
-            ((DataGrid) sender).SelectedIndex = -1;
             ParentLocationFilterBox.Text = "^" + ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent + "$";
             LocationOnParentFilterTimerTick (null, null);
             // Single() throws unless exactly one parent location has this name.
             ParentLocationsListBox.SelectedItem = ParentLocationsListBox.Items.Cast<Location>().Where (CurrentLocation => CurrentLocation.Name == ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent).Single();
+            HistoryPageDataGrid.SelectedIndex = -1;
 
             ((Action) (() => {MainWindowTabControl.SelectedIndex = (Int32) TabIndexes.Locations;})) ();
         }
 
         private void HistoryOnGoToLocationChildTabClick (Object sender, RoutedEventArgs RoutedEventArgs)
         {
-            ((DataGrid) sender).SelectedIndex = -1;
             ParentLocationFilterBox.Text = "^" + ((ATCEvent) HistoryPageDataGrid.SelectedItem).Parent + "$";
             ChildLocationFilterBox.Text = "^" + ((ATCEvent) HistoryPageDataGrid.SelectedItem).Child + "$";
 
@@ -427,8 +426,10 @@ namespace ATC_Admin
             {
                 // The child must also sit under the selected parent, because child names can
                 // repeat across parents.
-                ChildLocationsListBox.SelectedItem = AllChildLocations.Where (Child => Child.ParentId == ((Location) ParentLocationsListBox.SelectedItem).Id && Child.Name == ((ATCEvent) HistoryPageDataGrid.SelectedItem).Child).Select (CurrentChild => CurrentChild.Id).First();
+                ChildLocationsListBox.SelectedItem = AllChildLocations.Where (Child => Child.ParentId == ((Location) ParentLocationsListBox.SelectedItem).Id && Child.Name == ((ATCEvent) HistoryPageDataGrid.SelectedItem).Child).First();
             }
+
+            HistoryPageDataGrid.SelectedIndex = -1;
 
             ((Action) (() => {MainWindowTabControl.SelectedIndex = (Int32) TabIndexes.Locations;})) ();
         }
