@@ -350,5 +350,36 @@ namespace AtcTests
             mediator.UpdateZone(new WcfZone { Id = 4, Name = "North", Description = "", Active = false });
             Assert.Null(mediator.ZoneGet(4));
         }
+
+        [Fact]
+        public void DeactivatingOneOfTwoQueuedDevicesRefreshesTheDeactivationViews()
+        {
+            var mediator = Mediator(1);
+            mediator.mUpdateLock = new object();
+            mediator.StartupPreferences.UseServiceForDbCalls = true;
+            DefaultProfile.NoAccessProfile = new ProfileDisplay(2, ProfileTypes.Box, "No Access", new List<PermissionDisplay>());
+            // The mediator's collections and queues, which its constructor would make.
+            foreach (var field in typeof(AdminMediator).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                if (field.GetValue(mediator) == null && field.FieldType.IsGenericType && field.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                    field.SetValue(mediator, Activator.CreateInstance(field.FieldType));
+            Func<string, bool, WcfDeviceUpdateData> update = (serial, deactivated) => new WcfDeviceUpdateData
+            {
+                Device = new WcfDevice(new BoxConfigurationData { AuditImages = ImageStorageOptions.StoreAll.ToString(), Language = Languages.English.ToString() }, serial, serial, serial, "8.10.2.0", null, null, "", DeviceHardwareTypes.Toolbox, null, null, deactivated),
+                GroupIds = new int[0], LocationIds = new int[0], BoxEmployeeProfiles = new WcfEmployeeProfiles[0]
+            };
+            mediator.DeviceUpdated(update("SN1", false));
+            mediator.DeviceUpdated(update("SN2", false));
+
+            var refreshes = new List<ViewRefreshTarget>();
+            mediator.BoxEventAggregator.GetEvent<ViewRefreshForUpdate>().Subscribe(refreshes.Add, ThreadOption.PublisherThread, true);
+            // Both updates are queued, then drained in one pass; only the first deactivates.
+            mediator.mQueueCallback = true;
+            mediator.DeviceUpdated(update("SN1", true));
+            mediator.DeviceUpdated(update("SN2", false));
+            mediator.mQueueCallback = false;
+            mediator.DeviceUpdated(null);
+
+            Assert.Equal(new[] { ViewRefreshTarget.DeviceDeactivatedChange }, refreshes.ToArray());
+        }
     }
 }
