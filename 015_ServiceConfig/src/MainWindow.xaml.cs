@@ -1428,6 +1428,7 @@ namespace ServiceConfig
                             {
                                 Log.Write("Failed to copy the service update zip file into the update directory. {0}", ex);
                                 MessageBox.Show("Failed to copy the service update zip file into the update directory.");
+                                return;
                             }
 
                             try
