@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -102,6 +103,34 @@ namespace AtcTests
 
             employee.AdminProfile = fullAdminProfile;
             Assert.Same(DefaultProfile.AdministratorProfile, device.GetCombinedProfile(current));
+        }
+
+        private static InventoryDisplay Tool(InventoryAliasDisplay alias, ObservableCollection<InventoryStatusDisplay> statuses)
+        {
+            return new InventoryDisplay(1, 2, null, null, DetectionTypeFlags.CameraSystem, "Wrench", "Wrench", "PN-1", "PN-1", null, null, null, null, null, null,
+                null, null, false, null, null, null, false, alias, statuses, null);
+        }
+
+        [Fact]
+        public void ServerUpdatesReachTheEditCopyWithoutChangingTheOriginal()
+        {
+            var alias = new InventoryAliasDisplay(5, "Wrench", "PN-5", false, null);
+            alias.InitializeAssociations(new List<InventoryDisplay>(), new List<string> { "D1" }, false);
+            var aliasCopy = (InventoryAliasDisplay)alias.GetEditCopy();
+            var aliasUpdate = new InventoryAliasDisplay(5, "Wrench", "PN-5", false, null);
+            aliasUpdate.InitializeAssociations(new List<InventoryDisplay>(), new List<string> { "D1", "D2" }, false);
+            alias.Update(aliasUpdate);
+            aliasCopy.DefaultPartNumbersAssigned.Add("D3");   // edited in the copy, then cancelled
+            Assert.Equal(new[] { "D1", "D2" }, alias.DefaultPartNumbersAssigned);
+
+            // A tool without statuses takes a server update that brings statuses and an alias.
+            var tool = Tool(null, null);
+            var toolCopy = (InventoryDisplay)tool.GetEditCopy();
+            var status = new InventoryStatusDisplay(new StatusTypeDisplay((LocalizedStringDisplay)null), null, new DateTime(2026, 1, 2));
+            tool.Update(Tool(alias, new ObservableCollection<InventoryStatusDisplay> { status }));
+            Assert.Same(status, toolCopy.Statuses.Single());
+            Assert.Same(alias, toolCopy.AliasAssigned);
+            Assert.Null(Tool(null, null).ToWcf().Statuses);
         }
 
         [Fact]
