@@ -184,6 +184,7 @@ namespace ElnoNia
                                         .ToArray();
                 }
                 
+                SpreadBuilderExcelWorkBook = new GrapeCity.SpreadBuilder.Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 mRowIndex = 0;
                 // The title cell is styled bold at 14pt before its value is written.
