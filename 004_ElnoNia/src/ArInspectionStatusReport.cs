@@ -199,6 +199,7 @@ namespace ElnoNia
                     this.mOrderLookup = orderedPositions;
                 }
 
+                this.SpreadBuilderExcelWorkBook = new GrapeCity.SpreadBuilder.Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 mRowIndex = 0;
                 SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, 0).FontBold = true;
