@@ -169,6 +169,7 @@ namespace ElnoNia
                     this.mOrderLookup = orderlookup.Select((x, i) => new KeyValuePair<float, int>(x, i)).OrderBy(t => t.Key).Select((t, i) => new KeyValuePair<int, int>(t.Value, i)).OrderBy(s => s.Key).Select(s => s.Value).ToArray();
                 }
 
+                this.SpreadBuilderExcelWorkBook = new GrapeCity.SpreadBuilder.Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 this.mRowIndex = 0;
                 this.SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(this.mRowIndex, 0).FontBold = true;
