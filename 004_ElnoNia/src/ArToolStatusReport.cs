@@ -199,6 +199,7 @@ namespace ElnoNia
                 }
 
                 // add new worksheet
+                SpreadBuilderExcelWorkBook = new Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 // Sheet layout: row 0 is the title, row 1 the filter, row 2 the run time, row 3 is
                 // blank, row 4 holds the headings, and data starts at row 5.
