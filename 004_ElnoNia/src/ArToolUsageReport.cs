@@ -265,8 +265,9 @@ namespace ElnoNia
 						.ToArray();
 				}
 
-				// Sheets only ever has the sheet added here, so SHEET_INDEX 0 refers to it; a
-				// second run would add another sheet while still writing to sheet 0.
+				// Each run starts a new workbook, so Sheets only ever has the sheet added here and
+				// SHEET_INDEX 0 refers to it.
+				this.SpreadBuilderExcelWorkBook = new GrapeCity.SpreadBuilder.Workbook();
 				this.SpreadBuilderExcelWorkBook.Sheets.AddNew();
 				this.mRowIndex = 0;
 
