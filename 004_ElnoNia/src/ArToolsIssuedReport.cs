@@ -266,6 +266,7 @@ namespace ElnoNia
                         .Select(s => s.Value)
                         .ToArray();
                 }
+                this.SpreadBuilderExcelWorkBook = new Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 // Layout of the sheet: row 0 is the bold 14 pt title, row 1 the filter, row 2 the
                 // run date, row 3 blank, row 4 the column headers, and data from row 5.
