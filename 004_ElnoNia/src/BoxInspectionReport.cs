@@ -192,6 +192,7 @@ namespace ElnoNia
 
                 // All writes go to sheet 0 (SHEET_INDEX), so this sheet has to exist before any
                 // Cell call.
+                SpreadBuilderExcelWorkBook = new Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 mRowIndex = 0;
 
