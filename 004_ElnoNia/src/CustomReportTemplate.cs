@@ -197,8 +197,9 @@ namespace ElnoNia
                         .ToArray();
                 }
 
-                // A new sheet is added every time the report starts, but all writing targets sheet
+                // Each report start begins a new workbook with one sheet; all writing targets sheet
                 // 0.
+                SpreadBuilderExcelWorkBook = new GrapeCity.SpreadBuilder.Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 
                 mRowIndex = 0;
