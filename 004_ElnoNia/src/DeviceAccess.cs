@@ -156,6 +156,7 @@ namespace ElnoNia
                 }
 
                 // The sheet must be added before anything is written to sheet index 0.
+                this.SpreadBuilderExcelWorkBook = new Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
                 mRowIndex = 0;
 
