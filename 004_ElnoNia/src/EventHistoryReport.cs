@@ -278,6 +278,7 @@ namespace ElnoNia
                 }
                 // The new sheet is added on each report start. Sheet index 0 is always the one
                 // written to.
+                SpreadBuilderExcelWorkBook = new GrapeCity.SpreadBuilder.Workbook();
                 SpreadBuilderExcelWorkBook.Sheets.AddNew();
 
                 mRowIndex = 0;
