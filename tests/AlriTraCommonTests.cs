@@ -85,6 +85,20 @@ namespace AtcTests
             Assert.Single(items);
         }
 
+        [Fact]
+        public void SilDataToImage_PlacesStripsAtTheirOffsetWhateverTheVerticalOffset()
+        {
+            // One row, 6 wide, with pixels 1 and 2 set; only the vertical offset is non-zero.
+            var tool = new FoamFileData();
+            tool.toolData.width = 6;
+            tool.toolData.height = 1;
+            tool.toolData.roiRows = new[] { new Row { stripCount = 1, rowStrips = new[] { new PixelStrip { offset = 1, length = 2 } } } };
+
+            new SilImage().SilDataToImage(tool, 1.0, 0, 2);
+
+            Assert.Equal(new byte[] { 0, 0xFF, 0xFF, 0, 0, 0 }, tool.toolData.roiImage.Data);
+        }
+
         private static FileInfo WriteLicence(string dir, string serial, DateTime issued, DateTime expires)
         {
             // The key is deliberately not the one the licence code would derive.
