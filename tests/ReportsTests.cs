@@ -106,6 +106,26 @@ namespace AtcTests
         }
 
         [Fact]
+        public void AccessSummaryReport_RunAgainWithFewerRowsKeepsNoRowOfTheFirstRun()
+        {
+            var rows = new List<AccessSummaryData>
+            {
+                new AccessSummaryData { BoxName = "North", EmployeeName = "Ada Lovelace", Accesses = 3 },
+                new AccessSummaryData { BoxName = "South", EmployeeName = "Alan Turing", Accesses = 1 }
+            };
+            var report = new ArAccessSummaryReport(rows, "All", TimeZoneInfo.Utc);
+            report.Run();
+            rows.RemoveAt(1);
+            report.Run();
+            string file = Path.Combine(NewFolder(), "access.xlsx");
+            report.SpreadBuilderExcelWorkBook.Save(file);
+
+            Dictionary<string, string> cells = ReadCells(file);
+            Assert.Equal("North", cells["A5"]);
+            Assert.False(cells.ContainsKey("A6"));
+        }
+
+        [Fact]
         public void EventHistoryReport_ShowsActionTextAndTimeInTheReportZone()
         {
             TimeZoneInfo plusTwo = TimeZoneInfo.CreateCustomTimeZone("Test+2", TimeSpan.FromHours(2), "Test+2", "Test+2");
