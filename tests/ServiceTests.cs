@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net.Mail;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
 using System.Threading;
 using AlriTra.Common;
@@ -41,6 +43,25 @@ namespace AtcTests
         private static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+
+        /// <summary>Answers every call on interface T through one function of the method name and arguments.</summary>
+        private sealed class StandIn<T> : RealProxy
+        {
+            private readonly Func<string, object[], object> mAnswer;
+
+            public StandIn(Func<string, object[], object> answer) : base(typeof(T))
+            {
+                mAnswer = answer;
+            }
+
+            public T Object { get { return (T)GetTransparentProxy(); } }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                return new ReturnMessage(mAnswer(call.MethodName, call.Args), null, 0, call.LogicalCallContext, call);
+            }
         }
 
         [Fact]
@@ -273,6 +294,23 @@ namespace AtcTests
                 Directory.Delete(AtcSystemService.Mediator.GetUpdateFolder(release), true);
                 Directory.Delete(mediator.Preferences.FileServerPath, true);
             }
+        }
+
+        [Fact]
+        public void WebServiceEmployee_SentBackAsFetchedKeepsItsPassword()
+        {
+            // GetEmployee hands the client the stored (encrypted) password; the client sends the
+            // employee back with only the title changed.
+            string stored = Common.Encryption.DesEncrypt("secret1");
+            var employee = new AtcAdminDatabase.Employee { EmployeeId = 7, EmployeeNumber = "E7", LastName = "Smith", UserName = "smith", Password = stored };
+            WcfEmployee saved = null;
+            var dal = new StandIn<AtcAdminDatabase.IReadOnlyDal>((name, args) => name == "IsEmployeeIdActive" ? (object)true : employee).Object;
+            var web = (AtcCommunicationService)FormatterServices.GetUninitializedObject(typeof(AtcCommunicationService));
+            SetField(web, "mServiceProxy", new StandIn<IAdminCommunicationService>((name, args) => { saved = (WcfEmployee)args[0]; return 0; }).Object);
+
+            Assert.True(web.BaseUpdateEmployee(new AtcEmployee(7, "E7", "smith", stored, false, null, "Lead", null, null, "Smith", false, null, null), 1, dal));
+            Assert.Equal("Lead", saved.Title);
+            Assert.Equal(stored, saved.Password);
         }
     }
 }
