@@ -312,5 +312,14 @@ namespace AtcTests
             Assert.Equal("Lead", saved.Title);
             Assert.Equal(stored, saved.Password);
         }
+
+        [Fact]
+        public void ProfileRemove_AFailedRemovalReachesTheCaller()
+        {
+            // No database answers at 127.0.0.1, so nothing is removed and the admin must not be told it was.
+            var mediator = (AtcSystemService.Mediator)FormatterServices.GetUninitializedObject(typeof(AtcSystemService.Mediator));
+            SetField(mediator, "mPreferences", new AtcAdminDatabase.Preferences { DatabaseServer = "127.0.0.1", DatabaseName = "ATC" });
+            Assert.ThrowsAny<Exception>(() => mediator.ProfileRemove(new WcfProfileData { Id = 5, Name = "Old" }, new WcfProfileData { Id = 6, Name = "New" }, 1));
+        }
     }
 }
