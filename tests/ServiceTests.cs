@@ -321,5 +321,35 @@ namespace AtcTests
             SetField(mediator, "mPreferences", new AtcAdminDatabase.Preferences { DatabaseServer = "127.0.0.1", DatabaseName = "ATC" });
             Assert.ThrowsAny<Exception>(() => mediator.ProfileRemove(new WcfProfileData { Id = 5, Name = "Old" }, new WcfProfileData { Id = 6, Name = "New" }, 1));
         }
+
+        [Fact]
+        public void DeviceSystemFiles_ListTheSoundFilesOfEachLanguage()
+        {
+            var mediator = (AtcSystemService.Mediator)FormatterServices.GetUninitializedObject(typeof(AtcSystemService.Mediator));
+            SetField(mediator, "mDeviceConnections", new Dictionary<string, AtcSystemService.AtcSystemService> { { "SN1", null } });
+            var device = (AtcSystemService.AtcSystemService)FormatterServices.GetUninitializedObject(typeof(AtcSystemService.AtcSystemService));
+            SetField(device, "mMySerialNumber", "SN1");
+            var oldMediator = AtcSystemService.AtcSystemService.mMediator;
+            string folder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = NewFolder("wav007_");
+            try
+            {
+                AtcSystemService.AtcSystemService.mMediator = mediator;
+                string wavs = Path.Combine("wavs", Languages.English.ToCultureString());
+                Directory.CreateDirectory(wavs);
+                File.WriteAllBytes(Path.Combine(wavs, SoundFiles.ATCFragmentScanToInitiate + ".wav"), new byte[1]);
+
+                var sound = Assert.Single(device.GetDeviceSystemFileList());
+                Assert.Equal(Languages.English.ToSoundFileType(), sound.Type);
+                Assert.Equal((int)SoundFiles.ATCFragmentScanToInitiate, sound.Index);
+            }
+            finally
+            {
+                AtcSystemService.AtcSystemService.mMediator = oldMediator;
+                string temp = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = folder;
+                Directory.Delete(temp, true);
+            }
+        }
     }
 }
