@@ -351,5 +351,21 @@ namespace AtcTests
                 Directory.Delete(temp, true);
             }
         }
+
+        [Fact]
+        public void PastDueNotifications_TimerRunsAgainAfterAFailedPass()
+        {
+            // The pass fails at once (a mediator with no database); the 90-second timer must still tick on.
+            var type = typeof(EmailSupport).Assembly.GetType("AtcSystemService.Notifications");
+            var notifications = FormatterServices.GetUninitializedObject(type);
+            SetField(notifications, "mCacheLockObject", new object());
+            SetField(notifications, "mMediator", FormatterServices.GetUninitializedObject(typeof(AtcSystemService.Mediator)));
+            using (var timer = new System.Timers.Timer(90000))
+            {
+                SetField(notifications, "mPastDueIssuedToolTimer", timer);
+                type.GetMethod("OnPastDueIssuedToolTimerElapsed", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(notifications, new object[] { null, null });
+                Assert.True(timer.Enabled);
+            }
+        }
     }
 }
