@@ -235,6 +235,58 @@ namespace AtcTests
         }
 
         [Fact]
+        public void ToolSignatureAnalyzer_EmptyPocketWithoutStoredSignaturesIsMissing()
+        {
+            var pocket = TestDal.Pocket();
+            pocket.regions[0].absentSig = null;
+            pocket.regions[0].presentSigs = new Signature[3];
+
+            var states = new ToolSignatureAnalyzer(new TestDal()).ProcessDrawer(new List<ToolPocket> { pocket },
+                new List<CameraROIData> { Seen(TestDal.Backing) }, new List<CameraTagData>(), 1);
+
+            Assert.Equal(DetectedState.StateMissing, states[11].State);
+        }
+
+        [Fact]
+        public void ToolDetector_AnalysesTheLastDrawer()
+        {
+            var mediator = mBox.Running();
+            var errors = new List<ReturnValue>();
+            mediator.MediatorSystemErrorOccurred += (v, d) => { lock (errors) errors.Add(v); };
+            // drawer 14 marked trained without a tool list: once its data is analysed, the missing list is reported
+            mediator.CamerasTrained[13] = mediator.AbsentSignaturesTrained[13] = mediator.PresentSignaturesTrained[13] = true;
+            try
+            {
+                mediator.UploadTagData(0, 14, new List<CameraTagData>());
+                mediator.UploadROIData(0, 14, new List<CameraROIData>());
+            }
+            finally
+            {
+                mediator.CamerasTrained[13] = mediator.AbsentSignaturesTrained[13] = mediator.PresentSignaturesTrained[13] = false;
+            }
+
+            Assert.Contains(ReturnValue.SYSTEM_INITIALIZE_FAILURE, errors);
+        }
+
+        [Fact]
+        public void SendMaintCommand_FailedCommandRestoresTheReturnModeBeforeReportingFailure()
+        {
+            var mediator = mBox.Running();
+            var maintenance = new SendMaintCommand(mediator, "test");
+            var results = new List<ReturnValue>();
+            maintenance.MaintCommandResult += r => { lock (results) results.Add(r.ErrorType); };
+            Func<List<byte>> modes = () => mBox.Pcb.Received.Where(f => f.Command == (ushort)ATC_HardwareCommands.SET_SYSTEM_MODE).Select(f => f.Payload[0]).ToList();
+            int before = modes().Count;
+
+            // a command the cameras are not sent fails like a camera error
+            maintenance.SendCamerasMaintenanceCmd(CameraID.All, new System.Collections.ArrayList { ATC_HardwareCommands.SET_SYSTEM_MODE }, true, SystemMode.Production);
+
+            Assert.True(MiddlewareFixture.WaitFor(() => { lock (results) return results.Count > 0; }, 10000));
+            Assert.Equal(ReturnValue.FAILURE, results.Single());
+            Assert.Equal(new[] { (byte)SystemMode.MaintenanceClosed, (byte)SystemMode.Production }, modes().Skip(before).ToArray());
+        }
+
+        [Fact]
         public void ToolTrainer_StepsThroughSignatureCollectionAndDrawerTrainingStart()
         {
             var mediator = mBox.Running();
