@@ -167,13 +167,18 @@ namespace LockerHW
 
             List<RfidTagReadInfo> scanResult;
             // The lock serializes this method with DiagnosticsScan, so the relay open/read/close
-            // sequences never overlap. The relay is closed only when the read returns, because an
-            // exception from the read skips RelayClose.
+            // sequences never overlap. The relay is closed also when the read throws.
             lock (mScanLockObject)
             {
                 mCharger.RelayOpen();
-                scanResult = mTagReader.ReadTagsWithDetails(milliSecondsToScan);
-                mCharger.RelayClose();
+                try
+                {
+                    scanResult = mTagReader.ReadTagsWithDetails(milliSecondsToScan);
+                }
+                finally
+                {
+                    mCharger.RelayClose();
+                }
             }
 
             // The handler list is copied to a local first, so an unsubscribe on another thread
