@@ -93,6 +93,7 @@ namespace AtcTests
                 { "/reader/region/id", "NA" },
                 { "/reader/antenna/connectedPortList", "1,2" },
             };
+            public bool ReadFails;
 
             public FakeReader()
             {
@@ -118,6 +119,7 @@ namespace AtcTests
                                 string[] parts = line.Split(new[] { ' ' }, 3);
                                 if (parts[0] == "SET") { mParams[parts[1]] = parts.Length > 2 ? parts[2] : ""; writer.WriteLine("OK"); }
                                 else if (parts[0] == "GET") writer.WriteLine(mParams.TryGetValue(parts[1], out string v) ? "OK " + v : "OK fake");
+                                else if (parts[0] == "READ" && ReadFails) writer.WriteLine("ERR antenna fault");
                                 else if (parts[0] == "READ") { writer.WriteLine("E2000017221101441890AAAA 12 -48"); writer.WriteLine("E2000017221101441890BBBB 3 -61"); writer.WriteLine("END"); }
                                 else writer.WriteLine("ERR unknown command");
                             }
@@ -191,6 +193,28 @@ namespace AtcTests
                 locker.Initialize();
 
                 Assert.Equal(ReturnValue.NotInitialized + " " + Common.Resources.GUIStrings.ChargerHardwareFailedToInitialize, Wait(init));
+            }
+        }
+
+        [Fact]
+        public void Locker_ReadThatFails_StillClosesTheRelay()
+        {
+            using (FakeCharger charger = new FakeCharger(0x12A))
+            using (FakeReader reader = new FakeReader { ReadFails = true })
+            using (LockerMediator locker = CreateLocker(charger, reader))
+            {
+                var init = new TaskCompletionSource<ReturnValue>();
+                locker.Initialized += (result, description) => init.TrySetResult(result);
+                locker.Initialize();
+                Assert.Equal(ReturnValue.Ok, Wait(init));
+
+                Assert.Throws<ThingMagic.ReaderException>(() => locker.RfidScan(100));
+                Assert.Throws<ThingMagic.ReaderException>(() => locker.DiagnosticsScan(100));
+                lock (charger.Received)
+                {
+                    // version query, then relay on and off around each failed read
+                    Assert.Equal(new[] { "1:", "4:1", "4:0", "4:1", "4:0" }, charger.Received);
+                }
             }
         }
 
