@@ -233,6 +233,22 @@ namespace AtcTests
             Assert.Equal(Common.Resources.GUIStrings.LicensesNotFound, vm.UserInstructions);
         }
 
+        [Fact]
+        public async Task FaceLogin_ClosingTheWindow_ReportsCancelledOnlyWhenNoResultCameFirst()
+        {
+            var results = new List<BiometricsResult>();
+            new FaceRecognitionLoginVM("none.face", results.Add).EmergencyCancel();
+            Assert.Equal(BiometricsResult.Cancelled, Assert.Single(results));
+
+            // A missing template is reported at once; that result closes the window, as BiometricWindows does.
+            results.Clear();
+            FaceRecognitionLoginVM vm = null;
+            bool closed = false;
+            vm = new FaceRecognitionLoginVM("none.face", r => { if (!closed) { closed = true; vm.EmergencyCancel(); } results.Add(r); });
+            await vm.TakePictures();
+            Assert.Equal(BiometricsResult.NoReferenceSubject, Assert.Single(results));
+        }
+
         /// <summary>
         /// Login windows that answer at once: the face window as FaceRecognitionLoginVM does on a match.
         /// </summary>
