@@ -85,7 +85,7 @@ namespace ElnoNia
                         // mColumnIndex counts text boxes in Controls order and is reset after each
                         // row. The lookup turns that count into the visual column.
                         int columnIndex = mOrderLookup[mColumnIndex];
-                        int currentColWidth = SpreadBuilderExcelWorkBook.Sheets[0].Columns((short)columnIndex).Width;
+                        int currentColWidth = SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)columnIndex).Width;
                         // The measured pixel width is scaled by 14.4, so a 100-pixel string asks
                         // for width 1440. The result is capped at MAX_EXCEL_COL_WIDTH.
                         int stringWidth = (int)(g.MeasureString(currentTextBox.Text, currentTextBox.Font).Width * 14.4);

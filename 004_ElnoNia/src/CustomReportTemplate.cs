@@ -140,7 +140,7 @@ namespace ElnoNia
                         int colIndex = mOrderLookup[mColumnIndex];
 
                         // get width and set column width
-                        int width = SpreadBuilderExcelWorkBook.Sheets[0].Columns((short)colIndex).Width;
+                        int width = SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)colIndex).Width;
                         TextBox textCtrl = (TextBox)ctrl;
                         // The measured text width is capped at MAX_EXCEL_COL_WIDTH. A column only
                         // ever widens, to the widest text seen so far in it.
@@ -150,9 +150,9 @@ namespace ElnoNia
                             newWidth = ReportConstants.MAX_EXCEL_COL_WIDTH;
                         }
                         width = width > newWidth ? width : newWidth;
-                        SpreadBuilderExcelWorkBook.Sheets[0].Columns((short)colIndex).Width = width;
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)colIndex).Width = width;
 
-                        SpreadBuilderExcelWorkBook.Sheets[0].Cell(mRowIndex, colIndex).SetValue(textCtrl.Text);
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, colIndex).SetValue(textCtrl.Text);
                         mColumnIndex++;
                     }
                 }
@@ -206,8 +206,8 @@ namespace ElnoNia
 
                 // Row 0, column 0 gets a title style. If a header control is written there, the
                 // control's own font settings replace it.
-                SpreadBuilderExcelWorkBook.Sheets[0].Cell(mRowIndex, 0).FontBold = true;
-                SpreadBuilderExcelWorkBook.Sheets[0].Cell(mRowIndex, 0).FontSize = 14d;
+                SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, 0).FontBold = true;
+                SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, 0).FontSize = 14d;
 
                 List<ARControl> reportHeaderCtrls = new List<ARControl>();
                 List<ARControl> pageHeaderCtrls = new List<ARControl>();
@@ -320,22 +320,22 @@ namespace ElnoNia
                             foreach (Label label in labels)
                             {
                                 int colIndex = mColumnIndex;
-                                int width = SpreadBuilderExcelWorkBook.Sheets[0].Columns((short)colIndex).Width;
+                                int width = SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)colIndex).Width;
                                 string ctrlText = label.Text;
                                 int newWidth = 0;
 
-                                SpreadBuilderExcelWorkBook.Sheets[0].Cell(mRowIndex, colIndex).FontBold = true;
-                                SpreadBuilderExcelWorkBook.Sheets[0].Cell(mRowIndex, colIndex).FontSize = 12d;
+                                SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, colIndex).FontBold = true;
+                                SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, colIndex).FontSize = 12d;
 
                                 // The width is measured in the cell's font at 12pt bold, matching
                                 // the style set just above, so the heading fits.
-                                System.Drawing.Font textFont = new System.Drawing.Font(SpreadBuilderExcelWorkBook.Sheets[0].Cell(mRowIndex, colIndex).FontName, 12f, FontStyle.Bold);
+                                System.Drawing.Font textFont = new System.Drawing.Font(SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, colIndex).FontName, 12f, FontStyle.Bold);
                                 newWidth = (int)(g.MeasureString(ctrlText, textFont).Width * 14.4);
 
                                 width = width > newWidth ? width : newWidth;
-                                SpreadBuilderExcelWorkBook.Sheets[0].Columns((short)colIndex).Width = width;
+                                SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)colIndex).Width = width;
 
-                                SpreadBuilderExcelWorkBook.Sheets[0].Cell(mRowIndex, colIndex).SetValue(ctrlText);
+                                SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, colIndex).SetValue(ctrlText);
                                 mColumnIndex++;
                             }
                         }
