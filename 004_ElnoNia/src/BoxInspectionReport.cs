@@ -98,14 +98,14 @@ namespace ElnoNia
                     {
                         // Must walk detail.Controls in the same order OnReportStart used to build
                         // mOrderLookup, because mColumnIndex indexes that array.
-                        var x = mOrderLookup[mColumnIndex];
-                        var width = SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)x).Width;
+                        var columnIndex = mOrderLookup[mColumnIndex];
+                        var width = SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)columnIndex).Width;
 
-                        var text = (TextBox)control;
+                        var textBox = (TextBox)control;
                         // Scales the measured pixel width by 14.4 to get a SpreadBuilder column
                         // width, then caps it at MAX_EXCEL_COL_WIDTH so a long value cannot make a
                         // column grow without limit.
-                        var newWidth = (int)(g.MeasureString(text.Text, text.Font).Width * 14.4);
+                        var newWidth = (int)(g.MeasureString(textBox.Text, textBox.Font).Width * 14.4);
                         if (newWidth > ReportConstants.MAX_EXCEL_COL_WIDTH)
                         {
                             newWidth = ReportConstants.MAX_EXCEL_COL_WIDTH;
@@ -113,9 +113,9 @@ namespace ElnoNia
                         // Columns only ever widen: each row keeps the larger of the current width
                         // and the width its own text needs.
                         width = width > newWidth ? width : newWidth;
-                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)x).Width = width;
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)columnIndex).Width = width;
 
-                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, x).SetValue(text.Text);
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, columnIndex).SetValue(textBox.Text);
                         mColumnIndex++;
                     }
                 }
@@ -210,20 +210,20 @@ namespace ElnoNia
                 {
                     if (control is TextBox)
                     {
-                        var x = mOrderLookup[mColumnIndex];
-                        var width = SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)x).Width;
+                        var columnIndex = mOrderLookup[mColumnIndex];
+                        var width = SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)columnIndex).Width;
 
-                        var text = (TextBox)control;
-                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, x).FontBold = true;
-                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, x).FontSize = 12;
+                        var textBox = (TextBox)control;
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, columnIndex).FontBold = true;
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, columnIndex).FontSize = 12;
                         // Measures with a bold 12pt copy of the cell font, so the width matches
                         // how the header is drawn in the sheet, not the report font.
-                        var font = new Font(SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, x).FontName, 12f, FontStyle.Bold);
-                        var newWidth = (int)(g.MeasureString(text.Text, font).Width * 14.4);
+                        var font = new Font(SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, columnIndex).FontName, 12f, FontStyle.Bold);
+                        var newWidth = (int)(g.MeasureString(textBox.Text, font).Width * 14.4);
 
                         width = width > newWidth ? width : newWidth;
-                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)x).Width = width;
-                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, x).SetValue(text.Text);
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Columns((short)columnIndex).Width = width;
+                        SpreadBuilderExcelWorkBook.Sheets[SHEET_INDEX].Cell(mRowIndex, columnIndex).SetValue(textBox.Text);
                         mColumnIndex++;
                     }
                 }

@@ -138,15 +138,15 @@ namespace ElnoNia
                             queryFileStream.Seek(0, SeekOrigin.Begin);
                             // The template builds its own workbook only when the attachment is
                             // Excel.
-                            CustomReportTemplate report1 = new CustomReportTemplate(reportFileStream, queryFileStream, mConnectionString, report.AttachmentType == ReportAttachmentType.Excel);
+                            CustomReportTemplate customReport = new CustomReportTemplate(reportFileStream, queryFileStream, mConnectionString, report.AttachmentType == ReportAttachmentType.Excel);
                             // The printer name is set to empty before running, so no printer is
                             // selected for the document.
-                            report1.Document.Printer.PrinterName = "";
-                            report1.Run();
+                            customReport.Document.Printer.PrinterName = "";
+                            customReport.Run();
                             
-                            excelBook = report1.SpreadBuilderExcelWorkBook;
+                            excelBook = customReport.SpreadBuilderExcelWorkBook;
 
-                            return report1;
+                            return customReport;
                         }
                     }                    
                 }
