@@ -108,7 +108,7 @@ namespace ObmeNia
 			exporttypecomboBox.Size = new System.Drawing.Size(121, 21);
 			exporttypecomboBox.TabIndex = 1;
 			exporttypecomboBox.Text = "---Select Export Type---";
-			exporttypecomboBox.SelectedIndexChanged += new System.EventHandler(ComboBox1SelectedIndexChanged);
+			exporttypecomboBox.SelectedIndexChanged += new System.EventHandler(ExporttypecomboBoxSelectedIndexChanged);
 			// 
 			// exportTypelabel
 			// 

@@ -90,7 +90,7 @@ namespace ObmeNia
             Close();
         }
 
-        private void ComboBox1SelectedIndexChanged(object sender, EventArgs e)
+        private void ExporttypecomboBoxSelectedIndexChanged(object sender, EventArgs e)
         {
             // Each change of type builds a new exporter, so options edited in the grid for the
             // previous type are discarded.

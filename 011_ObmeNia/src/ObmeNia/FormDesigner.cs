@@ -326,18 +326,18 @@ namespace ObmeNia
                         //setting textboxes, richtextboxes, and report fields to shrink and hide when the field hides
                         if (report.Sections[i].Controls[j] is GrapeCity.ActiveReports.SectionReportModel.TextBox)
                         {
-                            GrapeCity.ActiveReports.SectionReportModel.TextBox TextBox1 = (GrapeCity.ActiveReports.SectionReportModel.TextBox)report.Sections[i].Controls[j];
-                            TextBox1.CanShrink = true;
+                            GrapeCity.ActiveReports.SectionReportModel.TextBox textBox = (GrapeCity.ActiveReports.SectionReportModel.TextBox)report.Sections[i].Controls[j];
+                            textBox.CanShrink = true;
                         }
                         if (report.Sections[i].Controls[j] is GrapeCity.ActiveReports.SectionReportModel.RichTextBox)
                         {
-                            GrapeCity.ActiveReports.SectionReportModel.RichTextBox RichTextBox1 = (GrapeCity.ActiveReports.SectionReportModel.RichTextBox)report.Sections[i].Controls[j];
-                            RichTextBox1.CanShrink = true;
+                            GrapeCity.ActiveReports.SectionReportModel.RichTextBox richTextBox = (GrapeCity.ActiveReports.SectionReportModel.RichTextBox)report.Sections[i].Controls[j];
+                            richTextBox.CanShrink = true;
                         }
                         if (report.Sections[i].Controls[j] is GrapeCity.ActiveReports.SectionReportModel.ReportInfo)
                         {
-                            GrapeCity.ActiveReports.SectionReportModel.ReportInfo ReportInfo1 = (GrapeCity.ActiveReports.SectionReportModel.ReportInfo)report.Sections[i].Controls[j];
-                            ReportInfo1.CanShrink = true;
+                            GrapeCity.ActiveReports.SectionReportModel.ReportInfo reportInfo = (GrapeCity.ActiveReports.SectionReportModel.ReportInfo)report.Sections[i].Controls[j];
+                            reportInfo.CanShrink = true;
                         }
                     }
                 }
