@@ -23,9 +23,8 @@ namespace ObmeNia
         public ExportProperties(SectionDocument document)
         {
             InitializeComponent();
-            mDocument = new SectionDocument();
             mDocument = document;
-            }
+        }
 
         private void BrowsebuttonClick(object sender, EventArgs e)
         {
