@@ -458,10 +458,10 @@ namespace ServiceConfig
                     var sqlCommands = reader.ReadToEnd().Split(new[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
                     try
                     {
-                        foreach (var commmandString in sqlCommands)
+                        foreach (var commandString in sqlCommands)
                         {
                             conn.Open();
-                            var cmd = new SqlCommand(commmandString, conn);
+                            var cmd = new SqlCommand(commandString, conn);
                             cmd.ExecuteReader();
                             conn.Close();
                         }
