@@ -75,7 +75,7 @@ namespace ElnoNia
             }
 
             Visibility = Visibility.Hidden;
-            DisposeTest();
+            DisposeReport();
         }
 
         #endregion
@@ -195,7 +195,7 @@ namespace ElnoNia
 
 
         //Tool Inventory Report Creating
-        public SectionDocument CreateToolInventoryReport(bool exportToExel)
+        public SectionDocument CreateToolInventoryReport(bool exportToExcel)
         {
             var report = new ArToolInventoryReport(mInventoryInSystemDisplay
                 .Where( t => ((t.Device.Name == ReportBoxNameFilter || ReportBoxNameFilter == null) &&
@@ -218,7 +218,7 @@ namespace ElnoNia
                 })
                 .ToList(), mFilteredBy, TimeZoneInfo.Local);
 
-            // mReport is set before Run so DisposeTest can release the report and its document
+            // mReport is set before Run so DisposeReport can release the report and its document
             // even if Run throws.
             mReport = report;
             report.Run();
@@ -229,7 +229,7 @@ namespace ElnoNia
         }
 
         //Tool Usage Report Creating
-        public SectionDocument CreateToolUsageReport(bool exportToExel)
+        public SectionDocument CreateToolUsageReport(bool exportToExcel)
         {
             var report = new ArToolUsageReport(GetToolUsageData("Asc"),mFilteredBy, TimeZoneInfo.Local);
 
@@ -245,7 +245,7 @@ namespace ElnoNia
         }
 
         //Tools Issued Report Creating
-        public SectionDocument CreateToolsIssuedReport(bool exportToExel)
+        public SectionDocument CreateToolsIssuedReport(bool exportToExcel)
         {
             // The box filter arrives as a display name and is turned into a serial number; First
             // throws InvalidOperationException if no device has that name, and that is caught and
@@ -293,7 +293,7 @@ namespace ElnoNia
         }
 
         //Access Summary Report Creating
-        public SectionDocument CreateAccessSummaryReport(bool exportToExel)
+        public SectionDocument CreateAccessSummaryReport(bool exportToExcel)
         {
             var boxFilter = ReportBoxNameFilter == null ? ReportBoxNameFilter : 
                 mDevicesInSystemDisplay.First(d => d.Name == ReportBoxNameFilter).SerialNumber;
@@ -342,7 +342,7 @@ namespace ElnoNia
         }
 
         //Tool Status Report Creating
-        public SectionDocument CreateToolStatusReport(bool exportToExel)
+        public SectionDocument CreateToolStatusReport(bool exportToExcel)
         {
             // A status id that matches no status type gives null and the report then lists every
             // status; Statuses.Any compares with ==, so it also relies on shared instances.
@@ -404,7 +404,7 @@ namespace ElnoNia
         }
 
         //Box Inspection Report Creating
-        public SectionDocument CreateBoxInspectionReport(bool exportToExel)
+        public SectionDocument CreateBoxInspectionReport(bool exportToExcel)
         {
             var report = new BoxInspectionReport(mDevicesInSystemDisplay
                 .Where(d =>  d.DeviceInspectionDueDate != null && d.DeviceInspectionDueDate <= ReportEndDate && d.Deactivated == false && d.ViewableToCurrentEmployee)
@@ -427,7 +427,7 @@ namespace ElnoNia
         }
 
         //Calibration Status Report Creating
-        public SectionDocument CreateCalibrationStatusReport(bool exportToExel)
+        public SectionDocument CreateCalibrationStatusReport(bool exportToExcel)
         {
             var boxFilter = ReportBoxNameFilter == null ? ReportBoxNameFilter : 
                 mDevicesInSystemDisplay.First(d => d.Name == ReportBoxNameFilter).SerialNumber;
@@ -467,7 +467,7 @@ namespace ElnoNia
         }
 
         //Inspection Status Report Creating
-        public SectionDocument CreateInspectionStatusReport(bool exportToExel)
+        public SectionDocument CreateInspectionStatusReport(bool exportToExcel)
         {
             var boxFilter = ReportBoxNameFilter == null ? ReportBoxNameFilter : mDevicesInSystemDisplay.First(d => d.Name == ReportBoxNameFilter).SerialNumber;
             var report = new ArInspectionStatusReport(mInventoryInSystemDisplay
@@ -504,7 +504,7 @@ namespace ElnoNia
         }
 
         //Event History Report Creating
-        public SectionDocument CreateEventHistoryReport(bool exportToExel)
+        public SectionDocument CreateEventHistoryReport(bool exportToExcel)
         {
             var boxFilter = ReportBoxNameFilter == null ? ReportBoxNameFilter :
                 mDevicesInSystemDisplay.First( d => d.Name == ReportBoxNameFilter).SerialNumber;
@@ -549,7 +549,7 @@ namespace ElnoNia
         }
 
         //Device Access Report Creating
-        public SectionDocument CreateDeviceAccessReport(bool exportToExel)
+        public SectionDocument CreateDeviceAccessReport(bool exportToExcel)
         {
             var boxFilter = ReportBoxNameFilter == null ? ReportBoxNameFilter : 
                 mDevicesInSystemDisplay.First(d => d.Name == ReportBoxNameFilter).SerialNumber;
@@ -761,7 +761,7 @@ namespace ElnoNia
         #endregion
 
         #region Misc Report Functions
-        private void DisposeTest()
+        private void DisposeReport()
         {
             if (mReport != null)
             {
@@ -796,7 +796,7 @@ namespace ElnoNia
             // report; the viewer, host and collections passed to the constructor stay alive across
             // loads.
             e.Cancel = true;
-            DisposeTest();
+            DisposeReport();
         }
         public bool LoadCustomReport(Stream reportStream, Stream queryStream, string connectionString)
         {
