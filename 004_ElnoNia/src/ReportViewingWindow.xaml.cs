@@ -309,8 +309,8 @@ namespace ElnoNia
                 .OrderBy(e => e.Device.Name)
                 .ThenBy(e => e.Employee.Name)
                 .ToList();
-            // Only the first login for each pair accepted by MyEventLogComparer is kept; Contains
-            // with a comparer makes this quadratic in the number of logins.
+            // Only the first box unlock for each pair accepted by MyEventLogComparer is kept; Contains
+            // with a comparer makes this quadratic in the number of unlocks.
             var customList = new List<EventDisplay>();
             foreach (var event1 in eventsRedux)
             {
