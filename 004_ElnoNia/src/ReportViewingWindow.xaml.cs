@@ -312,11 +312,11 @@ namespace ElnoNia
             // Only the first box unlock for each pair accepted by MyEventLogComparer is kept; Contains
             // with a comparer makes this quadratic in the number of unlocks.
             var customList = new List<EventDisplay>();
-            foreach (var event1 in eventsRedux)
+            foreach (var unlockEvent in eventsRedux)
             {
-                if ((event1.Device != null) && (event1.Employee != null) 
-                    && (!customList.Contains(event1, new ArAccessSummaryReport.MyEventLogComparer())))
-                    customList.Add(event1);
+                if ((unlockEvent.Device != null) && (unlockEvent.Employee != null) 
+                    && (!customList.Contains(unlockEvent, new ArAccessSummaryReport.MyEventLogComparer())))
+                    customList.Add(unlockEvent);
             }
             var accessSummary = new List<AccessSummaryData>();
             foreach (var eventLog in customList)
