@@ -776,12 +776,12 @@ namespace ElnoNia
             // Removal happens inside the foreach over ReportGrid.Children, so removing an element
             // while iterating changes the collection being enumerated; the ErrorMessage TextBlock
             // is excluded by name so it stays available for later load failures.
-            foreach (var UIElement in ReportGrid.Children)
+            foreach (var child in ReportGrid.Children)
             {
-                if (UIElement.GetType() == typeof (TextBlock) && ((TextBlock) UIElement).Name != "ErrorMessage")
+                if (child.GetType() == typeof (TextBlock) && ((TextBlock) child).Name != "ErrorMessage")
                 {
 
-                    ReportGrid.Children.Remove(UIElement as UIElement);
+                    ReportGrid.Children.Remove(child as UIElement);
                 }
             }
         }
