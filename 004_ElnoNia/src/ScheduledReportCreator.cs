@@ -228,14 +228,14 @@ namespace ElnoNia
                     }
                     case DranoRio.ReportTypes.AccessSummary:
                     {
-                        ArAccessSummaryReport AccessSummaryReport = new ArAccessSummaryReport(data.AccessSummaryData, filterString, reportTimeZone, generateExcelSheet)
+                        ArAccessSummaryReport accessSummaryReport = new ArAccessSummaryReport(data.AccessSummaryData, filterString, reportTimeZone, generateExcelSheet)
                         {
                             StartDate = data.StartTime,
                             EndDate = data.ScheduledTime
                         };
-                        AccessSummaryReport.Run();
-                        excelBook = AccessSummaryReport.SpreadBuilderExcelWorkBook;
-                        return AccessSummaryReport;
+                        accessSummaryReport.Run();
+                        excelBook = accessSummaryReport.SpreadBuilderExcelWorkBook;
+                        return accessSummaryReport;
                     }
                     case DranoRio.ReportTypes.ToolStatus:
                     {
@@ -281,14 +281,14 @@ namespace ElnoNia
                     }
                     case DranoRio.ReportTypes.EventHistory:
                     {
-                        EventHistoryReport EventHistoryReport = new EventHistoryReport(data.EventHistoryData, filterString, reportTimeZone, generateExcelSheet)
+                        EventHistoryReport eventHistoryReport = new EventHistoryReport(data.EventHistoryData, filterString, reportTimeZone, generateExcelSheet)
                         {
                             StartDate = data.StartTime,
                             EndDate = data.ScheduledTime
                         };
-                        EventHistoryReport.Run();
-                        excelBook = EventHistoryReport.SpreadBuilderExcelWorkBook;
-                        return EventHistoryReport;
+                        eventHistoryReport.Run();
+                        excelBook = eventHistoryReport.SpreadBuilderExcelWorkBook;
+                        return eventHistoryReport;
                     }
                     case DranoRio.ReportTypes.DeviceAccess:
                     {
