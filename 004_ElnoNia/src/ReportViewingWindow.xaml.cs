@@ -34,7 +34,7 @@ namespace ElnoNia
         public SectionReport mReport;
         public Viewer mViewer = new Viewer();
         private ReportTypes mReportType;
-        private bool mFirstTime;
+        private bool mHostCreated;
         private string mFilteredBy;
         public event EventHandler DoneCreatingReport;
         public event EventHandler ReportViewingWindowClosing;
@@ -845,9 +845,9 @@ namespace ElnoNia
         private void InitializeHost()
         {
             //if the host hasn't been created then create the host and start up the viewer
-            if (!mFirstTime)
+            if (!mHostCreated)
             {
-                mFirstTime = true;
+                mHostCreated = true;
 
                 //LOAD THE VIEWER STUFF
                 var exportButton = new ExportToolStripButton(mViewer, this);
