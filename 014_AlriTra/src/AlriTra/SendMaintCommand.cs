@@ -171,7 +171,7 @@ namespace AlriTra {
             }
         }
 
-        private void OnEnterIdleState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> i1, MaintStates i2, MaintStates i3) {
+        private void OnEnterIdleState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> sm, MaintStates prevState, MaintStates currentState) {
             // Unhooking first stops further responses from changing the counters while the result
             // is raised.
             ExitStateMachine();
@@ -194,7 +194,7 @@ namespace AlriTra {
             mTimer.Dispose();
         }
 
-        private void OnEnterSettingManualModeState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> i1, MaintStates i2, MaintStates i3) {
+        private void OnEnterSettingManualModeState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> sm, MaintStates prevState, MaintStates currentState) {
             SystemMode systemMode;
             if (mLocked)
                 systemMode = SystemMode.MaintenanceClosed;
@@ -203,7 +203,7 @@ namespace AlriTra {
             mMediator.SetSystemMode(systemMode);
         }
 
-        private void OnEnterSendingCommandState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> i1, MaintStates i2, MaintStates i3) {
+        private void OnEnterSendingCommandState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> sm, MaintStates prevState, MaintStates currentState) {
             // mParms[0] is the command; the remaining entries must have the types cast below for
             // that command, or the cast throws.
             var cmd = (ATC_HardwareCommands)mParms[0];
@@ -231,9 +231,9 @@ namespace AlriTra {
             }
         }
 
-        private void OnEnterSettingProductionModeState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> i1, MaintStates i2, MaintStates i3) {
+        private void OnEnterSettingProductionModeState(StateMachine<MaintStates, MaintEvents, SendMaintCommand> sm, MaintStates prevState, MaintStates currentState) {
             // Guards against setting the return mode again if the state is re-entered from itself.
-            if(i2 != MaintStates.SettingProductionMode)
+            if(prevState != MaintStates.SettingProductionMode)
                 mMediator.SetSystemMode(mReturnMode);
         }
     }
