@@ -116,7 +116,7 @@ namespace AlriTra.Common
 							blue = (byte)((data[startGreen] + data[startBlue]) / 2);
 							red = (byte)((data[startRed + 1] + data[startRed - 1]) / 2);
 						}
-						*pBuff++ = (int)((red << 16) + (green << 8) + blue);
+						*pBuff++ = (red << 16) + (green << 8) + blue;
 						startGreen++; startRed++; startBlue++;
 					}
 				}
@@ -158,7 +158,7 @@ namespace AlriTra.Common
 		{
 			// Little-endian 16-bit offset, converted to signed: 0xFFFE = 65534 becomes 65534 -
 			// 65536 = -2.
-			int offsetY = (int)(data[0] + (data[1] << 8));
+			int offsetY = data[0] + (data[1] << 8);
 			if (offsetY > Int16.MaxValue)
 				offsetY = offsetY - (UInt16.MaxValue + 1);
 
