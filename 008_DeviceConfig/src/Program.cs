@@ -30,7 +30,7 @@ namespace DeviceConfig
                 throw new ArgumentNullException("At least one input argument is required.");
             }
 
-            int given;
+            int configMode;
             StringBuilder receivedArgs = new StringBuilder();
             foreach (string arg in args)
             {
@@ -40,7 +40,7 @@ namespace DeviceConfig
 
             // The mode must be the numeric value of a defined DeviceOSConfigModes member. A member
             // name such as "RegistryChange" fails int.TryParse and is rejected.
-            if (!int.TryParse(args[0], out given) || !Enum.IsDefined(typeof(DeviceOSConfigModes), given))
+            if (!int.TryParse(args[0], out configMode) || !Enum.IsDefined(typeof(DeviceOSConfigModes), configMode))
             {
                 Write(Log.Type.Error, "Invalid config mode detected: {0}", args[0]);
                 throw new ArgumentException("Invalid config mode requested");
@@ -48,7 +48,7 @@ namespace DeviceConfig
 
             try
             {
-                switch ((DeviceOSConfigModes)given)
+                switch ((DeviceOSConfigModes)configMode)
                 {
                     case DeviceOSConfigModes.RegistryChange:
 
