@@ -211,9 +211,7 @@ namespace DeviceConfig
                         {
                             if (string.IsNullOrWhiteSpace(val)) { Write(Log.Type.Warning, "Empty argument found"); continue; }
                             byte thebyte;
-                            bool parseResult = byte.TryParse(val, out thebyte);
-
-                            if (parseResult) { byteList.Add(thebyte); }
+                            if (byte.TryParse(val, out thebyte)) { byteList.Add(thebyte); }
                             else { throw new ArgumentException("Value must be valid byte format"); }
                         }
 
@@ -281,8 +279,7 @@ namespace DeviceConfig
 
         public static void Write(object arg)
         {
-            Log.Type type = Log.Type.Information;
-            Write(type, arg);
+            Write(Log.Type.Information, arg);
         }
 
         public static void Write(Exception e)
@@ -297,8 +294,7 @@ namespace DeviceConfig
 
         public static void Write(string format, params object[] args)
         {
-            Log.Type type = Log.Type.Information;
-            Write(type, format, args);
+            Write(Log.Type.Information, format, args);
         }
 
         public static void Write(Log.Type logType, string format, params object[] args)
@@ -310,8 +306,7 @@ namespace DeviceConfig
 
         public static void Write(string message)
         {
-            Log.Type type = Log.Type.Information;
-            Write(type, message);
+            Write(Log.Type.Information, message);
         }
 
         /// <summary>
