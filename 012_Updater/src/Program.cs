@@ -134,8 +134,7 @@ namespace Updater
                     case mAdminExeFilename:
                         Log.Write("Restarting the admin");
                         // Simply run the admin directly because this will be run under the current user credentials
-                        string exePath = "." + '\\' + mAdminExeFilename;
-                        var adminProcess = System.Diagnostics.Process.Start(exePath);
+                        var adminProcess = System.Diagnostics.Process.Start("." + '\\' + mAdminExeFilename);
                         break;
                     // Request to restart the service
                     case mServiceExeFilename:
