@@ -569,7 +569,7 @@ namespace AlriTra
             // Score is 0..100: 100 minus the larger leftover share. Example: 0.08 of A's weight
             // and 0.15 of B's left unmatched gives (1 - 0.15) * 100 = 85. The int cast truncates,
             // so 84.9 becomes 84.
-            return (int)(Math.Max(0, 1 - Math.Max(totalA, totalB)) * 100);
+            return (int)(Math.Max(0, 1 - Math.Max(totalA, totalB)) * MAX_SCORE);
         }
     }
 
