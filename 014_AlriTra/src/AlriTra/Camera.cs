@@ -13,7 +13,7 @@ namespace AlriTra
     public class Camera : IColleague, IDisposable
     {
         // Member Variables
-        private readonly IMediator mEdiator;
+        private readonly IMediator mMediator;
         private readonly CameraNode mConfig;                // Stores system configuration
         public int Instance;                                // ID of camera in system configuration
         private AsyncSocketServer mMySocket;                // Socket to communicate with camera
@@ -32,13 +32,13 @@ namespace AlriTra
         // Constructor
         public Camera(IMediator data, int camNumber)
         {
-            mEdiator = data;
+            mMediator = data;
             Instance = camNumber;
-            mConfig = mEdiator.Configuration.Cameras[camNumber];
+            mConfig = mMediator.Configuration.Cameras[camNumber];
             Log.Write("Creating camera{0}.", Instance);
-            mDiagnosticMonitor = new Diagnostics(("Camera" + camNumber), mEdiator);
+            mDiagnosticMonitor = new Diagnostics(("Camera" + camNumber), mMediator);
 
-            mEdiator.MediatorTellCamsToBoot += OnMediatorBootExecuteRequest;
+            mMediator.MediatorTellCamsToBoot += OnMediatorBootExecuteRequest;
         }
 
         // Constructor for cameras in default state
@@ -50,20 +50,20 @@ namespace AlriTra
                 return;
             }
             else
-                mEdiator = data;
+                mMediator = data;
 
             Log.Write("Creating default camera.");
             Instance = DEFAULT_INSTANCE; // "special instance" for default camera
-            mDiagnosticMonitor = new Diagnostics(("Camera" + DEFAULT_INSTANCE), mEdiator);
+            mDiagnosticMonitor = new Diagnostics(("Camera" + DEFAULT_INSTANCE), mMediator);
 
             mConfig = new CameraNode();
             mConfig.Name = "defaultCamera";
             // the default camera's address is a setting of the configuration
-            mConfig.SocketConfig.IPAddress = mEdiator.Configuration.DefaultCamera.SocketConfig.IPAddress;
-            mConfig.SocketConfig.SubnetMask = mEdiator.Configuration.DefaultCamera.SocketConfig.SubnetMask;
-            mConfig.SocketConfig.Port = mEdiator.Configuration.DefaultCamera.SocketConfig.Port;
+            mConfig.SocketConfig.IPAddress = mMediator.Configuration.DefaultCamera.SocketConfig.IPAddress;
+            mConfig.SocketConfig.SubnetMask = mMediator.Configuration.DefaultCamera.SocketConfig.SubnetMask;
+            mConfig.SocketConfig.Port = mMediator.Configuration.DefaultCamera.SocketConfig.Port;
 
-            mEdiator.MediatorTellCamsToBoot += new MediatorCameraBootDelegate(OnMediatorBootExecuteRequest);
+            mMediator.MediatorTellCamsToBoot += new MediatorCameraBootDelegate(OnMediatorBootExecuteRequest);
         }
 
         // Method Definitions
@@ -107,11 +107,11 @@ namespace AlriTra
             switch (result)
             {
                 case BootloaderTaskCompleteCode.FileNotFound:
-                    message = string.Format(("{0}{1}: {2}, {3}: {4}"), GUIStrings.Camera, (Instance + 1), GUIStrings.BootloaderFailed, GUIStrings.FileNotFoundError, ("DSP.s28." + mEdiator.Firmware.CameraVersion));
+                    message = string.Format(("{0}{1}: {2}, {3}: {4}"), GUIStrings.Camera, (Instance + 1), GUIStrings.BootloaderFailed, GUIStrings.FileNotFoundError, ("DSP.s28." + mMediator.Firmware.CameraVersion));
                     queryStatus = false;
                     break;
                 case BootloaderTaskCompleteCode.ImageCorrupted:
-                    message = string.Format(("{0}{1}: {2}, {3}: {4}"), GUIStrings.Camera, (Instance + 1), GUIStrings.BootloaderFailed, GUIStrings.FileCorruptedError, ("DSP.s28."+ mEdiator.Firmware.CameraVersion));
+                    message = string.Format(("{0}{1}: {2}, {3}: {4}"), GUIStrings.Camera, (Instance + 1), GUIStrings.BootloaderFailed, GUIStrings.FileCorruptedError, ("DSP.s28."+ mMediator.Firmware.CameraVersion));
                     queryStatus = false;
                     break;
                 case BootloaderTaskCompleteCode.VerifyFailed:
@@ -138,7 +138,7 @@ namespace AlriTra
             }
             else
             {
-                mEdiator.CameraReadyForBoot(Instance,  new Error(ReturnValue.Fault, message));
+                mMediator.CameraReadyForBoot(Instance,  new Error(ReturnValue.Fault, message));
             }
         }
 
@@ -150,24 +150,24 @@ namespace AlriTra
 
                 if (Instance != DEFAULT_INSTANCE)
                 {
-                    mEdiator.MediatorROITransaction += OnMediatorRoiTransaction;
-                    mEdiator.MediatorToolROIAvailable += OnMediatorToolRoiAvailable;
-                    mEdiator.MediatorReinitializeSystemRequest += new EventHandler(OnMediatorReinitializeSystemRequest);
-                    mEdiator.MediatorSendingAuditImageOptions += onMediatorSendingAuditImageOptions;
-                    mEdiator.MediatorSendingOperationalOptions += OnMediatorSendingOperationalOptions;
-                    mEdiator.MediatorCutInsAvailable += OnMediatorCutInsAvailable;
-                    mEdiator.MediatorSendDewarpData += OnMediatorDewarpDataAvailable;
-                    mEdiator.MediatorSendCanvasOffsetsRequest += OnMediatorSetCanvasOffsetsRequest;
-                    mEdiator.MediatorSetDrawerCalDataRequest += OnMediatorSetDrawerCalDataRequest;
-                    mEdiator.MediatorSendCameraDebugOptions += OnMediatorSetDebugOptions;
+                    mMediator.MediatorROITransaction += OnMediatorRoiTransaction;
+                    mMediator.MediatorToolROIAvailable += OnMediatorToolRoiAvailable;
+                    mMediator.MediatorReinitializeSystemRequest += new EventHandler(OnMediatorReinitializeSystemRequest);
+                    mMediator.MediatorSendingAuditImageOptions += onMediatorSendingAuditImageOptions;
+                    mMediator.MediatorSendingOperationalOptions += OnMediatorSendingOperationalOptions;
+                    mMediator.MediatorCutInsAvailable += OnMediatorCutInsAvailable;
+                    mMediator.MediatorSendDewarpData += OnMediatorDewarpDataAvailable;
+                    mMediator.MediatorSendCanvasOffsetsRequest += OnMediatorSetCanvasOffsetsRequest;
+                    mMediator.MediatorSetDrawerCalDataRequest += OnMediatorSetDrawerCalDataRequest;
+                    mMediator.MediatorSendCameraDebugOptions += OnMediatorSetDebugOptions;
                 }
 
-                mEdiator.MediatorTakeCalibrationImage += OnMediatorTakeCalibrationImage;
-                mEdiator.MediatorSendCalData += OnMediatorSendCalData;
-                mEdiator.MediatorBurnCameraWindow += OnMediatorBurnCameraWindow;
-                mEdiator.MediatorSetCameraIDRequest += OnMediatorSetCameraIdRequest;
-                mEdiator.MediatorSetOneCameraSystemConfigRequest += OnMediatorSetOneCameraSystemConfigRequest;
-                mEdiator.MediatorTellCamToBoot += OnMediatorSingleBootExecuteRequest;
+                mMediator.MediatorTakeCalibrationImage += OnMediatorTakeCalibrationImage;
+                mMediator.MediatorSendCalData += OnMediatorSendCalData;
+                mMediator.MediatorBurnCameraWindow += OnMediatorBurnCameraWindow;
+                mMediator.MediatorSetCameraIDRequest += OnMediatorSetCameraIdRequest;
+                mMediator.MediatorSetOneCameraSystemConfigRequest += OnMediatorSetOneCameraSystemConfigRequest;
+                mMediator.MediatorTellCamToBoot += OnMediatorSingleBootExecuteRequest;
                 
             }
         }
@@ -204,12 +204,12 @@ namespace AlriTra
                                 mMultiBuff.dataRead = 0;
                             }else if (mMultiBuff.cmd == ATC_HardwareCommands.C_cmd_Take_Image){
                                 Array.Copy(mMySocket.Buffer, 0, mMultiBuff.msgData, mMultiBuff.dataRead - 2, bytesRead);
-                                mEdiator.NewCalImageAlert(mMultiBuff.msgData, Instance);
-                                mEdiator.CameraResponse(Instance, ResponseErrorTypes.NoError);
+                                mMediator.NewCalImageAlert(mMultiBuff.msgData, Instance);
+                                mMediator.CameraResponse(Instance, ResponseErrorTypes.NoError);
                             }else if (mMultiBuff.cmd == ATC_HardwareCommands.C_cmd_Send_Archive_Image){
                                 Array.Copy(mMySocket.Buffer, 0, mMultiBuff.msgData, mMultiBuff.dataRead - 2, bytesRead);
                                 mMultiBuff.imageData.eeData = mMultiBuff.msgData;
-                                mEdiator.ProcessArchiveImageData(mMultiBuff.imageData);
+                                mMediator.ProcessArchiveImageData(mMultiBuff.imageData);
                             }else if (mMultiBuff.cmd == ATC_HardwareCommands.C_cmd_Execute_getHistogram){
                                 Array.Copy(mMySocket.Buffer, 0, mMultiBuff.msgData, mMultiBuff.dataRead, bytesRead);
                                 Log.Write("Calling CreateHistogram");
@@ -217,7 +217,7 @@ namespace AlriTra
                             }else if (mMultiBuff.cmd == ATC_HardwareCommands.C_cmd_Send_Jpeg_Image){
                                 Array.Copy(mMySocket.Buffer, 0, mMultiBuff.msgData, mMultiBuff.dataRead - 2, bytesRead);
                                 mMultiBuff.imageData.eeData = mMultiBuff.msgData;
-                                mEdiator.ProcessArchiveImageData(mMultiBuff.imageData);
+                                mMediator.ProcessArchiveImageData(mMultiBuff.imageData);
                             }
                             mMultiBuff.dataRead = 0;
                         }
@@ -394,8 +394,8 @@ namespace AlriTra
                             }
                             else
                             {
-                                mEdiator.NewCalImageAlert(mMultiBuff.msgData, Instance);
-                                mEdiator.CameraResponse(Instance, error);
+                                mMediator.NewCalImageAlert(mMultiBuff.msgData, Instance);
+                                mMediator.CameraResponse(Instance, error);
                             }
                         }
                         catch (Exception ex)
@@ -405,7 +405,7 @@ namespace AlriTra
                     }
                     else
                     {
-                        mEdiator.CameraResponse(Instance, error);
+                        mMediator.CameraResponse(Instance, error);
                     }
                     break;
 
@@ -434,7 +434,7 @@ namespace AlriTra
                                 mMultiBuff.msgData = new byte[data.Length - 2];
                                 Array.Copy(data, 2, mMultiBuff.msgData, 0, data.Length - 2);
                                 mMultiBuff.imageData.eeData = mMultiBuff.msgData;
-                                mEdiator.ProcessArchiveImageData(mMultiBuff.imageData);
+                                mMediator.ProcessArchiveImageData(mMultiBuff.imageData);
                             }
                         }
                     }
@@ -482,7 +482,7 @@ namespace AlriTra
                             mMultiBuff.msgData = new byte[data.Length - 2];
                             Array.Copy(data, 2, mMultiBuff.msgData, 0, data.Length - 2);
                             mMultiBuff.imageData.eeData = mMultiBuff.msgData;
-                            mEdiator.ProcessArchiveImageData(mMultiBuff.imageData);
+                            mMediator.ProcessArchiveImageData(mMultiBuff.imageData);
                         }
                     }
                     catch (Exception ex)
@@ -503,12 +503,12 @@ namespace AlriTra
                     break;
 
                 case ATC_HardwareCommands.C_cmd_Image_Transfer_complete:
-                    mEdiator.ArchiveImageTransferComplete(data[0]);
+                    mMediator.ArchiveImageTransferComplete(data[0]);
                     break;
 
                 case ATC_HardwareCommands.C_cmd_testCalPhase4:
                     Log.Write("Got calibration data from camera {0}: {1} bytes.", Instance, data.Length);
-                    mEdiator.ReportCalDumpData(data, Instance);
+                    mMediator.ReportCalDumpData(data, Instance);
                     break;
 
                 default:
@@ -523,7 +523,7 @@ namespace AlriTra
             int roiReports = data.Length / 44;
             if (roiReports == 0)
             {
-                mEdiator.UploadROIData(Instance, data[0], null);
+                mMediator.UploadROIData(Instance, data[0], null);
                 return;
             }
 
@@ -559,7 +559,7 @@ namespace AlriTra
                 Log.Write(Log.Type.ERROR, "Cam{0} got an error processing ROI data: {1}.", Instance, e);
             }
 
-            mEdiator.UploadROIData(Instance, drawer, reportList);
+            mMediator.UploadROIData(Instance, drawer, reportList);
         }
        
         private void ParseTagData(byte[] data)
@@ -567,7 +567,7 @@ namespace AlriTra
             int tagReports = data.Length / 44;
             if (tagReports == 0)
             {
-                mEdiator.UploadTagData(Instance, data[0], null);
+                mMediator.UploadTagData(Instance, data[0], null);
                 return;
             }
 
@@ -604,7 +604,7 @@ namespace AlriTra
                 Log.Write(Log.Type.ERROR, "Cam{0} got an error processing Tag data: {1}.", Instance, e);
             }
 
-            mEdiator.UploadTagData(Instance, drawer, reportList);
+            mMediator.UploadTagData(Instance, drawer, reportList);
         }
 
         private void OnMediatorRoiTransaction(int drawer, TrainMode mode)
@@ -1007,32 +1007,32 @@ namespace AlriTra
             if (mCameraBootloader.Downloading)
                 return;
 
-            if ((Instance == DEFAULT_INSTANCE) && (!mEdiator.CalInProcess))
+            if ((Instance == DEFAULT_INSTANCE) && (!mMediator.CalInProcess))
             {
                 Log.Write(Log.Type.WARNING, "Default camera connected outside of cal process, alerting mediator");
-                mEdiator.DefaultCameraConnectedOutsideCal();
+                mMediator.DefaultCameraConnectedOutsideCal();
                 return;
             }
 
             if (( status.BootModeStatus == 0x01) )
             {
                 mReceivedBootCommand = false;
-                if((status.Version == UInt16.Parse(mEdiator.Firmware.CameraVersion, NumberStyles.HexNumber)) &&
-                   (status.CalculateChecksum == UInt16.Parse(mEdiator.Firmware.CameraChecksum, NumberStyles.HexNumber)) &&
-                   (status.StoredChecksum == UInt16.Parse(mEdiator.Firmware.CameraChecksum, NumberStyles.HexNumber)))
+                if((status.Version == UInt16.Parse(mMediator.Firmware.CameraVersion, NumberStyles.HexNumber)) &&
+                   (status.CalculateChecksum == UInt16.Parse(mMediator.Firmware.CameraChecksum, NumberStyles.HexNumber)) &&
+                   (status.StoredChecksum == UInt16.Parse(mMediator.Firmware.CameraChecksum, NumberStyles.HexNumber)))
                 {
                     
                     Log.Write(Log.Type.FULL_LOG, "Camera{0}: Firmware Version: {1:X}", Instance, status.Version);
                     string ver = string.Format("{0:X}", status.Version);
                     SoftwareVersion ss = new SoftwareVersion { Name = "Camera Firmware", Version = ver };
-                    mEdiator.SoftwareVersions.RemoveAll(element => element.Name == ss.Name);
-                    mEdiator.SoftwareVersions.Add(ss);
+                    mMediator.SoftwareVersions.RemoveAll(element => element.Name == ss.Name);
+                    mMediator.SoftwareVersions.Add(ss);
                     mFirmwareAttemptsLeft = 3;
 
                     if (mMySocket != null)
                         mMySocket.DataReceived -= OnDataReceived;               // No further communication with camera until the entire system is booted
 
-                    mEdiator.CameraReadyForBoot(Instance, new Error(ReturnValue.NoError, ""));
+                    mMediator.CameraReadyForBoot(Instance, new Error(ReturnValue.NoError, ""));
                     if (mWaitingForBoot)
                     {
                         mWaitingForBoot = false;
@@ -1045,15 +1045,15 @@ namespace AlriTra
                 }
                 else
                 {
-                    if (status.Version != UInt16.Parse(mEdiator.Firmware.CameraVersion, NumberStyles.HexNumber))
+                    if (status.Version != UInt16.Parse(mMediator.Firmware.CameraVersion, NumberStyles.HexNumber))
                     {
-                        Log.Write(Log.Type.FULL_LOG, "Camera{0}: Firmware Version is currently {1:X} but should be: {2:X}.  Updating...", Instance, status.Version, mEdiator.Firmware.CameraVersion);
+                        Log.Write(Log.Type.FULL_LOG, "Camera{0}: Firmware Version is currently {1:X} but should be: {2:X}.  Updating...", Instance, status.Version, mMediator.Firmware.CameraVersion);
                     }
                     else
                     {
-                        Log.Write(Log.Type.WARNING, "Camera{0}: Checksums do not match! Current {1:X}, Stored {2:X}, Expected {3:X}.  Updating...", Instance, status.CalculateChecksum, status.StoredChecksum, mEdiator.Firmware.CameraChecksum);
+                        Log.Write(Log.Type.WARNING, "Camera{0}: Checksums do not match! Current {1:X}, Stored {2:X}, Expected {3:X}.  Updating...", Instance, status.CalculateChecksum, status.StoredChecksum, mMediator.Firmware.CameraChecksum);
                     }
-                    mEdiator.CameraRequestsFwUpdate(Instance);
+                    mMediator.CameraRequestsFwUpdate(Instance);
                 }
 
             }
@@ -1066,8 +1066,8 @@ namespace AlriTra
             {
                 if (!mCameraBootloader.Downloading)
                 {
-                    mEdiator.BurningCameraFirmware = true;
-                    string fileName = string.Format(("..\\Downloader\\DSP.s28.{0}"), mEdiator.Firmware.CameraVersion);
+                    mMediator.BurningCameraFirmware = true;
+                    string fileName = string.Format(("..\\Downloader\\DSP.s28.{0}"), mMediator.Firmware.CameraVersion);
                     mCameraBootloader.StartDownload(fileName);
                 }
             }
@@ -1075,7 +1075,7 @@ namespace AlriTra
             {
                 string msg = string.Format("{0}{1}: {2}", GUIStrings.Camera, (Instance + 1), GUIStrings.BootloaderFailed);
                 Log.Write(Log.Type.ERROR, msg);
-                mEdiator.CameraReadyForBoot(Instance, new Error(ReturnValue.Fault, msg));
+                mMediator.CameraReadyForBoot(Instance, new Error(ReturnValue.Fault, msg));
             }
         }
 
@@ -1219,10 +1219,10 @@ namespace AlriTra
             try
             {
                 mMySocket.Send(cmdData);
-                mEdiator.CameraCalDataArray[Instance].camChipData.auditOptions = options;  // audit option on chip and on drawer should be always the same
-                for (int d = 0; d < mEdiator.CameraCalDataArray[Instance].nDrawers; d++)
+                mMediator.CameraCalDataArray[Instance].camChipData.auditOptions = options;  // audit option on chip and on drawer should be always the same
+                for (int d = 0; d < mMediator.CameraCalDataArray[Instance].nDrawers; d++)
                 {
-                    mEdiator.CameraCalDataArray[Instance].drawerCalData[d].imageResolution = resolution;
+                    mMediator.CameraCalDataArray[Instance].drawerCalData[d].imageResolution = resolution;
                 }
             }
             catch (Exception e)
@@ -1249,7 +1249,7 @@ namespace AlriTra
             try
             {
                 mMySocket.Send(pktBuffer);
-                mEdiator.OperationalOptionsData[Instance] = flags;
+                mMediator.OperationalOptionsData[Instance] = flags;
                 Log.Write("Camera{0} operational options value updated to {1}", Instance, flags);
             }
             catch (Exception e)

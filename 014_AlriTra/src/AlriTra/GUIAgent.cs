@@ -65,32 +65,32 @@ namespace AlriTra
         /// All subscriptions are made in the constructor and never removed, so this agent lives as
         /// long as the mediator does.
         /// </summary>
-        private readonly IMediator mEdiator;
+        private readonly IMediator mMediator;
         private Timer mInitTimer;
         private Error mInitError;
         private readonly object mLockObject = new object();
         public GUIAgent(IMediator mediator)
         {
-            mEdiator = mediator;
-            mEdiator.MediatorSystemInitResult += OnMediatorSystemInitResult;
-            mEdiator.MediatorShutdownActivated += OnMediatorShutdownActivated;
-            mEdiator.MediatorDrawerToolDetectionStates += OnMediatorDrawerToolDetectionStates;
-            mEdiator.MediatorTrainingStatusUpdate += OnMediatorTrainingStatusUpdate;
-            mEdiator.MediatorFoamFileProcessed += OnMediatorFoamFileProcessed;
-            mEdiator.MediatorAbsentSignaturesCollected += OnMediatorAbsentSignaturesCollected;
-            mEdiator.MediatorPresentSignaturesCollected += OnMediatorPresentSignaturesCollected;
-            mEdiator.MediatorReadyForDrawerOpenPrompt += OnMediatorReadyForDrawerOpenPrompt;
-            mEdiator.MediatorAskTrainingQuestion += OnMediatorAskTrainingQuestion;
-            mEdiator.MediatorBadDrawerClosed += OnMediatorBadDrawerClosed;
-            mEdiator.MediatorBoxStateUpdated += OnBoxStateUpdated;
-            mEdiator.MediatorArchiveImageCreated += OnArchiveImageCreated;
-            mEdiator.MediatorLockedWhenWeShouldBeUnlocked += OnMediatorLockedWhenWeShouldBeUnlocked;
-            mEdiator.MediatorUnlockedWhenWeShouldBeLocked += OnMediatorUnlockedWhenWeShouldBeLocked;
-            mEdiator.MediatorCalStatusUpdate += OnMediatorCalStatusUpdate;
-            mEdiator.MediatorSendBoxLockUnlockResult += OnMediatorBoxLockUnlockResult;
-            mEdiator.MediatorUserLogoutComplete += OnMediatorUserLogoutComplete;
-            mEdiator.MediatorTrainingAlignmentError += OnMediatorTrainingAlignmentError;
-            mEdiator.MediatorSystemErrorOccurred += OnMediatorSystemErrorOccurred;
+            mMediator = mediator;
+            mMediator.MediatorSystemInitResult += OnMediatorSystemInitResult;
+            mMediator.MediatorShutdownActivated += OnMediatorShutdownActivated;
+            mMediator.MediatorDrawerToolDetectionStates += OnMediatorDrawerToolDetectionStates;
+            mMediator.MediatorTrainingStatusUpdate += OnMediatorTrainingStatusUpdate;
+            mMediator.MediatorFoamFileProcessed += OnMediatorFoamFileProcessed;
+            mMediator.MediatorAbsentSignaturesCollected += OnMediatorAbsentSignaturesCollected;
+            mMediator.MediatorPresentSignaturesCollected += OnMediatorPresentSignaturesCollected;
+            mMediator.MediatorReadyForDrawerOpenPrompt += OnMediatorReadyForDrawerOpenPrompt;
+            mMediator.MediatorAskTrainingQuestion += OnMediatorAskTrainingQuestion;
+            mMediator.MediatorBadDrawerClosed += OnMediatorBadDrawerClosed;
+            mMediator.MediatorBoxStateUpdated += OnBoxStateUpdated;
+            mMediator.MediatorArchiveImageCreated += OnArchiveImageCreated;
+            mMediator.MediatorLockedWhenWeShouldBeUnlocked += OnMediatorLockedWhenWeShouldBeUnlocked;
+            mMediator.MediatorUnlockedWhenWeShouldBeLocked += OnMediatorUnlockedWhenWeShouldBeLocked;
+            mMediator.MediatorCalStatusUpdate += OnMediatorCalStatusUpdate;
+            mMediator.MediatorSendBoxLockUnlockResult += OnMediatorBoxLockUnlockResult;
+            mMediator.MediatorUserLogoutComplete += OnMediatorUserLogoutComplete;
+            mMediator.MediatorTrainingAlignmentError += OnMediatorTrainingAlignmentError;
+            mMediator.MediatorSystemErrorOccurred += OnMediatorSystemErrorOccurred;
         }
         /// <summary>
         /// Runs on whatever thread the mediator raises the event on; subscribers must not assume
@@ -191,7 +191,7 @@ namespace AlriTra
         {
             // The guard tests the mediator's current TrainingMode, not the trainingMode argument,
             // so the forwarded flag is always false when the event fires.
-            if (BadDrawerCloseError != null  && !mEdiator.TrainingMode)
+            if (BadDrawerCloseError != null  && !mMediator.TrainingMode)
             {
                 BadDrawerCloseError(returnValue, description, drawer, trainingMode);
             }
@@ -231,7 +231,7 @@ namespace AlriTra
         {
             // Lock mismatches are expected while training, so they are not reported to the GUI
             // then.
-            if (LockedWhenWeShouldBeUnlocked != null && !mEdiator.TrainingMode)
+            if (LockedWhenWeShouldBeUnlocked != null && !mMediator.TrainingMode)
             {
                 Log.Write("GUI Agent reporting that we are locked when we should be unlocked.");
                 LockedWhenWeShouldBeUnlocked(this,null);
@@ -239,7 +239,7 @@ namespace AlriTra
         }
         private void OnMediatorUnlockedWhenWeShouldBeLocked(object sender, EventArgs e)
         {
-            if (UnlockedWhenWeShouldBeLocked != null && !mEdiator.TrainingMode)
+            if (UnlockedWhenWeShouldBeLocked != null && !mMediator.TrainingMode)
             {
                 Log.Write("GUI Agent reporting that we are unlocked when we should be locked.");
                 UnlockedWhenWeShouldBeLocked(this, null);
@@ -310,17 +310,17 @@ namespace AlriTra
         #region API methods
         public CameraCalData[] GetCameraCalData()
         {
-            return mEdiator.CameraCalDataArray;
+            return mMediator.CameraCalDataArray;
         }
         public void SendToolBoxSerialNumber(string serialNumber)
         {
             Log.Write("{0}: Got tool box serial number from GUI: {1}.",ToString(),serialNumber);
-            mEdiator.BoxSerialNumber = serialNumber;
+            mMediator.BoxSerialNumber = serialNumber;
         }
         public void LockToolBox(bool keepAlive)
         {
             Log.Write("{0}: Got request to LOCK the tool box.  KeepAlive = {1}",ToString(),keepAlive);
-            mEdiator.LockBox(keepAlive);
+            mMediator.LockBox(keepAlive);
         }
         /// <summary>
         /// The quality is always stored. The storage option and its update flag are set only when
@@ -331,49 +331,49 @@ namespace AlriTra
         {
             Log.Write("GUIAgent got request to set image storage options to {0} image quality {1}", 
                 option.ToString(),quality);
-            mEdiator.Configuration.ImageQuality = quality;
+            mMediator.Configuration.ImageQuality = quality;
 
-            if (mEdiator.ImageStoringSetting == option)
+            if (mMediator.ImageStoringSetting == option)
             {
                 return;
             }
 
-            mEdiator.ImageStoringSetting = option;
-            mEdiator.AuditImageOptionsUpdateNeeded = true;
+            mMediator.ImageStoringSetting = option;
+            mMediator.AuditImageOptionsUpdateNeeded = true;
         }
         /// <summary>
         /// An unchanged value is ignored, so the update flag is raised only on a real change.
         /// </summary>
         public void SetOperationalOptions(short flags)
         {
-            if (mEdiator.OperationalOptions == flags)
+            if (mMediator.OperationalOptions == flags)
             {
                 return;
             }
             Log.Write("GUIAgent got request to set operational options to {0}", flags);
-            mEdiator.OperationalOptions = flags;
-            mEdiator.OperationalOptionsUpdateNeeded = true;
+            mMediator.OperationalOptions = flags;
+            mMediator.OperationalOptionsUpdateNeeded = true;
         }
         public void UnlockToolBox(bool inProductionMode)
         {
             Log.Write("{0}: Got request to UNLOCK the tool box, production mode = {1}",ToString(),inProductionMode);
-            mEdiator.UnlockBox(inProductionMode);
+            mMediator.UnlockBox(inProductionMode);
         }
 
         public void CancelTraining()
         {
             Log.Write(Log.Type.Info, "GUI requested cancellation of training");
-            mEdiator.CancelTraining();
+            mMediator.CancelTraining();
         }
         public void TrainDrawer(string fileName, int drawer, bool forceAbsentSigs)
         {
             Log.Write(Log.Type.Info, "GUI requested training of drawer{0} with force training of absent signatures to {1}",drawer, forceAbsentSigs.ToString());
-            mEdiator.TeachDrawer(fileName, drawer, forceAbsentSigs);
+            mMediator.TeachDrawer(fileName, drawer, forceAbsentSigs);
         }
         public void CollectToolAbsentSignatures(int drawer)
         {
             Log.Write(Log.Type.Info, "GUI requested collect tools absent signatures for drawer{0}",drawer);
-            mEdiator.CollectAbsentSignatures(drawer);
+            mMediator.CollectAbsentSignatures(drawer);
         }
 
         /// <summary>
@@ -387,12 +387,12 @@ namespace AlriTra
                 drawer);
             transactionDesc = pocketIds.Aggregate(transactionDesc,(current, toolId) => current + string.Format("{0} ",toolId));
             Log.Write(Log.Type.Info, transactionDesc);
-            mEdiator.CollectSelectedToolsAbsentSignatures(drawer, pocketIds);
+            mMediator.CollectSelectedToolsAbsentSignatures(drawer, pocketIds);
         }
         public void CollectToolPresentSignatures(int drawer)
         {
             Log.Write(Log.Type.Info, "GUI requested collect tools present signatures for drawer{0}", drawer);
-            mEdiator.CollectPresentSignatures(drawer);
+            mMediator.CollectPresentSignatures(drawer);
         }
         public void CollectSelectedToolsPresentSignatures(int drawer, List<int> pocketIds)
         {
@@ -400,17 +400,17 @@ namespace AlriTra
                 drawer);
             transactionDesc = pocketIds.Aggregate(transactionDesc, (current, toolId) => current + string.Format("{0} ", toolId));
             Log.Write(Log.Type.Info, transactionDesc);
-            mEdiator.CollectSelectedToolsPresentSignatures(drawer, pocketIds);
+            mMediator.CollectSelectedToolsPresentSignatures(drawer, pocketIds);
         }
         public void TrainingQuestionResponse(bool response, string result)
         {
             Log.Write("Gui responded to training question: {0} {1}",response,result);
-            mEdiator.TrainingQuestionResponse(response, result);
+            mMediator.TrainingQuestionResponse(response, result);
         }
         public void DrawerTrainingComplete(int drawer)
         {
             Log.Write(Log.Type.Info, "GUI called DrawerTrainingComplete for drawer{0}",drawer);
-            mEdiator.DrawerTrainingComplete(drawer);
+            mMediator.DrawerTrainingComplete(drawer);
         }
         /// <summary>
         /// Switches straight to shutdown mode without waiting for outstanding archive images.
@@ -419,16 +419,16 @@ namespace AlriTra
         {
             Log.Write("GUI requested system shutdown.");
             Log.Write("We are being run by the testGUI/PUI so don't wait for images.  Just start the powerdown.");
-            mEdiator.SetSystemMode(SystemMode.Shutdown);
+            mMediator.SetSystemMode(SystemMode.Shutdown);
         }
         public void ReinitializeSystem()
         {
             Log.Write("GUI Requested reinitialization of the system.");
-            mEdiator.ReinitializeSystem();
+            mMediator.ReinitializeSystem();
         }
         public void QueryLockState()
         {
-            mEdiator.QueryLockState();
+            mMediator.QueryLockState();
         }
 
         /// <summary>
@@ -456,16 +456,16 @@ namespace AlriTra
         public void UpdateTolerance(int pocketId, int drawer, int value, bool isDefault, ToleranceType type)
         {
             Log.Write("GUI requested that we update tolerance for tool pocket {0} in drawer{1} to value = {2}", pocketId, drawer.ToString(), value.ToString());
-            mEdiator.UpdateTolerance(pocketId, drawer, value, isDefault, type);
+            mMediator.UpdateTolerance(pocketId, drawer, value, isDefault, type);
         }
 
         public void UpdateDefaultTolerance(int newValue)
         {
-            mEdiator.UpdateDefaultTolerance(newValue);
+            mMediator.UpdateDefaultTolerance(newValue);
         }
         public void SetCameraDebugOptions(bool paintRois)
         {
-            mEdiator.SendCameraDebugOptions(paintRois);
+            mMediator.SendCameraDebugOptions(paintRois);
         }
         /// <summary>
         /// Calls that start with Send push data up to the GUI instead of commanding the mediator.
@@ -496,32 +496,32 @@ namespace AlriTra
 
         public void SetCameraSystemConfig(CameraSystemConfig data)
         {
-            mEdiator.SetCameraSystemConfig(data);
+            mMediator.SetCameraSystemConfig(data);
         }
         
         public void CancelCameraSystemConfig()
         {
-            mEdiator.CancelCameraSystemConfig();
+            mMediator.CancelCameraSystemConfig();
         }
 
         public void SendCalMessage(CalMessage message)
         {
-            mEdiator.SendCalMessage(message);
+            mMediator.SendCalMessage(message);
         }
 
         public void SetBatteryEjectMode(BatteryEjectModeCommand mode)
         {
-            mEdiator.SetBatteryEjectMode(mode);
+            mMediator.SetBatteryEjectMode(mode);
         }
 
         public void SendChargerPowerDown(int delaySeconds)
         {
-            mEdiator.ChargerPowerDown(delaySeconds);
+            mMediator.ChargerPowerDown(delaySeconds);
         }
 
         public void SetLockSwitchDelay(int unlockDelay, int lockDelay)
         {
-            mEdiator.SetLockDelay(unlockDelay, lockDelay);
+            mMediator.SetLockDelay(unlockDelay, lockDelay);
         }
     }
     

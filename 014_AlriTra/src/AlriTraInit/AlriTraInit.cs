@@ -8,7 +8,7 @@ namespace AlriTraInit
     /// <summary>
     /// The mediator instance, set once the background initialization has finished.
     /// </summary>
-    private static AlriTra.MediatorMW mEdiator;
+    private static AlriTra.MediatorMW mMediator;
 
     /// <summary>
     /// Starts initializing the mediator on a background thread.
@@ -26,7 +26,7 @@ namespace AlriTraInit
     private static void InitMediator()
     {      
       // The field stays null until GetMediator returns, which is what GetGUIAgent waits on.
-      mEdiator = AlriTra.MediatorMW.GetMediator();
+      mMediator = AlriTra.MediatorMW.GetMediator();
     }
 
     /// <summary>
@@ -38,12 +38,12 @@ namespace AlriTraInit
       // Polls every 200 ms with no timeout, so this blocks forever if StartMeUp was never called
       // or GetMediator never returns. The field is not volatile, so visibility of the write to
       // this thread is not guaranteed.
-      while(mEdiator==null)
+      while(mMediator==null)
       {
         Thread.Sleep(200);
       }
 
-      return mEdiator.MyGUIAgent;
+      return mMediator.MyGUIAgent;
     }
 
 
