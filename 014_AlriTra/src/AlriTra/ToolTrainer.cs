@@ -1888,8 +1888,7 @@ using IATCDAL = AlriTra.Common.IATCDAL;
     {
       if (mMediator.CurrentDrawerState == BoxState.DrawersClosed)
       {
-        string status = GUIStrings.LockingToolbox;
-        mMediator.UpdateTrainingStatus(status);
+        mMediator.UpdateTrainingStatus(GUIStrings.LockingToolbox);
         mMediator.SetSystemMode(SystemMode.Suspend);
         mBoxLocked = true;
       }
