@@ -218,44 +218,44 @@ namespace LockerHW
                 mCharger.RelayOpen();
                 try
                 {
-                List<int> localSinglePortScan = new List<int>();
-                // This list object is reused for every port, with only its single element changed,
-                // so each read plan built from it holds one port.
-                localSinglePortScan.Add(-1);   //bogus port, gets overwritten in scan loop below
+                    List<int> localSinglePortScan = new List<int>();
+                    // This list object is reused for every port, with only its single element changed,
+                    // so each read plan built from it holds one port.
+                    localSinglePortScan.Add(-1);   //bogus port, gets overwritten in scan loop below
 
-                //edge case to make sure always scan one port (or two) at least if no antennae are connected for some reason.
-                if (connectedPorts.Count() == 0)
-                {
-                    // Only the local sequence is replaced here, so the Initialization update
-                    // already sent still reports NumAntennae as 0, while the scan that follows
-                    // covers ports 1 and 2.
-                    connectedPorts = new List<int>() {1, 2};
-                }
+                    //edge case to make sure always scan one port (or two) at least if no antennae are connected for some reason.
+                    if (connectedPorts.Count() == 0)
+                    {
+                        // Only the local sequence is replaced here, so the Initialization update
+                        // already sent still reports NumAntennae as 0, while the scan that follows
+                        // covers ports 1 and 2.
+                        connectedPorts = new List<int>() {1, 2};
+                    }
 
-                foreach (int port in connectedPorts)
-                {
-                    localSinglePortScan[0] = port;
-                    mTagReader.SetAntennaeTargets(localSinglePortScan);
-                    ReadOnlyCollection<RfidTagReadInfo> scanResult = mTagReader.ReadTagsWithDetails(milliSecondsPerScan).AsReadOnly();
-                    outputList.Add(scanResult);
-                    update = new LockerDiagnosticsUpdate(DiagnosticsUpdateTypes.InProgress);
-                    update.LastPortScanned = port;
-                    update.TagsReadLastScan = scanResult.Count();
-                    tmp = DiagnosticResultAvailable;
-                    if (tmp != null) tmp(update);
+                    foreach (int port in connectedPorts)
+                    {
+                        localSinglePortScan[0] = port;
+                        mTagReader.SetAntennaeTargets(localSinglePortScan);
+                        ReadOnlyCollection<RfidTagReadInfo> scanResult = mTagReader.ReadTagsWithDetails(milliSecondsPerScan).AsReadOnly();
+                        outputList.Add(scanResult);
+                        update = new LockerDiagnosticsUpdate(DiagnosticsUpdateTypes.InProgress);
+                        update.LastPortScanned = port;
+                        update.TagsReadLastScan = scanResult.Count();
+                        tmp = DiagnosticResultAvailable;
+                        if (tmp != null) tmp(update);
 
-                    // Holds the scan lock and keeps the relay open for 5 seconds per port, so a
-                    // run over N ports blocks RfidScan for at least N × (milliSecondsPerScan +
-                    // 5000) ms; for example, 4 ports at 2000 ms take about 28 seconds.
-                    System.Threading.Thread.Sleep(5000);    //Arbitrary - extending this gives more time for reading
-                }
+                        // Holds the scan lock and keeps the relay open for 5 seconds per port, so a
+                        // run over N ports blocks RfidScan for at least N × (milliSecondsPerScan +
+                        // 5000) ms; for example, 4 ports at 2000 ms take about 28 seconds.
+                        System.Threading.Thread.Sleep(5000);    //Arbitrary - extending this gives more time for reading
+                    }
 
                 }
                 finally
                 {
-                //put back the original target port(s) after we're done scanning
-                mTagReader.SetAntennaeTargets(connectedPorts);
-                mCharger.RelayClose();
+                    //put back the original target port(s) after we're done scanning
+                    mTagReader.SetAntennaeTargets(connectedPorts);
+                    mCharger.RelayClose();
                 }
             }
 
