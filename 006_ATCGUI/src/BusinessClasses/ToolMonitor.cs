@@ -666,12 +666,12 @@ namespace ATCGUI.BusinessClasses
             int returnedToolCount = 0;
 
             // Build debugging string
-            string bross = PocketTransactionData.LogInfoHeader();
+            string logHeader = PocketTransactionData.LogInfoHeader();
             // The capacity is a size hint: one header line plus one line per pocket, each about
             // the header length plus the newline. For example, a header of 40 characters with 10
             // pockets gives 42 × 11 = 462.
-            StringBuilder sb = new StringBuilder((bross.Length + 2) * (pocketList.Count + 1));
-            sb.AppendLine(bross);
+            StringBuilder sb = new StringBuilder((logHeader.Length + 2) * (pocketList.Count + 1));
+            sb.AppendLine(logHeader);
 
             // The same lock guards ToolStatuses changes elsewhere, such as
             // UpdateStatusPendingNotifications, so status rows are not changed by two paths at
@@ -1131,13 +1131,13 @@ namespace ATCGUI.BusinessClasses
                     // so just update the part number to new part number, and add it to new part number list
                     // maybe we shouldn't assume that...
                     cachedTool.PartNumberCached = updatedTool.PartNumber;
-                    List<PocketTransactionData> newpns;
-                    if (!toolsByPartNumber.TryGetValue(updatedTool.PartNumber, out newpns))
+                    List<PocketTransactionData> cachedNewPnTools;
+                    if (!toolsByPartNumber.TryGetValue(updatedTool.PartNumber, out cachedNewPnTools))
                     {
-                        newpns = new List<PocketTransactionData>();
-                        toolsByPartNumber.Add(updatedTool.PartNumber, newpns);
+                        cachedNewPnTools = new List<PocketTransactionData>();
+                        toolsByPartNumber.Add(updatedTool.PartNumber, cachedNewPnTools);
                     }
-                    newpns.Add(cachedTool);
+                    cachedNewPnTools.Add(cachedTool);
                 }
             }
         }
@@ -1287,12 +1287,12 @@ namespace ATCGUI.BusinessClasses
 
             if (ghostTools.Count > 0)
             {
-                string drozz = "\npId   conf n_ver n_conf issd empid wrong mancn\n";
-                foreach (PocketTransactionData bob in ghostTools)
+                string ghostToolLog = "\npId   conf n_ver n_conf issd empid wrong mancn\n";
+                foreach (PocketTransactionData ghostTool in ghostTools)
                 {
-                    drozz += string.Format("{0}  {1} {2} {3} {4} {5} {6} {7}\n", bob.PocketId, bob.Confirmed, bob.NotVerified, bob.NotConfirmedForOtherUser, bob.Issued, bob.ToolInPocket.EmployeeId, bob.Wrong, bob.ManuallyConfirmed);
+                    ghostToolLog += string.Format("{0}  {1} {2} {3} {4} {5} {6} {7}\n", ghostTool.PocketId, ghostTool.Confirmed, ghostTool.NotVerified, ghostTool.NotConfirmedForOtherUser, ghostTool.Issued, ghostTool.ToolInPocket.EmployeeId, ghostTool.Wrong, ghostTool.ManuallyConfirmed);
                 }
-                AlriTra.Common.Log.Write(drozz);
+                AlriTra.Common.Log.Write(ghostToolLog);
             }
 
             int[] numCheckedInPerDrawer = new int[AlriTra.Common.MachineInfo.NUMBER_OF_DRAWERS];
