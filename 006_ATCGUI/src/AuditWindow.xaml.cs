@@ -481,8 +481,8 @@ namespace ATCGUI
       }
     }
 
-    private void OnEnterIdleState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
-        AuditStates i2, AuditStates i3)
+    private void OnEnterIdleState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> source,
+        AuditStates oldState, AuditStates newState)
     {
       // Clearing this hides the Log Out and Stay Logged In buttons.
       AuditCompleted = false;
@@ -498,19 +498,19 @@ namespace ATCGUI
       }
     }
 
-    private void OnEnterStartUserIdState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
-        AuditStates i2, AuditStates i3)
+    private void OnEnterStartUserIdState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> source,
+        AuditStates oldState, AuditStates newState)
     {
       InitUserIdCollection();
       Instructions = GUIStrings.ScanAuditorBadge;
     }
 
-    private void OnEnterDeviceAuditState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
-        AuditStates i2, AuditStates i3)
+    private void OnEnterDeviceAuditState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> source,
+        AuditStates oldState, AuditStates newState)
     {
       // The start is logged only on the first pass from StartUserId, so a return through RedoAudit
       // does not log a second start. The second auditor's id exists only in dual audits.
-      if (i2 == AuditStates.StartUserId)
+      if (oldState == AuditStates.StartUserId)
       {
         mMediator.CreateLogEvent(LogActions.BoxAuditStart, null);
         if (mNumberTwo != null)
@@ -524,14 +524,14 @@ namespace ATCGUI
     /// <summary>
     /// RedoAudit advances to DeviceAudit only after the unlock below reports MediatorLogInComplete.
     /// </summary>
-    private void OnEnterRedoAuditState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
-        AuditStates i2, AuditStates i3)
+    private void OnEnterRedoAuditState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> source,
+        AuditStates oldState, AuditStates newState)
     {
       UndoLoggingOutState();
     }
 
-    private void OnEnterEndUserIdState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
-        AuditStates i2, AuditStates i3)
+    private void OnEnterEndUserIdState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> source,
+        AuditStates oldState, AuditStates newState)
     {
       // Setting this shows Return To Audit while the finishing badges are collected.
       FinalUserId = true;
@@ -539,16 +539,16 @@ namespace ATCGUI
       Instructions = GUIStrings.ScanAuditorBadgeFinalize;
     }
 
-    private void OnEnterCompletedState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
-        AuditStates i2, AuditStates i3)
+    private void OnEnterCompletedState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> source,
+        AuditStates oldState, AuditStates newState)
     {
       mMediator.CreateLogEvent(LogActions.BoxAuditcomplete, null);
       AuditCompleted = true;
       Instructions = GUIStrings.AuditCompleteMessage;
     }
 
-    private void OnEnterUnlockingState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> i1,
-        AuditStates i2, AuditStates i3)
+    private void OnEnterUnlockingState(AlriTra.Common.StateMachine<AuditStates, AuditEvents, AuditWindow> source,
+        AuditStates oldState, AuditStates newState)
     {
       if (mMediator.UserLoggingOut)
       {
@@ -708,7 +708,7 @@ namespace ATCGUI
       StateMachine.Process(AuditEvents.AdvanceState);
     }
 
-    private void OnReturnToAuditClick(object sernder, RoutedEventArgs e)
+    private void OnReturnToAuditClick(object sender, RoutedEventArgs e)
     {
       Log.Write("User selected to return to audit");
       StateMachine.Process(AuditEvents.ReturnToAudit);
