@@ -156,8 +156,9 @@ namespace LockerHW
             {
                 Log.Write("Failed to talk to the reader. Trying to recover... {0}", ex);
                 // Recovery tears down the reader and reconnects, which can block for up to about
-                // 80 seconds. If reconnecting fails, mReader stays null and the caller's read then
-                // returns an empty list.
+                // 80 seconds. If reconnecting fails, mReader holds the last reader created, not
+                // connected, and the caller's read then throws; it is null only when no reader
+                // could be created from the address.
                 Dispose();
                 Initialize();
             }
@@ -266,7 +267,8 @@ namespace LockerHW
         /// <returns>List of the tags read, with read count and signal strength.</returns>
         public List<RfidTagReadInfo> ReadTagsWithDetails(int milliSecondsToRead)
         {
-            // This can re-create mReader, so the null check that follows covers a failed recovery.
+            // This can re-create mReader; the null check that follows covers a recovery that
+            // could not create a reader.
             VerifyOperation();
 
             List<RfidTagReadInfo> readData = new List<RfidTagReadInfo>();
