@@ -172,9 +172,9 @@ namespace L5_Biometrics
             }
         }
 
-        private void RunWithDispatcher(Action stuff)
+        private void RunWithDispatcher(Action action)
         {
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, stuff);
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
                 
         private void OnFpUpdateScreenImage(System.Drawing.Bitmap Bitmap)

@@ -264,9 +264,9 @@ namespace L5_Biometrics
             });
         }
 
-        void RunWithDispatcher(Action stuff)
+        void RunWithDispatcher(Action action)
         {
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, stuff);
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, action);
         }
 
         void OnFpUpdateScreenImage(System.Drawing.Bitmap Bitmap)
