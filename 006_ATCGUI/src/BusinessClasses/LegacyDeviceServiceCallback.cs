@@ -81,15 +81,15 @@ namespace ATCGUI.BusinessClasses
                             Log.Write(Log.Type.Debug, "Adding new employee: ID = {0}, Name = {1}",
                                 wcfEmployee.Id, wcfEmployee.ToString());
 
-                            var temp = wcfEmployee.ToDbEmployee(profiles);
-                            db.Employees.AddObject(temp);
+                            var newEmployee = wcfEmployee.ToDbEmployee(profiles);
+                            db.Employees.AddObject(newEmployee);
 
                             regenerateImage = true;
 
-                            if (temp.BiometricsTimeStamp != null)
+                            if (newEmployee.BiometricsTimeStamp != null)
                                 regenerateBiometrics = true;
 
-                            if (temp.FaceTimeStamp != null)
+                            if (newEmployee.FaceTimeStamp != null)
                                 regenerateFaceBiometrics = true;
                         }
                         else
