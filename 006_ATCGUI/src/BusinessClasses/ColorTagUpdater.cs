@@ -156,16 +156,14 @@ namespace ATCGUI.BusinessClasses {
                             if (t.ColorTag != toolData[t.ToolID]) {
                                 t.ColorTag = (int)toolData[t.ToolID];
                                 Log.Write("Added {0:X} color tag to {1}", t.ColorTag, t.ToolID);
-                                var temp = mediator.ToolDisplayList.Where(x => x.ToolId == t.ToolID).First();
-                                mediator.CreateLogEvent(LogActions.AddedColorTag, temp, mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
+                                mediator.CreateLogEvent(LogActions.AddedColorTag, mediator.ToolDisplayList.Where(x => x.ToolId == t.ToolID).First(), mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
                             }
                         } else {
                             // A scanned tool with no reading loses its tag, and the removal is
                             // logged before the value is cleared so the event shows the old tag.
                             if (t.ColorTag != null) {
                                 Log.Write("Removing {0:X} color tag from {1}", t.ColorTag, t.ToolID);
-                                var temp = mediator.ToolDisplayList.Where(x => x.ToolId == t.ToolID).First();
-                                mediator.CreateLogEvent(LogActions.DeletedColorTag, temp, mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
+                                mediator.CreateLogEvent(LogActions.DeletedColorTag, mediator.ToolDisplayList.Where(x => x.ToolId == t.ToolID).First(), mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
                                 t.ColorTag = null;
                             }
                         }
