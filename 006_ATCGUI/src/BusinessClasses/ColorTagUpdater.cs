@@ -154,7 +154,7 @@ namespace ATCGUI.BusinessClasses {
                         }
                         if (toolData.ContainsKey(t.ToolID)) {
                             if (t.ColorTag != toolData[t.ToolID]) {
-                                t.ColorTag = (int)toolData[t.ToolID];
+                                t.ColorTag = toolData[t.ToolID];
                                 Log.Write("Added {0:X} color tag to {1}", t.ColorTag, t.ToolID);
                                 mediator.CreateLogEvent(LogActions.AddedColorTag, mediator.ToolDisplayList.Where(x => x.ToolId == t.ToolID).First(), mediator.CurrentEmployee.EmployeeId, (t.ColorTag.Value).ToString("X"));
                             }
