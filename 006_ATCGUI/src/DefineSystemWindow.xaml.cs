@@ -403,8 +403,7 @@ namespace ATCGUI
 
         private void OnNextClick(object sender, RoutedEventArgs e)
         {
-            DefineSystemStates currentState = mProcessState;
-            switch (currentState)
+            switch (mProcessState)
             {
                 case DefineSystemStates.SelectBoxSize:
                     SetupSelectDrawerConfigState();

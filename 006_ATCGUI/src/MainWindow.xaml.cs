@@ -663,8 +663,7 @@ namespace ATCGUI
             else
             {
                 mMediator.CreateLogEvent(LogActions.AccessDeniedBiometrics, DateTime.UtcNow, mMediator.PendingEmployee.EmployeeId);
-                string denyReason = response.ToString();
-                new LoginErrorWindow(mMediator, denyReason).Show();
+                new LoginErrorWindow(mMediator, response.ToString()).Show();
 
                 // Make sure the stuff in the queue gets purged
                 MsgResponse response1 = new MsgResponse();

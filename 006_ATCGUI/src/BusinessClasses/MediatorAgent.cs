@@ -233,8 +233,7 @@ namespace ATCGUI.BusinessClasses
     {
       // The payload must be a CameraSystemConfig, because the direct cast throws an
       // InvalidCastException for any other type.
-      CameraSystemConfig config = (CameraSystemConfig)obj;
-      myAgent.SetCameraSystemConfig(config);
+      myAgent.SetCameraSystemConfig((CameraSystemConfig)obj);
     }
 
     void OnMediatorCancelConfiguration(object obj)
