@@ -666,10 +666,10 @@ namespace ATCGUI
                 new LoginErrorWindow(mMediator, response.ToString()).Show();
 
                 // Make sure the stuff in the queue gets purged
-                MsgResponse response1 = new MsgResponse();
-                response1.Value = ReturnValue.FailedScanFingerprints;
-                response1.Description = "Fingerprint scan did not pass";
-                mMediator.BoxEventAggregator.GetEvent<MediatorLogInComplete>().Publish(response1);
+                MsgResponse loginResponse = new MsgResponse();
+                loginResponse.Value = ReturnValue.FailedScanFingerprints;
+                loginResponse.Description = "Fingerprint scan did not pass";
+                mMediator.BoxEventAggregator.GetEvent<MediatorLogInComplete>().Publish(loginResponse);
             }
         }
 
@@ -691,10 +691,10 @@ namespace ATCGUI
                 Log.Write("User declined banner acceptance");
 
                 // Make sure the stuff in the queue gets purged
-                MsgResponse response1 = new MsgResponse();
-                response1.Value = ReturnValue.FailedScanFingerprints;
-                response1.Description = "User cancelled login at logon banner screen";
-                mMediator.BoxEventAggregator.GetEvent<MediatorLogInComplete>().Publish(response1);
+                MsgResponse loginResponse = new MsgResponse();
+                loginResponse.Value = ReturnValue.FailedScanFingerprints;
+                loginResponse.Description = "User cancelled login at logon banner screen";
+                mMediator.BoxEventAggregator.GetEvent<MediatorLogInComplete>().Publish(loginResponse);
             }
         }
 
