@@ -928,10 +928,10 @@ namespace ATCGUI
                 }
             }
             AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.MESSAGE, "Drawers = {0}", strDrawers);
-            string strDrawers2 = strDrawers.ToString();
+            string drawersText = strDrawers.ToString();
             // No drawer is left to rescan, so the audit moves on to rescanning the badge. This
             // Process call is made from inside the MonitorDrawers entry handler.
-            if (strDrawers2 == String.Empty)
+            if (drawersText == String.Empty)
             {
                 this.StateMachine.Process(AuditEvents.DrawersCleared);
             }
@@ -939,7 +939,7 @@ namespace ATCGUI
             {
                 // The loop leaves a trailing comma, which is dropped here. For example, "2,5," is
                 // shown as "2,5".
-                this.UserPromptText.Text = Common.Resources.GUIStrings.OpenAndCloseDrawers + ": " + strDrawers2.Substring(0, (strDrawers.Length -1));
+                this.UserPromptText.Text = Common.Resources.GUIStrings.OpenAndCloseDrawers + ": " + drawersText.Substring(0, (strDrawers.Length -1));
             }
         }
 
