@@ -90,7 +90,7 @@ namespace ATCGUI
         /// <summary>
         /// True only when the drawer constructor subscribed; OnClosing unsubscribes only then.
         /// </summary>
-        bool unsubscribe2 = false;
+        bool mDetectionStatesSubscribed = false;
         public int Priority;
 
 
@@ -196,7 +196,7 @@ namespace ATCGUI
             ToolInfoGrid.Visibility = System.Windows.Visibility.Hidden;
             mDisposeAtHide = true;
             Show();
-            unsubscribe2 = true;
+            mDetectionStatesSubscribed = true;
             // keepSubscriberReferenceAlive is true, so the aggregator holds this window until
             // OnClosing unsubscribes. UIThread lets the handler call Close directly.
             mMediator.BoxEventAggregator.GetEvent<MediatorToolDetectionStates>().Subscribe(OnToolDetectionStart, ThreadOption.UIThread, true);
@@ -432,7 +432,7 @@ namespace ATCGUI
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            if (unsubscribe2)
+            if (mDetectionStatesSubscribed)
                 mMediator.BoxEventAggregator.GetEvent<MediatorToolDetectionStates>().Unsubscribe(OnToolDetectionStart);
             // Reset on every close when a mediator is present, whichever way the window closes.
             if (mMediator != null)
