@@ -411,7 +411,7 @@ namespace ATCGUI
                 case DefineSystemStates.SelectDrawerConfiguration:
                     // Only a custom build can differ from 14 slots; the standard layouts always
                     // fill 14.
-                    if (ToolBoxSlotHeight != 14 && CustomIsChecked)
+                    if (ToolBoxSlotHeight != MAX_DRAWER_POSITION_SIZE && CustomIsChecked)
                     {
                         AlriTra.Common.Log.Write(AlriTra.Common.Log.Type.warn,
                             "User is proceeding with non-standard drawer slot configuration of {0} slots", ToolBoxSlotHeight);
