@@ -67,15 +67,15 @@ namespace ATCGUI
         /// Indexed by drawer number minus 1. The report reads entries 0..NumDrawers-1, so a box
         /// with more than 14 drawers throws there.
         /// </summary>
-        private bool[] mConfirmedDrawers = new bool[14];
+        private bool[] mConfirmedDrawers = new bool[AlriTra.Common.MachineInfo.NUMBER_OF_DRAWERS];
         private int mOpenDrawer = 0;
 
         /// <summary>
         /// These arrays are indexed by drawer number minus 1 and hold 14 drawers. They are reset in
         /// BeginBoxAudit.
         /// </summary>
-        private int[] mEventBalance = new int[14];
-        private bool[] mFinalPending = new bool[14];
+        private int[] mEventBalance = new int[AlriTra.Common.MachineInfo.NUMBER_OF_DRAWERS];
+        private bool[] mFinalPending = new bool[AlriTra.Common.MachineInfo.NUMBER_OF_DRAWERS];
         private int mActiveDrawer = 0;
 
         private System.ComponentModel.ICollectionView mToolView;

@@ -192,7 +192,7 @@ namespace ATCGUI.BusinessClasses
                 }
 
                 //send the complete inventory update
-                for (int drawerId = 0; drawerId <= 14; drawerId++)
+                for (int drawerId = 0; drawerId <= MachineInfo.NUMBER_OF_DRAWERS; drawerId++)
                 {
                     Log.Write( "Sending inventory for drawer {0} to service", drawerId );
                     WcfTool[] inventory = mServiceCommandHandler.GetInventoryListForDrawer( drawerId );
@@ -302,7 +302,7 @@ namespace ATCGUI.BusinessClasses
                     Index = 0,
                     FileTime = DateTime.UtcNow
                 } );
-                for (int i = 1; i <= 14; i++)
+                for (int i = 1; i <= MachineInfo.NUMBER_OF_DRAWERS; i++)
                 {
                     if (System.IO.File.Exists( FileConstants.GetFoamFileFullPath( FileConstants.FoamFileTypes.Aligned, i ) ))
                     {
