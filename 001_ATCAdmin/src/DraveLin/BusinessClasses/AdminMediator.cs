@@ -1,8 +1,0 @@
-using System.ComponentModel;
-
-namespace ATC_Admin.BusinessClasses
-{
-    public partial class AdminMediator : INotifyPropertyChanged
-    {
-    }
-}
