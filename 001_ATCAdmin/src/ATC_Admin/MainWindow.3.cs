@@ -1,6 +1,0 @@
-namespace ATC_Admin
-{
-    public partial class MainWindow
-    {
-    }
-}
