@@ -82,11 +82,11 @@ namespace ATC_Admin
                         // be 1 through 14.
                         if (drawerIndex == -1) throw new ArgumentException("File name is not correct format");
                         var drawerNumString = file.Substring(drawerIndex + 6);
-                        var drawerIndex2 = drawerNumString.IndexOf(".");
-                        if (drawerIndex2 == -1) throw new ArgumentException("File name is not correct format");
-                        var drawerNumString2 = drawerNumString.Substring(0, drawerIndex2);
+                        var dotIndex = drawerNumString.IndexOf(".");
+                        if (dotIndex == -1) throw new ArgumentException("File name is not correct format");
+                        var drawerNumDigits = drawerNumString.Substring(0, dotIndex);
                         var drawerNum = -1;
-                        if (!Int32.TryParse(drawerNumString2, out drawerNum)) throw new ArgumentException("File name is not correct format, could not parse number from " + drawerNumString2);
+                        if (!Int32.TryParse(drawerNumDigits, out drawerNum)) throw new ArgumentException("File name is not correct format, could not parse number from " + drawerNumDigits);
                         if (drawerNum < 1 || drawerNum > 14) throw new ArgumentException("Invalid drawer number: " + drawerNum);
 
                         // Make sure user is ok with the new foam file displayed
@@ -170,7 +170,7 @@ namespace ATC_Admin
                 var activeTools = mMediator.InventoryInSystemDisplay.Where(i => i.Device == SelectedDevice && i.Drawer == drawerNum);
                 // The deactivated tools are still kept in activeTools because the free-position
                 // scan further down needs them.
-                var activeTools2 = activeTools.Where(t => !t.Deactivated).ToList();
+                var remainingActiveTools = activeTools.Where(t => !t.Deactivated).ToList();
 
                 // Compare this with foam file being pushed
                 var newTools = newItems.Where(item => item.type == FoamObject.roi || item.type == FoamObject.cutout).ToList();
@@ -192,9 +192,9 @@ namespace ATC_Admin
                     var newToolId = int.Parse(drawer + newTool.position.ToString());
 
                     // A tool only counts as already in place when both its computed id and its
-                    // part number match an active tool. Each match is removed from activeTools2 so
+                    // part number match an active tool. Each match is removed from remainingActiveTools so
                     // the same active tool cannot match a second time.
-                    var idMatch = activeTools2.Where(active => active.Id == newToolId && active.DefaultPartNumber == newTool.id);
+                    var idMatch = remainingActiveTools.Where(active => active.Id == newToolId && active.DefaultPartNumber == newTool.id);
                     if (idMatch.Count() > 0)
                     {
                         // Tool was found in same position
@@ -202,7 +202,7 @@ namespace ATC_Admin
                         removedTools.Add(newTool);
                         // Single throws if more than one active tool has the same id. The ids are
                         // assumed to be unique within the device inventory.
-                        activeTools2.Remove(activeTools2.Single(t => t.Id == matchId));
+                        remainingActiveTools.Remove(remainingActiveTools.Single(t => t.Id == matchId));
                     }
                 }
 
@@ -217,7 +217,7 @@ namespace ATC_Admin
                 foreach (FoamItemRoi newTool in unmatchedTools)
                 {
                     // First, find if there already exists an InventoryDisplay with the same name
-                    var nameMatch = activeTools2.Where(active => active.DefaultPartNumber == newTool.id);
+                    var nameMatch = remainingActiveTools.Where(active => active.DefaultPartNumber == newTool.id);
                     if (nameMatch.Count() == 0)
                     {
                         // The part has no existing inventory record in this drawer, so it is given
@@ -264,7 +264,7 @@ namespace ATC_Admin
 
                     newTool.position = matchPosition;
                     removedTools.Add(newTool);
-                    activeTools2.Remove(activeTools2.Single(at => at.Id == matchId));
+                    remainingActiveTools.Remove(remainingActiveTools.Single(at => at.Id == matchId));
                 }
 
                 var movedToolCount = addedParts.Count();
@@ -301,12 +301,12 @@ namespace ATC_Admin
                 }
 
                 // Posting the foam file to service in form of streams below
-                MemoryStream file1 = new MemoryStream();
+                MemoryStream foamFileStream = new MemoryStream();
                 MemoryStream zipStream = new MemoryStream();
 
                 // The file is rewritten from newItems, so all the position and parent changes made
                 // above are what gets pushed to the device.
-                foamKitReader.WriteFoamFile(file1, roiInfo, newItems, drawerNum);
+                foamKitReader.WriteFoamFile(foamFileStream, roiInfo, newItems, drawerNum);
 
                 // Write string written in .txt drawer format 
                 string DrawerNameHold = string.Format("Box_Config\\pending foam files\\drawer{0}.txt", drawerNum);
@@ -315,11 +315,11 @@ namespace ATC_Admin
                 {
                     // The write leaves the stream at its end. Rewinding it here lets the zip entry
                     // read the whole file.
-                    file1.Seek(0, SeekOrigin.Begin);
-                    zip.AddEntry(DrawerNameHold, file1);
+                    foamFileStream.Seek(0, SeekOrigin.Begin);
+                    zip.AddEntry(DrawerNameHold, foamFileStream);
                     zip.Save(zipStream);
                 }
-                file1.Close();
+                foamFileStream.Close();
                 try
                 {
                     // Post single existing/first foam file from dialog to service

@@ -781,12 +781,12 @@ namespace ATC_Admin
 
             // All changed profiles are sent in one request. The profiles are only validated above;
             // they are not altered before sending.
-            bool result2 = ProfileSendUpdateToService(listChanges.Select(
+            bool updateSent = ProfileSendUpdateToService(listChanges.Select(
                 (s) => s.EditValues.ToWcf()).ToArray());
 
             // Flags are cleared only on success. After a failure the edits and the change bar
             // stay, so the save can be retried.
-            if (result2)
+            if (updateSent)
             {
                 ProfilesEdited = false;
                 foreach (ProfileDisplay change in listChanges)
@@ -795,7 +795,7 @@ namespace ATC_Admin
                 }
             }
 
-            return result2;
+            return updateSent;
         }
 
 
