@@ -610,59 +610,58 @@ namespace ATC_Admin
 				// sort.
 				List<EventDisplay> events = (List<EventDisplay>)Dispatcher.Invoke(new Func<List<EventDisplay>>(() => ListOfEvents.Cast<EventDisplay>().ToList()));
 				string[,] values = new string[events.Count, fields.Count];
-				foreach (object evt in events)
+				foreach (EventDisplay evt in events)
 				{
 					int j = 0;
-					EventDisplay e2 = (EventDisplay)evt;
 					// Times are stored in UTC and written in local time, matching what the grid
 					// shows.
-					values[i, j++] = e2.EventTime.ToLocalTime().ToString();
-					values[i, j++] = e2.ActionLocalized;
-					if (e2.Inventory != null)
+					values[i, j++] = evt.EventTime.ToLocalTime().ToString();
+					values[i, j++] = evt.ActionLocalized;
+					if (evt.Inventory != null)
 					{
-						values[i, j++] = e2.Inventory.PartNumber;
-						values[i, j++] = e2.Inventory.Description;
+						values[i, j++] = evt.Inventory.PartNumber;
+						values[i, j++] = evt.Inventory.Description;
 					}
 					else { j += 2; }
-					if (e2.Employee != null)
+					if (evt.Employee != null)
 					{
-						values[i, j++] = e2.Employee.Name;
+						values[i, j++] = evt.Employee.Name;
 					}
 					else { j++; }
-					if (e2.AffectedEmployee != null)
+					if (evt.AffectedEmployee != null)
 					{
-						values[i, j++] = e2.AffectedEmployee.Name;
+						values[i, j++] = evt.AffectedEmployee.Name;
 					}
 					else { j++; }
-					if (e2.Device != null)
+					if (evt.Device != null)
 					{
-						values[i, j++] = e2.Device.Name;
-						values[i, j++] = e2.Device.DeviceId;
+						values[i, j++] = evt.Device.Name;
+						values[i, j++] = evt.Device.DeviceId;
 					}
 					else { j += 2; }
 					// Drawer 0 or less is treated as "no drawer" and left blank.
-					if (e2.Drawer > 0)
+					if (evt.Drawer > 0)
 					{
-						values[i, j++] = e2.Drawer.ToString();
+						values[i, j++] = evt.Drawer.ToString();
 					}
 					else { j++; }
-					if (e2.ParentLocation != null)
+					if (evt.ParentLocation != null)
 					{
-						values[i, j++] = e2.ParentLocation.Name;
+						values[i, j++] = evt.ParentLocation.Name;
 					}
 					else { j++; }
-					if (e2.ChildLocation != null)
+					if (evt.ChildLocation != null)
 					{
-						values[i, j++] = e2.ChildLocation.Name;
+						values[i, j++] = evt.ChildLocation.Name;
 					}
 					else { j++; }
-					values[i, j++] = e2.WorkOrder;
-					if (e2.Group != null)
+					values[i, j++] = evt.WorkOrder;
+					if (evt.Group != null)
 					{
-						values[i, j++] = e2.Group.Name;
+						values[i, j++] = evt.Group.Name;
 					}
 					else { j++; }
-					values[i, j] = e2.Data;
+					values[i, j] = evt.Data;
 					i++;
 				}
 				ExcelTools.ExportToExcel(GUIStrings.HistoryTabExportTitle, fields, values, fileName);
