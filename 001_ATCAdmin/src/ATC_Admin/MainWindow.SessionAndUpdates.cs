@@ -617,7 +617,7 @@ namespace ATC_Admin
 
         #endregion //software updating
 
-        #region additional admin0 files
+        #region additional admin files
 
         private void CheckForAdminFiles()
         {
@@ -651,7 +651,7 @@ namespace ATC_Admin
             });
         }
 
-        #endregion //additional admin0 files
+        #endregion //additional admin files
 
         #region controls
 
