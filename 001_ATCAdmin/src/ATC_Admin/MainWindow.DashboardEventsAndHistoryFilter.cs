@@ -27,7 +27,7 @@ using Microsoft.Practices.Composite.Events;
 namespace ATC_Admin
 {
 	/// <summary>
-	/// Interaction logic for MainWindow.xaml
+	/// Interaction logic for MainWindowLayout.xaml
 	/// </summary>
 	public partial class MainWindow : Window, INotifyPropertyChanged
 	{

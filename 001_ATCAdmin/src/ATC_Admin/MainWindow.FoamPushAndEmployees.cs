@@ -25,7 +25,7 @@ using ElnoNia;
 namespace ATC_Admin
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Interaction logic for MainWindowLayout.xaml
     /// </summary>
     public partial class MainWindow : Window, INotifyPropertyChanged
     {

@@ -15,7 +15,7 @@ using Common.FoamFile;
 namespace ATC_Admin
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Interaction logic for MainWindowLayout.xaml
     /// </summary>
     public partial class MainWindow : Window, INotifyPropertyChanged
     {

@@ -18,7 +18,7 @@ namespace ATC_Admin {
 	using Common.Resources;
 
 	/// <summary>
-	///   Interaction logic for MainWindow.xaml.
+	///   Interaction logic for MainWindowLayout.xaml.
 	/// </summary>
 	public partial class MainWindow : INotifyPropertyChanged {
 		private bool LocationSaveChanges() {

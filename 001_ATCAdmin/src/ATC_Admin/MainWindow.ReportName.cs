@@ -12,7 +12,7 @@ using ATC_Admin.Controls;
 namespace ATC_Admin
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Interaction logic for MainWindowLayout.xaml
     /// </summary>
     public partial class MainWindow
     {

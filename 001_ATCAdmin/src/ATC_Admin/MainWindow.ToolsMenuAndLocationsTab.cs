@@ -20,7 +20,7 @@ using DranoRio;
 namespace ATC_Admin
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Interaction logic for MainWindowLayout.xaml
     /// </summary>
     public partial class MainWindow : Window, INotifyPropertyChanged
     {

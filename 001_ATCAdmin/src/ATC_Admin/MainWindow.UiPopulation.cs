@@ -23,7 +23,7 @@ using Microsoft.Practices.Composite.Presentation.Events;
 namespace ATC_Admin
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Interaction logic for MainWindowLayout.xaml
     /// </summary>
     public partial class MainWindow : Window, INotifyPropertyChanged
     {

@@ -10,7 +10,7 @@ using AlriTra.Common;
 namespace ATC_Admin
 {
     /// <summary>
-    ///     Interaction logic for MainWindow.xaml
+    ///     Interaction logic for MainWindowLayout.xaml
     /// </summary>
     public partial class MainWindow : INotifyPropertyChanged
     {
