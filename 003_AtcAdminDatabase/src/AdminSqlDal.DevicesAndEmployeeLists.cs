@@ -31,10 +31,9 @@ namespace AtcAdminDatabase
             return mAtcAdminContext.Boxes.Where(b => b.SerialNumber.Equals(serialNumber, StringComparison.CurrentCultureIgnoreCase)).Select(b => !b.Deactivated).FirstOrDefault();
         }
 
-        public bool IsBoxIdActiveDevice(string serialNumber)
+        public bool IsBoxIdActiveDevice(string boxId)
         {
-            // This matches on BoxId, not on SerialNumber, despite the parameter name.
-            return mAtcAdminContext.Boxes.Where(b => b.BoxId.Equals(serialNumber, StringComparison.CurrentCultureIgnoreCase)).Select(b => !b.Deactivated).FirstOrDefault();
+            return mAtcAdminContext.Boxes.Where(b => b.BoxId.Equals(boxId, StringComparison.CurrentCultureIgnoreCase)).Select(b => !b.Deactivated).FirstOrDefault();
         }
 
         public bool IsBoxInSystem(string serialNumber)

@@ -49,11 +49,7 @@ namespace AtcAdminDatabase
         int GetBoxPortFromSerialNumber(string serialNumber);
         bool IsBoxInSystem(string serialNumber);
         bool IsSerialNumberActiveDevice(string serialNumber);
-        /// <summary>
-        /// The parameter is named serialNumber, but the method name says box id. Go by the method
-        /// name when calling.
-        /// </summary>
-        bool IsBoxIdActiveDevice(string serialNumber);
+        bool IsBoxIdActiveDevice(string boxId);
         bool IsBoxIdInSystem(string boxId);
         bool GetAreAnyDevicesVersion3b();
         IQueryable<Employee> GetEmployeesInSystem();
