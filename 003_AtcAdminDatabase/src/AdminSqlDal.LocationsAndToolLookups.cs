@@ -164,9 +164,8 @@ namespace AtcAdminDatabase {
                     // with no match is skipped without error. A null children array throws here
                     // and returns -1.
                     foreach (WcfLocation child in children) {
-                        WcfLocation chile = child;
                         ChildLocation c =
-                            mAtcAdminContext.ChildLocations.Where(d => d.Location == chile.Name).FirstOrDefault();
+                            mAtcAdminContext.ChildLocations.Where(d => d.Location == child.Name).FirstOrDefault();
                         if (c != null)
                             newParent.ChildLocations.Add(c);
                     }
@@ -184,9 +183,8 @@ namespace AtcAdminDatabase {
                     // are skipped rather than failing the call.
                     if (boxes != null) {
                         foreach (string b in boxes) {
-                            string theBox = b;
                             Box thatBox =
-                                mAtcAdminContext.Boxes.Where(d => d.SerialNumber.Equals(theBox, StringComparison.OrdinalIgnoreCase))
+                                mAtcAdminContext.Boxes.Where(d => d.SerialNumber.Equals(b, StringComparison.OrdinalIgnoreCase))
                                     .FirstOrDefault();
                             if (thatBox != null)
                                 newParent.Boxes.Add(thatBox);
@@ -200,8 +198,7 @@ namespace AtcAdminDatabase {
                 try {
                     if (groups != null) {
                         foreach (int gr in groups) {
-                            int theGroup = gr;
-                            Group thatGroup = mAtcAdminContext.Groups.Where(d => d.GroupId == theGroup).FirstOrDefault();
+                            Group thatGroup = mAtcAdminContext.Groups.Where(d => d.GroupId == gr).FirstOrDefault();
                             if (thatGroup != null)
                                 newParent.Groups.Add(thatGroup);
                         }
@@ -241,9 +238,8 @@ namespace AtcAdminDatabase {
                 // desired set; ids not found are dropped.
                 parentLocation.ChildLocations.Clear();
                 foreach (WcfLocation child in children) {
-                    WcfLocation child1 = child;
                     ChildLocation c =
-                        mAtcAdminContext.ChildLocations.Where(d => d.ChildId == child1.Id).FirstOrDefault();
+                        mAtcAdminContext.ChildLocations.Where(d => d.ChildId == child.Id).FirstOrDefault();
                     if (c != null)
                         parentLocation.ChildLocations.Add(c);
                 }
@@ -254,17 +250,15 @@ namespace AtcAdminDatabase {
                 // are only rebuilt when active.
                 if (!deactivated) {
                     foreach (string b in boxes) {
-                        string theBox = b;
                         Box thatBox =
-                            mAtcAdminContext.Boxes.Where(d => d.SerialNumber.Equals(theBox, StringComparison.OrdinalIgnoreCase))
+                            mAtcAdminContext.Boxes.Where(d => d.SerialNumber.Equals(b, StringComparison.OrdinalIgnoreCase))
                                 .FirstOrDefault();
                         if (thatBox != null)
                             parentLocation.Boxes.Add(thatBox);
                     }
 
                     foreach (int gr in groups) {
-                        int theGroup = gr;
-                        Group thatGroup = mAtcAdminContext.Groups.Where(d => d.GroupId == theGroup).FirstOrDefault();
+                        Group thatGroup = mAtcAdminContext.Groups.Where(d => d.GroupId == gr).FirstOrDefault();
                         if (thatGroup != null)
                             parentLocation.Groups.Add(thatGroup);
                     }
@@ -312,9 +306,8 @@ namespace AtcAdminDatabase {
 
                 try {
                     foreach (WcfLocation dad in parents) {
-                        WcfLocation theDad = dad;
                         IQueryable<ParentLocation> theParent =
-                            mAtcAdminContext.ParentLocations.Where(d => d.Location == theDad.Name);
+                            mAtcAdminContext.ParentLocations.Where(d => d.Location == dad.Name);
                         // FirstOrDefault may return null when no parent has that name, and that
                         // null is added to the collection as is.
                         newChild.ParentLocations.Add(theParent.FirstOrDefault());
@@ -353,8 +346,7 @@ namespace AtcAdminDatabase {
                 childLocation.ParentLocations.Clear();
                 if (!deactivated) {
                     foreach (WcfLocation par in parents) {
-                        WcfLocation par1 = par;
-                        IQueryable<ParentLocation> p = mAtcAdminContext.ParentLocations.Where(d => d.ParentId == par1.Id);
+                        IQueryable<ParentLocation> p = mAtcAdminContext.ParentLocations.Where(d => d.ParentId == par.Id);
                         // Parents here are matched by Id, while AddChildLocation matches by Name.
                         childLocation.ParentLocations.Add(p.FirstOrDefault());
                     }

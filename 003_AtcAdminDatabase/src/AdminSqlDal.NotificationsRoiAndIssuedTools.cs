@@ -433,8 +433,7 @@ namespace AtcAdminDatabase
                     List<IssuedTool> inventory = mAtcAdminContext.IssuedTools.Where(d => d.SerialNumber.Equals(serialNumber, StringComparison.OrdinalIgnoreCase)).ToList();
                     foreach (IssuedTool tool in tools)
                     {
-                        IssuedTool temp = tool;
-                        IssuedTool issuedToolExists = inventory.FirstOrDefault(it => it.ToolID == temp.ToolID);
+                        IssuedTool issuedToolExists = inventory.FirstOrDefault(it => it.ToolID == tool.ToolID);
                         if (issuedToolExists != null)
                         {
                             mAtcAdminContext.IssuedTools.DeleteObject(issuedToolExists);
@@ -442,7 +441,7 @@ namespace AtcAdminDatabase
                         // Each record is replaced by a delete and an add that are saved together
                         // in one SaveChanges. Any failure is logged and reported as false, not
                         // thrown.
-                        mAtcAdminContext.IssuedTools.AddObject(temp);
+                        mAtcAdminContext.IssuedTools.AddObject(tool);
                     }
                     mAtcAdminContext.SaveChanges();
                 }
