@@ -265,9 +265,9 @@ namespace DranoRio.DisplayClasses
         {
             // Joins the common names one per line. For example, two statuses named A and B give
             // "A\nB". A null or empty list gives an empty string.
-            const string reLineFeedImpotent = "\n";
+            const string lineFeed = "\n";
             return statuses != null && statuses.Count > 0
-                ? string.Join(reLineFeedImpotent, from st in statuses
+                ? string.Join(lineFeed, from st in statuses
                                                   select st.Status.NameCommon.ToString())
                 : string.Empty;
         }
