@@ -189,8 +189,8 @@ namespace AtcAdminDatabase
         {
             // These values must match the status ids of calibration overdue and inspection overdue
             // in StatusTypes. The SQL below takes them as parameters.
-            int calToolStatus = 9;
-            int inspToolStatus = 10;
+            int calToolStatus = (int)ToolState.CALIBRATION_OVERDUE;
+            int inspToolStatus = (int)ToolState.INSPECTION_OVERDUE;
             var tools = mAtcAdminContext.Tools
                 .Include("CombinedMaintenances")
                 .Include("IssuedTool")
@@ -201,10 +201,10 @@ namespace AtcAdminDatabase
             // A tool keeps its calibration-overdue status only while a type 0 maintenance is past
             // due. A tool with none falls into this set and is returned.
             var calibration = tools.Where(t => t.ToolStatuses.Any(s => s.StatusId == calToolStatus) &&
-                ((t.CombinedMaintenances == null) || (!t.CombinedMaintenances.Any(m => m.Type == 0 && m.DueDate < DateTime.UtcNow))));
+                ((t.CombinedMaintenances == null) || (!t.CombinedMaintenances.Any(m => m.Type == (int)DranoRio.MaintenanceTypes.Calibration && m.DueDate < DateTime.UtcNow))));
 
             var inspection = tools.Where(t => t.ToolStatuses.Any(s => s.StatusId == inspToolStatus) &&
-                ((t.CombinedMaintenances == null) || (!t.CombinedMaintenances.Any(m => m.Type == 1 && m.DueDate < DateTime.UtcNow))));
+                ((t.CombinedMaintenances == null) || (!t.CombinedMaintenances.Any(m => m.Type == (int)DranoRio.MaintenanceTypes.Inspection && m.DueDate < DateTime.UtcNow))));
 
             // Union removes a tool that is in both sets, so each tool is returned once.
             var personalizedTools = calibration.Union(inspection).Select(t => t.CopyToWcfTool()).ToList();

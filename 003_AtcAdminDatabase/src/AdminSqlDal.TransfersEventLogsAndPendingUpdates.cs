@@ -82,7 +82,7 @@ namespace AtcAdminDatabase
             eventLogs.AddRange(mAtcAdminContext.Employees_Boxes.Where(eb => eb.ProfileId == oldProfileId).Select(
                 eb => new WcfEventLog
                 {
-                    ActionId = 10248,
+                    ActionId = (int)DranoRio.LogActions.EmployeeBoxChange,
                     AffectedEmployeeId = eb.EmployeeId,
                     EmployeeId = responsibleEmployeeId,
                     EventTime = currentTime,
@@ -94,7 +94,7 @@ namespace AtcAdminDatabase
             eventLogs.AddRange(mAtcAdminContext.Employees_Groups.Include("Groups").Where(eb => eb.ProfileId == oldProfileId).Select(
                 eb => new WcfEventLog
                 {
-                    ActionId = 12290,
+                    ActionId = (int)DranoRio.LogActions.GroupEmployeeChange,
                     AffectedEmployeeId = eb.EmployeeId,
                     EmployeeId = responsibleEmployeeId,
                     EventTime = currentTime,
@@ -379,9 +379,9 @@ namespace AtcAdminDatabase
             {
                 // A log carrying region data must have a ToolId, or Value throws.
                 int targetToolId = eventLog.ToolId.Value; // from log, toolid where tool was picked
-                // For action 8199 the region belongs to the tool named in Data. Data that is not
+                // For a ToolPocketSwap log the region belongs to the tool named in Data. Data that is not
                 // an integer is logged and rejected, and nothing is saved.
-                if (wcfLog.ActionId == 8199)
+                if (wcfLog.ActionId == (int)DranoRio.LogActions.ToolPocketSwap)
                     {
                         // if tool id is string, it will need to be parsed. in pocket swap tool rows the toolid is the old toold id
                         // and the data field is the new tool id
