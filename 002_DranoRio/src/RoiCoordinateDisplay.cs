@@ -35,15 +35,13 @@ namespace DranoRio
 				return null;
 			}
 
-			WcfRoiCoordinates tmp = new WcfRoiCoordinates
-			                        {
-				                        Height = Height,
-				                        Width = Width,
-				                        X = X,
-				                        Y = Y
-			                        };
-
-			return tmp;
+			return new WcfRoiCoordinates
+			{
+				Height = Height,
+				Width = Width,
+				X = X,
+				Y = Y
+			};
 		}
 
 		/// <summary>

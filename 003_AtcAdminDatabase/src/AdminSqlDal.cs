@@ -517,13 +517,11 @@ namespace AtcAdminDatabase
         {
             // Unlike GetAdminParameters, missing titles stay null here instead of becoming empty
             // strings.
-            UserDefinedFieldTitles userdefinedTitles = new UserDefinedFieldTitles
+            return new UserDefinedFieldTitles
             {
                 Tool01 = LoadTextParameter(AdminDbParameterNames.UserDefinedName01),
                 Tool02 = LoadTextParameter(AdminDbParameterNames.UserDefinedName02)
             };
-
-            return userdefinedTitles;
         }
 
         /// <summary>

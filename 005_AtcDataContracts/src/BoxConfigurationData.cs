@@ -76,7 +76,7 @@ namespace AtcDataContracts
         /// </summary>
         public BoxConfigurationData Copy()
         {
-            var result = new BoxConfigurationData
+            return new BoxConfigurationData
             {                
                 AudioAlertLevel = AudioAlertLevel, 
                 AuditImages = AuditImages,  
@@ -101,8 +101,6 @@ namespace AtcDataContracts
                 LogOutWarningOptions = LogOutWarningOptions,
                 ChargerShutdownDelaySeconds = ChargerShutdownDelaySeconds
             };
-
-            return result;
         }
 
         public string LogInfo()

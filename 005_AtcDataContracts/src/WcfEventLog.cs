@@ -147,15 +147,13 @@ namespace AtcDataContracts
             /// </summary>
             public WcfRoiCoordinates Copy()
             {
-                var result = new WcfRoiCoordinates
+                return new WcfRoiCoordinates
                 {
                     Height = Height, 
                     Width = Width, 
                     X = X, 
                     Y = Y
                 };
-
-                return result;
             }
 
             public string LogInfo()

@@ -1018,10 +1018,9 @@ namespace DranoRio.DisplayClasses
         public WcfEmployee ToWcfNoRelationships()
         {
             // -1 stands for "no admin profile", and ZoneId is null when there is no zone.
-            WcfEmployee result = new WcfEmployee { EmployeeId = Id, AdminProfileId=AdminProfile == null ? -1 : AdminProfile.Id, BadgeNumber = Badge, Carrier = CellCarrier, CellPhone = CellNumber, Deactivated = Deactivated, EmployeeNumber = Number, Email=EmailAddress, FirstName = FirstName, MiddleInitial=MiddleInitial, LastName=LastName, ImageUpdated=this.ImageUpdateTime, BiometricsUpdated = this.BiometricsUpdateTime, BiometricsFaceUpdated = BiometricsFaceUpdateTime, Password = mPassword, Title=Title, UserName=UserName,
+            return new WcfEmployee { EmployeeId = Id, AdminProfileId=AdminProfile == null ? -1 : AdminProfile.Id, BadgeNumber = Badge, Carrier = CellCarrier, CellPhone = CellNumber, Deactivated = Deactivated, EmployeeNumber = Number, Email=EmailAddress, FirstName = FirstName, MiddleInitial=MiddleInitial, LastName=LastName, ImageUpdated=this.ImageUpdateTime, BiometricsUpdated = this.BiometricsUpdateTime, BiometricsFaceUpdated = BiometricsFaceUpdateTime, Password = mPassword, Title=Title, UserName=UserName,
                 ZoneId = (Zone == null ? (int?)null : Zone.Id)
             };
-            return result;
         }
         public WcfEmployee ToWcfWithRelationships()
         {

@@ -555,7 +555,7 @@ namespace DranoRio.DisplayClasses
         /// </summary>
         public WcfTool ToWcf()
         {
-            var toolWcf = new WcfTool
+            return new WcfTool
             {
                 CalibrationDate = CalibrationDate,
                 Deactivated = Deactivated,
@@ -584,7 +584,6 @@ namespace DranoRio.DisplayClasses
                 VerificationRequired = mVerificationRequired,
                 ImageUpdated = mImageUpdateTime,
             };
-            return toolWcf;
         }
         /// <summary>
         /// Status ids are mapped to permissions of the device's current combined profile. Without a

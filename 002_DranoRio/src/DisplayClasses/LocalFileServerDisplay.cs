@@ -90,13 +90,12 @@ namespace DranoRio.DisplayClasses
         #region Convenience-conversion routines
         public AtcDataContracts.WcfLocalFileServer ToWcfLocalFileServer()
         {
-            var osServer = new AtcDataContracts.WcfLocalFileServer()
+            return new AtcDataContracts.WcfLocalFileServer()
             {
                 Id = mId,
                 ServerPath = mServerPath,
                 Notes = mNotes
             };
-            return osServer;
         }
 
         #endregion
