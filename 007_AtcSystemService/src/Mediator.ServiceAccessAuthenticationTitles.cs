@@ -284,7 +284,7 @@ namespace AtcSystemService
 		                if (authenticationData.UserDomains != null && // null domains specifies no change
                             authenticationData.AuthenticationMode == (int)AuthenticationMode.NtAuth)
                         {
-                            // if any of the new domains don't validate with the set credentials then don't store the credentials
+                            // if any domain now in the system is left out of the new list, the set credentials must validate against the new domains, else nothing is stored
                             if (domains.Except(authenticationData.UserDomains).Count() > 0)
 		                    {
 		                        var aD = new WcfUserAuthenticationData
