@@ -255,7 +255,7 @@ namespace AtcTests
         public void SoftwareUpdate_UploadedReleaseLandsWhereDownloadsAndTheHostLookForIt()
         {
             // A release as the admin uploads it: the three inner zips, each AES-encrypted under the
-            // password the service derives from the release name (Mediator.11 ExtractUpdateFilesFromStream).
+            // password the service derives from the release name (Mediator.DataGetAndPushFile.cs ExtractUpdateFilesFromStream).
             const string release = "8.10.3.0";
             var mediator = (AtcSystemService.Mediator)FormatterServices.GetUninitializedObject(typeof(AtcSystemService.Mediator));
             SetField(mediator, "mPreferences", new AtcAdminDatabase.Preferences { FileServerPath = NewFolder("fs007_"), DatabaseUser = "atc", DatabasePassword = "-" });

@@ -27,7 +27,7 @@ namespace AtcSystemService
 		#region Name lockers
 
 		private NamedLocker mNamedLocker = new NamedLocker();
-#if false // the GetLock/RunWithLock NamedLocker of Mediator.13.cs is the one every caller uses
+#if false // the GetLock/RunWithLock NamedLocker of Mediator.LocksAndScheduledReports.cs is the one every caller uses
 		private class NamedLocker
 		{
 			private Dictionary<object, NamedLock> mLockList = new Dictionary<object, NamedLock>();
