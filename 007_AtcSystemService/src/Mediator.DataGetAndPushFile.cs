@@ -74,22 +74,22 @@ namespace AtcSystemService
             {
               try
               {
-                var retVal = dal.GetTool(id, serialNumber);
-                if (retVal == null)
+                var tool = dal.GetTool(id, serialNumber);
+                if (tool == null)
                 {
                   return null;
                 }
-                var wcfTool = retVal.CopyToWcfTool();
+                var wcfTool = tool.CopyToWcfTool();
                 // A default part number with an alias replaces the tool's part number, name and
                 // verification flag with the alias values.
-                if (!string.IsNullOrWhiteSpace(retVal.DefaultPartNumber))
+                if (!string.IsNullOrWhiteSpace(tool.DefaultPartNumber))
                 {
-                  var tmp = dal.GetAliasFromOriginalPartNumber(retVal.DefaultPartNumber);
-                  if (tmp != null)
+                  var alias = dal.GetAliasFromOriginalPartNumber(tool.DefaultPartNumber);
+                  if (alias != null)
                   {
-                    wcfTool.PartNumber = tmp.PartNumber;
-                    wcfTool.ToolName = tmp.ToolName;
-                    wcfTool.VerificationRequired = tmp.VerificationRequired;
+                    wcfTool.PartNumber = alias.PartNumber;
+                    wcfTool.ToolName = alias.ToolName;
+                    wcfTool.VerificationRequired = alias.VerificationRequired;
                     wcfTool.ImageUpdated = wcfTool.ImageUpdated;
                   }
                 }
@@ -261,9 +261,9 @@ namespace AtcSystemService
             {
               try
               {
-                var retVal = dal.LoadLongParameter(AdminDbParameterNames.IssuedToolPastDueLength);
+                var pastDueMinutes = dal.LoadLongParameter(AdminDbParameterNames.IssuedToolPastDueLength);
                 // A missing value reads as zero, so the text becomes "00:00:00".
-                var timeSpan = TimeSpan.FromMinutes(retVal ?? 0);
+                var timeSpan = TimeSpan.FromMinutes(pastDueMinutes ?? 0);
                 // The format is days:hours:minutes; 1500 minutes gives "01:01:00". Days above 99
                 // show all digits.
                 return timeSpan.ToString(@"dd\:hh\:mm");

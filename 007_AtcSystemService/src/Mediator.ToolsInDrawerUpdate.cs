@@ -459,14 +459,14 @@ namespace AtcSystemService
                 {
                     // Errors here are logged and skipped, so a failed color tag update does not
                     // stop the rest of the sync.
-                    foreach (var i in toolsExisting)
+                    foreach (var existingTool in toolsExisting)
                     {
                         WcfColorTagUpdate tagUpdate = new WcfColorTagUpdate()
                         {
-                            ToolId = i.ToolId,
-                            SerialNumber = i.SerialNumber,
+                            ToolId = existingTool.ToolId,
+                            SerialNumber = existingTool.SerialNumber,
                             EmployeeId = employeeId,
-                            ColorTag = i.ColorTag
+                            ColorTag = existingTool.ColorTag
                         };
                         UpdateColorTag(tagUpdate);
                     }

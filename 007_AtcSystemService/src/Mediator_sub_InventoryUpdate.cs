@@ -282,16 +282,16 @@ namespace AtcSystemService
             return InventoryUpdate(data, true, false);
         }
 
-        private WcfTool InventoryUpdate(ToolUpdateData data2, bool updateDevices, bool inputFromService)
+        private WcfTool InventoryUpdate(ToolUpdateData data, bool updateDevices, bool inputFromService)
         {
             //  ensure data is in the right ballpark to attempt to process it
-            if (data2 == null)
+            if (data == null)
             {
                 Log.Write("ToolUpdateData was null");
                 throw new FaultException<AtcFault>(new AtcFault(ExceptionTypes.ATC_FAULT_INVALID_ATTRIBUTE_CHANGE) { Message = "Argument cannot be null" });
             }
 
-            var update = data2.Tool;
+            var update = data.Tool;
             if (update == null)
             {
                 Log.Write("wcfTool was null");
@@ -300,14 +300,14 @@ namespace AtcSystemService
 
             //  strip off fractional seconds so that tick comparisons work reliably in cross platform implementations
 
-            if (data2.Tool.ImageUpdated.HasValue)
+            if (data.Tool.ImageUpdated.HasValue)
             {
-                var imageUpdated = data2.Tool.ImageUpdated.Value;
-                data2.Tool.ImageUpdated = imageUpdated.AddTicks(-(imageUpdated.Ticks % TimeSpan.TicksPerSecond));
+                var imageUpdated = data.Tool.ImageUpdated.Value;
+                data.Tool.ImageUpdated = imageUpdated.AddTicks(-(imageUpdated.Ticks % TimeSpan.TicksPerSecond));
             }
 
 
-            var respEmpId = data2.CurrentEmployeeId;
+            var respEmpId = data.CurrentEmployeeId;
             Log.Write("EmployeeId {0} requested update of tool {1}", respEmpId, update.LogInfo());
 
             lock (mNamedLocker.GetLock(update.SerialNumber))
