@@ -276,10 +276,9 @@ namespace AtcSystemService
                 {
                     foreach(var box in dal.GetGroupFromGroupId(g.GroupId).Boxes.ToList())
                     {
-                        var temp = box;
-                        if (!boxList.Any(x => x.SerialNumber == temp.SerialNumber))
+                        if (!boxList.Any(x => x.SerialNumber == box.SerialNumber))
                         {
-                            boxList.Add(temp);
+                            boxList.Add(box);
                         }
                     }
                 }

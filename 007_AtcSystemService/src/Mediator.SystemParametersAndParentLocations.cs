@@ -599,8 +599,7 @@ namespace AtcSystemService
             {
                 // Each call stores a new parent row named "blank" with work-order entry off and no
                 // child locations, and returns its id; repeated calls leave several such rows.
-                var id = dal.AddParentLocation("blank", false, (new List<WcfLocation>()).ToArray(), null, null, null);
-                return id;
+                return dal.AddParentLocation("blank", false, (new List<WcfLocation>()).ToArray(), null, null, null);
             }
         }
     }
