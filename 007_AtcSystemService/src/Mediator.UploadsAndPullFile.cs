@@ -319,7 +319,7 @@ namespace AtcSystemService
             return GetFilePath(FileTypes.EmployeeFace, name);
         }
 
-        private string GetInventoryImageFilePame(int id, string serialNumber)
+        private string GetInventoryImageFilePath(int id, string serialNumber)
         {
             var name = GetJpgImageFileName(id);
             return GetFilePath(FileTypes.ItemInventoryImage, name, serialNumber);
@@ -655,7 +655,7 @@ namespace AtcSystemService
                     }
                     else
                     {
-                        name = GetInventoryImageFilePame(id, serialNumber);
+                        name = GetInventoryImageFilePath(id, serialNumber);
                     }
                 }
             }
