@@ -147,8 +147,8 @@ namespace AtcSystemService
                 // log any other event
                 int retryCount = 5;
 
-                // Despite its name, setting this to true ends the loop after a successful commit.
-                bool retry = false;
+                // Set to true after a successful commit, which ends the loop.
+                bool saved = false;
 
 
                 // when event logs arrive concurrently, there is a chance that an event log could be
@@ -156,7 +156,7 @@ namespace AtcSystemService
                 // dupcliate entry if encountered and try it again and hope the deadlock doesn't happen
                 // the 2nd time.  If we still encounter the deadlock after 5 attempts then we give up and
                 // inform caller that we couldn't save the data
-                while (!retry)
+                while (!saved)
                 {
                     try
                     {
@@ -342,7 +342,7 @@ namespace AtcSystemService
 
                             scope.Complete();
                         }
-                        retry = true;
+                        saved = true;
                     }
                     catch (UpdateException e)
                     {
