@@ -192,7 +192,7 @@ namespace AtcSystemService
             using (IReadWriteDal dal = GetServiceDataAdapterLibrary())
             using (TransactionScope transaction = new TransactionScope())
             {
-                // Get logged in employee
+                // Check that the logged in employee is active
                 if (!dal.IsEmployeeIdActive(responsibleEmployeeId))
                 {
                     Log.Write(Log.Type.ERROR, "Received update from unrecognized or deactivated employee ID: {0}",
@@ -289,7 +289,7 @@ namespace AtcSystemService
             using (IReadWriteDal dal = GetServiceDataAdapterLibrary())
             using (TransactionScope transaction = new TransactionScope())
             {
-                // Get logged in employee
+                // Check that the logged in employee is active
                 if (!dal.IsEmployeeIdActive(responsibleEmployeeId))
                 {
                     Log.Write(Log.Type.ERROR, "Received update from unrecognized or deactivated employee ID: {0}",
