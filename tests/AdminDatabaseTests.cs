@@ -192,7 +192,7 @@ namespace AtcTests
         [Fact]
         public void CreateScriptBuildsEveryColumnTheModelMaps()
         {
-            string script = File.ReadAllText(Path.Combine(TestsFolder(), "..", "003_AtcAdminDatabase", "src", "Resources", "ATC Create SQL dB (2 of 4).sql"));
+            string script = File.ReadAllText(Path.Combine(TestsFolder(), "..", "AtcAdminDatabase", "src", "Resources", "ATC Create SQL dB (2 of 4).sql"));
 
             // the columns each CREATE TABLE of part 2 declares
             var created = new List<AdminDbUpdater.TableColumn>();

@@ -4,7 +4,7 @@
  * can be found and loaded. As the Windows loader does for these files, a library is found when the file
  * exists and is a PE image (it starts with "MZ"); backslashes in the name are read as slashes.
  * It returns a non-null handle for a found library and NULL otherwise. Built by
- * 007_AtcSystemService/AtcSystemServiceHost.csproj as libkernel32.so beside the service.
+ * AtcSystemService/AtcSystemServiceHost.csproj as libkernel32.so beside the service.
  */
 #include <stdio.h>
 #include <stdlib.h>
