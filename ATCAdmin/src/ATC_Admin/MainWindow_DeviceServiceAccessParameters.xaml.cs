@@ -23,7 +23,7 @@ namespace ATC_Admin
                 // bad value still prompts instead of being silently lost.
                 if (ServiceAccessParameters.IsChanged || !IsValidAllChildren(DeviceServiceAccessCodeGroupBox))
                 {
-                    var response = MessageBox.Show(GUIStrings.GlobalDeviceSaveChangesPrompt, GUIStrings.SaveChanges, MessageBoxButton.YesNoCancel);
+                    var response = MessageBox.Show(GUIStrings.SaveDeviceServiceAccessChangesPrompt, GUIStrings.DeviceServiceAccessCode, MessageBoxButton.YesNoCancel);
                     if (response == MessageBoxResult.Yes)
                     {
                         if (!SaveDeviceServiceAccessEdits())
