@@ -57,7 +57,7 @@ namespace ATC_Admin
             {
                 if (DeviceGlobalParameters.IsChanged || !IsValidAllChildren(DeviceGlobalSettingsGroupBox))
                 {
-                    var response = MessageBox.Show(GUIStrings.SaveDeviceServiceAccessChangesPrompt, GUIStrings.DeviceServiceAccessCode, MessageBoxButton.YesNoCancel);
+                    var response = MessageBox.Show(GUIStrings.GlobalDeviceSaveChangesPrompt, GUIStrings.SaveChanges, MessageBoxButton.YesNoCancel);
                     if (response == MessageBoxResult.Yes)
                     {
                         if (!SaveDeviceGlobalSettings())
