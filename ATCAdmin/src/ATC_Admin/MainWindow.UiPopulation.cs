@@ -359,7 +359,7 @@ namespace ATC_Admin
             {
                 // The button stays disabled until the photo is handled, which stops a second load.
                 ChangePhotoButton.IsEnabled = false;
-                DevicePhoto.Source = new BitmapImage (new Uri (Dialog.FileName));
+                EmployeePhoto.Source = new BitmapImage (new Uri (Dialog.FileName));
 
                 SetEmployeeConfigurationChanged();
                 SaveEmployeePhotoEdits();
