@@ -105,6 +105,26 @@ namespace AtcTests
             Assert.Same(DefaultProfile.AdministratorProfile, device.GetCombinedProfile(current));
         }
 
+        [Fact]
+        public void ZoneAdminGetsAdministratorRightsOnItemsOfTheirZone()
+        {
+            var allTasks = Enum.GetValues(typeof(BoxProfileTasks)).Cast<BoxProfileTasks>().ToList();
+            DefaultProfile.NoAccessProfile = new ProfileDisplay(11, ProfileTypes.Device, "No Access", allTasks.Select(t => new PermissionDisplay((int)t, false)).ToList());
+            DefaultProfile.AdministratorProfile = new ProfileDisplay(12, ProfileTypes.Device, "Administrator", allTasks.Select(t => new PermissionDisplay((int)t, true)).ToList());
+            var zone = new ZoneDisplay(2, "Hangar 2", null);
+            var zoneAdmin = new ProfileDisplay(22, ProfileTypes.Admin, "Zone",
+                new List<PermissionDisplay> { new PermissionDisplay((int)AdminProfileTasks.ZoneAdmin, true) });
+            var current = new EmployeeCurrentDisplay();
+            current.EmployeeCurrent = new EmployeeDisplay(8, "Bo", null, "Lee", null, "E8", "B8", false, "bo", null, null, null,
+                zoneAdmin, null, null, null, zone, null);
+            var config = new DeviceConfigDisplay(Config(), null);
+
+            var device = new DeviceDisplay("SN2", false, "Box", "B-2", null, null, false, null,
+                DeviceHardwareTypes.Toolbox, "8.10.2.0", config, current, null, zone);
+            Assert.True(device.CanUserChangeInfo);
+            Assert.True(((DeviceDisplay)device.GetEditCopy()).CanUserChangePermissions);
+        }
+
         private static InventoryDisplay Tool(InventoryAliasDisplay alias, ObservableCollection<InventoryStatusDisplay> statuses)
         {
             return new InventoryDisplay(1, 2, null, null, DetectionTypeFlags.CameraSystem, "Wrench", "Wrench", "PN-1", "PN-1", null, null, null, null, null, null,

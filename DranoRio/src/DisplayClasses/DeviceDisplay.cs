@@ -825,12 +825,11 @@ namespace DranoRio.DisplayClasses
             mDeviceHardwareType = deviceHardware;
             mDeviceHardwareLocalized = string.Format("{0} - {1}",DeviceHardware.ConvertToLocalizedString(mDeviceHardwareType), SerialNumberValidator.GetModelDescription(serialNumber));
             mSoftwareVersion = softwareVersion;
+            mZone = zone;
             // Assigned through the property so the permission flags are computed during
-            // construction. GetCombinedProfile reads Zone, and that field is only set at the end
-            // of this constructor.
+            // construction. GetCombinedProfile reads Zone, so mZone is set before it.
             EmployeeCurrent = employeeCurrent;
             mInheritedConfigGroup = inheritedConfigGroup;
-            mZone = zone;
 
             // Any change inside the config marks the whole device as changed.
             if (mConfig != null)
