@@ -123,6 +123,7 @@ namespace AtcTests
                 DeviceHardwareTypes.Toolbox, "8.10.2.0", config, current, null, zone);
             Assert.True(device.CanUserChangeInfo);
             Assert.True(((DeviceDisplay)device.GetEditCopy()).CanUserChangePermissions);
+            Assert.True(new GroupDisplay(5, false, "Line 2", config, current, true, zone).CanUserChangeInfo);
         }
 
         private static InventoryDisplay Tool(InventoryAliasDisplay alias, ObservableCollection<InventoryStatusDisplay> statuses)

@@ -612,11 +612,11 @@ namespace DranoRio.DisplayClasses
             mDeactivated = deactivated;
             mName = name;
             mConfig = config;
+            mZone = zone;
             // This goes through the property setter on purpose, so permission flags are computed
             // at construction. The current user must therefore not be null.
             EmployeeCurrent = employeeCurrent;
             mConfigEnabled = configEnabled;
-            mZone = zone;
 
             if (mConfig != null)
             {
