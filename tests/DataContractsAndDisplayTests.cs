@@ -202,6 +202,13 @@ namespace AtcTests
             Assert.Null(wcf.TimeRangeType);
         }
 
+        [Fact]
+        public void DefaultStatusTypesAreUniqueAmongThemselves()
+        {
+            var defaults = Enumerable.Range(StatusTypeConsts.IdMin, (int)ToolState.REPLACEMENT_REQUESTED).Select(StatusTypeConsts.GetDefault).ToArray();
+            Assert.Empty(defaults.Where(d => !d.IsUnique(defaults)).Select(d => (ToolState)d.Id));
+        }
+
         private static T RoundTrip<T>(T value, out string xml)
         {
             var serializer = new DataContractSerializer(typeof(T));

@@ -345,15 +345,15 @@ namespace AtcDataContracts
                                                                                    },
                                                                                NameAbbreviation = new WcfLocalizedString()
                                                                                    {
-                                                                                       ES = "Solic",
-                                                                                       PT = "Solic",
-                                                                                       DE = "Angef.",
-                                                                                       EN = "Req",
-                                                                                       FR = "Dema",
-                                                                                       IT = "Richi",
-                                                                                       KO = "요청",
-                                                                                       JA = "要求",
-                                                                                       ZH = "要求"
+                                                                                       ES = "Solic cal",
+                                                                                       PT = "Solic cal",
+                                                                                       DE = "Kal. angef.",
+                                                                                       EN = "Cal req",
+                                                                                       FR = "Cal dem",
+                                                                                       IT = "Cal rich",
+                                                                                       KO = "보정 요청",
+                                                                                       JA = "校正要求",
+                                                                                       ZH = "校準要求"
                                                                                    },
                                                                                IssuedWarning = true,
                                                                                GenerateAlert = true
@@ -371,7 +371,7 @@ namespace AtcDataContracts
                                                                                     FR = "Inspection en retard",
                                                                                     IT = "Ispezione in ritardo",
                                                                                     KO = "지연 조사",
-                                                                                    JA = "延滞して校正",
+                                                                                    JA = "延滞して検査",
                                                                                     ZH = "延遲落成"
                                                                                 },
                                                                             NameAbbreviation = new WcfLocalizedString()
@@ -407,15 +407,15 @@ namespace AtcDataContracts
                                                                                   },
                                                                               NameAbbreviation = new WcfLocalizedString()
                                                                                   {
-                                                                                      ES = "Solic",
-                                                                                      PT = "Solic",
-                                                                                      DE = "Angef.",
-                                                                                      EN = "Req",
-                                                                                      FR = "Dema",
-                                                                                      IT = "Richi",
-                                                                                      KO = "요청",
-                                                                                      JA = "要求",
-                                                                                      ZH = "要求"
+                                                                                      ES = "Solic verif",
+                                                                                      PT = "Solic insp",
+                                                                                      DE = "Insp. angef.",
+                                                                                      EN = "Insp req",
+                                                                                      FR = "Insp dem",
+                                                                                      IT = "Isp rich",
+                                                                                      KO = "조사 요청",
+                                                                                      JA = "検査要求",
+                                                                                      ZH = "檢查要求"
                                                                                   },
                                                                               IssuedWarning = true,
                                                                               GenerateAlert = true
