@@ -779,7 +779,7 @@ namespace ATCGUI.BusinessClasses.Tools
                         {
                             // Effect true re-alerts an inactive entry with the new date and
                             // promotes an unknown one to Active. An Active entry is left as it is.
-                            // Effect false acts only on Unknown entries.
+                            // Effect false clears an Active or Unknown entry.
                             if (update.Effect)
                             {
                                 if (existingEntry.State == (int)ToolStatusStates.Returned)
@@ -795,14 +795,14 @@ namespace ATCGUI.BusinessClasses.Tools
                                     existingEntry.State = (int)ToolStatusStates.Present;
                                 }
                             }
-                            else if (existingEntry.State == (int)ToolStatusStates.Unknown)
+                            else if (existingEntry.State != (int)ToolStatusStates.Returned)
                             {
                                 // Was active - clear, inactivity notify service
                                 existingEntry.State = (int)ToolStatusStates.Returned;
                                 existingEntry.Notify = (int)ToolStatusNotificationStates.NotifyAcknowledged;
 
                                 // Clear any alerts
-                                var alertsToRemove = mMediator.SystemAlerts.Where(a => a.AlertType == ReturnValue.WrongToolRemoved && a.ToolID == update.ToolId).ToList();
+                                var alertsToRemove = mMediator.SystemAlerts.Where(a => a.AlertType == ReturnValue.AlertToolUsageProblem && a.ToolID == update.ToolId && a.Status.Id == existingEntry.StatusId).ToList();
                                 if (alertsToRemove.Count > 0)
                                 {
                                     Application.Current.Dispatcher.BeginInvoke(
