@@ -301,6 +301,7 @@ namespace ATCGUI.BusinessClasses.Tools
                         if (status != null)
                         {
                             display.Statuses.Remove(status);
+                            display.RefreshStatusString();
                         }
                     }
                 }
