@@ -962,7 +962,7 @@ namespace ATCGUI.BusinessClasses.Tools
         }
 
         /// <summary>
-        /// Removes every WrongToolRemoved alert, then adds an alert for each alerting status whose
+        /// Removes every status (tool usage) alert, then adds an alert for each alerting status whose
         /// state is not NotActive, so Unknown states also produce alerts.
         /// </summary>
         private void RefreshBadStatusSystemAlerts()
@@ -970,7 +970,7 @@ namespace ATCGUI.BusinessClasses.Tools
             // Clear out any stale alerts, this method is also used to refresh
             if (mMediator.SystemAlerts != null)
             {
-                List<AlertItem> staleAlerts = mMediator.SystemAlerts.Where(sa => sa.AlertType == ReturnValue.WrongToolRemoved).ToList();
+                List<AlertItem> staleAlerts = mMediator.SystemAlerts.Where(sa => sa.AlertType == ReturnValue.AlertToolUsageProblem).ToList();
 
                 foreach (AlertItem alert in staleAlerts)
                 {
