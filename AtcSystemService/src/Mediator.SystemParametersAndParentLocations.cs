@@ -212,7 +212,7 @@ namespace AtcSystemService
                         }
 
                         // Null coalescing used here since we don't want it to trigger DB write if old value was null and new is empty string
-                        if (!(dal.LoadTextParameter(AdminDbParameterNames.DeviceBannerCompanyText) ?? string.Empty).Equals(parms.ToolboxBannerText, StringComparison.OrdinalIgnoreCase))
+                        if (!(dal.LoadTextParameter(AdminDbParameterNames.DeviceBannerCompanyText) ?? string.Empty).Equals(parms.ToolboxBannerText, StringComparison.Ordinal))
                         {
                             // Text longer than 4000 characters is cut to its first 4000 before
                             // storing and logging. Because parms is changed in place, the consoles
