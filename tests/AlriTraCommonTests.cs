@@ -167,6 +167,33 @@ namespace AtcTests
         }
 
         [Fact]
+        public void LogFile_KeepsWritingWhenARolloverFails()
+        {
+            // A directory in the first backup's place stops the live file from moving on.
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "log009_" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                string name = Path.Combine(dir, "proc");
+                Directory.CreateDirectory(name + ".1.log");
+                var type = typeof(Log).GetNestedType("LogFile", System.Reflection.BindingFlags.NonPublic);
+                var logFile = Activator.CreateInstance(type, name, 1L, 2, 0, 0);
+                var demographics = (LogDemographics)Activator.CreateInstance(typeof(LogDemographics), true);
+                var write = type.GetMethod("Write");
+
+                write.Invoke(logFile, new object[] { new Log.Message(DateTime.UtcNow, Log.Type.Information, 1, "", "proc", "", demographics, "first") });
+                write.Invoke(logFile, new object[] { new Log.Message(DateTime.UtcNow, Log.Type.Information, 1, "", "proc", "", demographics, "second") });
+
+                var text = File.ReadAllText(name + ".log");
+                Assert.Contains("first", text);
+                Assert.Contains("second", text);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void LocalizedEnumConverter_ShowsResourceTextAndReadsItBack()
         {
             Assert.Equal("RFID toolbox", DeviceHardware.ConvertToLocalizedString(DeviceHardwareTypes.RFID_Toolbox));

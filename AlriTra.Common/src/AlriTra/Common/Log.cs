@@ -790,11 +790,20 @@ namespace AlriTra.Common
 			private void DoRollover()
 			{
 				stream.Close();
-				Rollover();
-				DeleteExpired();
+				try
+				{
+					Rollover();
+					DeleteExpired();
+				}
+				catch ( Exception e )
+				{
+					// A file that cannot be moved or deleted stops the rollover; the live file,
+					// moved or not, is reopened for append below and rolls over on a later write.
+					System.Diagnostics.Debug.WriteLine(e);
+				}
 				// The new stream opens at Current in the working directory, even when the
 				// constructor used the parent directory for XmlEdit names.
-				stream = new FileInfo(Current).CreateText();
+				stream = new FileInfo(Current).AppendText();
 			}
 		}
 
