@@ -43,7 +43,7 @@ namespace AtcTests
             Assert.Equal(42, Registry.GetValue(Key, "Count", null));
 
             Registry.SetValue(Key, "Name", "text", RegistryValueKind.String);
-            Run("2", "4", Key, "Name", "7");
+            Assert.Throws<InvalidCastException>(() => Run("2", "4", Key, "Name", "7"));
             Assert.Equal("text", Registry.GetValue(Key, "Name", null));
         }
 
@@ -60,7 +60,7 @@ namespace AtcTests
             Run("2", "3", Key, "Map", "1", "255", "0");
             Assert.Equal(new byte[] { 1, 255, 0 }, (byte[])Registry.GetValue(Key, "Map", null));
 
-            Run("2", "3", Key, "Map", "256");
+            Assert.Throws<ArgumentException>(() => Run("2", "3", Key, "Map", "256"));
             Assert.Equal(new byte[] { 1, 255, 0 }, (byte[])Registry.GetValue(Key, "Map", null));
         }
 
@@ -75,7 +75,7 @@ namespace AtcTests
             Assert.Null(Registry.GetValue(Key, "Gone", null));
             Assert.Equal(2, Registry.GetValue(Key, "Kept", null));
 
-            Run("2", "-1", "hkey_local_machine\\" + SubKey, "Child");
+            Assert.Throws<ArgumentException>(() => Run("2", "-1", "hkey_local_machine\\" + SubKey, "Child"));
             Assert.NotNull(Registry.LocalMachine.OpenSubKey(SubKey + @"\Child"));
 
             Run("2", "-1", Key, "Child");
@@ -91,8 +91,8 @@ namespace AtcTests
             Assert.Throws<ArgumentException>(() => Run("2", "99", Key, "Count", "1"));
             Assert.Throws<ArgumentNullException>(() => Run("2", "4", Key, "Count"));
 
-            // QWord is a defined kind that RegistryEdit does not handle: refused there, nothing written.
-            Run("2", "11", Key, "Count", "1");
+            // QWord is a defined kind that RegistryEdit does not handle: refused there with an error, nothing written.
+            Assert.Throws<NotImplementedException>(() => Run("2", "11", Key, "Count", "1"));
             Assert.Null(Registry.GetValue(Key, "Count", null));
         }
     }

@@ -150,6 +150,7 @@ namespace DeviceConfig
             catch (Exception e)
             {
                 Write(Log.Type.Error, "Failed: {0}", e);
+                Log.Flush();
                 throw;
             }
 
@@ -158,7 +159,7 @@ namespace DeviceConfig
 
         /// <summary>
         /// Returns true only when a value was written. Deletions and unchanged values return false.
-        /// Every exception is logged and swallowed here, so callers see only false.
+        /// Every exception is logged and rethrown, so a failed edit ends the run with an error.
         /// </summary>
         private static bool RegistryEdit(RegistryEditData change)
         {
@@ -174,7 +175,7 @@ namespace DeviceConfig
 
                         // -1 is returned when the value is missing and null when the key is
                         // missing; both lead to a write. A value that exists but is not a DWord
-                        // makes the cast throw, which is then logged and swallowed.
+                        // makes the cast throw, which is then logged and rethrown.
                         var currentValueDword = Registry.GetValue(change.KeyName, change.ValueName, -1);
                         int newValueDword = int.Parse(change.Value);
                         if (currentValueDword == null || (int)currentValueDword != newValueDword)
@@ -271,6 +272,7 @@ namespace DeviceConfig
             catch (Exception e)
             {
                 Write(Log.Type.Error, "Failed to check/update/delete registry value {0}/{1}: {2}", change.KeyName, change.ValueName, e);
+                throw;
             }
 
             return Success;
